@@ -1,0 +1,8 @@
+namespace BMNet {
+    public enum BodyParts {
+        None = 0,
+        Head,
+        Chest,
+        Tail,
+    }
+}

@@ -1,0 +1,9 @@
+namespace BMNet {
+    public enum RewardType {
+        None = 0,
+        Gold,
+        Gem,
+        Bone,
+        Item
+    }
+}

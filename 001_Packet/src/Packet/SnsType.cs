@@ -1,0 +1,11 @@
+namespace BMNet {
+    public enum SnsType {
+        NONE,
+        GOOGLE,
+        GAMECENTER,
+        FACEBOOK,
+        TWITTER,
+        KAKAOTALK,
+        ID_PASSWORD = 99
+    }
+}

@@ -1,0 +1,11 @@
+namespace BMNet {
+    public enum SpawnerType {
+        None = -1,
+
+        Item = 0,
+        Mosnter,
+        Boss,
+        Corrupt,
+        Companion,
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace BehaviorDesigner.Runtime.Tasks
+{
+    public class AiException : Exception {
+        public AiException(string message) : base(message)
+        {
+        }
+    }
+}

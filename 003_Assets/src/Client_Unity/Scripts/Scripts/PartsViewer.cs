@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PartsViewer : MonoBehaviour
+{
+    private void Awake()
+    {
+        Destroy(this);
+    }
+}

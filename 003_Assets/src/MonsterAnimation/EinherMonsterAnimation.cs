@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class EinherMonsterAnimation : MonsterAnimation {
+
+	protected override void SetTransitionEvents() {
+		states["Base Layer.Attack.Attack_01_1"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_01_2"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_02_1"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_02_2"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Skill1"]
+			.TransitionIn(ClearAll);
+		
+		states["Base Layer.Skill2"]
+			.TransitionIn(ClearAll);
+		
+		states["Base Layer.Skill3"]
+			.TransitionIn(ClearAll);
+		
+		states["Base Layer.Skill4"]
+			.TransitionIn(ClearAll);
+	}
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class GoupaMonsterAnimation : MonsterAnimation {
+
+	protected override void SetTransitionEvents() {
+
+		states["Base Layer.Attack.Attack_1_1"]
+			.TransitionIn(ClearAll)
+			.At(0.3f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_1_2"]
+			.TransitionIn(ClearAll)
+			.At(0.3f, ApplyCommand);
+
+		states["Base Layer.Attack.Attack_1_3"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_2_1"]
+			.TransitionIn(ClearAll)
+			.At(0.2f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_2_2"]
+			.TransitionIn(ClearAll)
+			.At(0.2f, ApplyCommand);
+
+		states["Base Layer.Attack.Attack_2_3"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_2_4"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Skill1"]
+			.TransitionIn(ClearAll);
+		
+		states["Base Layer.Skill2"]
+			.TransitionIn(ClearAll);
+		
+		states["Base Layer.Skill3"]
+			.TransitionIn(ClearAll);
+		
+		states["Base Layer.Skill4"]
+			.TransitionIn(ClearAll);
+	}
+}

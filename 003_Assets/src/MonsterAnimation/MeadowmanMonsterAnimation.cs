@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public class MeadowmanMonsterAnimation : MonsterAnimation {
+
+	protected override void SetTransitionEvents () {
+
+		states["Base Layer.Attack.Attack_1_1"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_1_2"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+
+		states["Base Layer.Attack.Attack_1_3"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_2_1"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+		
+		states["Base Layer.Attack.Attack_2_2"]
+			.TransitionIn(ClearAll)
+			.At(0.5f, ApplyCommand);
+
+		states["Base Layer.Skill1"]
+			.TransitionIn(ClearAll)
+			.At(0.6f, ApplyCommand);
+		
+		states["Base Layer.Skill2"]
+			.TransitionIn(ClearAll)
+			.At(0.6f, ApplyCommand);
+		
+		states["Base Layer.Skill3"]
+			.TransitionIn(ClearAll)
+			.At(0.6f, ApplyCommand);
+		
+		states["Base Layer.Skill4"]
+			.TransitionIn(ClearAll)
+			.At(0.6f, ApplyCommand);
+	}
+}
