@@ -761,7 +761,7 @@ public class GameCore : MonoBehaviour
 
 				case QuestType.ELITE:
 				case QuestType.EMERGENCY:
-				case QuestType.SALVATION:
+				case QuestType.SalvationJudge:
 					{
 						metadata.Add("scene_name", quest.Scene);
 
@@ -1012,7 +1012,7 @@ public class GameCore : MonoBehaviour
 	// 퀘스트 - 퀘스트 타입별 시작
 	public static void SendStartQuest(QuestType quest_type)
 	{
-		if(QuestType.VERYEASY == quest_type || QuestType.TUTORIAL == quest_type | QuestType.ALTEO == quest_type)
+		if(QuestType.VERYEASY == quest_type || QuestType.Prologue == quest_type | QuestType.ALTEO == quest_type)
 		{
 			return;
 		}

@@ -46,7 +46,7 @@ public class ManufactureCharacterInfoTabControl : PlayerCharacterInfoTabControl
 					case ItemType.Weapon:
 					case ItemType.Clothes:
 					case ItemType.Hat:
-					case ItemType.Glove:
+					case ItemType.Gloves:
 						break;
 
 					default:
@@ -178,7 +178,7 @@ public class ManufactureCharacterInfoTabControl : PlayerCharacterInfoTabControl
 						case ItemType.Weapon:
 						case ItemType.Clothes:
 						case ItemType.Hat:
-						case ItemType.Glove:
+						case ItemType.Gloves:
 						{
 							SecureSDataItem afterItemData = SystemDataMgr.Instance.ItemMgr.Find(itemData.Index);
 							ElementType afterElement = afterItemData.Lookup.ElementType;
@@ -242,7 +242,7 @@ public class ManufactureCharacterInfoTabControl : PlayerCharacterInfoTabControl
 						case ItemType.Weapon:
 						case ItemType.Clothes:
 						case ItemType.Hat:
-						case ItemType.Glove:
+						case ItemType.Gloves:
 						{
 							SecureSDataItem afterItemData = SystemDataMgr.Instance.ItemMgr.Find(itemData.Index);
 							AbnormalType afterAbnormalType = afterItemData.Lookup.AbnormalType;

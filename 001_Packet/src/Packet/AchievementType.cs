@@ -42,7 +42,19 @@ namespace BMNet {
         CollectItem = 32,
         ClearQuest = 33,
         ClearRank = 34,
-        NoDamage = 35
+        NoDamage = 35,
+
+        // 클라이언트에서 쓰는 이름
+        AchieveAllCompleteCount = 36,
+        AchieveNormalCompleteCount = 37,
+        AchieveTrophyCompleteCount = 38,
+        ArenaQuestClearCount = 39,
+        ArenaQuestFailDeath = 40,
+        DungeonQuestClearCount = 41,
+        DungeonQuestFailDeath = 42,
+        ItemPackageCompleteCount = 43,
+        NoDeathConsecutiveClear = 44,
+        PlayerKillCount2 = 45,
     }
 
     public enum AchievementSubjectType {

@@ -137,6 +137,9 @@ namespace BMNet {
         Res_UpdateAchieve = 80904,
 
         Req_GetAchieveReward = 80905,
-        Res_GetAchieveReward = 80906
+        Res_GetAchieveReward = 80906,
+
+        // 클라이언트에서 쓰는 이름
+        RES_VERSION_CHECK = 10000,
     }
 }

@@ -6,7 +6,11 @@ namespace BMNet {
         Corrupt = 3,    // 변절자 처치
         RankReward = 4, // 랭킹 보상
         Revenge = 5,    // 복수 성공
-        Other = 9
+        Other = 9,
+
+        // 클라이언트에서 쓰는 이름
+        QUEST_SALVATION = 6,
+        REVENGEQUEST_CHALLENGE_FAIL = 7,
     }
 
 

@@ -9,5 +9,17 @@ namespace BMNet {
         SalvationJudge = 10,
         SalvationRetry,
         SalvationRevenge,
+
+        // 클라이언트에서 쓰는 이름
+        ALTEO = 20,
+        Arena = 21,
+        Dungeon = 22,
+        DungeonHard = 23,
+        ELITE = 24,
+        EMERGENCY = 25,
+        legacy = 26,
+        MONSTER_LANTING = 27,
+        NORMAL = 28,
+        VERYEASY = 29,
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using Thinksquirrel.Utilities; // camera shake
 
-public class Util
+public static class Util
 {
 	/// 통화 심볼 변환 테이블 리스트 참조는 
 	/// http://analytics.tikalk.com/2012/12/currencies-languages-table-for-the.html
@@ -587,7 +587,7 @@ public class Util
 	//
 	// destroy all child that connected in parent control
 	//
-	public static void AllRemoveChildControl(dfControl parent)
+	public static void AllRemoveChildControl(this dfControl parent)
 	{
 		while (parent.Controls.Count > 0)
 		{

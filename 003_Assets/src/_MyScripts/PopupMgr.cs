@@ -12,7 +12,7 @@ public class PopupMgr
 
     static byte wait = 0;
 
-    public static Popup AddPopup(PopupType type, System.Action<bool> receiver)
+    public static Popup AddPopup(PopupType type, System.Action<bool> receiver = null)
     {
         SDataPopup popupData = SystemDataMgr.Instance.PopupMgr.Find(type);
         Popup popup = CreatePopup(popupData, receiver);

@@ -138,7 +138,7 @@ public class RevivePopup : Popup
          && Player.Instance.Gem >= SystemDataMgr.Instance.ItemMgr.Find(95001).BuyPrice)
         {
             GameMgr gameMgr = Util.GetGameManager();
-            WebController.Instance.UseConsumable(ItemType.REVIVE_GEM, TradeType.GEM, gameMgr.OnRevive<object>);
+            WebController.Instance.UseConsumable(ItemType.Revive, TradeType.Gem, gameMgr.OnRevive<object>);
 
             SecureSDataSkill data = SystemDataMgr.Instance.PlayerSkillMgr.Find(SkillType.ReviveBuff, 999);
             gameMgr.LocalPlayer.AddBuff(data);
@@ -153,12 +153,12 @@ public class RevivePopup : Popup
             GameMgr gameMgr = Util.GetGameManager();
             if (gameMgr.Revive > 0)
             {
-                WebController.Instance.UseConsumable(ItemType.REVIVE_GEM, TradeType.NONE, gameMgr.OnRevive<object>);
+                WebController.Instance.UseConsumable(ItemType.Revive, TradeType.None, gameMgr.OnRevive<object>);
                 OnRevive();
             }
             else if (Player.Instance.Gold >= SystemDataMgr.Instance.ItemMgr.Find(95000).BuyPrice)
             {
-                WebController.Instance.UseConsumable(ItemType.REVIVE_GEM, TradeType.GOLD, gameMgr.OnRevive<object>);
+                WebController.Instance.UseConsumable(ItemType.Revive, TradeType.Gold, gameMgr.OnRevive<object>);
                 OnRevive();
             }
             else

@@ -150,7 +150,7 @@ public class ChatClient : IDisposable
         {
             strUserName = m_character_name,
             strPassword = string.Empty,
-            strSerialized = Util.Serialize(new GameUserData()
+            strSerialized = Com.Noodle.Util.Serialize(new GameUserData()
             {
                 user_sn = this.m_user_sn,
                 character_sn = this.m_character_sn,

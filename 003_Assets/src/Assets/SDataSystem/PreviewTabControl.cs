@@ -36,8 +36,8 @@ public class PreviewTabControl : TabControl
         for (int i = 0, max = equipped_items.Count; i < max; ++i) {
             SecureSDataItem equipped_item = equipped_items[i];
             if (equipped_item.Category == ItemCategory.Equippable) {
-                if (items.ContainsKey (ItemType.SWORD)) {
-					data_items.Add (items [ItemType.SWORD]);
+                if (items.ContainsKey (ItemType.Blade)) {
+					data_items.Add (items [ItemType.Blade]);
 				} else if (items.ContainsKey (ItemType.CROSS_BOW)) {
 					data_items.Add (items [ItemType.CROSS_BOW]);
 				} else if (items.ContainsKey (ItemType.WAND)) {

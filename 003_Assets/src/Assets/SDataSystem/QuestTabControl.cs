@@ -43,10 +43,10 @@ public class QuestTabControl : TabControl
             dfControl instance = null;
 
             switch (squest.QuestType) {
-            case BMNet.QuestType.QUEST:
+            case BMNet.QuestType.Quest:
                 instance = control.AddPrefab (quest_slot);
                 break;
-            case BMNet.QuestType.EPISODE:
+            case BMNet.QuestType.Episode:
                 instance = control.AddPrefab (episode_slot);
                 break;
             case BMNet.QuestType.Prologue:
@@ -109,7 +109,7 @@ public class QuestTabControl : TabControl
             for (int j = 0, mMax = my_quests.Count; j < mMax; ++j) {
                 BMNet.MyQuestData my_quest = my_quests[j];
 
-                if(squest.QuestType == BMNet.QuestType.QUEST && squest.Index == my_quest.quest_index) {
+                if(squest.QuestType == BMNet.QuestType.Quest && squest.Index == my_quest.quest_index) {
                     locked = true;
                     myquest = my_quest;
                     break;
@@ -125,12 +125,12 @@ public class QuestTabControl : TabControl
             }
 
             switch (squest.QuestType) {
-            case BMNet.QuestType.QUEST:
+            case BMNet.QuestType.Quest:
                 QuestInformation quest_info = control.Controls[i].GetComponent<QuestInformation> ();
                 quest_info.SetInformation (squest, myquest, locked);
                 quest_info.SetTexture(textures);
                 break;
-            case BMNet.QuestType.EPISODE:
+            case BMNet.QuestType.Episode:
                 EpisodeInformation episode_info = control.Controls[i].GetComponent<EpisodeInformation> ();
                 episode_info.SetInformation (squest, locked);
                 break;

@@ -36,7 +36,7 @@ public class RecipeTabControl : TabControl
     {
         SecureSDataItem item = SystemDataMgr.Instance.ItemMgr.Find (recipe.ResultIndex);
         target_icon.SpriteName = item.IconName;
-        if (recipe.ResultType == BMNet.RESULT_TYPE.ITEM)
+        if (recipe.ResultType == RecipeType.Item)
             target_name.Text = Util.LocalizedNameString (item.Index.ToString ());
         else
             target_name.Text = Util.LocalizedNameString (recipe.Index.ToString ());

@@ -764,11 +764,11 @@ public class CampMgr : MonoBehaviour
 		{
 			dfLabel label = achievementPanel.GetComponentInChildren<dfLabel>();
 			
-			if (achievement.AchievementType == AchievementType.EVENT)
+			if (achievement.AchievementType == AchievementType.Event)
 			{
 				label.Text = string.Format(Util.LocalizedContentsString("EVENT"), Util.LocalizedNameString(Util.AppendString(new object[] { achievement.Index, '_', achievement.Grade })));
 			}
-			else if (achievement.AchievementType == AchievementType.DAILY)
+			else if (achievement.AchievementType == AchievementType.Daily)
 			{
 				label.Text = string.Format(Util.LocalizedContentsString("DAILY"), Util.LocalizedNameString(Util.AppendString(new object[] { achievement.Index, '_', achievement.Grade })));
 			}

@@ -163,31 +163,31 @@ public class QuestGuide : MonoBehaviour
 			{
 				case 0:
 					equippedItem = SystemDataMgr.Instance.ItemMgr.Find(Player.Instance.InvenMgr.GetEquippedItem(EquipSlot.Weapons).item_index);
-					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(Util.AppendString(quest.Weapon, equippedItem.Type), ItemCategory.WEAPON)[0];
+					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(Util.AppendString(quest.Weapon, equippedItem.Type), ItemCategory.Weapon)[0];
 				break;
 
 				case 1:
-					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Head, ItemType.HEAD)[0];
+					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Head, ItemType.Head)[0];
 					equippedItem = SystemDataMgr.Instance.ItemMgr.Find(Player.Instance.InvenMgr.GetEquippedItem(EquipSlot.Head).item_index);
 				break;
 
 				case 2:
-					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Upper, ItemType.UPPER)[0];
+					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Upper, ItemType.Upper)[0];
 					equippedItem = SystemDataMgr.Instance.ItemMgr.Find(Player.Instance.InvenMgr.GetEquippedItem(EquipSlot.Upper).item_index);
 				break;
 
 				case 3:
-					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Lower, ItemType.LOWER)[0];
+					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Lower, ItemType.Lower)[0];
 					equippedItem = SystemDataMgr.Instance.ItemMgr.Find(Player.Instance.InvenMgr.GetEquippedItem(EquipSlot.Lower).item_index);
 				break;
 
 				case 4:
-					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Gloves, ItemType.GLOVES)[0];
+					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Gloves, ItemType.Gloves)[0];
 					equippedItem = SystemDataMgr.Instance.ItemMgr.Find(Player.Instance.InvenMgr.GetEquippedItem(EquipSlot.Gloves).item_index);
 				break;
 
 				case 5:
-					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Boots, ItemType.BOOTS)[0];
+					needItem = SystemDataMgr.Instance.ItemMgr.FindByGroup(quest.Boots, ItemType.Boots)[0];
 					equippedItem = SystemDataMgr.Instance.ItemMgr.Find(Player.Instance.InvenMgr.GetEquippedItem(EquipSlot.Boots).item_index);
 				break;
 			}
@@ -208,7 +208,7 @@ public class QuestGuide : MonoBehaviour
 			}
 			else
 			{
-				if (needItem.Category == ItemCategory.WEAPON)
+				if (needItem.Category == ItemCategory.Weapon)
 				{
 					for (ItemType type = ItemType.AXE;type <= ItemType.STAFF;type++)
 					{

@@ -211,7 +211,7 @@ public class SealStoneController : MonsterController
         
         for (var i = 0; i < points.Length; i++)
         {
-            for (var j = 0, n = newHulls.Count; j < n; j++)
+            for (int j = 0, n = newHulls.Count; j < n; j++)
             {
                 var targetHull = newHulls[0];
 

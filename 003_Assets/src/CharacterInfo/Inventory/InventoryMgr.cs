@@ -239,12 +239,12 @@ public class InventoryMgr
         switch (type)
         {
             case ItemType.Helm:         return EquipSlot.Head;
-            case ItemType.Armor:        return EquipSlot.Upper;
+            case ItemType.Upper:        return EquipSlot.Upper;
             case ItemType.Pants:        return EquipSlot.Lower;
             case ItemType.Gauntlet:     return EquipSlot.Gloves;
             case ItemType.Boots:        return EquipSlot.Boots;
             case ItemType.Amulet:       return EquipSlot.Necklace;
-            case ItemType.Sword:
+            case ItemType.Blade:
             case ItemType.BoneSword:
             case ItemType.Axe:
             case ItemType.Hammer:       return EquipSlot.Weapons;
@@ -264,14 +264,14 @@ public class InventoryMgr
         UnEquipItem(slot);
 
         equippedItems[(int)slot] = item;
-        equippedItems[(int)slot].item_state = (int)ItemState.Equipped;
+        equippedItems[(int)slot].item_state = (int)InventoryData.ITEM_STATE.EQUIP;
     }
 
     public void UnEquipItem(EquipSlot slot)
     {
         if (equippedItems[(int)slot] != null)
         {
-            equippedItems[(int)slot].item_state = (int)ItemState.None;
+            equippedItems[(int)slot].item_state = (int)InventoryData.ITEM_STATE.IDLE;
             equippedItems[(int)slot] = null;
         }
     }
@@ -302,7 +302,7 @@ public class InventoryMgr
         item_info.item_socket1 = socket1;
         item_info.item_socket2 = socket2;
         item_info.item_socket3 = socket3;
-        item_info.item_state = (int)ItemState.None;
+        item_info.item_state = (int)InventoryData.ITEM_STATE.IDLE;
         item_info.item_type = (int)item_data.Type;
         return SetItem(item_info);
     }
@@ -334,7 +334,7 @@ public class InventoryMgr
         }
 
         SecureSDataItem data = SystemDataMgr.Instance.ItemMgr.Find(item_info.item_index);
-        if (data.Category != ItemCategory.Material && item_info.item_state == (int)ItemState.Equipped)
+        if (data.Category != ItemCategory.Expendable && item_info.item_state == (int)InventoryData.ITEM_STATE.EQUIP)
         {
             equippedItems[(int)GetEquipSlot(data.Type)] = item_info;
         }

@@ -66,7 +66,7 @@ public class Trigger : MonoBehaviour
 				if (binding.component != null)
 				{
 					binding.component.GetType().InvokeMember(binding.method,
-						BindingFlags.Public |
+						BindingFlags.Public | BindingFlags.Instance |
 						BindingFlags.InvokeMethod,
 						null, binding.component, null);
 				}

@@ -52,7 +52,7 @@ public class PlayerBaseSpawner : Spawner
                     weapon = item.Index;
                     break;
 
-                case ItemType.Helmet:
+                case ItemType.Head:
                     head = item.Index;
                     break;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BMNet;
 
 public class UnlimitedMonsterSpawner : UnlimitedMonsterBaseSpanwner
 {

@@ -10,6 +10,11 @@ public class SaveDataMgr
 
     static string applicaionKey = "ApplicationData";
 
+    public class UserDataKey
+    {
+        public const string FIRSTUPGRADE = "?tag=FIRSTUPGRADE";
+    }
+
     public static bool LoadApplicationData<T>(string identifier, out T data)
     {
         data = default(T);

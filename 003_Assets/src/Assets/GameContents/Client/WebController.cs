@@ -828,7 +828,7 @@ public class WebController : MonoBehaviour
              * 기본 정보
              * ------------------*/
             #region Default
-            case PACKET_ID.RES_CHECK_VERSION:
+            case PACKET_ID.Res_CheckVersion:
                 var res_check_version = purePacket.GetPacket<Res_CheckVersion>();
                 this.SetChatServer(res_check_version.chat_server.addr, res_check_version.chat_server.port);
                 receiver(res_check_version);
@@ -839,7 +839,7 @@ public class WebController : MonoBehaviour
                 receiver(res_check_ver);
                 break;
 
-            case PACKET_ID.RES_UPDATE_REGISTRATION_ID:
+            case PACKET_ID.Res_UpdateRegistrationId:
                 var res_up_registration_id = purePacket.GetPacket<Res_UpdateRegistrationId>();
                 receiver(res_up_registration_id);
                 break;
@@ -850,7 +850,7 @@ public class WebController : MonoBehaviour
              * ------------------*/
             #region Game, Camp
             // 캠프: 로그인
-            case PACKET_ID.RES_LOGIN:
+            case PACKET_ID.Res_Login:
                 var game_core = UnityEngine.Object.FindObjectOfType<GameCore>();
                 game_core.StartCheckTime(true);
 
@@ -875,19 +875,19 @@ public class WebController : MonoBehaviour
                 break;
 
             // 게임: 퀘스트 생성
-            case PACKET_ID.RES_CREATE_QUEST:
+            case PACKET_ID.Res_CreateQuest:
                 var res_create_quest = purePacket.GetPacket<Res_CreateQuest>();
                 receiver(res_create_quest);
                 break;
 
             // 게임, 캠프: 퀘스트 시작
-            case PACKET_ID.RES_START_QUEST:
+            case PACKET_ID.Res_StartQuest:
                 var res_start_quest = purePacket.GetPacket<Res_StartQuest>();
                 receiver(res_start_quest);
                 break;
 
             // 게임: 퀘스트 성공
-            case PACKET_ID.RES_SUCCESS_QUEST:
+            case PACKET_ID.Res_SuccessQuest:
                 var res_sc_quest = purePacket.GetPacket<Res_SuccessQuest>();
                 Player.Instance.InvenMgr.need_inven_update = true;
                 Player.Instance.Gold = res_sc_quest.remain_gold;
@@ -900,7 +900,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 게임: 퀘스트 실패
-            case PACKET_ID.RES_FAIL_QUEST:
+            case PACKET_ID.Res_FailQuest:
                 var res_fl_quest = purePacket.GetPacket<Res_FailQuest>();
 
                 Player.Instance.new_friend = res_fl_quest.is_new_friend_request;
@@ -910,7 +910,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 캠프: 혈맹 등록
-            case PACKET_ID.RES_BLOODPACT_REG:
+            case PACKET_ID.Res_BloodPactReg:
                 var res_bp_reg = purePacket.GetPacket<Res_BloodPactReg>();
                 Player.Instance.BLOODPACT = true;
                 Player.Instance.HideTime = DateTime.Now;
@@ -918,7 +918,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 게임: 혈맹 시작(구출 시작)
-            case PACKET_ID.RES_BLOODPACT_MATCH_START:
+            case PACKET_ID.Res_BloodPactMatchStart:
                 if (SceneMgr.Instance.CurScene.scene == SCENE_ID.Scene_Camp)
                 {
                     PopupMgr.StartWaitForLoading();
@@ -931,7 +931,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 게임: 혈맹 종료(구출 종료)
-            case PACKET_ID.RES_BLOODPACT_MATCH_END:
+            case PACKET_ID.Res_BloodPactMatchEnd:
                 var res_bp_mc_end = purePacket.GetPacket<Res_BloodPactMatchEnd>();
                 Player.Instance.EXP = res_bp_mc_end.total_exp;
                 Player.Instance.RankPoint = res_bp_mc_end.total_fame;
@@ -941,20 +941,20 @@ public class WebController : MonoBehaviour
                 break;
 
             // 캠프: 혈맹 숨기기
-            case PACKET_ID.RES_BLOODPACT_HIDE:
+            case PACKET_ID.Res_BloodPactHide:
                 var res_bp_hd = purePacket.GetPacket<Res_BloodPactHide>();
                 Player.Instance.Gem = res_bp_hd.remaind_cash;
                 receiver(res_bp_hd);
                 break;
 
             // 캠프: 혈맹 리스트 받기
-            case PACKET_ID.RES_BLOODPACT_MATCH_LIST:
+            case PACKET_ID.Res_BloodPactMatchList:
                 var res_bp_mc_list = purePacket.GetPacket<Res_BloodPactMatchList>();
                 receiver(res_bp_mc_list);
                 break;
 
             // 캠프: 내 퀘스트 목록 받기
-            case PACKET_ID.RES_GET_MY_QUEST_LIST:
+            case PACKET_ID.Res_GetMyQuestList:
                 var res_my_quest_list = purePacket.GetPacket<Res_GetMyQuestList>();
                 Player.Instance.SetQuests(res_my_quest_list.quest_info);
                 Dictionary<int, int> clearInfo = new Dictionary<int, int>();
@@ -975,19 +975,19 @@ public class WebController : MonoBehaviour
                 break;
 
             // 혈맹 랭크 받기
-            case PACKET_ID.RES_BLOODPACT_RANK_LIST:
+            case PACKET_ID.Res_BloodPactRankList:
                 var res_bp_rank_list = purePacket.GetPacket<Res_BloodPactRankList>();
                 receiver(res_bp_rank_list);
                 break;
 
             // 캠프: 기기의 인증 코드를 받아오기
-            case PACKET_ID.RES_DEVICE_CERT_CODE:
+            case PACKET_ID.Res_DeviceCertCode:
                 var res_cert_code = purePacket.GetPacket<Res_DeviceCertCode>();
                 receiver(res_cert_code);
                 break;
 
             // 캠프: 기기의 인증 코드를 서버에 전달하기
-            case PACKET_ID.RES_ADD_DEVICE:
+            case PACKET_ID.Res_AddDevice:
                 var res_add_device = purePacket.GetPacket<Res_AddDevice>();
                 receiver(res_add_device);
                 break;
@@ -998,7 +998,7 @@ public class WebController : MonoBehaviour
              * ------------------*/
             #region Premium store
             // 원시 재료 구매
-            case PACKET_ID.RES_ITEM_MATERIAL_BUY:
+            case PACKET_ID.Res_ItemMaterialBuy:
                 var res_buy_material = purePacket.GetPacket<Res_ItemMaterialBuy>();
                 Player.Instance.InvenMgr.SetItem(res_buy_material.itembuy_data);
                 Player.Instance.Gold = res_buy_material.remain_gold;
@@ -1007,7 +1007,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 캠프: 인벤토리 데이터 패킷 설정
-            case PACKET_ID.RES_GET_INVEN_DATA:
+            case PACKET_ID.Res_GetInventoryData:
                 var res_inven_data = purePacket.GetPacket<Res_GetInventoryData>();
                 Player.Instance.InvenMgr.need_inven_update = false;
                 Player.Instance.InvenMgr.ClearItems();
@@ -1016,14 +1016,14 @@ public class WebController : MonoBehaviour
                 break;
 
             // 프리미엄 상점 : 젬을 결제해서 구매
-            case PACKET_ID.RES_PREMIUM_SHOP_BUY_CASH:
+            case PACKET_ID.Res_PremiumShopBuyCash:
                 var res_buy_cash = purePacket.GetPacket<Res_PremiumShopBuyCash>();
                 Player.Instance.Gem = res_buy_cash.remain_cash;
                 receiver(res_buy_cash);
                 break;
 
             // 프리미엄 상점 : 젬을 사용해서 구매
-            case PACKET_ID.RES_PREMIUM_SHOP_BUY_ITEM:
+            case PACKET_ID.Res_PremiumShopBuyItem:
                 var res_buy_item = purePacket.GetPacket<Res_PremiumShopBuyItem>();
                 Player.Instance.InvenMgr.need_inven_update = true;
                 Player.Instance.Gold = res_buy_item.remain_gold;
@@ -1033,7 +1033,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 캠프: 인앱결제 구매
-            case PACKET_ID.RES_IN_APP_PURCHASE:
+            case PACKET_ID.Res_InAppPurchase:
                 var res_inapp_pr = purePacket.GetPacket<Res_InAppPurchase>();
                 Player.Instance.Gem = res_inapp_pr.remain_cash;
                 receiver(res_inapp_pr);
@@ -1045,7 +1045,7 @@ public class WebController : MonoBehaviour
              * ------------------*/
             #region Item
             // 캠프: 데이터베이스 캐릭터 생성
-            case PACKET_ID.RES_CHARACTER_CREATE:
+            case PACKET_ID.Res_CharacterCreate:
                 var res_char_create = purePacket.GetPacket<Res_CharacterCreate>();
                 character_sn = res_char_create.character_sn;
                 Player.Instance.Init(res_char_create.character_data, null, res_char_create.achievement_list, res_char_create.strore_key);
@@ -1053,26 +1053,26 @@ public class WebController : MonoBehaviour
                 break;
 
             // 캠프: 아이템 교환
-            case PACKET_ID.RES_ITEM_CHANGE:
+            case PACKET_ID.Res_ItemChange:
                 var res_item_ch = purePacket.GetPacket<Res_ItemChange>();
                 Player.Instance.InvenMgr.EquipItem(res_item_ch.inven_sn);
                 receiver(res_item_ch);
                 break;
 
             // 캠프: 업적 리스트 받기
-            case PACKET_ID.RES_GET_ACHIEVE_LIST:
+            case PACKET_ID.Res_GetAchieveList:
                 var res_achi_list = purePacket.GetPacket<Res_GetAchieveList>();
                 receiver(res_achi_list);
                 break;
 
             // 캠프: 업적 업데이트하기
-            case PACKET_ID.RES_UPDATE_ACHIEVE:
+            case PACKET_ID.Res_UpdateAchieve:
                 var res_up_achieve = purePacket.GetPacket<Res_UpdateAchieve>();
                 receiver(res_up_achieve);
                 break;
 
             // 캠프: 업적 보상 받기 요청
-            case PACKET_ID.RES_GET_ACHIEVE_REWARD:
+            case PACKET_ID.Res_GetAchieveReward:
                 var res_achi_reward = purePacket.GetPacket<Res_GetAchieveReward>();
                 Player.Instance.Gold = res_achi_reward.gold;
                 Player.Instance.Gem = res_achi_reward.cash;
@@ -1086,7 +1086,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 캠프: 아이템 제조
-            case PACKET_ID.RES_ITEM_MANUFACTURE:
+            case PACKET_ID.Res_ItemManuFacture:
                 var res_item_mf = purePacket.GetPacket<Res_ItemManuFacture>();
                 Player.Instance.Gold = res_item_mf.remain_gold;
                 Player.Instance.InvenMgr.SetItem(res_item_mf.rewards_item);
@@ -1096,7 +1096,7 @@ public class WebController : MonoBehaviour
 
 
             // 캠프: 아이템 판매
-            case PACKET_ID.RES_ITEM_SELL:
+            case PACKET_ID.Res_ItemSell:
                 var res_item_sell = purePacket.GetPacket<Res_ItemSell>();
                 Player.Instance.Gold = res_item_sell.remain_gold;
                 Player.Instance.InvenMgr.SetItem(res_item_sell.remain_item);
@@ -1104,7 +1104,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 캠프: 아이템 강화
-            case PACKET_ID.RES_ITEM_UPGRADE:
+            case PACKET_ID.Res_ItemUpgrade:
                 var res_item_ug = purePacket.GetPacket<Res_ItemUpgrade>();
                 int list_count = res_item_ug.remain_stone.Count;
                 for (int i = 0; i < list_count; i++)
@@ -1121,7 +1121,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 캠프: 보석 장착
-            case PACKET_ID.RES_ITEM_ENCHANT_REG:
+            case PACKET_ID.Res_ItemEnchantReg:
                 var res_item_ereg = purePacket.GetPacket<Res_ItemEnchantReg>();
                 Player.Instance.Gold = res_item_ereg.remain_gold;
                 Player.Instance.InvenMgr.SetItem(res_item_ereg.remain_item);
@@ -1130,7 +1130,7 @@ public class WebController : MonoBehaviour
                 break;
 
             // 캠프: 보석 해제
-            case PACKET_ID.RES_ITEM_ENCHANT_DEL:
+            case PACKET_ID.Res_ItemEnchantDel:
                 var res_item_edel = purePacket.GetPacket<Res_ItemEnchantDel>();
                 Player.Instance.Gem = res_item_edel.remain_cash;
                 Player.Instance.InvenMgr.SetItem(res_item_edel.remain_item);
@@ -1142,19 +1142,19 @@ public class WebController : MonoBehaviour
                 break;
 
             // 게임, 캠프: 사용 소모품
-            case PACKET_ID.RES_USE_CONSUMABLE:
+            case PACKET_ID.Res_UseConsumable:
                 var using_consumable = purePacket.GetPacket<Res_UseConsumable>();
-                if (using_consumable.return_type == (int)BMNet.TRADE_TYPE.BONE || using_consumable.return_type == (int)BMNet.TRADE_TYPE.BONUS_HP)
+                if (using_consumable.return_type == (int)BMNet.TradeType.Bone || using_consumable.return_type == (int)BMNet.TradeType.BONUS_HP)
                 {
                     Player.Instance.Bone = using_consumable.remain_count;
                 }
-                else if (using_consumable.return_type == (int)BMNet.TRADE_TYPE.GAMECOIN)
+                else if (using_consumable.return_type == (int)BMNet.TradeType.GAMECOIN)
                 {
                     var game_manager = Util.GetGameManager();
                     game_manager.Recovery = using_consumable.remain_count;
                     GameCore.SendInQuestEvent("UsePortion");
                 }
-                else if (using_consumable.return_type == (int)BMNet.TRADE_TYPE.REVIVE)
+                else if (using_consumable.return_type == (int)BMNet.TradeType.REVIVE)
                 {
                     if (Player.Instance.Gem > using_consumable.remain_cash)
                     {
@@ -1181,55 +1181,55 @@ public class WebController : MonoBehaviour
             /* --------------------
             * 채팅
             * ------------------*/
-            case PACKET_ID.RES_GET_FRIEND_LIST:
+            case PACKET_ID.Res_FriendList:
                 var res_friend_list = purePacket.GetPacket<Res_FriendList>();
                 receiver(res_friend_list);
                 break;
 
-            case PACKET_ID.RES_FRIEND_RECOMMEND_LIST:
+            case PACKET_ID.Res_FriendRecommendList:
                 var res_friend_rl = purePacket.GetPacket<Res_FriendRecommendList>();
                 receiver(res_friend_rl);
                 break;
 
-            case PACKET_ID.RES_FRIEND_REQUEST_LIST:
+            case PACKET_ID.Res_FriendRequestList:
                 var res_friend_reql = purePacket.GetPacket<Res_FriendRequestList>();
                 receiver(res_friend_reql);
                 break;
 
-            case PACKET_ID.RES_FRIEND_REQUEST:
+            case PACKET_ID.Res_FriendRequest:
                 var res_friend_req = purePacket.GetPacket<Res_FriendRequest>();
                 receiver(res_friend_req);
                 break;
 
-            case PACKET_ID.RES_FRIEND_ACCEPT:
+            case PACKET_ID.Res_FriendAccept:
                 var res_friend_acc = purePacket.GetPacket<Res_FriendAccept>();
                 Player.Instance.have_friend = true;
                 receiver(res_friend_acc);
                 break;
 
-            case PACKET_ID.RES_FRIEND_DEL:
+            case PACKET_ID.Res_FriendDel:
                 var res_friend_del = purePacket.GetPacket<Res_FriendDel>();
                 receiver(res_friend_del);
                 break;
 
-            case PACKET_ID.RES_FRIEND_SEARCH:
+            case PACKET_ID.Res_FriendSearch:
                 var res_friend_sh = purePacket.GetPacket<Res_FriendSearch>();
                 receiver(res_friend_sh);
                 break;
 
-            case PACKET_ID.RES_POST_LIST:
+            case PACKET_ID.Res_PostList:
                 var res_post_list = purePacket.GetPacket<Res_PostList>();
                 receiver(res_post_list);
                 break;
 
-            case PACKET_ID.RES_POST_ATTACH_RECEIVE:
+            case PACKET_ID.Res_PostAttachReceive:
                 var res_post_ar = purePacket.GetPacket<Res_PostAttachReceive>();
                 Player.Instance.Gem = res_post_ar.remaind_cash;
                 Player.Instance.Gold = res_post_ar.remaind_gold;
                 Player.Instance.Bone = res_post_ar.remaind_bone;
                 receiver(res_post_ar);
                 break;
-            case PACKET_ID.RES_GET_OTHER_CHARACTER_DATA:
+            case PACKET_ID.Res_GetOtherCharacterData:
                 var gco_data = purePacket.GetPacket<Res_GetOtherCharacterData>();
                 receiver(gco_data);
                 break;
@@ -1243,39 +1243,39 @@ public class WebController : MonoBehaviour
             switch ((PACKET_ID)purePacket.pid)
             {
                 
-                case PACKET_ID.RES_ITEM_UPGRADE:
+                case PACKET_ID.Res_ItemUpgrade:
                     if (item_count > 0)
                         achievementMgr.OnUpgradeItem(item_count);
                     break;
-                case PACKET_ID.RES_ITEM_MANUFACTURE:
+                case PACKET_ID.Res_ItemManuFacture:
                     achievementMgr.OnManufactureItem();
                     break;
-                case PACKET_ID.RES_ITEM_SELL:
+                case PACKET_ID.Res_ItemSell:
                     achievementMgr.OnHaveGold();
                     break;
                 
-                case PACKET_ID.RES_ITEM_ENCHANT_REG:
-                    achievementMgr.AddAchievementCount(AchievementSubject.GemMount);
+                case PACKET_ID.Res_ItemEnchantReg:
+                    achievementMgr.AddAchievementCount(AchievementSubject.ShardInchant);
                     break;
-                case PACKET_ID.RES_ITEM_ENCHANT_DEL:
-                    achievementMgr.AddAchievementCount(AchievementSubject.GemUnmount);
+                case PACKET_ID.Res_ItemEnchantDel:
+                    achievementMgr.AddAchievementCount(AchievementSubject.ShardRemove);
                     break;
                 
-                case PACKET_ID.RES_FRIEND_ACCEPT:
+                case PACKET_ID.Res_FriendAccept:
                     var res_friend_acc = purePacket.GetPacket<Res_FriendAccept>();
                     achievementMgr.OnGetFriendList(res_friend_acc.friends_current_count);
                     break;
-                case PACKET_ID.RES_FRIEND_DEL:
+                case PACKET_ID.Res_FriendDel:
                     var res_friend_del = purePacket.GetPacket<Res_FriendDel>();
                     achievementMgr.OnGetFriendList(res_friend_del.friends_current_count);
                     break;
-                case PACKET_ID.RES_GET_FRIEND_LIST:
+                case PACKET_ID.Res_FriendList:
                     var res_friend_list = purePacket.GetPacket<Res_FriendList>();
                     achievementMgr.OnGetFriendList(res_friend_list.friends_data.Count);
                     break;
 
-                case PACKET_ID.RES_PREMIUM_SHOP_BUY_ITEM: 
-                case PACKET_ID.RES_GET_ACHIEVE_REWARD:
+                case PACKET_ID.Res_PremiumShopBuyItem: 
+                case PACKET_ID.Res_GetAchieveReward:
                     achievementMgr.OnHaveGold();
                     achievementMgr.OnHaveBone();
                     break;
@@ -1290,14 +1290,14 @@ public class WebController : MonoBehaviour
         {
             switch ((SERVER_ERROR)errorCode)
             {
-                case SERVER_ERROR.VERSION_OLD:
+                case SERVER_ERROR.OLD_CLIENT_VERSION:
                     Application.OpenURL("market://details?id=com.MivaFen.BMTest");
                     break;
 
                 case SERVER_ERROR.DEFAULT:
                     return true;
 
-                case SERVER_ERROR.INVALID_USER_SESSION:
+                case SERVER_ERROR.USER_SESSION_END:
                 case SERVER_ERROR.NOT_EXIST_USER:
                     var popup = PopupMgr.AddPopup(PopupType.ONE, OnUserSessionEnd);
                     popup.SetData(((SERVER_ERROR)errorCode).ToString());

@@ -157,7 +157,7 @@ public class QuestRecorder
             killCorrupts.Add(sn);
         }
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_KILL_CORRUPTION_COUNT);
+        AddAchievementCount(AchievementSubject.KillCorrupt);
     }
 
     public void AddKillMonster(int index)
@@ -185,7 +185,7 @@ public class QuestRecorder
             summonCompanions.Add(sn);
         }
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_SUMMON_COMPANION_COUNT);
+        AddAchievementCount(AchievementSubject.Summon);
     }
 
     public void PickupDropItems(List<ItemData> drop_item)
@@ -213,7 +213,7 @@ public class QuestRecorder
     {
         deathCount++;
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_DEATH_COUNT);
+        AddAchievementCount(AchievementSubject.Die);
     }
 
     public void OnPlayerDamage(float damage)
@@ -225,56 +225,56 @@ public class QuestRecorder
     {
         reviveCount++;
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_REVIVE_COUNT);
+        AddAchievementCount(AchievementSubject.Revive);
     }
 
     public void OnBackAttack()
     {
         backAttackCount++;
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_BACK_ATTACK_COUNT);
+        AddAchievementCount(AchievementSubject.BackAttack);
     }
 
     public void OnPartAttack()
     {
         partAttackCount++;
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_PART_ATTACK_COUNT);
+        AddAchievementCount(AchievementSubject.PartsBreak);
     }
 
     public void OnBuff()
     {
         buffCount++;
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_BUFF_COUNT);
+        AddAchievementCount(AchievementSubject.Buff);
     }
 
     public void OnObjectBreak()
     {
         objectBreakCount++;
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_OBJECT_BREAK_COUNT);
+        AddAchievementCount(AchievementSubject.ObjectBreak);
     }
 
     public void OnUsePortion()
     {
         usePortionCount++;
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_USE_PORTION_COUNT);
+        AddAchievementCount(AchievementSubject.UsePotion);
     }
 
     public void OnUseSkill()
     {
         useSkillCount++;
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_USE_SKILL_COUNT);
+        AddAchievementCount(AchievementSubject.UseSkill);
     }
 
     public void OnOpenTresureBox()
     {
         openTresureBox++;
 
-        AddAchievementCount(AchievementSubject.ACHIEVEMENT_SUBJECT_OPEN_TRESUREBOX_COUNT);
+        AddAchievementCount(AchievementSubject.GetTreasureBox);
     }
 
     void AddAchievementCount(AchievementSubject subject)

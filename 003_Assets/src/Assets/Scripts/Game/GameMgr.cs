@@ -147,7 +147,7 @@ public class GameMgr : MonoBehaviour
 
         if(GameCore.IsInitialized)
         {
-            if (quest_data.QuestType == BMNet.QuestType.QT_MAIN || quest_data.QuestType == BMNet.QuestType.QT_PROLOGUE)
+            if (quest_data.QuestType == BMNet.QuestType.Quest || quest_data.QuestType == BMNet.QuestType.Prologue)
             {
                 CreateQuest();
             }
@@ -172,14 +172,14 @@ public class GameMgr : MonoBehaviour
 
 		if(GameCore.IsInitialized)
 		{
-			if(quest_data.QuestType == BMNet.QuestType.QT_PROLOGUE) 
+			if(quest_data.QuestType == BMNet.QuestType.Prologue) 
 			{
 				playerSpawner.PlayStartAnimation();
 				StartCoroutine(PlayerHUD.Instance.FadeIn(10f, 2f, OnStart));
 				Popup popup = PopupMgr.AddPopup(PopupType.PROLOGUE, OnPrologue);
 				popup.SetData<string>(Util.LocalizedContentsString("PROPHECY"));
 			}
-			else if(quest_data.QuestType == BMNet.QuestType.QT_MAIN) 
+			else if(quest_data.QuestType == BMNet.QuestType.Quest) 
 			{
 				PlayerHUD.Instance.fade.Opacity = 1;
 				PlayerHUD.Instance.SetRemainTime(limit_time);
@@ -217,7 +217,7 @@ public class GameMgr : MonoBehaviour
 	private void OnStart()
 	{
 		curProcess = GameProcess.Play;
-		if(GameCore.IsInitialized && quest_data.QuestType == BMNet.QuestType.QT_MAIN)
+		if(GameCore.IsInitialized && quest_data.QuestType == BMNet.QuestType.Quest)
 		{
 			StartCoroutine(CheckTime());
 		}
@@ -295,7 +295,7 @@ public class GameMgr : MonoBehaviour
 				{
 					BMNet.SpawnItemBoxData item_data = quest.item_data[i];
 					if(spawner.UID == item_data.uid && 
-					   item_data.spawner_type == BMNet.SpawnerType.ST_ITEM)
+					   item_data.spawner_type == BMNet.SpawnerType.Item)
 					{
 						spawner.ImportMapInfo<BMNet.SpawnItemBoxData>(item_data);
 						spawner.Init();
@@ -307,7 +307,7 @@ public class GameMgr : MonoBehaviour
 				{
 					BMNet.SpawnMonsterData item_data = quest.monster_data[i];
 					if(spawner.UID == item_data.uid &&
-					   item_data.spawner_type == BMNet.SpawnerType.ST_MONSTER)
+					   item_data.spawner_type == BMNet.SpawnerType.Mosnter)
 					{
 						spawner.ImportMapInfo<BMNet.SpawnMonsterData>(item_data);
 						spawner.Init();
@@ -319,7 +319,7 @@ public class GameMgr : MonoBehaviour
 				{
 					BMNet.SpawnBossData item_data = quest.boss_data[i];
 					if(spawner.UID == item_data.uid &&
-					   item_data.spawner_type == BMNet.SpawnerType.ST_BOSS)
+					   item_data.spawner_type == BMNet.SpawnerType.Boss)
 					{
 						spawner.ImportMapInfo<BMNet.SpawnBossData>(item_data);
 						spawner.Init();
@@ -331,8 +331,8 @@ public class GameMgr : MonoBehaviour
 				{
 					BMNet.SpawnComradeData item_data = quest.comrade_data[i];
 					if(spawner.UID == item_data.uid &&
-						(item_data.spawner_type == BMNet.SpawnerType.ST_COMRADE_ENEMY ||
-						 item_data.spawner_type == BMNet.SpawnerType.ST_COMRADE_NEUTRAL))
+						(item_data.spawner_type == BMNet.SpawnerType.Corrupt ||
+						 item_data.spawner_type == BMNet.SpawnerType.Companion))
 					{
 						comrades.Add(item_data.comrade_data);
 						spawner.ImportMapInfo<BMNet.SpawnComradeData>(item_data);
@@ -380,8 +380,8 @@ public class GameMgr : MonoBehaviour
 				{
 					BMNet.SpawnComradeData item_data = salvation.corrupt_data[i];
 					if(spawner.UID == item_data.uid &&
-						(item_data.spawner_type == BMNet.SpawnerType.ST_COMRADE_ENEMY ||
-						 item_data.spawner_type == BMNet.SpawnerType.ST_COMRADE_NEUTRAL))
+						(item_data.spawner_type == BMNet.SpawnerType.Corrupt ||
+						 item_data.spawner_type == BMNet.SpawnerType.Companion))
 					{
 						comrades.Add(item_data.comrade_data);
 						spawner.ImportMapInfo<BMNet.SpawnComradeData>(item_data);
@@ -542,7 +542,7 @@ public class GameMgr : MonoBehaviour
 	{
 		if(key_mothers.Count == 0 && GameCore.IsInitialized)
 		{
-			if (quest_data.QuestType == BMNet.QuestType.QT_MAIN || quest_data.QuestType == BMNet.QuestType.QT_PROLOGUE)
+			if (quest_data.QuestType == BMNet.QuestType.Quest || quest_data.QuestType == BMNet.QuestType.Prologue)
             {
 				curProcess = GameProcess.WaitEnd;
 				StartCoroutine(SuccessQuest());
@@ -783,7 +783,7 @@ public class GameMgr : MonoBehaviour
 		PlayerHUD.Instance.ClearToast();
 		if(GameCore.IsInitialized)
 		{
-			if(quest_data.QuestType == BMNet.QuestType.QT_MAIN)
+			if(quest_data.QuestType == BMNet.QuestType.Quest)
 			{
 				if(recorder.ReviveCount < quest_data.ReviveLimit)
 				{
@@ -796,7 +796,7 @@ public class GameMgr : MonoBehaviour
 					RevivePlayer(false);
 				}
 			}
-			else if(quest_data.QuestType == BMNet.QuestType.QT_PROLOGUE)
+			else if(quest_data.QuestType == BMNet.QuestType.Prologue)
 			{
 				curProcess = GameProcess.End;
 				for (int i = 0, length = players.Count; i < length; ++i)
@@ -865,7 +865,7 @@ public class GameMgr : MonoBehaviour
 
 			if(GameCore.IsInitialized)
 			{
-				if(quest_data.QuestType == BMNet.QuestType.QT_MAIN)
+				if(quest_data.QuestType == BMNet.QuestType.Quest)
 				{
 					elapsed_time = 0f;
 					StartCoroutine(CheckTime());

@@ -413,7 +413,7 @@ public class PlayerHUD : MonoBehaviour
 			{
 			case GameMgr.GameProcess.Play:
 			case GameMgr.GameProcess.Pause:
-				WebController.Instance.UseConsumable(ItemType.RECOVERY, (TradeType)(-1), OnUsePotion<object>);
+				WebController.Instance.UseConsumable(ItemType.Recovery, (TradeType)(-1), OnUsePotion<object>);
 				break;
 			}
 		}
@@ -599,7 +599,7 @@ public class PlayerHUD : MonoBehaviour
 			string title;
 
 			if(GameCore.IsInitialized) {
-				if(GameMgr.quest_data.QuestType == QuestType.salvation || GameMgr.quest_data.QuestType == QuestType.legacy) {
+				if(GameMgr.quest_data.QuestType == QuestType.SalvationJudge || GameMgr.quest_data.QuestType == QuestType.legacy) {
 					title = "QUESTPAUSE";
 				} else {
 					title = "SALVATIONPAUSE";
@@ -834,7 +834,7 @@ public class PlayerHUD : MonoBehaviour
 				}
 			}
 			break;
-		case ItemType.RECOVERY:
+		case ItemType.Recovery:
 			this.player.HP.KillMySelf(false);
 			break;
 		}

@@ -474,7 +474,7 @@ public class Mother : MonoBehaviour
 
             if( null != binding.component)
             {
-                binding.component.GetType().InvokeMember( binding.method, BindingFlags.InvokeMethod | BindingFlags.Public, null, binding.component, null);
+                binding.component.GetType().InvokeMember( binding.method, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance, null, binding.component, null);
             }
             
         }

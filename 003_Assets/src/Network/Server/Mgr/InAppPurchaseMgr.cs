@@ -21,7 +21,7 @@ public class InAppPurchaseMgr
         if (curProcess != Process.None)
             return;
 
-        List<SDataPremiumShop> shop_list = SystemDataMgr.Instance.PremiumMgr.GetPremiumsByTradeType(TradeType.gem);
+        List<SDataPremiumShop> shop_list = SystemDataMgr.Instance.PremiumMgr.GetPremiumsByTradeType(TradeType.Gem);
         foreach (var item in shop_list)
             SA_Singleton<AndroidInAppPurchaseManager>.instance.addProduct(IndexToPID(item.Index));
 
@@ -89,11 +89,11 @@ public class InAppPurchaseMgr
         switch (UnityEngine.Application.platform)
         {
             case UnityEngine.RuntimePlatform.Android:
-                return DeviceType.Android;
+                return DeviceType.ANDROID;
             case UnityEngine.RuntimePlatform.IPhonePlayer:
                 return DeviceType.IOS;
             default:
-                return DeviceType.None;
+                return DeviceType.NONE;
         }
     }
 

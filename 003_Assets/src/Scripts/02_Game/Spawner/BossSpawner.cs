@@ -12,9 +12,9 @@ public class BossSpawner : MonsterSpawner
         ItemData item = null;
         switch (parts)
         {
-            case BodyParts.HEAD: item = head_item; break;
-            case BodyParts.CHEST: item = chest_item; break;
-            case BodyParts.TAIL: item = tail_item; break;
+            case BodyParts.Head: item = head_item; break;
+            case BodyParts.Chest: item = chest_item; break;
+            case BodyParts.Tail: item = tail_item; break;
         }
 
         GameObject o = Instantiate(drop_prefab, Util.GetGroundContact(pos), Quaternion.identity) as GameObject;

@@ -38,7 +38,7 @@ public class AchievementSection : Section {
 		var mgr = Player.Instance.AchievementMgr;
 		if(mgr != null) {
 			var state = reward.GetState();
-			if(state == AchievementState.COMPLETE) {
+			if(state == AchievementState.Complete) {
 				mgr.RequestReward(reward.Index);
 			}
 		}
@@ -59,13 +59,13 @@ public class AchievementSection : Section {
 			var list = mgr.GetCompleteAchievements();
 			for(int i = 0, count = list.Count; i < count; ++i) {
 				var value = list[i];
-				if(value.AchievementType == AchievementType.EVENT) {
+				if(value.AchievementType == AchievementType.Event) {
 					EventAlram(true);
 				}
-				else if(value.AchievementType == AchievementType.DAILY) {
+				else if(value.AchievementType == AchievementType.Daily) {
 					DailyAlram(true);
 				}
-				else if(value.AchievementType == AchievementType.PERMANENT) {
+				else if(value.AchievementType == AchievementType.Permanent) {
 					switch(value.GetCategory()) {
 						case AchievementCategory.BATTLEPERMANENT:
 						BattleAlram(true);

@@ -103,19 +103,19 @@ public class DeviceLink : MonoBehaviour {
 		}
 		if(!GameCore.IsSNSConnected()) return;
 
-		DeviceType device = DeviceType.UNU_DEVICE;
+		DeviceType device = DeviceType.UNKNOWN;
 		string id = string.Empty;
-		SnsType sns = SnsType.UNU_SNSTYPE;
+		SnsType sns = SnsType.NONE;
 		string name = string.Empty;
 #if UNITY_ANDROID
 		device = DeviceType.ANDROID;
 		id = GooglePlayManager.instance.player.playerId;
-		sns = SnsType.GP;
+		sns = SnsType.GOOGLE;
 		name = GooglePlayManager.instance.player.name;
 #elif UNITY_IOS
 		device = DeviceType.IOS;
 		id = GameCenterManager.player.playerId;
-        sns = SnsType.GC;
+        sns = SnsType.GAMECENTER;
 		name = GameCenterManager.player.displayName;
 #endif
 

@@ -28,7 +28,7 @@ public class ManufactureConfirm : MonoBehaviour {
 		target_icon.SpriteName = data.IconName;
 		target_back.SpriteName = Util.GetItemGradeIcon(data.Grade);
 		target_name.Text = Util.LocalizedNameString(data.Index.ToString());
-		if(data.Category == ItemCategory.MATERIAL) {
+		if(data.Category == ItemCategory.Expendable) {
 			target_name.Text = Util.AppendString(target_name.Text, " x", cur_recipe.ResultCount);
 		}
 		price.Text = Util.AppendString(Util.SpriteMarkup("Icon_Gold"), Util.ConvertNumberForm(cur_recipe.Price));
@@ -72,7 +72,7 @@ public class ManufactureConfirm : MonoBehaviour {
 						case "Count":
 						var count = child as dfLabel;
 						int count_num = 0;
-						if(item.Type == ItemType.MATERIAL) {
+						if(item.Type == ItemType.Material) {
 							count_num = Player.Instance.InvenMgr.GetOwnItemCount(material.Index);
 						}
 						else if(select_material != null) {
@@ -88,7 +88,7 @@ public class ManufactureConfirm : MonoBehaviour {
 						break;
 						case "Price":
 						var price = child as dfLabel;
-						if(item.Type == ItemType.MATERIAL) {
+						if(item.Type == ItemType.Material) {
 							if(is_short) {
 								price.IsVisible = true;
 								price.Text = Util.AppendString(Util.SpriteMarkup("Icon_Gem"),
@@ -103,7 +103,7 @@ public class ManufactureConfirm : MonoBehaviour {
 						}
 						break;
 						case "Buy":
-						if(item.Type == ItemType.MATERIAL) {
+						if(item.Type == ItemType.Material) {
 							if(is_short) {
 								child.IsVisible = true;
 								var binding = child.GetComponent<ButtonDataBinding>();
@@ -140,7 +140,7 @@ public class ManufactureConfirm : MonoBehaviour {
 
 			// 장비만 만들 수 있고
 			// 재료는 표시하지 않음
-			if(data.Type != ItemType.MATERIAL) {
+			if(data.Type != ItemType.Material) {
 				manufacture_btn.IsEnabled = false;
 
 				var source = Player.Instance.InvenMgr.GetOwnItemsByIndex(data.Index);

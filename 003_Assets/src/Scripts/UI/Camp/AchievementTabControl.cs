@@ -26,11 +26,11 @@ public class AchievementTabControl : TabControl
 		System.Collections.Generic.List<Achievement> achievements = null;
 		if (this.category == AchievementCategory.DAILY)
 		{
-			achievements = achievement_mgr.GetAllAchievements(AchievementType.DAILY);
+			achievements = achievement_mgr.GetAllAchievements(AchievementType.Daily);
 		}
 		else
 		{
-			achievements = achievement_mgr.GetAllAchievements(AchievementType.NOT_DAILY);
+			achievements = achievement_mgr.GetAllAchievements(AchievementType.Permanent);
 		}
 		for (int i = 0, cnt = achievements.Count; i < cnt; ++i)
 		{
@@ -48,11 +48,11 @@ public class AchievementTabControl : TabControl
 		System.Collections.Generic.List<Achievement> achievements = null;
 		if (this.category == AchievementCategory.DAILY)
 		{
-			achievements = achievement_mgr.GetAllAchievements(AchievementType.DAILY);
+			achievements = achievement_mgr.GetAllAchievements(AchievementType.Daily);
 		}
 		else
 		{
-			achievements = achievement_mgr.GetAllAchievements(AchievementType.NOT_DAILY);
+			achievements = achievement_mgr.GetAllAchievements(AchievementType.Permanent);
 		}
 		var origin_cnt = achievements.Count;
 		int j = 0;
@@ -105,7 +105,7 @@ public class AchievementTabControl : TabControl
 					case "Reward":
 						var reward = control as dfLabel;
 						var data = achievement.AchievementData;
-						if (data.RewardType == RewardType.ITEM)
+						if (data.RewardType == RewardType.Item)
 						{
 							reward.Text = Util.AppendString(Util.LocalizedNameString(data.RewardIndex.ToString()), ' ', string.Format(Util.LocalizedContentsString("COUNT"), data.RewardAmount));
 						}
@@ -116,7 +116,7 @@ public class AchievementTabControl : TabControl
 						break;
 					case "Button":
 						var button = control as dfButton;
-						if (achievement.GetState() == AchievementState.COMPLETE)
+						if (achievement.GetState() == AchievementState.Complete)
 						{
 							button.Text = Util.LocalizedNameString("GETREWARD");
 							var binder = button.GetComponent<ButtonDataBinding>();
@@ -125,7 +125,7 @@ public class AchievementTabControl : TabControl
 							button.IsInteractive = true;
 							button.IsEnabled = true;
 						}
-						else if (achievement.GetState() == AchievementState.REWARDED)
+						else if (achievement.GetState() == AchievementState.Reward)
 						{
 							button.Text = Util.LocalizedNameString("COMPLETE");
 							button.IsInteractive = true;

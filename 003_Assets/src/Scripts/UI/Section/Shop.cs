@@ -30,7 +30,7 @@ public class Shop : Section
 		if (item != null)
 		{
 			this.cur_item = item;
-			if (item.BuyType == TradeType.BONE)
+			if (item.BuyType == TradeType.Bone)
 			{
 				if (player.Bone >= item.BuyPrice)
 				{
@@ -41,7 +41,7 @@ public class Shop : Section
 					CampMgr.Instance.AddToast(Util.LocalizedContentsString("SHORTAGEBONE"));
 				}
 			}
-			else if (item.BuyType == TradeType.GOLD)
+			else if (item.BuyType == TradeType.Gold)
 			{
 				if (player.Gold >= item.BuyPrice)
 				{
@@ -52,7 +52,7 @@ public class Shop : Section
 					CampMgr.Instance.AddToast(Util.LocalizedContentsString("SHORTAGEGOLD"));
 				}
 			}
-			else if (item.BuyType == TradeType.GEM)
+			else if (item.BuyType == TradeType.Gem)
 			{
 				if (player.Gem >= item.BuyPrice)
 				{
@@ -65,7 +65,7 @@ public class Shop : Section
 					CampMgr.Instance.AddToast(Util.LocalizedContentsString("SHORTAGEGEM"));
 				}
 			}
-			else if (item.BuyType == TradeType.CASH)
+			else if (item.BuyType == TradeType.Pay)
 			{
 				player.InAppPurchaseMgr.Purchase(item.Index);
 			}

@@ -280,7 +280,7 @@ public class AchievementMgr
                 {
                 case RewardType.Gold:
                 case RewardType.Bone:
-                case RewardType.Diamond:
+                case RewardType.Gem:
                     CampMgr.Instance.AddToast
                         (string.Format(Util.LocalizedContentsString("GETREWARD"), Util.AppendString(
                             Util.LocalizedNameString(achievement.AchievementData.RewardType.ToString().ToUpper()),
@@ -347,20 +347,20 @@ public class AchievementMgr
                 {
                     list.AddRange(GetInprogressAchievements(AchievementSubject.HaveGold));
                     list.AddRange(GetInprogressAchievements(AchievementSubject.HaveBone));
-                    list.AddRange(GetInprogressAchievements(AchievementSubject.PlayerKillCount));
+                    list.AddRange(GetInprogressAchievements(AchievementSubject.SalvationJudgeSuccess));
                     list.AddRange(GetInprogressAchievements(AchievementSubject.PlayerKillCount2));
                     list.AddRange(SetAchievementsValue(AchievementSubject.NoDeathConsecutiveClear, 0));
                     if(recorder.Damage <= 0f)
-                        list.AddRange(AddAchievementsValue(AchievementSubject.HitNoDamageConsecutiveClear));
-                    list.AddRange(AddAchievementsValue(AchievementSubject.QuestClearCount));
+                        list.AddRange(AddAchievementsValue(AchievementSubject.NoDamage));
+                    list.AddRange(AddAchievementsValue(AchievementSubject.QuestSuccess));
                 }
                 else
                 {
-                    list.AddRange(AddAchievementsValue(AchievementSubject.QuestFailDeath));
+                    list.AddRange(AddAchievementsValue(AchievementSubject.QuestFail));
                 }
             }
             break;
-        case QuestType.Tutorial:
+        case QuestType.Prologue:
             {
                 if(is_success == true)
                 {
@@ -375,7 +375,7 @@ public class AchievementMgr
                 {
                     list.AddRange(GetInprogressAchievements(AchievementSubject.HaveGold));
                     list.AddRange(GetInprogressAchievements(AchievementSubject.HaveBone));
-                    list.AddRange(GetInprogressAchievements(AchievementSubject.PlayerKillCount));
+                    list.AddRange(GetInprogressAchievements(AchievementSubject.SalvationJudgeSuccess));
                     list.AddRange(AddAchievementsValue(AchievementSubject.DungeonQuestClearCount));
                 }
                 else
@@ -390,7 +390,7 @@ public class AchievementMgr
                 {
                     list.AddRange(GetInprogressAchievements(AchievementSubject.HaveGold));
                     list.AddRange(GetInprogressAchievements(AchievementSubject.HaveBone));
-                    list.AddRange(GetInprogressAchievements(AchievementSubject.PlayerKillCount));
+                    list.AddRange(GetInprogressAchievements(AchievementSubject.SalvationJudgeSuccess));
                     list.AddRange(AddAchievementsValue(AchievementSubject.ArenaQuestClearCount));
                 }
                 else
@@ -422,7 +422,7 @@ public class AchievementMgr
     
     public void OnGetFriendList(int count)
     {
-        List<Achievement> list = SetAchievementsValue(AchievementSubject.ApplyFriendCount, count);
+        List<Achievement> list = SetAchievementsValue(AchievementSubject.Friends, count);
 
         // send to the server
         SendAchievements(list);
@@ -431,7 +431,7 @@ public class AchievementMgr
     // 17. 업적-강화 x회 달성 (소진한 강화석 갯수로)
     public void OnUpgradeItem(int used_stone)
     {
-        List<Achievement> list = AddAchievementsValue(AchievementSubject.ItemUpgradeCount, used_stone);
+        List<Achievement> list = AddAchievementsValue(AchievementSubject.Upgrade, used_stone);
         list.AddRange(SetAchievementsValue(AchievementSubject.AchieveAllCompleteCount)); // 21. 업적-업적달성: 모든 업적 달성하기
         list.AddRange(SetAchievementsValue(AchievementSubject.AchieveNormalCompleteCount)); // 18. 업적-일반 업적 모두 달성
         list.AddRange(SetAchievementsValue(AchievementSubject.AchieveTrophyCompleteCount)); // 19. 업적-트로피 업적 모두 달성
@@ -443,7 +443,7 @@ public class AchievementMgr
     // 17. 업적-제조 x회 달성
     public void OnManufactureItem()
     {
-        List<Achievement> list = AddAchievementsValue(AchievementSubject.ItemManufactureCount, 1);
+        List<Achievement> list = AddAchievementsValue(AchievementSubject.Manufacture, 1);
         list.AddRange(SetAchievementsValue(AchievementSubject.ItemPackageCompleteCount)); // 20. 업적-세트 장비 x회 이상 갖추기
         list.AddRange(SetAchievementsValue(AchievementSubject.AchieveNormalCompleteCount)); // 18. 업적-일반 업적 모두 달성
         list.AddRange(SetAchievementsValue(AchievementSubject.AchieveTrophyCompleteCount)); // 19. 업적-트로피 업적 모두 달성
@@ -455,7 +455,7 @@ public class AchievementMgr
     public void OnKillMonster(int monster_index)
     {
         GameMgr gameManager = Util.GetGameManager();
-        if(gameManager != null && GameMgr.quest_data.QuestType == QuestType.Tutorial)
+        if(gameManager != null && GameMgr.quest_data.QuestType == QuestType.Prologue)
             return;
 
         SecureSDataMonster monsterData = SystemDataMgr.Instance.MonsterMgr.Find(monster_index);
@@ -464,7 +464,7 @@ public class AchievementMgr
             List<Achievement> list = new List<Achievement>();
 
             // 몬스터 종류, 몬스터 처치
-            List<AchievementSet> setList = GetInprogressAchievementSets(AchievementSubject.MonsterKillCount);
+            List<AchievementSet> setList = GetInprogressAchievementSets(AchievementSubject.KillMonster);
             if(setList.Count > 0)
             {
                 foreach(AchievementSet achievementSet in setList)
@@ -487,7 +487,7 @@ public class AchievementMgr
     public void AddAchievementCount(AchievementSubject subject)
     {
         GameMgr gameManager = Util.GetGameManager();
-        if(gameManager != null && GameMgr.quest_data.QuestType == QuestType.Tutorial)
+        if(gameManager != null && GameMgr.quest_data.QuestType == QuestType.Prologue)
             return;
 
         List<Achievement> list = AddAchievementsValue(subject, 1);

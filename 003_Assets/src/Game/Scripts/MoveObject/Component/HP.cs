@@ -165,7 +165,7 @@ public class HP : MonoBehaviour
 		curBlinkTime = 0.0f;
 	}
 
-	public void OnDamage(Affect_Damage affect, bool is_suspend)
+	public void OnDamage(Affect_Damage affect, bool is_suspend = false)
 	{
 		if (IsAlive == false)
 			return;

@@ -164,7 +164,7 @@ public class GUIDebugMenuEntrySubmenu : GUIDebugMenuEntry
             num += current.GetHeight();
         }
 
-        float num2 = Mathf.Min((parentMenu.Location != GUIDebugMenu.LocationCorner.UpperRight) ? (Screen.height - height - ((!flag) ? 0f : parentMenu.DisplaySettings.guiScrollBarThicknessHint)) : (Screen.height - height - ((!flag) ? 0f : parentMenu.DisplaySettings.guiScrollBarThicknessHint)), num);
+        float num2 = Mathf.Min((parentMenu.Location != GUIDebugMenu.eMenuLocation.Bottom) ? (Screen.height - height - ((!flag) ? 0f : parentMenu.DisplaySettings.guiScrollBarThicknessHint)) : (Screen.height - height - ((!flag) ? 0f : parentMenu.DisplaySettings.guiScrollBarThicknessHint)), num);
         float num3 = parentMenu.GetMenuWidth();
         Rect position = new Rect(left, top, num3, num2);
         num3 -= parentMenu.DisplaySettings.guiScrollBarThicknessHint;

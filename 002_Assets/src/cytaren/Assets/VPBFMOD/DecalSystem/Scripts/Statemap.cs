@@ -42,6 +42,8 @@ public class Machine : IDisposable
     private Rigidbody cachedRigidbody;
     private GameObject cachedGameObject;
 
+    public Machine(Transform transform) : this(transform, null, null) { }
+
     public Machine(Transform transform, Func<IEnumerator, Coroutine> startCoroutine, Func<Animator> getAnimator)
     {
         this.transform = transform;

@@ -130,7 +130,7 @@ public class BM_Determine
 				return CompareValue(curStance);
             case NeedsNumeric.IS_GAME_END:
                 var w_gameMgr = GameObject.Find("GameMgr").GetComponent<GameMgr>();
-                return CompareValue(GlobalParser.Parse<int>(w_gameMgr.CurProcess, 0) != (int)GameProcess.END ? 0 : 1);
+                return CompareValue(GlobalParser.Parse<int>(w_gameMgr.CurProcess, 0) != (int)GameMgr.GameProcess.End ? 0 : 1);
             case NeedsNumeric.GAME_PROCESS:
                 var w_gameMgr2 = GameObject.Find("GameMgr").GetComponent<GameMgr>();
                 return CompareValue(GlobalParser.Parse<int>(w_gameMgr2.CurProcess, 0));

@@ -30,8 +30,8 @@ public class RevengeCharacterInfoTabControl : CharacterInfoTabControl
             WearItemData wear = post.User.wear_item[i];
             SecureSDataItem data = SystemDataMgr.Instance.ItemMgr.Find(wear.item_index);
 
-            if (data.Type == ItemType.Helmet ||
-                data.Type == ItemType.Armor ||
+            if (data.Type == ItemType.Head ||
+                data.Type == ItemType.Upper ||
                 data.Type == ItemType.Gloves ||
                 data.Type == ItemType.Shoes)
             {

@@ -47,7 +47,7 @@ public class ShopTabControl : TabControl
                     break;
                 case "Price":
                     dfLabel price = child as dfLabel;
-                    if (premium.BuyType == TradeType.InAppPurchase)
+                    if (premium.BuyType == TradeType.Pay)
                         price.Text = Player.Instance.InAppPurchaseMgr.GetLocalizedPrice(premium.Index);
                     else
                         price.Text = Util.AppendString(Util.SpriteMarkup(Util.AppendString("Icon_", premium.BuyType)), Util.ConvertNumberForm(premium.BuyPrice));

@@ -31,8 +31,8 @@ public class UserCharacterInfoTabControl : CharacterInfoTabControl
             WearItemData wear = pact.User.wear_item[i];
             SecureSDataItem data = SystemDataMgr.Instance.ItemMgr.Find(wear.item_index);
 
-            if (data.Type == ItemType.Helmet ||
-                data.Type == ItemType.Armor ||
+            if (data.Type == ItemType.Head ||
+                data.Type == ItemType.Upper ||
                 data.Type == ItemType.Gloves ||
                 data.Type == ItemType.Shoes)
             {

@@ -80,15 +80,15 @@ public class Barracks : Section {
         curItem = info as InventoryData;
 
         SecureSDataItem data = SystemDataMgr.Instance.ItemMgr.Find(curItem.item_index);
-        if (data.Category == ItemCategory.WEAPON || data.Category == ItemCategory.ARMOR || data.Category == ItemCategory.ACCESSORY) {
+        if (data.Category == ItemCategory.Weapon || data.Category == ItemCategory.Armor || data.Category == ItemCategory.Accessory) {
             equip_button.IsEnabled = true;
 
-            if (data.Category == ItemCategory.ACCESSORY) {
+            if (data.Category == ItemCategory.Accessory) {
                 upgrade_button.IsEnabled = false;
                 enchant_button.IsEnabled = false;
             }
             else {
-                if (data.Category == ItemCategory.WEAPON) {
+                if (data.Category == ItemCategory.Weapon) {
                     if (preview_items.ContainsKey(ItemType.WEAPON_WEAPON)) {
                         preview_items.Remove(ItemType.WEAPON_WEAPON);
                     }
@@ -119,7 +119,7 @@ public class Barracks : Section {
             enchant_button.IsEnabled = false;
         }
 
-        if (data.SellType != Config.eMoneyType.NONE && curItem.item_state == InventoryData.ITEM_STATE.IDLE) {
+        if (data.SellType != TradeType.None && curItem.item_state == InventoryData.ITEM_STATE.IDLE) {
             sell_button.IsEnabled = true;
         }
         else {

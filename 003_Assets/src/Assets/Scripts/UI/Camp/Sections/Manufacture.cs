@@ -64,8 +64,8 @@ public class Manufacture : Section {
         curRecipe = recipe as SDataRecipe;
 
         SecureSDataItem data = SystemDataMgr.Instance.ItemMgr.Find(curRecipe.ResultIndex);
-        if (data.Category == ItemCategory.WEAPON || data.Category == ItemCategory.ARMOR) {
-            if (data.Category == ItemCategory.WEAPON) {
+        if (data.Category == ItemCategory.Weapon || data.Category == ItemCategory.Armor) {
+            if (data.Category == ItemCategory.Weapon) {
                 if (preview_items.ContainsKey(ItemType.WEAPON_WEAPON)) {
                     preview_items.Remove(ItemType.WEAPON_WEAPON);
                 }
@@ -183,16 +183,16 @@ public class Manufacture : Section {
             SDataRecipe recepie = recepies[i];
             SecureSDataItem data = SystemDataMgr.Instance.ItemMgr.Find(recepie.ResultIndex);
             switch (data.Category) {
-                case ItemCategory.WEAPON:
+                case ItemCategory.Weapon:
                     weapon_alram.IsVisible = true;
                     break;
-                case ItemCategory.ARMOR:
+                case ItemCategory.Armor:
                     armor_alram.IsVisible = true;
                     break;
-                case ItemCategory.ACCESSORY:
+                case ItemCategory.Accessory:
                     accessory_alram.IsVisible = true;
                     break;
-                case ItemCategory.EXPENDABLE:
+                case ItemCategory.Expendable:
                     expendable_alram.IsVisible = true;
                     break;
             }

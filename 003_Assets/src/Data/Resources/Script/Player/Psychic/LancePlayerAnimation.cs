@@ -50,7 +50,7 @@ public class LancePlayerAnimation : PlayerAnimation
 		base.SetMecanim();
 		
 		//애니메이션값 설정
-		states["Stance"] = () => {
+		states[new System.Func<float>(() => {
 			if(Mathf.Abs(curStanceTo - stanceTo) < 0.01f)
 			{
 				curStanceTo = stanceTo;
@@ -60,7 +60,7 @@ public class LancePlayerAnimation : PlayerAnimation
 				curStanceTo = Mathf.Lerp(curStanceTo, stanceTo, Time.deltaTime * 10.0f);
 			}
 			return curStanceTo;
-		};
+		})] = "Stance";
 		
 		states["Base Layer.Change_Stance"].TransitionIn(() => {
 			stanceTo = 1.0f;

@@ -1,0 +1,5 @@
+namespace BMNet {
+    public class ResponseBase {
+        public int error_code;
+    }
+}

@@ -1,0 +1,9 @@
+namespace BehaviorDesigner.Runtime.Tasks
+{
+public interface ITask
+{
+    Task GetParent();
+    void SetParent(Task parent);
+    bool IsSuccess();
+}
+}

@@ -1,0 +1,30 @@
+namespace BehaviorDesigner.Runtime.Tasks
+{
+    public enum NeedsNumeric
+    {
+        NONE,
+        LOOP_COUNT,
+        TRUE_COUNT,
+        TARGET_DISTANCE,
+        TARGET_ANGLE,
+        TARGET_ANGLE_ABS,
+        MY_ANGLE_FROM_TARGET_ABS,
+        MY_ANGLE_FROM_PLAYER_ABS,
+        MY_HP,
+        MY_HP_PER,
+        TARGET_HP,
+        TARGET_HP_PER,
+        RANDOM_FLOAT_1,
+        AM_I_FRIEND,
+        FOUND_TARGET,
+        PLAYER_DISTANCE,
+        MY_LEVEL,
+        TARGET_LEVEL,
+        MY_STATUS,
+        TARGET_STATUS,
+        TARGET_IS_CHARACTER,
+        MY_STANCE,
+        IS_GAME_END,
+        GAME_PROCESS,
+    }
+}

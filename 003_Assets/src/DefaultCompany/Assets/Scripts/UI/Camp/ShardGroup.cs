@@ -1,0 +1,7 @@
+public enum ShardGroup
+{
+	None = 0,
+	Offensive,
+	Defensive,
+	Assisted,
+}

@@ -1,0 +1,13 @@
+public enum AffectType
+{
+	None,
+	Damage,
+	Explosion,
+	Groggy,
+	Stun,
+	Weak,
+	Poison,
+	PowerUp,
+	DefenseUp,
+	Invincible,
+}

@@ -1,0 +1,7 @@
+public enum DestructionType
+{
+	None,
+	Cut,
+	Blow,
+	Blast,
+}

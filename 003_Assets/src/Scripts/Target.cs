@@ -1,0 +1,5 @@
+public enum Target
+{
+	ToEnemy,
+	ToMe,
+}

@@ -1,0 +1,8 @@
+public enum ElementType
+{
+	None = 0,
+	Fire,
+	Wind,
+	Electronic,
+	Darkness,
+}

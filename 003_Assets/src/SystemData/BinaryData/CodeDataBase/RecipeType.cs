@@ -1,0 +1,5 @@
+public enum RecipeType
+{
+	None = 0,
+	Item,
+}

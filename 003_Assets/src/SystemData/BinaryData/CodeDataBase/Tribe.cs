@@ -1,0 +1,7 @@
+public enum Tribe
+{
+	None,
+	Nightmare,
+	Fallen,
+	Giant,
+}

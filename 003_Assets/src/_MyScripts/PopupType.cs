@@ -1,0 +1,19 @@
+//@brief 팝업 종류, prefab은 Resources/UI/<PopupType>Popup
+public enum PopupType
+{
+	ONE,
+	TWO,
+	USEGEM,
+	CLOSE,
+	INFO,
+	WAITFORSERVER,
+	WAITFORSERVERINGAME,
+	REVIVE,
+	PROLOGUE,
+	PROLOGUEEND,
+	EPISODE,
+	QUESTSUCCESS,
+	QUESTFAIL,
+	SALVATIONSUCCESS,
+	SALVATIONFAIL,
+}

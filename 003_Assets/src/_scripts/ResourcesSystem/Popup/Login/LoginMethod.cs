@@ -1,0 +1,6 @@
+public enum LoginMethod : byte
+{
+	None = 0,
+	Device,
+	SNS,
+}

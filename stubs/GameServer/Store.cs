@@ -1,0 +1,381 @@
+// Stand-in for the game's web server (in-memory store): users, characters and what the requests put there.
+using System;
+using System.Collections.Generic;
+using BMNet;
+
+namespace GameServer
+{
+    public class Fail : Exception
+    {
+        public SERVER_ERROR code;
+
+        public Fail(SERVER_ERROR code) : base(code.ToString())
+        {
+            this.code = code;
+        }
+    }
+
+    public class User
+    {
+        public long user_sn;
+        public string user_id = string.Empty;
+        public List<string> devices = new List<string>();
+        public string sns_sn = string.Empty;
+        public byte sns_type;
+        public string sns_user_name = string.Empty;
+        public string reg_id = string.Empty;
+        public long character_sn;
+        public int cash;
+    }
+
+    public class Play
+    {
+        public int quest_index;
+        public byte quest_level;
+        public byte match_type;
+        public int revive;
+        public int recovery;
+        public bool started;
+        public bool buff_used;
+        public long match_sn;
+        public List<long> corrupts = new List<long>();
+    }
+
+    public class Character
+    {
+        public long character_sn;
+        public long user_sn;
+        public string name;
+        public long exp;
+        public int gold;
+        public int bone;
+        public bool bloodpact;
+        public DateTime hide_end = DateTime.UtcNow;
+        public long rank_point;
+        public int win_count;
+        public int lose_count;
+        public DateTime last_login = DateTime.MinValue;
+        public SortedDictionary<long, InventoryData> inven = new SortedDictionary<long, InventoryData>();
+        public SortedDictionary<int, SortedDictionary<byte, byte>> quests = new SortedDictionary<int, SortedDictionary<byte, byte>>();
+        public SortedDictionary<int, MyAchievementData> achieves = new SortedDictionary<int, MyAchievementData>();
+        public HashSet<long> friends = new HashSet<long>();
+        public Dictionary<long, DateTime> summon_dates = new Dictionary<long, DateTime>();
+        public List<PostData> posts = new List<PostData>();
+        public List<BloodPactMatchData> matches = new List<BloodPactMatchData>();
+        public Play play;
+    }
+
+    public class FriendRequest
+    {
+        public long request_sn;
+        public long from;
+        public long to;
+    }
+
+    public class Store
+    {
+        public readonly object sync = new object();
+        public Dictionary<long, User> users = new Dictionary<long, User>();
+        public Dictionary<long, Character> chars = new Dictionary<long, Character>();
+        public Dictionary<string, long> sessions = new Dictionary<string, long>();
+        public Dictionary<string, long> cert_codes = new Dictionary<string, long>();
+        public List<FriendRequest> requests = new List<FriendRequest>();
+        long next_sn = 1000;
+        Random random = new Random();
+
+        public long NextSn()
+        {
+            return ++next_sn;
+        }
+
+        public int Random(int max)
+        {
+            return random.Next(max);
+        }
+
+        public Character Named(string name)
+        {
+            foreach (Character c in chars.Values)
+                if (string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase))
+                    return c;
+            return null;
+        }
+
+        public Character Char(long sn)
+        {
+            Character c;
+            if (!chars.TryGetValue(sn, out c))
+                throw new Fail(SERVER_ERROR.NOT_FIND_CHARACTER);
+            return c;
+        }
+
+        public string NewSession(long user_sn)
+        {
+            string token = Guid.NewGuid().ToString("N");
+            sessions[token] = user_sn;
+            return token;
+        }
+
+        public bool IsOnline(long user_sn)
+        {
+            return sessions.ContainsValue(user_sn);
+        }
+
+        // Items
+        public static InventoryData Copy(InventoryData i)
+        {
+            return (InventoryData)i.GetType().GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(i, null);
+        }
+
+        public static int TypeOf(int item_index)
+        {
+            Row r = Tables.Item(item_index);
+            return r == null ? (int)ItemType.None : (int)r.E<ItemType>("Type", ItemType.None);
+        }
+
+        public static bool IsWeapon(int type)
+        {
+            return type >= (int)ItemType.Gauntlet && type <= (int)ItemType.Shackle;
+        }
+
+        // Adds count of an item: onto a stack of the same index when the item stacks, else as a new entry.
+        public InventoryData AddItem(Character c, int item_index, int count)
+        {
+            Row r = Tables.Item(item_index);
+            if (r == null)
+                throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+            int max = r.I("MaxCount");
+            if (max > 1)
+                foreach (InventoryData i in c.inven.Values)
+                    if (i.item_index == item_index)
+                    {
+                        if (i.item_count + count > max)
+                            throw new Fail(SERVER_ERROR.EXCESS_ITEM_MAXCOUNT);
+                        i.item_count += count;
+                        return Copy(i);
+                    }
+            if (max > 1 && count > max)
+                throw new Fail(SERVER_ERROR.EXCESS_ITEM_MAXCOUNT);
+            InventoryData item = new InventoryData();
+            item.inven_sn = NextSn();
+            item.item_index = item_index;
+            item.item_type = (int)r.E<ItemType>("Type", ItemType.None);
+            item.item_count = max > 1 ? count : 1;
+            c.inven[item.inven_sn] = item;
+            for (int n = 1; max <= 1 && n < count; n++)
+                AddItem(c, item_index, 1);
+            return Copy(item);
+        }
+
+        public InventoryData Own(Character c, long inven_sn, int item_index)
+        {
+            InventoryData i;
+            if (!c.inven.TryGetValue(inven_sn, out i) || (item_index != 0 && i.item_index != item_index))
+                throw new Fail(SERVER_ERROR.NOT_MATCH_INVENTORY_ITEM);
+            return i;
+        }
+
+        // Takes count away from a stack; the copy returned has count 0 when the stack is gone.
+        public InventoryData Take(Character c, InventoryData i, int count)
+        {
+            if (count <= 0 || i.item_count < count)
+                throw new Fail(SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT);
+            i.item_count -= count;
+            if (i.item_count <= 0)
+                c.inven.Remove(i.inven_sn);
+            return Copy(i);
+        }
+
+        // Currencies: a price of TradeType Gold/Gem/Bone.
+        public void Pay(Character c, TradeType type, int price)
+        {
+            User u = users[c.user_sn];
+            if (price <= 0)
+                return;
+            if (type == TradeType.Gold && c.gold < price)
+                throw new Fail(SERVER_ERROR.SHORTAGE_GOLD);
+            if (type == TradeType.Gem && u.cash < price)
+                throw new Fail(SERVER_ERROR.SHORTAGE_GEM);
+            if (type == TradeType.Bone && c.bone < price)
+                throw new Fail(SERVER_ERROR.SHORTAGE_BONE);
+            if (type == TradeType.Gold) c.gold -= price;
+            else if (type == TradeType.Gem) u.cash -= price;
+            else if (type == TradeType.Bone) c.bone -= price;
+            else throw new Fail(SERVER_ERROR.INVALID_REQUEST);
+        }
+
+        public void Give(Character c, TradeType type, int amount)
+        {
+            if (type == TradeType.Gold) c.gold += amount;
+            else if (type == TradeType.Gem) users[c.user_sn].cash += amount;
+            else if (type == TradeType.Bone) c.bone += amount;
+        }
+
+        public int PriceOf(int item_index)
+        {
+            Row r = Tables.Item(item_index);
+            if (r == null)
+                throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+            return r.I("BuyPrice");
+        }
+
+        // Views
+        public CharacterData Data(Character c)
+        {
+            CharacterData d = new CharacterData();
+            d.character_sn = c.character_sn;
+            d.character_name = c.name;
+            d.character_exp = c.exp;
+            d.character_gold = c.gold;
+            d.character_bone = c.bone;
+            d.bloodpact = c.bloodpact;
+            d.bp_hide_end_date = c.hide_end;
+            d.wear_item = Worn(c);
+            return d;
+        }
+
+        public List<WearItemData> Worn(Character c)
+        {
+            List<WearItemData> list = new List<WearItemData>();
+            foreach (InventoryData i in c.inven.Values)
+                if (i.item_state == InventoryData.ITEM_STATE.EQUIP)
+                {
+                    WearItemData w = new WearItemData();
+                    w.inven_sn = i.inven_sn;
+                    w.item_index = i.item_index;
+                    w.item_type = i.item_type;
+                    w.item_socket1 = i.item_socket1;
+                    w.item_socket2 = i.item_socket2;
+                    w.item_socket3 = i.item_socket3;
+                    list.Add(w);
+                }
+            return list;
+        }
+
+        public FriendsData Friend(Character c, Character me)
+        {
+            User u = users[c.user_sn];
+            FriendsData f = new FriendsData();
+            f.character_sn = c.character_sn;
+            f.character_name = c.name;
+            f.character_exp = c.exp;
+            f.last_login_date = c.last_login;
+            DateTime summon;
+            f.summon_date = me != null && me.summon_dates.TryGetValue(c.character_sn, out summon) ? summon : DateTime.UtcNow.AddDays(-1);
+            f.sns_sn = u.sns_sn;
+            f.sns_type = u.sns_type;
+            return f;
+        }
+
+        public PvpComradeData Comrade(long sn, bool is_key)
+        {
+            Character c;
+            PvpComradeData p = new PvpComradeData();
+            p.character_sn = sn;
+            p.is_key = is_key;
+            if (chars.TryGetValue(sn, out c))
+            {
+                p.character_name = c.name;
+                p.character_exp = c.exp;
+            }
+            return p;
+        }
+
+        public List<Character> Ranking()
+        {
+            List<Character> list = new List<Character>();
+            foreach (Character c in chars.Values)
+                if (c.bloodpact)
+                    list.Add(c);
+            list.Sort((a, b) => a.rank_point != b.rank_point ? b.rank_point.CompareTo(a.rank_point) : a.character_sn.CompareTo(b.character_sn));
+            return list;
+        }
+
+        public RankData Rank(Character c)
+        {
+            RankData r = new RankData();
+            r.rank = (byte)Math.Min(255, Ranking().IndexOf(c) + 1);
+            r.rank_point = c.rank_point;
+            r.win_count = c.win_count;
+            r.lose_count = c.lose_count;
+            return r;
+        }
+
+        public void Post(Character to, PostSendType type, PostAttachType attach, int count, Character from)
+        {
+            PostData p = new PostData();
+            p.post_sn = NextSn();
+            p.post_type = (int)type;
+            p.attach_type = (int)attach;
+            p.attach_item_count = count;
+            p.target_character_sn = from == null ? 0 : from.character_sn;
+            p.target_character_name = from == null ? string.Empty : from.name;
+            p.reg_date = DateTime.UtcNow;
+            to.posts.Add(p);
+        }
+
+        public bool HasRequest(Character c)
+        {
+            foreach (FriendRequest r in requests)
+                if (r.to == c.character_sn)
+                    return true;
+            return false;
+        }
+
+        // Achievements: one entry per index of the table, at its lowest grade.
+        public void InitAchieves(Character c)
+        {
+            foreach (Row r in Tables.Get("Achievement"))
+            {
+                MyAchievementData a;
+                int index = r.I("Index");
+                if (!c.achieves.TryGetValue(index, out a))
+                {
+                    a = new MyAchievementData();
+                    a.index = index;
+                    a.grade = r.I("Grade");
+                    c.achieves[index] = a;
+                }
+                else if (r.I("Grade") < a.grade && a.count == 0 && !a.completed)
+                    a.grade = r.I("Grade");
+            }
+        }
+
+        public List<MyAchievementData> Achieves(Character c)
+        {
+            InitAchieves(c);
+            List<MyAchievementData> list = new List<MyAchievementData>();
+            foreach (MyAchievementData a in c.achieves.Values)
+                list.Add(CopyAchieve(a));
+            return list;
+        }
+
+        public static MyAchievementData CopyAchieve(MyAchievementData a)
+        {
+            MyAchievementData b = new MyAchievementData();
+            b.index = a.index;
+            b.grade = a.grade;
+            b.count = a.count;
+            b.completed = a.completed;
+            return b;
+        }
+
+        public List<MyAchievementData> UpdateAchieves(Character c, List<AchievementUpdateData> updates)
+        {
+            InitAchieves(c);
+            List<MyAchievementData> list = new List<MyAchievementData>();
+            if (updates == null)
+                return list;
+            foreach (AchievementUpdateData u in updates)
+            {
+                MyAchievementData a;
+                if (!c.achieves.TryGetValue(u.index, out a))
+                    throw new Fail(SERVER_ERROR.NOT_FOUND_ACHIEVEMENT);
+                if (u.count > a.count)
+                    a.count = u.count;
+                list.Add(CopyAchieve(a));
+            }
+            return list;
+        }
+    }
+}

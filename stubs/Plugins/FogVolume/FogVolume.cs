@@ -1,0 +1,6 @@
+// Stand-in for Fog Volume: written from the project's callers; it draws nothing.
+using UnityEngine;
+
+public class FogVolume : MonoBehaviour
+{
+}

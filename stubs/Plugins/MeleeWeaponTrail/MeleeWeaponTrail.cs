@@ -1,0 +1,6 @@
+// Stand-in for MeleeWeaponTrail: written from the project's callers; it draws nothing.
+using UnityEngine;
+
+public class MeleeWeaponTrail : MonoBehaviour
+{
+}
