@@ -20,7 +20,7 @@ namespace GameServer
         {
             long sn;
             if (session == null || !s.sessions.TryGetValue(session, out sn) || !s.users.ContainsKey(sn))
-                throw new Fail(SERVER_ERROR.USER_SESSION_END);
+                throw new Fail(Names.Error("INVALID_USER_SESSION", SERVER_ERROR.USER_SESSION_END));
             return s.users[sn];
         }
 
@@ -59,7 +59,7 @@ namespace GameServer
         public Res_CheckVersion Req_CheckVersion(Req_CheckVersion req)
         {
             if (!VersionOk(req.version_string))
-                throw new Fail(SERVER_ERROR.OLD_CLIENT_VERSION);
+                throw new Fail(Names.Error("VERSION_OLD", SERVER_ERROR.OLD_CLIENT_VERSION));
             Res_CheckVersion res = new Res_CheckVersion();
             res.chat_server.addr = chat_addr;
             res.chat_server.port = chat_port;
@@ -107,10 +107,7 @@ namespace GameServer
             if (!string.IsNullOrEmpty(req.device_uid) && !u.devices.Contains(req.device_uid))
                 u.devices.Add(req.device_uid);
             Open(u);
-            Res_Login res = new Res_Login();
-            res.user_sn = u.user_sn;
-            res.character_sn = u.character_sn;
-            res.user_id = u.user_id;
+            Res_Login res = new Res_Login { user_sn = u.user_sn, character_sn = u.character_sn, user_id = u.user_id };
             if (u.character_sn != 0)
             {
                 Character c = s.Char(u.character_sn);
@@ -154,9 +151,7 @@ namespace GameServer
                 if (kv.Value == u.user_sn)
                     s.cert_codes.Remove(kv.Key);
             s.cert_codes[code] = u.user_sn;
-            Res_DeviceCertCode res = new Res_DeviceCertCode();
-            res.code = code;
-            return res;
+            return new Res_DeviceCertCode { code = code };
         }
 
         public Res_AddDevice Req_AddDevice(Req_AddDevice req)
@@ -192,9 +187,9 @@ namespace GameServer
         // Starter gear by the weapon the player chose (byte of the client's ItemType): parts as CreateCharacterGUI shows them.
         static int StarterWeapon(byte type)
         {
-            if (type == (byte)ItemType.Strong)
+            if (type == unchecked((byte)ItemType.Strong))
                 return 35000;
-            if (type == (byte)ItemType.Legendary)
+            if (type == unchecked((byte)ItemType.Legendary))
                 return 40000;
             if (type <= (byte)ItemType.Shackle)
             {
@@ -221,52 +216,35 @@ namespace GameServer
                     throw new Fail(SERVER_ERROR.ILLEGAL_CHARACTER_NAME);
             if (s.Named(name) != null)
                 throw new Fail(SERVER_ERROR.OVERLAP_CHARACTER_NAME);
-            Character c = new Character();
-            c.character_sn = s.NextSn();
-            c.user_sn = u.user_sn;
-            c.name = name;
-            c.gold = start_gold;
-            c.bone = start_bone;
-            c.last_login = DateTime.UtcNow;
+            Character c = new Character { character_sn = s.NextSn(), user_sn = u.user_sn, name = name, gold = start_gold, bone = start_bone, last_login = DateTime.UtcNow };
             u.cash += start_gem;
             int[] parts = { StarterWeapon(req.weapon_item_type), 65000, 55000, 60000, 70000, 75000 };
             int[] types = { (int)ItemType.Gauntlet, (int)ItemType.Head, (int)ItemType.Upper, (int)ItemType.Lower, (int)ItemType.Gloves, (int)ItemType.Boots };
             for (int i = 0; i < parts.Length; i++)
             {
-                InventoryData item = new InventoryData();
-                item.inven_sn = s.NextSn();
-                item.item_index = parts[i];
                 Row r = Tables.Item(parts[i]);
+                InventoryData item = new InventoryData { inven_sn = s.NextSn(), item_index = parts[i], item_count = 1, item_state = InventoryData.ITEM_STATE.EQUIP };
                 item.item_type = r != null ? (int)r.E<ItemType>("Type", ItemType.None) : types[i];
-                item.item_count = 1;
-                item.item_state = InventoryData.ITEM_STATE.EQUIP;
                 c.inven[item.inven_sn] = item;
             }
             s.chars[c.character_sn] = c;
             u.character_sn = c.character_sn;
-            Res_CharacterCreate res = new Res_CharacterCreate();
-            res.character_sn = c.character_sn;
-            res.character_data = s.Data(c);
-            res.achievement_list = s.Achieves(c);
-            res.strore_key = string.Empty;
-            return res;
+            return new Res_CharacterCreate
+            {
+                character_sn = c.character_sn,
+                character_data = s.Data(c),
+                achievement_list = s.Achieves(c),
+                strore_key = string.Empty,
+            };
         }
 
         public Res_GetOtherCharacterData Req_GetOtherCharacterData(Req_GetOtherCharacterData req)
         {
             Me();
             Character c = s.Char(req.character_sn);
-            OtherCharacterData d = new OtherCharacterData();
-            d.character_sn = c.character_sn;
-            d.character_name = c.name;
-            d.character_exp = c.exp;
-            RankData r = s.Rank(c);
-            d.rank = r.rank;
-            d.rank_point = c.rank_point;
-            d.wear_item = s.Worn(c);
-            Res_GetOtherCharacterData res = new Res_GetOtherCharacterData();
-            res.character_data = d;
-            return res;
+            OtherCharacterData d = new OtherCharacterData { character_sn = c.character_sn, character_name = c.name, character_exp = c.exp,
+                rank = s.Rank(c).rank, rank_point = c.rank_point, wear_item = s.Worn(c) };
+            return new Res_GetOtherCharacterData { character_data = d };
         }
 
         public Res_GetInventoryData Req_GetInventoryData(Req_GetInventoryData req)
@@ -327,9 +305,7 @@ namespace GameServer
                     i.item_state = InventoryData.ITEM_STATE.IDLE;
             }
             item.item_state = InventoryData.ITEM_STATE.EQUIP;
-            Res_ItemChange res = new Res_ItemChange();
-            res.inven_sn = item.inven_sn;
-            return res;
+            return new Res_ItemChange { inven_sn = item.inven_sn };
         }
 
         public Res_ItemManuFacture Req_ItemManuFacture(Req_ItemManuFacture req)
@@ -363,6 +339,8 @@ namespace GameServer
             }
             Res_ItemManuFacture res = new Res_ItemManuFacture();
             res.rewards_item = s.AddItem(c, recipe.I("ResultIndex"), Math.Max(1, recipe.I("ResultCount")));
+            if (uses.Exists(u => u.Key.item_state == InventoryData.ITEM_STATE.EQUIP && u.Key.item_count == u.Value))
+                c.inven[res.rewards_item.inven_sn].item_state = res.rewards_item.item_state = InventoryData.ITEM_STATE.EQUIP;
             c.gold -= recipe.I("Price");
             foreach (KeyValuePair<InventoryData, int> use in uses)
                 res.recipe_item.Add(s.Take(c, use.Key, use.Value));
@@ -494,34 +472,33 @@ namespace GameServer
             else i.item_socket3 = value;
         }
 
-        // Premium shop: amounts are not in the tables; a currency reward gives 10 x BuyPrice of it, any other
-        // reward one of the item whose Index is the premium row's (or the first item of the reward type).
+        // Premium shop: amounts are not in the tables. A currency reward gives 10 x BuyPrice of it; a Box three random
+        // stackable expendables; any other reward one of the item whose Index is the row's (or the first of that type).
         List<ItemData> Reward(Character c, Row premium)
         {
             List<ItemData> list = new List<ItemData>();
             ItemType reward = premium.E<ItemType>("RewardType", ItemType.None);
-            int amount = Math.Max(1, (int)Math.Round(premium.D("BuyPrice") * 10));
             if (reward == ItemType.Gem || reward == ItemType.Gold || reward == ItemType.Bone)
             {
-                s.Give(c, reward == ItemType.Gem ? TradeType.Gem : reward == ItemType.Gold ? TradeType.Gold : TradeType.Bone, amount);
+                s.Give(c, reward == ItemType.Gem ? TradeType.Gem : reward == ItemType.Gold ? TradeType.Gold : TradeType.Bone, Math.Max(1, (int)Math.Round(premium.D("BuyPrice") * 10)));
                 return list;
             }
-            Row item = Tables.Item(premium.I("Index"));
-            if (item == null)
-                foreach (Row r in Tables.Get("Item"))
-                    if (r.E<ItemType>("Type", ItemType.None) == reward)
-                    {
-                        item = r;
-                        break;
-                    }
-            if (item == null)
-                throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
-            InventoryData got = s.AddItem(c, item.I("Index"), 1);
-            ItemData d = new ItemData();
-            d.inven_sn = got.inven_sn;
-            d.item_index = got.item_index;
-            d.item_count = 1;
-            list.Add(d);
+            List<Row> rows = new List<Row>(), picks = new List<Row>();
+            foreach (Row r in Tables.Get("Item"))
+                if (reward == ItemType.Box ? r.E<ItemCategory>("Category", ItemCategory.None) == ItemCategory.Expendable && r.I("MaxCount") > 1 : r.I("Index") == premium.I("Index") || r.E<ItemType>("Type", ItemType.None) == reward)
+                    rows.Add(r);
+            if (rows.Count == 0)
+                throw new Fail(SERVER_ERROR.NOT_FIND_ITEM_FROM_ITEMBOX);
+            if (reward == ItemType.Box)
+                for (int i = 0; i < 3; i++)
+                    picks.Add(rows[s.Random(rows.Count)]);
+            else
+                picks.Add(rows.Find(r => r.I("Index") == premium.I("Index")) ?? rows[0]);
+            foreach (Row r in picks)
+            {
+                InventoryData got = s.AddItem(c, r.I("Index"), 1);
+                list.Add(new ItemData { inven_sn = got.inven_sn, item_index = got.item_index, item_count = 1 });
+            }
             return list;
         }
 
@@ -560,10 +537,7 @@ namespace GameServer
             if (premium == null || premium.E<TradeType>("BuyType", TradeType.None) != TradeType.Pay || string.IsNullOrEmpty(req.message_json))
                 throw new Fail(SERVER_ERROR.BILLING_ERROR);
             Reward(c, premium);
-            Res_InAppPurchase res = new Res_InAppPurchase();
-            res.remain_cash = s.users[c.user_sn].cash;
-            res.SKU = req.SKU;
-            return res;
+            return new Res_InAppPurchase { remain_cash = s.users[c.user_sn].cash, SKU = req.SKU };
         }
 
         public Res_PremiumShopBuyCash Req_PremiumShopBuyCash(Req_PremiumShopBuyCash req)
@@ -572,9 +546,7 @@ namespace GameServer
             iap.SKU = req.SKU;
             iap.message_json = req.pay_load;
             iap.signature = req.signature;
-            Res_PremiumShopBuyCash res = new Res_PremiumShopBuyCash();
-            res.remain_cash = Req_InAppPurchase(iap).remain_cash;
-            return res;
+            return new Res_PremiumShopBuyCash { remain_cash = Req_InAppPurchase(iap).remain_cash };
         }
 
         public Res_UpdateAchieve Req_UpdateAchieve(Req_UpdateAchieve req)
@@ -582,9 +554,7 @@ namespace GameServer
             Character c = My();
             if (req.update_datas == null || req.update_datas.Count == 0)
                 throw new Fail(SERVER_ERROR.NO_ACHIEVEMENT_UPDATE_REQUEST);
-            Res_UpdateAchieve res = new Res_UpdateAchieve();
-            res.achieves = s.UpdateAchieves(c, req.update_datas);
-            return res;
+            return new Res_UpdateAchieve { achieves = s.UpdateAchieves(c, req.update_datas) };
         }
 
         public Res_GetAchieveReward Req_GetAchieveReward(Req_GetAchieveReward req)
@@ -613,10 +583,7 @@ namespace GameServer
             if (type == RewardType.Item)
             {
                 InventoryData got = s.AddItem(c, row.I("RewardIndex"), Math.Max(1, row.I("RewardAmount")));
-                res.item = new ItemData();
-                res.item.inven_sn = got.inven_sn;
-                res.item.item_index = got.item_index;
-                res.item.item_count = got.item_count;
+                res.item = new ItemData { inven_sn = got.inven_sn, item_index = got.item_index, item_count = got.item_count };
             }
             else
                 s.Give(c, type == RewardType.Gold ? TradeType.Gold : type == RewardType.Gem ? TradeType.Gem : type == RewardType.Bone ? TradeType.Bone : TradeType.None, row.I("RewardAmount"));

@@ -19,22 +19,12 @@ namespace GameServer
 
         Play NewPlay(Row q, byte match_type)
         {
-            Play p = new Play();
-            p.quest_index = q.I("Index");
-            p.quest_level = (byte)q.I("QuestLevel");
-            p.match_type = match_type;
-            p.revive = q.I("ReviveLimit");
-            p.recovery = q.I("RecoveryPotion");
-            return p;
+            return new Play { quest_index = q.I("Index"), quest_level = (byte)q.I("QuestLevel"), match_type = match_type, revive = q.I("ReviveLimit"), recovery = q.I("RecoveryPotion") };
         }
 
         SpawnComradeData Spawn(int uid, SpawnerType type, Character c)
         {
-            SpawnComradeData d = new SpawnComradeData();
-            d.uid = uid;
-            d.spawner_type = type;
-            d.comrade_data = s.Data(c);
-            return d;
+            return new SpawnComradeData { uid = uid, spawner_type = type, comrade_data = s.Data(c) };
         }
 
         public Res_CreateQuest Req_CreateQuest(Req_CreateQuest req)
@@ -89,11 +79,7 @@ namespace GameServer
                 else
                 {
                     InventoryData got = s.AddItem(c, drop.item_index, count);
-                    ItemData d = new ItemData();
-                    d.inven_sn = got.inven_sn;
-                    d.item_index = got.item_index;
-                    d.item_count = count;
-                    res.get_items_drop.Add(d);
+                    res.get_items_drop.Add(new ItemData { inven_sn = got.inven_sn, item_index = got.item_index, item_count = count });
                 }
             }
             res.reward_gold = q.I("Gold");
@@ -143,15 +129,9 @@ namespace GameServer
             Res_GetMyQuestList res = new Res_GetMyQuestList();
             foreach (KeyValuePair<int, SortedDictionary<byte, byte>> kv in c.quests)
             {
-                MyQuestData d = new MyQuestData();
-                d.quest_index = kv.Key;
+                MyQuestData d = new MyQuestData { quest_index = kv.Key };
                 foreach (KeyValuePair<byte, byte> r in kv.Value)
-                {
-                    QuestRankData rank = new QuestRankData();
-                    rank.quest_level = r.Key;
-                    rank.clear_Rank = r.Value;
-                    d.clear_rank_info.Add(rank);
-                }
+                    d.clear_rank_info.Add(new QuestRankData { quest_level = r.Key, clear_Rank = r.Value });
                 res.quest_info.Add(d);
             }
             return res;
@@ -169,7 +149,7 @@ namespace GameServer
                 if (p.recovery <= 0)
                     throw new Fail(SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT);
                 p.recovery--;
-                res.return_type = (int)TradeType.GAMECOIN;
+                res.return_type = Names.Trade("GAMECOIN", TradeType.GAMECOIN);
                 res.remain_count = p.recovery;
             }
             else if (use == ItemType.Revive)
@@ -184,14 +164,14 @@ namespace GameServer
                     throw new Fail(SERVER_ERROR.OVER_MAX_REVIVE_LIMIT);
                 else
                     p.revive--;
-                res.return_type = (int)TradeType.REVIVE;
+                res.return_type = Names.Trade("REVIVE", TradeType.REVIVE);
                 res.remain_count = p.revive;
                 res.recovery_count = p.recovery;
             }
             else if (use == ItemType.I_BUFF_BONUS || use == ItemType.I_SUMMON_FAMILIAR)
             {
                 s.Pay(c, TradeType.Bone, s.PriceOf(use == ItemType.I_BUFF_BONUS ? 96000 : 96001));
-                res.return_type = use == ItemType.I_BUFF_BONUS ? (int)TradeType.BONUS_HP : (int)TradeType.Bone;
+                res.return_type = use == ItemType.I_BUFF_BONUS ? Names.Trade("BONUS_HP", TradeType.BONUS_HP) : Names.Trade("BONE", TradeType.Bone);
                 res.remain_count = c.bone;
             }
             else
@@ -217,10 +197,7 @@ namespace GameServer
                 throw new Fail(SERVER_ERROR.DID_NOT_BLOODPACT);
             s.Pay(c, TradeType.Gem, s.PriceOf(96005));
             c.hide_end = DateTime.UtcNow.AddHours(hide_hours);
-            Res_BloodPactHide res = new Res_BloodPactHide();
-            res.remaind_cash = s.users[c.user_sn].cash;
-            res.reg_date = c.hide_end;
-            return res;
+            return new Res_BloodPactHide { remaind_cash = s.users[c.user_sn].cash, reg_date = c.hide_end };
         }
 
         public Res_BloodPactMatchList Req_BloodPactMatchList(Req_BloodPactMatchList req)
@@ -240,14 +217,7 @@ namespace GameServer
             res.rank_list_data = new List<Top100RankData>();
             foreach (Character x in s.Ranking())
                 if (res.rank_list_data.Count < 100)
-                {
-                    Top100RankData t = new Top100RankData();
-                    t.character_sn = x.character_sn;
-                    t.character_name = x.name;
-                    t.rank = (byte)Math.Min(255, res.rank_list_data.Count + 1);
-                    t.rank_point = x.rank_point;
-                    res.rank_list_data.Add(t);
-                }
+                    res.rank_list_data.Add(new Top100RankData { character_sn = x.character_sn, character_name = x.name, rank = (byte)Math.Min(255, res.rank_list_data.Count + 1), rank_point = x.rank_point });
             return res;
         }
 
@@ -305,10 +275,7 @@ namespace GameServer
                 c.posts.Remove(post);
             if (match == null)
             {
-                match = new BloodPactMatchData();
-                match.match_sn = s.NextSn();
-                match.character_sn = target.character_sn;
-                match.character_name = target.name;
+                match = new BloodPactMatchData { match_sn = s.NextSn(), character_sn = target.character_sn, character_name = target.name };
                 c.matches.Add(match);
             }
             match.play_type = req.match_type;
@@ -354,13 +321,7 @@ namespace GameServer
                 Character t;
                 if (!req.is_win || !s.chars.TryGetValue(sn, out t))
                     continue;
-                BloodPactMatchData back = new BloodPactMatchData();
-                back.match_sn = s.NextSn();
-                back.character_sn = c.character_sn;
-                back.character_name = c.name;
-                back.play_type = 0;
-                back.reg_date = DateTime.UtcNow;
-                t.matches.Add(back);
+                t.matches.Add(new BloodPactMatchData { match_sn = s.NextSn(), character_sn = c.character_sn, character_name = c.name, play_type = 0, reg_date = DateTime.UtcNow });
                 s.Post(t, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, c);
             }
             foreach (PvpComradeData d in req.comrade_combat_datas ?? new List<PvpComradeData>())
@@ -406,23 +367,17 @@ namespace GameServer
 
         public Res_FriendList Req_FriendList(Req_FriendList req)
         {
-            Res_FriendList res = new Res_FriendList();
-            res.friends_data = Friends(My());
-            return res;
+            return new Res_FriendList { friends_data = Friends(My()) };
         }
 
         public Res_FriendRecommendList Req_FriendRecommendList(Req_FriendRecommendList req)
         {
-            Res_FriendRecommendList res = new Res_FriendRecommendList();
-            res.recommend_data = Recommends(My());
-            return res;
+            return new Res_FriendRecommendList { recommend_data = Recommends(My()) };
         }
 
         public Res_FriendRequestList Req_FriendRequestList(Req_FriendRequestList req)
         {
-            Res_FriendRequestList res = new Res_FriendRequestList();
-            res.request_data = Requests(My());
-            return res;
+            return new Res_FriendRequestList { request_data = Requests(My()) };
         }
 
         public Res_FriendRequest Req_FriendRequest(Req_FriendRequest req)
@@ -439,14 +394,8 @@ namespace GameServer
                 throw new Fail(SERVER_ERROR.MAX_FRIEND_COUNT);
             if (t.friends.Count >= 30)
                 throw new Fail(SERVER_ERROR.THAT_PLAYER_CANNOT_HAS_MORE_FRIEND);
-            FriendRequest fr = new FriendRequest();
-            fr.request_sn = s.NextSn();
-            fr.from = c.character_sn;
-            fr.to = t.character_sn;
-            s.requests.Add(fr);
-            Res_FriendRequest res = new Res_FriendRequest();
-            res.request_data = Recommends(c);
-            return res;
+            s.requests.Add(new FriendRequest { request_sn = s.NextSn(), from = c.character_sn, to = t.character_sn });
+            return new Res_FriendRequest { request_data = Recommends(c) };
         }
 
         public Res_FriendAccept Req_FriendAccept(Req_FriendAccept req)
@@ -468,10 +417,7 @@ namespace GameServer
             }
             else
                 s.requests.Remove(fr);
-            Res_FriendAccept res = new Res_FriendAccept();
-            res.friends_data = Requests(c);
-            res.friends_current_count = c.friends.Count;
-            return res;
+            return new Res_FriendAccept { friends_data = Requests(c), friends_current_count = c.friends.Count };
         }
 
         public Res_FriendDel Req_FriendDel(Req_FriendDel req)
@@ -482,10 +428,7 @@ namespace GameServer
             Character f;
             if (s.chars.TryGetValue(req.character_sn_friend, out f))
                 f.friends.Remove(c.character_sn);
-            Res_FriendDel res = new Res_FriendDel();
-            res.friends_data = Friends(c);
-            res.friends_current_count = c.friends.Count;
-            return res;
+            return new Res_FriendDel { friends_data = Friends(c), friends_current_count = c.friends.Count };
         }
 
         public Res_FriendSearch Req_FriendSearch(Req_FriendSearch req)
@@ -494,9 +437,7 @@ namespace GameServer
             Character t = s.Named(req.character_name ?? string.Empty);
             if (t == null || t == c)
                 throw new Fail(SERVER_ERROR.NOT_FIND_CHARACTER);
-            Res_FriendSearch res = new Res_FriendSearch();
-            res.search_data = s.Friend(t, c);
-            return res;
+            return new Res_FriendSearch { search_data = s.Friend(t, c) };
         }
 
         // Posts

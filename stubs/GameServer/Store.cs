@@ -15,45 +15,52 @@ namespace GameServer
         }
     }
 
+    // Values by the names the client reads, where 001 has them (TRADE_TYPE, INVALID_USER_SESSION, VERSION_OLD).
+    public static class Names
+    {
+        public static int Of(string type, string name, int fallback)
+        {
+            Type t = typeof(ResponseBase).Assembly.GetType("BMNet." + type);
+            object v;
+            return t != null && Enum.TryParse(t, name, out v) ? Convert.ToInt32(v) : fallback;
+        }
+
+        public static SERVER_ERROR Error(string name, SERVER_ERROR fallback)
+        {
+            return (SERVER_ERROR)Of("SERVER_ERROR", name, (int)fallback);
+        }
+
+        public static int Trade(string name, TradeType fallback)
+        {
+            return Of("TRADE_TYPE", name, (int)fallback);
+        }
+    }
+
     public class User
     {
-        public long user_sn;
-        public string user_id = string.Empty;
-        public List<string> devices = new List<string>();
-        public string sns_sn = string.Empty;
+        public long user_sn, character_sn;
+        public string user_id = string.Empty, sns_sn = string.Empty, sns_user_name = string.Empty, reg_id = string.Empty;
         public byte sns_type;
-        public string sns_user_name = string.Empty;
-        public string reg_id = string.Empty;
-        public long character_sn;
         public int cash;
+        public List<string> devices = new List<string>();
     }
 
     public class Play
     {
-        public int quest_index;
-        public byte quest_level;
-        public byte match_type;
-        public int revive;
-        public int recovery;
+        public int quest_index, revive, recovery;
+        public byte quest_level, match_type;
         public bool started;
-        public bool buff_used;
         public long match_sn;
         public List<long> corrupts = new List<long>();
     }
 
     public class Character
     {
-        public long character_sn;
-        public long user_sn;
+        public long character_sn, user_sn, exp, rank_point;
         public string name;
-        public long exp;
-        public int gold;
-        public int bone;
+        public int gold, bone, win_count, lose_count;
         public bool bloodpact;
         public DateTime hide_end = DateTime.UtcNow;
-        public long rank_point;
-        public int win_count;
-        public int lose_count;
         public DateTime last_login = DateTime.MinValue;
         public SortedDictionary<long, InventoryData> inven = new SortedDictionary<long, InventoryData>();
         public SortedDictionary<int, SortedDictionary<byte, byte>> quests = new SortedDictionary<int, SortedDictionary<byte, byte>>();
@@ -67,9 +74,7 @@ namespace GameServer
 
     public class FriendRequest
     {
-        public long request_sn;
-        public long from;
-        public long to;
+        public long request_sn, from, to;
     }
 
     public class Store
@@ -156,11 +161,7 @@ namespace GameServer
                     }
             if (max > 1 && count > max)
                 throw new Fail(SERVER_ERROR.EXCESS_ITEM_MAXCOUNT);
-            InventoryData item = new InventoryData();
-            item.inven_sn = NextSn();
-            item.item_index = item_index;
-            item.item_type = (int)r.E<ItemType>("Type", ItemType.None);
-            item.item_count = max > 1 ? count : 1;
+            InventoryData item = new InventoryData { inven_sn = NextSn(), item_index = item_index, item_type = (int)r.E<ItemType>("Type", ItemType.None), item_count = max > 1 ? count : 1 };
             c.inven[item.inven_sn] = item;
             for (int n = 1; max <= 1 && n < count; n++)
                 AddItem(c, item_index, 1);
@@ -222,16 +223,8 @@ namespace GameServer
         // Views
         public CharacterData Data(Character c)
         {
-            CharacterData d = new CharacterData();
-            d.character_sn = c.character_sn;
-            d.character_name = c.name;
-            d.character_exp = c.exp;
-            d.character_gold = c.gold;
-            d.character_bone = c.bone;
-            d.bloodpact = c.bloodpact;
-            d.bp_hide_end_date = c.hide_end;
-            d.wear_item = Worn(c);
-            return d;
+            return new CharacterData { character_sn = c.character_sn, character_name = c.name, character_exp = c.exp, character_gold = c.gold,
+                character_bone = c.bone, bloodpact = c.bloodpact, bp_hide_end_date = c.hide_end, wear_item = Worn(c) };
         }
 
         public List<WearItemData> Worn(Character c)
@@ -239,46 +232,25 @@ namespace GameServer
             List<WearItemData> list = new List<WearItemData>();
             foreach (InventoryData i in c.inven.Values)
                 if (i.item_state == InventoryData.ITEM_STATE.EQUIP)
-                {
-                    WearItemData w = new WearItemData();
-                    w.inven_sn = i.inven_sn;
-                    w.item_index = i.item_index;
-                    w.item_type = i.item_type;
-                    w.item_socket1 = i.item_socket1;
-                    w.item_socket2 = i.item_socket2;
-                    w.item_socket3 = i.item_socket3;
-                    list.Add(w);
-                }
+                    list.Add(new WearItemData { inven_sn = i.inven_sn, item_index = i.item_index, item_type = i.item_type,
+                        item_socket1 = i.item_socket1, item_socket2 = i.item_socket2, item_socket3 = i.item_socket3 });
             return list;
         }
 
         public FriendsData Friend(Character c, Character me)
         {
-            User u = users[c.user_sn];
-            FriendsData f = new FriendsData();
-            f.character_sn = c.character_sn;
-            f.character_name = c.name;
-            f.character_exp = c.exp;
-            f.last_login_date = c.last_login;
             DateTime summon;
-            f.summon_date = me != null && me.summon_dates.TryGetValue(c.character_sn, out summon) ? summon : DateTime.UtcNow.AddDays(-1);
-            f.sns_sn = u.sns_sn;
-            f.sns_type = u.sns_type;
-            return f;
+            if (me == null || !me.summon_dates.TryGetValue(c.character_sn, out summon))
+                summon = DateTime.MinValue;
+            return new FriendsData { character_sn = c.character_sn, character_name = c.name, character_exp = c.exp, last_login_date = c.last_login,
+                summon_date = summon, sns_sn = users[c.user_sn].sns_sn, sns_type = users[c.user_sn].sns_type };
         }
 
         public PvpComradeData Comrade(long sn, bool is_key)
         {
             Character c;
-            PvpComradeData p = new PvpComradeData();
-            p.character_sn = sn;
-            p.is_key = is_key;
-            if (chars.TryGetValue(sn, out c))
-            {
-                p.character_name = c.name;
-                p.character_exp = c.exp;
-            }
-            return p;
+            chars.TryGetValue(sn, out c);
+            return new PvpComradeData { character_sn = sn, is_key = is_key, character_name = c == null ? null : c.name, character_exp = c == null ? 0 : c.exp };
         }
 
         public List<Character> Ranking()
@@ -293,25 +265,13 @@ namespace GameServer
 
         public RankData Rank(Character c)
         {
-            RankData r = new RankData();
-            r.rank = (byte)Math.Min(255, Ranking().IndexOf(c) + 1);
-            r.rank_point = c.rank_point;
-            r.win_count = c.win_count;
-            r.lose_count = c.lose_count;
-            return r;
+            return new RankData { rank = (byte)Math.Min(255, Ranking().IndexOf(c) + 1), rank_point = c.rank_point, win_count = c.win_count, lose_count = c.lose_count };
         }
 
         public void Post(Character to, PostSendType type, PostAttachType attach, int count, Character from)
         {
-            PostData p = new PostData();
-            p.post_sn = NextSn();
-            p.post_type = (int)type;
-            p.attach_type = (int)attach;
-            p.attach_item_count = count;
-            p.target_character_sn = from == null ? 0 : from.character_sn;
-            p.target_character_name = from == null ? string.Empty : from.name;
-            p.reg_date = DateTime.UtcNow;
-            to.posts.Add(p);
+            to.posts.Add(new PostData { post_sn = NextSn(), post_type = (int)type, attach_type = (int)attach, attach_item_count = count,
+                target_character_sn = from == null ? 0 : from.character_sn, target_character_name = from == null ? string.Empty : from.name, reg_date = DateTime.UtcNow });
         }
 
         public bool HasRequest(Character c)
@@ -330,12 +290,7 @@ namespace GameServer
                 MyAchievementData a;
                 int index = r.I("Index");
                 if (!c.achieves.TryGetValue(index, out a))
-                {
-                    a = new MyAchievementData();
-                    a.index = index;
-                    a.grade = r.I("Grade");
-                    c.achieves[index] = a;
-                }
+                    c.achieves[index] = new MyAchievementData { index = index, grade = r.I("Grade") };
                 else if (r.I("Grade") < a.grade && a.count == 0 && !a.completed)
                     a.grade = r.I("Grade");
             }
@@ -352,12 +307,7 @@ namespace GameServer
 
         public static MyAchievementData CopyAchieve(MyAchievementData a)
         {
-            MyAchievementData b = new MyAchievementData();
-            b.index = a.index;
-            b.grade = a.grade;
-            b.count = a.count;
-            b.completed = a.completed;
-            return b;
+            return new MyAchievementData { index = a.index, grade = a.grade, count = a.count, completed = a.completed };
         }
 
         public List<MyAchievementData> UpdateAchieves(Character c, List<AchievementUpdateData> updates)
@@ -367,10 +317,11 @@ namespace GameServer
             if (updates == null)
                 return list;
             foreach (AchievementUpdateData u in updates)
-            {
-                MyAchievementData a;
-                if (!c.achieves.TryGetValue(u.index, out a))
+                if (!c.achieves.ContainsKey(u.index))
                     throw new Fail(SERVER_ERROR.NOT_FOUND_ACHIEVEMENT);
+            foreach (AchievementUpdateData u in updates)
+            {
+                MyAchievementData a = c.achieves[u.index];
                 if (u.count > a.count)
                     a.count = u.count;
                 list.Add(CopyAchieve(a));

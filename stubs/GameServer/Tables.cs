@@ -1,6 +1,7 @@
 // Stand-in for the game's web server (data tables): reads the game's SystemData_* prefabs as plain JSON rows.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -18,9 +19,7 @@ namespace GameServer
         JsonElement Get(string field)
         {
             JsonElement v;
-            if (e.ValueKind == JsonValueKind.Object && e.TryGetProperty(field, out v))
-                return v;
-            return default(JsonElement);
+            return e.ValueKind == JsonValueKind.Object && e.TryGetProperty(field, out v) ? v : default(JsonElement);
         }
 
         public double D(string field)
@@ -29,9 +28,7 @@ namespace GameServer
             double d;
             if (v.ValueKind == JsonValueKind.Number)
                 return v.GetDouble();
-            if (v.ValueKind == JsonValueKind.String && double.TryParse(v.GetString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
-                return d;
-            return 0;
+            return v.ValueKind == JsonValueKind.String && double.TryParse(v.GetString(), NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0;
         }
 
         public int I(string field)
@@ -39,23 +36,14 @@ namespace GameServer
             return (int)D(field);
         }
 
-        public string S(string field)
-        {
-            JsonElement v = Get(field);
-            if (v.ValueKind == JsonValueKind.String)
-                return v.GetString();
-            return v.ValueKind == JsonValueKind.Undefined || v.ValueKind == JsonValueKind.Null ? string.Empty : v.GetRawText();
-        }
-
+        // Enum fields: a name or a number.
         public T E<T>(string field, T def) where T : struct
         {
             JsonElement v = Get(field);
             T t;
             if (v.ValueKind == JsonValueKind.Number)
                 return (T)Enum.ToObject(typeof(T), v.GetInt32());
-            if (v.ValueKind == JsonValueKind.String && Enum.TryParse<T>(v.GetString(), true, out t))
-                return t;
-            return def;
+            return v.ValueKind == JsonValueKind.String && Enum.TryParse<T>(v.GetString(), true, out t) ? t : def;
         }
 
         public List<Row> List(string field)

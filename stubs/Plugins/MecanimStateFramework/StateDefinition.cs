@@ -1,6 +1,5 @@
 // Stand-in for the Unity Gems Mecanim-state framework (StateDefinition, StateMachineExtensions): written from the project's callers.
-// Compiled into Assembly-CSharp-firstpass (002_Assets) beside the framework's Machine, which it names; empty in Plugins.
-#if FIRSTPASS
+// Compiled into Assembly-CSharp-firstpass (002_Assets) beside the framework's Machine, which it names.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -102,4 +101,3 @@ public static class StateMachineExtensions
         StateDefinition.machine.Run(coroutine);
     }
 }
-#endif

@@ -115,12 +115,3 @@ namespace dfScriptLite
 {
 	public static class dfScriptLiteInfo { }
 }
-
-// Unity's RectOffset as dfGUI's paddings use it; the engine stand-in has none (delete this once it has).
-[Serializable]
-public class RectOffset
-{
-	public int left, right, top, bottom;
-	public RectOffset() { }
-	public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-}

@@ -7,42 +7,29 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        internal int shortHash;
         public int nameHash { get; internal set; }
-        public int tagHash { get; internal set; }
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
         public bool loop { get; internal set; }
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == nameHash || h == shortHash; }
-        public bool IsTag(string tag) { return Animator.StringToHash(tag) == tagHash; }
     }
 
     public struct AnimatorTransitionInfo
     {
         public int nameHash { get; internal set; }
-        public int userNameHash { get; internal set; }
         public float normalizedTime { get; internal set; }
-        public bool IsName(string name) { return Animator.StringToHash(name) == nameHash; }
-        public bool IsUserName(string name) { return Animator.StringToHash(name) == userNameHash; }
     }
-
-    public class RuntimeAnimatorController : Object { }
-    public class Avatar : Object { public bool isValid { get { return true; } } public bool isHuman { get { return true; } } }
 
     public class Animator : Behaviour
     {
-        class State { public int hash, shortHash; public float start, offset; }
+        class State { public int hash; public float start, offset; }
         public List<string> layerNames = new List<string> { "Base Layer" };
         public string defaultState = "Idle";
         public float stateLength = 1f;
         public float speed = 1f;
-        public bool applyRootMotion, isHuman, stabilizeFeet, logWarnings = true;
+        public bool isHuman;
         public AnimatorUpdateMode updateMode;
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public Avatar avatar;
         Dictionary<int, object> parameters = new Dictionary<int, object>();
         Dictionary<int, State> states = new Dictionary<int, State>();
-        Dictionary<int, float> weights = new Dictionary<int, float>();
 
         static uint[] crc;
         public static int StringToHash(string name)
@@ -59,8 +46,6 @@ namespace UnityEngine
 
         public int layerCount { get { return layerNames.Count; } }
         public string GetLayerName(int layerIndex) { return layerIndex >= 0 && layerIndex < layerNames.Count ? layerNames[layerIndex] : ""; }
-        public float GetLayerWeight(int layerIndex) { float w; return weights.TryGetValue(layerIndex, out w) ? w : layerIndex == 0 ? 1f : 0f; }
-        public void SetLayerWeight(int layerIndex, float weight) { weights[layerIndex] = weight; }
 
         State Layer(int layer)
         {
@@ -68,7 +53,7 @@ namespace UnityEngine
             if (!states.TryGetValue(layer, out s))
             {
                 string n = GetLayerName(layer) + "." + defaultState;
-                states[layer] = s = new State { hash = StringToHash(n), shortHash = StringToHash(defaultState), start = Time.time };
+                states[layer] = s = new State { hash = StringToHash(n), start = Time.time };
             }
             return s;
         }
@@ -78,36 +63,34 @@ namespace UnityEngine
         {
             int l = layer < 0 ? 0 : layer;
             string full = stateName.Contains(".") ? stateName : GetLayerName(l) + "." + stateName;
-            Set(l, StringToHash(full), StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), normalizedTime);
+            Set(l, StringToHash(full), normalizedTime);
         }
         public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
         public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer, float normalizedTime) { Set(layer < 0 ? 0 : layer, stateNameHash, stateNameHash, normalizedTime); }
+        public void Play(int stateNameHash, int layer, float normalizedTime) { Set(layer < 0 ? 0 : layer, stateNameHash, normalizedTime); }
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName, -1, float.NegativeInfinity); }
         public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) { Play(stateName, layer, normalizedTime); }
         public void CrossFade(int stateNameHash, float transitionDuration) { Play(stateNameHash, -1, float.NegativeInfinity); }
         public void CrossFade(int stateNameHash, float transitionDuration, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
         public void CrossFade(int stateNameHash, float transitionDuration, int layer, float normalizedTime) { Play(stateNameHash, layer, normalizedTime); }
-        void Set(int layer, int hash, int shortHash, float normalizedTime)
+        void Set(int layer, int hash, float normalizedTime)
         {
             State s = Layer(layer);
             bool same = s.hash == hash;
-            s.hash = hash; s.shortHash = shortHash;
+            s.hash = hash;
             if (!same || !float.IsNegativeInfinity(normalizedTime)) { s.start = Time.time; s.offset = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime; }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             State s = Layer(layerIndex);
-            return new AnimatorStateInfo { nameHash = s.hash, shortHash = s.shortHash, length = stateLength, loop = false, normalizedTime = s.offset + (Time.time - s.start) * speed / stateLength };
+            return new AnimatorStateInfo { nameHash = s.hash, length = stateLength, loop = false, normalizedTime = s.offset + (Time.time - s.start) * speed / stateLength };
         }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return new AnimatorTransitionInfo(); }
         public bool IsInTransition(int layerIndex) { return false; }
         public void Rebind() { states.Clear(); }
-        public void Update(float deltaTime) { }
-        public void StopPlayback() { }
 
         T Get<T>(int id) { object v; return parameters.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
         public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
@@ -130,37 +113,12 @@ namespace UnityEngine
         public void ResetTrigger(int id) { parameters[id] = false; }
     }
 
-    public class AnimationClip : Object
+    public class AnimationClip : Object { public float length = 1f; }
+    public class Animation : Behaviour
     {
-        public float length = 1f, frameRate = 30f;
-        public bool legacy;
-    }
-    public class AnimationState
-    {
-        public string name;
         public AnimationClip clip;
-        public float time, normalizedTime, speed = 1f, weight, length = 1f;
-        public bool enabled;
-    }
-    public class Animation : Behaviour, System.Collections.IEnumerable
-    {
-        Dictionary<string, AnimationState> clips = new Dictionary<string, AnimationState>();
-        string playing;
-        public AnimationClip clip;
-        public bool playAutomatically = true, animatePhysics;
-        public AnimationState this[string name] { get { AnimationState s; return clips.TryGetValue(name, out s) ? s : null; } }
-        public bool isPlaying { get { return playing != null; } }
-        public bool IsPlaying(string name) { return playing == name; }
-        public bool Play() { return Play(clip != null ? clip.name : ""); }
-        public bool Play(string animation) { playing = animation; return true; }
-        public void CrossFade(string animation) { playing = animation; }
-        public void CrossFade(string animation, float fadeLength) { playing = animation; }
-        public void Stop() { playing = null; }
-        public void Stop(string name) { if (playing == name) playing = null; }
-        public void AddClip(AnimationClip c, string newName) { clips[newName] = new AnimationState { name = newName, clip = c }; }
-        public void RemoveClip(string name) { clips.Remove(name); }
-        public int GetClipCount() { return clips.Count; }
-        public bool Sample() { return true; }
-        public System.Collections.IEnumerator GetEnumerator() { return clips.Values.GetEnumerator(); }
+        public bool isPlaying { get; private set; }
+        public bool Play() { isPlaying = true; return true; }
+        public void Stop() { isPlaying = false; }
     }
 }

@@ -45,7 +45,6 @@ namespace UnityEngine
             foreach (GameObject g in Engine.objects.ToArray())
                 if (!g.destroyed && g.transform.parent == null && !g.keep) Engine.DestroyNow(g);
             loaded = index; loadedName = name ?? "";
-            Time.levelStart = Time.time;
             if (Builder != null) Engine.Batch(() => Builder(index, loadedName));
             Engine.SendToAll("OnLevelWasLoaded", index);
         }
@@ -100,13 +99,8 @@ namespace UnityEngine
         public static RuntimePlatform platform = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static bool isPlaying = true;
-        public static bool isEditor = false;
-        public static bool isMobilePlatform = true;
         public static bool runInBackground;
         public static int targetFrameRate = -1;
-        public static string version = "1.0";
-        public static string unityVersion = "4.6.9f1";
-        public static string bundleIdentifier = "com.example.game";
         public static bool quitRequested;
         public static string RunFolder = Path.Combine(Directory.GetCurrentDirectory(), ".run");
 
@@ -114,12 +108,10 @@ namespace UnityEngine
         public static string persistentDataPath { get { return Dir("persistent"); } }
         public static string temporaryCachePath { get { return Dir("cache"); } }
         public static string dataPath { get { return Dir("data"); } }
-        public static string streamingAssetsPath { get { return Dir("streaming"); } }
 
         public static int loadedLevel { get { return Scenes.loaded; } }
         public static string loadedLevelName { get { return Scenes.loadedName; } }
         public static bool isLoadingLevel { get { return Scenes.pending; } }
-        public static int levelCount { get { return Scenes.Names.Count; } }
         public static void LoadLevel(int index) { Scenes.Request(index, null, null); }
         public static void LoadLevel(string name) { Scenes.Request(-2, name, null); }
         public static AsyncOperation LoadLevelAsync(int index) { var op = new AsyncOperation(); Scenes.Request(index, null, op); return op; }
@@ -127,12 +119,10 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
         public static void Quit() { quitRequested = true; }
-        public static bool CanStreamedLevelBeLoaded(int index) { return true; }
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild = true;
         public static void Log(object message) { Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
@@ -141,16 +131,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void Break() { }
     }
 
     // Kept in <Application.persistentDataPath>/playerprefs.json, written on every change.
@@ -193,24 +173,15 @@ namespace UnityEngine
     {
         public static int width = 1280;
         public static int height = 720;
-        public static float dpi = 320f;
         public static int sleepTimeout;
-        public static bool fullScreen = true;
-        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier = "0123456789abcdef0123456789abcdef";
-        public static string deviceModel = "StandIn Device";
-        public static string deviceName = "StandIn";
-        public static string operatingSystem = "Android OS 4.4.2 / API-19";
         public static string graphicsDeviceName = "StandIn GPU";
         public static int graphicsDeviceVendorID = 0;
         public static int graphicsShaderLevel = 30;
-        public static int graphicsMemorySize = 512;
-        public static int systemMemorySize = 2048;
         public static int processorCount { get { return Environment.ProcessorCount; } }
         public static bool supportsShadows = true;
     }
@@ -219,12 +190,6 @@ namespace UnityEngine
     {
         public static AnisotropicFiltering anisotropicFiltering = AnisotropicFiltering.Enable;
         public static int vSyncCount = 1;
-        public static int antiAliasing;
-        static int level;
-        public static string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
-        public static int GetQualityLevel() { return level; }
-        public static void SetQualityLevel(int index) { level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
     }
 
     public static class Handheld
@@ -232,36 +197,19 @@ namespace UnityEngine
         public static void Vibrate() { Console.WriteLine("Handheld.Vibrate"); }
     }
 
-    // Reads nothing by default; the host sets keys, mouse and touches before a frame (the *Down/*Up sets clear after it).
+    // Reads nothing by default; the host sets keys, mouse and touches before a frame (KeysDown/KeysUp/MouseUp clear after it).
     public static class Input
     {
-        public static HashSet<KeyCode> KeysHeld = new HashSet<KeyCode>(), KeysDown = new HashSet<KeyCode>(), KeysUp = new HashSet<KeyCode>();
-        public static bool[] MouseHeld = new bool[3], MouseDown = new bool[3], MouseUp = new bool[3];
+        public static HashSet<KeyCode> KeysDown = new HashSet<KeyCode>(), KeysUp = new HashSet<KeyCode>();
+        public static bool[] MouseUp = new bool[3];
         public static List<Touch> Touches = new List<Touch>();
-        public static Dictionary<string, float> Axes = new Dictionary<string, float>();
         public static Vector3 mousePosition;
-        public static Vector3 acceleration;
-        public static bool multiTouchEnabled = true;
         public static string[] Joysticks = new string[0];
-        internal static void EndFrame() { KeysDown.Clear(); KeysUp.Clear(); Array.Clear(MouseDown, 0, 3); Array.Clear(MouseUp, 0, 3); }
+        internal static void EndFrame() { KeysDown.Clear(); KeysUp.Clear(); Array.Clear(MouseUp, 0, 3); }
 
-        public static bool GetKey(KeyCode key) { return KeysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return KeysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return KeysUp.Contains(key); }
-        static KeyCode Code(string name) { KeyCode k; return Enum.TryParse(name, true, out k) ? k : KeyCode.None; }
-        public static bool GetKey(string name) { return GetKey(Code(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(Code(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(Code(name)); }
-        public static bool GetMouseButton(int button) { return MouseHeld[button]; }
-        public static bool GetMouseButtonDown(int button) { return MouseDown[button]; }
         public static bool GetMouseButtonUp(int button) { return MouseUp[button]; }
-        public static bool anyKey { get { return KeysHeld.Count > 0 || MouseHeld.Any(b => b); } }
-        public static bool anyKeyDown { get { return KeysDown.Count > 0 || MouseDown.Any(b => b); } }
-        public static float GetAxis(string name) { float v; return Axes.TryGetValue(name, out v) ? v : 0f; }
-        public static float GetAxisRaw(string name) { return GetAxis(name); }
-        public static bool GetButton(string name) { return GetAxis(name) != 0; }
-        public static bool GetButtonDown(string name) { return false; }
-        public static bool GetButtonUp(string name) { return false; }
         public static int touchCount { get { return Touches.Count; } }
         public static Touch[] touches { get { return Touches.ToArray(); } }
         public static Touch GetTouch(int index) { return Touches[index]; }

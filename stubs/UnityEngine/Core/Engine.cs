@@ -48,7 +48,7 @@ namespace UnityEngine
             Resources.cache.Clear();
             Time.Reset(); Scenes.Reset();
             Application.quitRequested = false;
-            Input.KeysHeld.Clear(); Input.Touches.Clear(); Input.EndFrame();
+            Input.Touches.Clear(); Input.EndFrame();
         }
 
         public static void ApplicationFocus(bool focus) { SendToAll("OnApplicationFocus", focus); }
@@ -153,11 +153,9 @@ namespace UnityEngine
             }
             if (referencesLoaded) return null;
             referencesLoaded = true;
-            var seen = new HashSet<string>();
-            var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
-            while (queue.Count > 0)
-                foreach (AssemblyName r in queue.Dequeue().GetReferencedAssemblies())
-                    if (seen.Add(r.FullName)) try { queue.Enqueue(Assembly.Load(r)); } catch { }
+            var loaded = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
+            foreach (string dll in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+                if (!loaded.Contains(System.IO.Path.GetFileNameWithoutExtension(dll))) try { Assembly.LoadFrom(dll); } catch { }
             return FindType(name);
         }
     }
@@ -166,24 +164,18 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedTime { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time - levelStart; } }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float maximumDeltaTime = 0.3333333f;
-        internal static float levelStart;
+
         internal static void Advance(float step)
         {
             frameCount++;
-            unscaledDeltaTime = step; unscaledTime += step;
+            realtimeSinceStartup += step;
             deltaTime = step * timeScale; time += deltaTime;
         }
-        internal static void Reset() { time = deltaTime = unscaledDeltaTime = unscaledTime = levelStart = 0; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { time = deltaTime = realtimeSinceStartup = 0; frameCount = 0; timeScale = 1f; }
     }
 
     internal static class Messages
@@ -244,7 +236,6 @@ namespace UnityEngine
         internal float prog;
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : prog; } }
-        public int priority { get; set; }
         public bool allowSceneActivation = true;
     }
 
@@ -355,7 +346,7 @@ namespace UnityEngine
         {
             for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (all ? !f.IsStatic && f.Name != "go" && f.Name != "parentRaw" && f.Name != "children" : Serialized(f)) yield return f;
+                    if (all ? !f.IsStatic && !(f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>)) && f.Name != "go" && f.Name != "parentRaw" && f.Name != "children" : Serialized(f)) yield return f;
         }
 
         internal static Object Clone(Object original, Vector3? pos, Quaternion? rot)

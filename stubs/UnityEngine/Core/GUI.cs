@@ -1,6 +1,13 @@
 // Stand-in for the Unity engine (immediate-mode GUI, GUISkin, GUIStyle, Event, Gizmos): written from the project's callers; draws nothing, buttons are never pressed.
 namespace UnityEngine
 {
+    [System.Serializable]
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+    }
     public class GUIStyleState { public Texture2D background; public Color textColor = Color.black; }
     public class GUIStyle
     {

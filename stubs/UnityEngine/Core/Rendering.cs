@@ -95,6 +95,7 @@ namespace UnityEngine
     public class Material : Object
     {
         Dictionary<string, object> props = new Dictionary<string, object>();
+        public int renderQueue = 2000;
         internal Material() { }
         public Material(Shader shader) { name = shader == null ? "" : shader.name; }
         public Material(Material source) { name = source.name; props = new Dictionary<string, object>(source.props); }

@@ -10,12 +10,13 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    // Assets are JSON files <Resources.Root>/<path>.json (.txt/.bytes files load as TextAsset). A prefab:
+    // Assets are JSON files <Resources.Root>/<path>.json. A prefab:
     //   {"name":"N", "active":true, "tag":"T", "layer":0,
     //    "components":[{"type":"Full.TypeName", "fields":{"field":value, ...}}], "children":[ <prefab>, ... ]}
     // A data object: {"type":"Full.TypeName", "name":"N", "fields":{...}}. Field values: numbers, strings, bools,
     // enum names, arrays (arrays/List<T>), objects (nested classes/structs, e.g. {"x":1,"y":2,"z":0}),
-    // {"$res":"path"} (another asset) and {"$ref":"child/path"} (a GameObject/component of the same prefab, "" = root).
+    // {"$res":"path"} (another asset) and {"$ref":"child/path"} (a GameObject/component of the same prefab, "" = root);
+    // a number or string for a type with an implicit conversion (e.g. ObscuredInt) goes through that conversion.
     // Anything missing comes back as a blank placeholder of the asked type named after the path.
     public static class Resources
     {
@@ -42,9 +43,7 @@ namespace UnityEngine
             if (!cache.TryGetValue(path, out o) || o.destroyed)
             {
                 string file = Path.Combine(Root, path);
-                o = File.Exists(file + ".json") ? Read(file + ".json", path)
-                  : File.Exists(file + ".txt") ? Text(file + ".txt", path)
-                  : File.Exists(file + ".bytes") ? Text(file + ".bytes", path) : null;
+                o = File.Exists(file + ".json") ? Read(file + ".json", path) : null;
                 if (o == null) return Placeholder.Make(systemTypeInstance, Path.GetFileName(path));
                 cache[path] = o;
             }
@@ -62,8 +61,7 @@ namespace UnityEngine
         {
             string dir = Path.Combine(Root, path);
             if (!Directory.Exists(dir)) return new Object[0];
-            return Directory.GetFiles(dir, "*.*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
-                .Where(f => f.EndsWith(".json") || f.EndsWith(".txt") || f.EndsWith(".bytes"))
+            return Directory.GetFiles(dir, "*.json", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => Path.GetRelativePath(Root, f).Replace('\\', '/'))
                 .Select(f => Load(f.Substring(0, f.LastIndexOf('.')), systemTypeInstance)).Where(o => o != null).ToArray();
         }
@@ -72,8 +70,6 @@ namespace UnityEngine
             foreach (var kv in cache.Where(kv => kv.Value == (object)assetToUnload).ToArray()) cache.Remove(kv.Key);
         }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
-
-        static Object Text(string file, string path) { return new TextAsset { name = Path.GetFileName(path), data = File.ReadAllBytes(file) }; }
 
         static Object Read(string file, string path)
         {
@@ -167,6 +163,12 @@ namespace UnityEngine
                 foreach (JsonElement i in v.EnumerateArray()) l.Add(Value(i, t.GetGenericArguments()[0], root));
                 return l;
             }
+            if (v.ValueKind != JsonValueKind.Object && v.ValueKind != JsonValueKind.Array)
+            {
+                MethodInfo op = t.GetMethods(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t
+                    && (v.ValueKind == JsonValueKind.String ? m.GetParameters()[0].ParameterType == typeof(string) : m.GetParameters()[0].ParameterType.IsPrimitive));
+                if (op != null) return op.Invoke(null, new[] { Value(v, op.GetParameters()[0].ParameterType, root) });
+            }
             object o = Activator.CreateInstance(t, true);
             if (v.ValueKind == JsonValueKind.Array)
             {
@@ -190,17 +192,11 @@ namespace UnityEngine
             return new AssetBundle { folder = text, name = text };
         }
         public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return FromBytes(binary, ""); }
-        public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) { return new AssetBundleCreateRequest { assetBundle = FromBytes(binary, ""), done = true }; }
-        public static AssetBundle CreateFromFile(string path) { return FromBytes(File.Exists(path) ? File.ReadAllBytes(path) : null, Path.GetFileNameWithoutExtension(path)); }
         public Object mainAsset { get { return LoadAll().FirstOrDefault(); } }
-        public bool Contains(string name) { return File.Exists(Path.Combine(Resources.Root, folder, name + ".json")); }
         public Object Load(string name) { return Resources.Load(folder + "/" + name); }
         public Object Load(string name, Type type) { return Resources.Load(folder + "/" + name, type); }
-        public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Load(name, type), done = true }; }
         public Object[] LoadAll() { return Resources.LoadAll(folder); }
         public Object[] LoadAll(Type type) { return Resources.LoadAll(folder, type); }
         public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
     }
-    public class AssetBundleRequest : AsyncOperation { public Object asset; }
-    public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle; }
 }

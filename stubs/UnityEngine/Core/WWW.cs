@@ -12,20 +12,12 @@ namespace UnityEngine
     public class WWWForm
     {
         List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-        List<Tuple<string, byte[], string, string>> files = new List<Tuple<string, byte[], string, string>>();
         public Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
-        internal HttpContent Content()
-        {
-            if (files.Count == 0) return new FormUrlEncodedContent(fields);
-            var m = new MultipartFormDataContent();
-            foreach (var f in fields) m.Add(new StringContent(f.Value), f.Key);
-            foreach (var f in files) m.Add(new ByteArrayContent(f.Item2), f.Item1, f.Item3);
-            return m;
-        }
+        internal HttpContent Content() { return new FormUrlEncodedContent(fields); }
         public byte[] data { get { return Content().ReadAsByteArrayAsync().Result; } }
         internal string contentType { get { return Content().Headers.ContentType.ToString(); } }
     }

@@ -238,12 +238,18 @@ public class InventoryMgr
     {
         switch (type)
         {
+            case ItemType.Head:
             case ItemType.Helm:         return EquipSlot.Head;
             case ItemType.Upper:        return EquipSlot.Upper;
+            case ItemType.Lower:
             case ItemType.Pants:        return EquipSlot.Lower;
-            case ItemType.Gauntlet:     return EquipSlot.Gloves;
+            case ItemType.Gloves:       return EquipSlot.Gloves;
             case ItemType.Boots:        return EquipSlot.Boots;
+            case ItemType.Necklace:
             case ItemType.Amulet:       return EquipSlot.Necklace;
+            case ItemType.Gauntlet:
+            case ItemType.Lance:
+            case ItemType.Shackle:
             case ItemType.Blade:
             case ItemType.BoneSword:
             case ItemType.Axe:
