@@ -29,6 +29,7 @@ namespace GameServer
                     requests[PurePacket.Create<object>(Activator.CreateInstance(t)).pid] = t;
 
             ChatServer.Start(chat_port);
+            BehaviorServer.Start(int.Parse(Arg(args, "--behavior-port", "GAMESERVER_BEHAVIOR_PORT", "7776")));
             Api.chat_port = ChatServer.port;
             TcpListener http = new TcpListener(IPAddress.Loopback, port);
             http.Start();

@@ -27,11 +27,17 @@ namespace UnityPlayer
             Boot();
             var lines = new System.Collections.Concurrent.BlockingCollection<string>();
             new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+            var clock = Stopwatch.StartNew();
+            double ran = 0;
             while (!lines.IsCompleted && !Application.quitRequested)
             {
                 string line;
-                if (!lines.TryTake(out line, (int)(Engine.FrameStep * 1000))) Engine.Step();
-                else if (!Command(line)) break;
+                if (lines.TryTake(out line, 5))
+                {
+                    if (!Command(line)) break;
+                    ran = clock.Elapsed.TotalSeconds;
+                }
+                for (int i = 0; i < 10 && ran < clock.Elapsed.TotalSeconds; i++, ran += Engine.FrameStep) Engine.Step();
             }
             return 0;
         }
@@ -45,7 +51,6 @@ namespace UnityPlayer
 
         public static void Load()
         {
-            if (Environment.GetEnvironmentVariable("FCE") != null) AppDomain.CurrentDomain.FirstChanceException += (s, e) => Console.WriteLine("FCE " + e.Exception.GetType().Name + ": " + e.Exception.Message + "\n" + new StackTrace(1, true).ToString().Split('\n').Take(6).Aggregate((a, b) => a + "\n" + b));
             Scenes.Names = SceneTable.Names.ToList();
             Scenes.Builder = SceneTable.Build;
             Scenes.Load(0, Scenes.Names[0]);
@@ -137,7 +142,7 @@ namespace UnityPlayer
         {
             var clock = Stopwatch.StartNew();
             Engine.RunFor(1f);
-            for (int quiet = 0; quiet < 50 && clock.Elapsed.TotalSeconds < 40 && !Application.quitRequested; )
+            for (int quiet = 0; quiet < 50 && clock.Elapsed.TotalSeconds < 60 && !Application.quitRequested; )
             {
                 bool busy = InFlight();
                 Engine.Step();
@@ -147,8 +152,8 @@ namespace UnityPlayer
 
         static bool InFlight()
         {
-            object client = Field(WebController.Instance, "bmWebClient");
-            return client != null && Field(client, "req") != null;
+            var req = Field(Field(WebController.Instance, "bmWebClient"), "req") as HTTP.Request;
+            return req != null && !req.isDone;
         }
         static object Field(object o, string name)
         {

@@ -22,7 +22,7 @@ namespace UnityPlayer
             { "CreateCharacter", new[] { "CreateCharacterGUI", "TabController", "DummySpawner" } },
             { "Loading", new[] { "LoadingGUI" } },
             { "Camp", new[] { "CampMgr", "Altar", "Barracks", "Manufacture", "Pact: Pact, BloodPact", "FriendsSection", "PostBox", "AchievementSection", "Shop", "Option: Option, DeviceLink", "NoticeSection", "GuideSection", "Comunity", "DummySpawner", "ToastController", "EventToastController" } },
-            { "Game", new[] { "GameMgr", "PlayerHUD", "PlayerSpawner", "Main Camera: Camera, CameraMan", "MinimapControl" } },
+            { "Game", new[] { "GameMgr", "PlayerHUD", "PlayerSpawner", "Main Camera: Camera, CameraMan" } },
         };
 
         // Inspector values the scenes hold.
@@ -59,7 +59,13 @@ namespace UnityPlayer
         // Inspector fields: listed values, the scene's own component of that type, a control named after the field.
         static void Fill(Component c, List<Component> made)
         {
-            dfPanel root = null;
+            dfPanel root = c.GetComponent<Section>() != null ? c.GetComponent<Section>().panel : null;
+            if (c is Section && ((Section)c).panel == null)
+            {
+                root = c.gameObject.AddComponent<dfPanel>();
+                ((Section)c).panel = root = (dfPanel)Control(typeof(dfPanel), root.transform, "panel");
+                root.IsVisible = false;
+            }
             foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly) continue;
@@ -69,9 +75,7 @@ namespace UnityPlayer
                 if (typeof(dfControl).IsAssignableFrom(f.FieldType))
                 {
                     if (root == null) root = c.GetComponent<dfPanel>() ?? c.gameObject.AddComponent<dfPanel>();
-                    dfControl control = Control(f.FieldType, root.transform, f.Name);
-                    if (c is Section && f.Name == "panel") control.IsVisible = false;
-                    f.SetValue(c, control);
+                    f.SetValue(c, Control(f.FieldType, root.transform, f.Name));
                 }
                 else if (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType))
                     f.SetValue(c, made.FirstOrDefault(m => f.FieldType.IsInstanceOfType(m) && m != c));

@@ -157,6 +157,16 @@ public class GUIDebugMenu : MonoBehaviour
 
   private void OnGUI()
   {
+    if (!GetVisible())
+      return;
+    float top = (eMenuLocation.Top == Location) ? 0f : Screen.height - GetDefaultElementHeight();
+    float left = MenuToggleButton ? DisplaySettings.guiMenuToggleButtonWidth : 0f;
+    if (MenuToggleButton)
+      OnGUIToggleButton(top, 0f);
+    GUIDebugMenuEntrySubmenu active = GetActiveSubmenu();
+    if (!mRoot.OnGUI(top, left) && null != active && GetExpanded())
+      active.OnGUI((eMenuLocation.Top == Location) ? top + GetDefaultElementHeight() : top - active.GetExpandedMenuHeight(),
+        left + Mathf.Max(0, mRoot.GetSelectedItemIndex()) * DisplaySettings.guiToolbarButtonWidth - mRoot.GetScrollPosition().x);
   }
 
   /// <returns>The root menu.</returns>

@@ -80,6 +80,7 @@ namespace PathologicalGames
                 CreatePrefabPool(p, pos);
             }
             Transform inst = p.Spawn(pos, rot);
+            inst.gameObject.BroadcastMessage("OnSpawned", this, SendMessageOptions.DontRequireReceiver);
             if (logMessages) Debug.Log("SpawnPool " + name + ": spawned " + inst.name);
             return inst;
         }
@@ -97,6 +98,7 @@ namespace PathologicalGames
             foreach (PrefabPool p in prefabPools)
             {
                 if (!p.spawned.Contains(instance)) continue;
+                instance.gameObject.BroadcastMessage("OnDespawned", this, SendMessageOptions.DontRequireReceiver);
                 p.Despawn(instance);
                 instance.parent = parent != null ? parent : transform;
                 if (logMessages) Debug.Log("SpawnPool " + name + ": despawned " + instance.name);

@@ -76,7 +76,7 @@ namespace UnityEngine
             return o;
         }
 
-        // Fills every null serialised field of c that holds a UnityEngine.Object (arrays and lists become empty).
+        // Fills every null serialised field of c that holds a UnityEngine.Object (arrays and lists become empty), then as a scene load (Copier.Init).
         public static void Fill(Component c)
         {
             foreach (FieldInfo f in Copier.Fields(c.GetType(), false))
@@ -87,6 +87,7 @@ namespace UnityEngine
                 else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
             }
+            Copier.Init(c, 0);
         }
         public static void FillAll(GameObject root)
         {

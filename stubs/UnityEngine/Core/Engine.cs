@@ -23,6 +23,7 @@ namespace UnityEngine
             Time.Advance(FrameStep);
             CallStarts();
             Call("FixedUpdate");
+            Physics.Step();
             Coroutines.Run(Coroutines.Phase.Fixed);
             CallStarts();
             Call("Update");
@@ -45,7 +46,7 @@ namespace UnityEngine
             foreach (GameObject g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
             objects.Clear(); assets.Clear(); destroyQueue.Clear();
             Coroutines.all.Clear(); Invokes.all.Clear();
-            Resources.cache.Clear();
+            Resources.cache.Clear(); Physics.touching.Clear();
             Time.Reset(); Scenes.Reset();
             Application.quitRequested = false;
             Input.Touches.Clear(); Input.EndFrame();
@@ -369,6 +370,7 @@ namespace UnityEngine
                     foreach (FieldInfo f in Fields(c.GetType(), c.GetType().Assembly == typeof(Object).Assembly))
                         f.SetValue(kv.Value, Deep(f.GetValue(c), map));
             foreach (var kv in map.ToArray()) if (kv.Key is Behaviour b) ((Behaviour)kv.Value)._enabled = b._enabled;
+            foreach (object o in map.Values) if (o is Component) Init(o, 0);
             root.name = src.name + "(Clone)";
             root.transform.parentRaw = null;
             if (pos.HasValue) root.transform.position = pos.Value;
@@ -420,6 +422,25 @@ namespace UnityEngine
             map[v] = n;
             foreach (FieldInfo f in Fields(t, false)) f.SetValue(n, Deep(f.GetValue(v), map));
             return n;
+        }
+
+        // As Unity's serializer leaves a loaded or instantiated script: null strings "", null arrays/lists empty, null [Serializable] class fields new.
+        internal static void Init(object o, int depth)
+        {
+            if (depth > 7 || (depth == 0 && o.GetType().Assembly == typeof(Object).Assembly)) return;
+            foreach (FieldInfo f in Fields(o.GetType(), false))
+            {
+                Type t = f.FieldType, e = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+                object v = f.GetValue(o);
+                if (v == null) f.SetValue(o, v = t == typeof(string) ? "" : e != null ? (t.IsArray ? Array.CreateInstance(e, 0) : Activator.CreateInstance(t)) : Custom(t) ? Activator.CreateInstance(t, true) : null);
+                if (v is IList l && e != null && Custom(e)) for (int i = 0; i < l.Count; i++) Init(l[i] = l[i] ?? Activator.CreateInstance(e, true), depth + 1);
+                else if (v != null && Custom(t)) Init(v, depth + 1);
+            }
+        }
+        static bool Custom(Type t)
+        {
+            return t.IsClass && !t.IsAbstract && !t.IsArray && !t.IsGenericType && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+                && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
     }
 }

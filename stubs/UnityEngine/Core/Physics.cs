@@ -88,6 +88,40 @@ namespace UnityEngine
 
     public static class Physics
     {
+        // Trigger messages, once a frame after FixedUpdate: pairs with a trigger and a Rigidbody or CharacterController whose bounds overlap.
+        internal static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+        internal static void Step()
+        {
+            Collider[] all = Object.FindObjectsOfType<Collider>().Where(c => c.usable).OrderBy(c => c.id).ToArray();
+            Rigidbody[] body = all.Select(c => c.attachedRigidbody).ToArray();
+            Bounds[] box = all.Select(c => c.bounds).ToArray();
+            var now = new HashSet<KeyValuePair<Collider, Collider>>();
+            for (int i = 0; i < all.Length; i++)
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    Collider a = all[i], b = all[j];
+                    Rigidbody ra = body[i], rb = body[j];
+                    if (!(a.isTrigger || b.isTrigger) || (ra == null && rb == null && !(a is CharacterController) && !(b is CharacterController))) continue;
+                    if (a.gameObject == b.gameObject || (ra != null && ra == rb) || !box[i].Intersects(box[j])) continue;
+                    var k = new KeyValuePair<Collider, Collider>(a, b);
+                    now.Add(k);
+                    Send(k, touching.Contains(k) ? "OnTriggerStay" : "OnTriggerEnter");
+                }
+            foreach (var k in touching) if (!now.Contains(k)) Send(k, "OnTriggerExit");
+            touching = now;
+        }
+        static void Send(KeyValuePair<Collider, Collider> k, string message)
+        {
+            Send(k.Key, k.Value, message); Send(k.Value, k.Key, message);
+        }
+        static void Send(Collider self, Collider other, string message)
+        {
+            if (self.destroyed || self.go == null || !self.go.live) return;
+            Rigidbody r = self.attachedRigidbody;
+            foreach (GameObject g in r != null && r.gameObject != self.gameObject ? new[] { self.gameObject, r.gameObject } : new[] { self.gameObject })
+                foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour && !c.destroyed) Messages.Send(c, message, other, true);
+        }
+
         static IEnumerable<Collider> All(int mask)
         {
             foreach (Collider c in Object.FindObjectsOfType<Collider>())

@@ -15,7 +15,9 @@ namespace UnityEngine
     //    "components":[{"type":"Full.TypeName", "fields":{"field":value, ...}}], "children":[ <prefab>, ... ]}
     // A data object: {"type":"Full.TypeName", "name":"N", "fields":{...}}. Field values: numbers, strings, bools,
     // enum names, arrays (arrays/List<T>), objects (nested classes/structs, e.g. {"x":1,"y":2,"z":0}),
-    // {"$res":"path"} (another asset) and {"$ref":"child/path"} (a GameObject/component of the same prefab, "" = root);
+    // {"$res":"path"} (another asset) and {"$ref":"child/path"} (a GameObject/component of the same prefab, "" = root:
+    // the GameObject for a GameObject/Object field, else the first component of the field's type, not the Transform if another
+    // fits; {"$ref":"child/path","type":"dfButton"} names the component's type);
     // a number or string for a type with an implicit conversion (e.g. ObscuredInt) goes through that conversion.
     // Anything missing comes back as a blank placeholder of the asked type named after the path.
     public static class Resources
@@ -82,6 +84,7 @@ namespace UnityEngine
                 Object o = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (Object)Activator.CreateInstance(t, true);
                 o.name = e.TryGetProperty("name", out v) ? v.GetString() : Path.GetFileName(path);
                 if (e.TryGetProperty("fields", out v)) Apply(o, v, null);
+                Copier.Init(o, 0);
                 return o;
             }
             var todo = new List<KeyValuePair<object, JsonElement>>();
@@ -89,6 +92,7 @@ namespace UnityEngine
             Engine.buildingAsset = true;
             try { g = Build(e, null, todo, Path.GetFileName(path)); } finally { Engine.buildingAsset = false; }
             foreach (var kv in todo) Apply(kv.Key, kv.Value, g);
+            foreach (Component c in g.GetComponentsInChildren<Component>(true)) Copier.Init(c, 0);
             return g;
         }
 
@@ -143,7 +147,10 @@ namespace UnityEngine
             {
                 Transform tr = x.GetString() == "" ? root.transform : root.transform.Find(x.GetString());
                 if (tr == null) return null;
-                return t == typeof(GameObject) ? tr.gameObject : (object)tr.GetComponent(t);
+                Type want = v.TryGetProperty("type", out x) ? Engine.FindType(x.GetString()) : null;
+                if (want == null && t.IsAssignableFrom(typeof(GameObject))) return tr.gameObject;
+                Func<Component, bool> fits = c => !c.destroyed && t.IsInstanceOfType(c) && (want == null || want.IsInstanceOfType(c));
+                return tr.gameObject.components.FirstOrDefault(c => fits(c) && !(c is Transform)) ?? tr.gameObject.components.FirstOrDefault(fits);
             }
             if (typeof(Object).IsAssignableFrom(t)) return v.ValueKind == JsonValueKind.String ? Load(v.GetString(), t) : null;
             if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();

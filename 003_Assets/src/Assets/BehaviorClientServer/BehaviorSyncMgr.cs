@@ -36,7 +36,7 @@ public class BehaviorSyncMgr : MonoBehaviour {
 
         if (!BehaviorClient.Instance.IsConnected)
         {
-            BehaviorClient.Instance.Connect2Server("192.168.0.101", 7776, MyID, _mySN, 6789);
+            BehaviorClient.Instance.Connect2Server(PlayerPrefs.GetString("BehaviorServer", "127.0.0.1"), PlayerPrefs.GetInt("BehaviorPort", 7776), MyID, _mySN, 6789);
         }
 	}
 	
@@ -44,6 +44,8 @@ public class BehaviorSyncMgr : MonoBehaviour {
 	void Update () {
       
 	}
+
+    void FixedUpdate() { BehaviorClient.Instance.FixedUpdate(); }
 
     void OnDestroy()
     {

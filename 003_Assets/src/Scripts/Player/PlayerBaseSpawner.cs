@@ -49,6 +49,9 @@ public class PlayerBaseSpawner : Spawner
                 case ItemType.WarPickPlus:
                 case ItemType.BattleAxe:
                 case ItemType.DwarfAxe:
+                case ItemType.Gauntlet:
+                case ItemType.Lance:
+                case ItemType.Shackle:
                     weapon = item.Index;
                     break;
 
@@ -56,18 +59,22 @@ public class PlayerBaseSpawner : Spawner
                     head = item.Index;
                     break;
 
+                case ItemType.Upper:
                 case ItemType.Body:
                     upper = item.Index;
                     break;
 
+                case ItemType.Lower:
                 case ItemType.Legs:
                     lower = item.Index;
                     break;
 
+                case ItemType.Gloves:
                 case ItemType.Arms:
                     gloves = item.Index;
                     break;
 
+                case ItemType.Boots:
                 case ItemType.Feet:
                     boots = item.Index;
                     break;

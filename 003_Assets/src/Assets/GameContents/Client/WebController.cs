@@ -839,6 +839,10 @@ public class WebController : MonoBehaviour
                 receiver(res_check_ver);
                 break;
 
+            case PACKET_ID.Res_UserCreate:
+                receiver(purePacket.GetPacket<Res_UserCreate>());
+                break;
+
             case PACKET_ID.Res_UpdateRegistrationId:
                 var res_up_registration_id = purePacket.GetPacket<Res_UpdateRegistrationId>();
                 receiver(res_up_registration_id);

@@ -198,6 +198,7 @@ public class BmWebClient
     void OnSendError(bool is_ok)
     {
         WebController.Instance.ClearQueue();
+        Reset();
         SceneMgr.Instance.PushScene(SCENE_ID.Scene_Update);
     }
 

@@ -254,6 +254,9 @@ public class CompanionSpawner : PlayerBaseSpawner
                 case ItemType.I_WEAPON_2H:
                 case ItemType.I_WEAPON_MAGIC_DAGGER:
                 case ItemType.I_WEAPON_MAGIC:
+                case ItemType.Gauntlet:
+                case ItemType.Lance:
+                case ItemType.Shackle:
                     if (weapon == 0)
                     {
                         weapon = item.item_index;
@@ -262,6 +265,7 @@ public class CompanionSpawner : PlayerBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_HELMET:
+                case ItemType.Head:
                     if (head == 0)
                     {
                         head = item.item_index;
@@ -270,6 +274,7 @@ public class CompanionSpawner : PlayerBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_ARMOR:
+                case ItemType.Upper:
                     if (upper == 0)
                     {
                         upper = item.item_index;
@@ -278,6 +283,7 @@ public class CompanionSpawner : PlayerBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_SHORTS:
+                case ItemType.Lower:
                     if (lower == 0)
                     {
                         lower = item.item_index;
@@ -286,6 +292,7 @@ public class CompanionSpawner : PlayerBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_GLOVES:
+                case ItemType.Gloves:
                     if (gloves == 0)
                     {
                         gloves = item.item_index;
@@ -294,6 +301,7 @@ public class CompanionSpawner : PlayerBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_SHOES:
+                case ItemType.Boots:
                     if (boots == 0)
                     {
                         boots = item.item_index;

@@ -183,6 +183,9 @@ public class CorruptSpawner : MonsterBaseSpawner
                 case ItemType.I_WEAPON_2H:
                 case ItemType.I_WEAPON_MAGIC_DAGGER:
                 case ItemType.I_WEAPON_MAGIC:
+                case ItemType.Gauntlet:
+                case ItemType.Lance:
+                case ItemType.Shackle:
                     if (weapon == 0)
                     {
                         weapon = item.item_index;
@@ -191,6 +194,7 @@ public class CorruptSpawner : MonsterBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_HELMET:
+                case ItemType.Head:
                     if (head == 0)
                     {
                         head = item.item_index;
@@ -199,6 +203,7 @@ public class CorruptSpawner : MonsterBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_ARMOR:
+                case ItemType.Upper:
                     if (upper == 0)
                     {
                         upper = item.item_index;
@@ -207,6 +212,7 @@ public class CorruptSpawner : MonsterBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_SHORTS:
+                case ItemType.Lower:
                     if (lower == 0)
                     {
                         lower = item.item_index;
@@ -215,6 +221,7 @@ public class CorruptSpawner : MonsterBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_GLOVES:
+                case ItemType.Gloves:
                     if (gloves == 0)
                     {
                         gloves = item.item_index;
@@ -223,6 +230,7 @@ public class CorruptSpawner : MonsterBaseSpawner
                     break;
 
                 case ItemType.I_CLOTH_HEAVY_SHOES:
+                case ItemType.Boots:
                     if (boots == 0)
                     {
                         boots = item.item_index;
