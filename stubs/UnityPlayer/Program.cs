@@ -34,7 +34,8 @@ namespace UnityPlayer
                 string line;
                 if (lines.TryTake(out line, 5))
                 {
-                    if (!Command(line)) break;
+                    try { if (!Command(line)) break; }
+                    catch (Exception e) { Out.WriteLine("> " + e.Message); }
                     ran = clock.Elapsed.TotalSeconds;
                 }
                 for (int i = 0; i < 10 && ran < clock.Elapsed.TotalSeconds; i++, ran += Engine.FrameStep) Engine.Step();

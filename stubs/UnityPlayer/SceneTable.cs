@@ -31,6 +31,7 @@ namespace UnityPlayer
             { "GameCore.bundleversion", () => "1.0" },
             { "SceneMgr.all_scenes", () => Names.Select(n => "Scene_" + n).ToList() },
             { "LoadingGUI.tips", () => Enumerable.Repeat(new Vector2(1, 2), 100).ToArray() },
+            { "GameMgr.systemDataPrefabAll", () => Resources.Load("SystemDataPrefabAll") },
         };
 
         public static void Build(int index, string name)

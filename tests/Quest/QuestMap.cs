@@ -77,9 +77,7 @@ namespace Tests.Quest
             GameMgr.quest.monster_data.Add(new SpawnMonsterData { uid = SpawnerUID, spawner_type = SpawnerType.Mosnter });
             if (server_data != null) server_data(GameMgr.quest);
 
-            // the engine's FindObjectsOfType(Type) has to return a typed array for GameMgr.CreateQuest to see the spawners
-            bool typed = UnityEngine.Object.FindObjectsOfType(typeof(Camera)) is Camera[];
-            GameCore.IsInitialized = typed;
+            GameCore.IsInitialized = true;
             Engine.Batch(() =>
             {
                 new GameObject("GUI Manager").AddComponent<dfGUIManager>();
@@ -141,27 +139,6 @@ namespace Tests.Quest
                 if (build != null) build(mother_go);
             });
             PickerButton(map.hud);
-            if (!typed)
-            {
-                GameCore.IsInitialized = true;
-                // what GameMgr.CreateQuest does with each spawner
-                foreach (Spawner s in UnityEngine.Object.FindObjectsOfType<Spawner>())
-                {
-                    SpawnMonsterData data = GameMgr.quest.monster_data.Find(d => d.uid == s.UID);
-                    SpawnItemBoxData box = GameMgr.quest.item_data.Find(d => d.uid == s.UID);
-                    SpawnBossData boss = GameMgr.quest.boss_data.Find(d => d.uid == s.UID);
-                    SpawnComradeData comrade = GameMgr.quest.comrade_data.Find(d => d.uid == s.UID);
-                    if (data != null) s.ImportMapInfo(data);
-                    if (box != null) s.ImportMapInfo(box);
-                    if (boss != null) s.ImportMapInfo(boss);
-                    if (comrade != null) { map.gm.Comrades.Add(comrade.comrade_data); s.ImportMapInfo(comrade); }
-                    s.Init();
-                }
-                BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic;
-                typeof(GameMgr).GetField("limit_time", f).SetValue(map.gm, (double)GameMgr.quest_data.LimitTime);
-                typeof(GameMgr).GetField("revive", f).SetValue(map.gm, GameMgr.quest.revive_count);
-                typeof(GameMgr).GetField("recovery", f).SetValue(map.gm, GameMgr.quest.recovery_count);
-            }
             return map;
         }
 
@@ -212,7 +189,7 @@ namespace Tests.Quest
 
         public void Close() { server.Stop(); GameCore.IsInitialized = false; }
 
-        // Stands for the ground's collision, which the engine stand-in's CharacterController.Move does not do yet.
+        // Keeps the characters, which the map puts with their feet below the ground's top, standing on it.
         public class Floor : MonoBehaviour
         {
             void LateUpdate()

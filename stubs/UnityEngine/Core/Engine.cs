@@ -116,24 +116,31 @@ namespace UnityEngine
             if (ReferenceEquals(obj, null) || obj.destroyed) return;
             if (obj is GameObject g)
             {
-                foreach (Transform t in g.transform.children.ToArray()) DestroyNow(t.gameObject);
-                bool live = g.live;
-                foreach (Component c in g.components.ToArray()) if (!(c is Transform)) DestroyComponent(c, live);
-                g.destroyed = true; g.transform.destroyed = true;
-                if (g.transform.parentRaw != null) g.transform.parentRaw.children.Remove(g.transform);
-                objects.Remove(g);
+                // As Unity: the whole hierarchy is marked, OnDisable then OnDestroy run parent first while all of it exists, then it goes.
+                if (g.dying) return;
+                GameObject[] tree = g.Tree(true).Where(x => !x.dying).ToArray();
+                foreach (GameObject x in tree) x.dying = true;
+                foreach (GameObject x in tree) if (x.live) foreach (Component c in x.components.ToArray()) Notify(c, true, false);
+                foreach (GameObject x in tree) foreach (Component c in x.components.ToArray()) Notify(c, false, true);
+                foreach (GameObject x in tree)
+                {
+                    foreach (Component c in x.components.ToArray()) if (!(c is Transform)) Remove(c);
+                    x.destroyed = true; x.transform.destroyed = true;
+                    if (x.transform.parentRaw != null) x.transform.parentRaw.children.Remove(x.transform);
+                    objects.Remove(x);
+                }
             }
-            else if (obj is Component c) { if (!(c is Transform)) DestroyComponent(c, c.go != null && c.go.live); }
+            else if (obj is Component c) { if (!(c is Transform)) { Notify(c, c.go != null && c.go.live, true); Remove(c); } }
             else { obj.destroyed = true; assets.Remove(obj); }
         }
-        static void DestroyComponent(Component c, bool live)
+        static void Notify(Component c, bool disable, bool destroy)
         {
-            if (c is MonoBehaviour mb)
-            {
-                if (live && mb.awoken && mb.enabled) Messages.Send(mb, "OnDisable", null, false);
-                if (mb.awoken) Messages.Send(mb, "OnDestroy", null, false);
-                Coroutines.Stop(mb, x => true); Invokes.Cancel(mb, null);
-            }
+            if (!(c is MonoBehaviour mb) || c.destroyed || !mb.awoken) return;
+            if (disable && mb.enabled) Messages.Send(mb, "OnDisable", null, false);
+            if (destroy) { Messages.Send(mb, "OnDestroy", null, false); Coroutines.Stop(mb, x => true); Invokes.Cancel(mb, null); }
+        }
+        static void Remove(Component c)
+        {
             c.destroyed = true;
             c.go?.components.Remove(c);
         }

@@ -61,14 +61,22 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c) && !c.destroyed) list.Add(c);
             }
             foreach (Object o in Engine.assets) if (type.IsInstanceOfType(o) && Alive(o)) list.Add(o);
-            return list.ToArray();
+            return Typed(type, list);
+        }
+        // As Unity: an array whose element type is the asked type, so callers may cast it (as Light[]).
+        internal static T[] Typed<T>(Type type, IEnumerable<T> items) where T : Object
+        {
+            T[] src = items.ToArray();
+            var a = (T[])Array.CreateInstance(typeof(T).IsAssignableFrom(type) ? type : typeof(T), src.Length);
+            Array.Copy(src, a, src.Length);
+            return a;
         }
     }
 
     public sealed class GameObject : Object
     {
         internal List<Component> components = new List<Component>();
-        internal bool asset;
+        internal bool asset, dying;
         bool _active = true;
         Transform _transform;
         public int layer;
@@ -130,7 +138,7 @@ namespace UnityEngine
         public Component GetComponent(Type type) { foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
         public T GetComponent<T>() { foreach (Component c in components) if (c is T && !c.destroyed) return (T)(object)c; return default(T); }
         public Component GetComponent(string type) { foreach (Component c in components) if ((c.GetType().Name == type || c.GetType().FullName == type) && !c.destroyed) return c; return null; }
-        public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
+        public Component[] GetComponents(Type type) { return Typed(type, components.Where(c => type.IsInstanceOfType(c) && !c.destroyed)); }
         public T[] GetComponents<T>() { return components.OfType<T>().Where(c => !((Component)(object)c).destroyed).ToArray(); }
 
         internal IEnumerable<GameObject> Tree(bool includeInactive)
@@ -144,7 +152,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
         public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Tree(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray(); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Typed(type, Tree(includeInactive).SelectMany(g => g.GetComponents(type))); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
         public T GetComponentInParent<T>() { for (Transform t = _transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; } return default(T); }

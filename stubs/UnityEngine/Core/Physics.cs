@@ -45,11 +45,26 @@ namespace UnityEngine
         public float radius = 0.5f, height = 2f, slopeLimit = 45f, stepOffset = 0.3f;
         public Vector3 velocity { get; private set; }
         public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), new Vector3(2 * radius, Mathf.Max(height, 2 * radius), 2 * radius)); } }
+        public CollisionFlags collisionFlags { get; private set; }
+        public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
+        // Ground: a solid collider outside this hierarchy whose top was at or below the feet and whose x/z extent holds the centre stops a downward move at its top.
         public CollisionFlags Move(Vector3 motion)
         {
+            Vector3 start = transform.position;
+            float feet = bounds.min.y, top = float.NegativeInfinity;
             transform.position += motion;
-            velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
-            return motion.y <= 0 ? CollisionFlags.Below : CollisionFlags.None;
+            Bounds now = bounds;
+            if (motion.y <= 0)
+                foreach (Collider c in FindObjectsOfType<Collider>())
+                {
+                    Bounds b = c.bounds;
+                    if (!c.isTrigger && c.usable && !c.transform.IsChildOf(transform) && b.max.y <= feet + 1e-3f && b.max.y > top
+                        && now.center.x >= b.min.x && now.center.x <= b.max.x && now.center.z >= b.min.z && now.center.z <= b.max.z) top = b.max.y;
+                }
+            collisionFlags = top >= now.min.y - 1e-3f ? CollisionFlags.Below : CollisionFlags.None;
+            if (top > now.min.y) transform.position += Vector3.up * (top - now.min.y);
+            velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
+            return collisionFlags;
         }
     }
 

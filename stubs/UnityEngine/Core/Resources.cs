@@ -18,7 +18,9 @@ namespace UnityEngine
     // {"$res":"path"} (another asset) and {"$ref":"child/path"} (a GameObject/component of the same prefab, "" = root:
     // the GameObject for a GameObject/Object field, else the first component of the field's type, not the Transform if another
     // fits; {"$ref":"child/path","type":"dfButton"} names the component's type);
-    // a number or string for a type with an implicit conversion (e.g. ObscuredInt) goes through that conversion.
+    // a number or string for a type with an implicit conversion (e.g. ObscuredInt) goes through that conversion;
+    // a nested object may name its class with "$type":"Full.TypeName" (resolved as component types are), for a subclass
+    // in a field typed as its base, e.g. "RootTask":{"$type":"BehaviorDesigner.Runtime.Tasks.BM_Interrupt", "children":[{"$type":...}]}.
     // Anything missing comes back as a blank placeholder of the asked type named after the path.
     public static class Resources
     {
@@ -62,10 +64,10 @@ namespace UnityEngine
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             string dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) return new Object[0];
-            return Directory.GetFiles(dir, "*.json", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
+            var all = (Directory.Exists(dir) ? Directory.GetFiles(dir, "*.json", SearchOption.AllDirectories) : new string[0]).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => Path.GetRelativePath(Root, f).Replace('\\', '/'))
-                .Select(f => Load(f.Substring(0, f.LastIndexOf('.')), systemTypeInstance)).Where(o => o != null).ToArray();
+                .Select(f => Load(f.Substring(0, f.LastIndexOf('.')), systemTypeInstance)).Where(o => o != null);
+            return Object.Typed(systemTypeInstance, all);
         }
         public static void UnloadAsset(Object assetToUnload)
         {
@@ -126,6 +128,7 @@ namespace UnityEngine
         {
             foreach (JsonProperty p in fields.EnumerateObject())
             {
+                if (p.Name == "$type") continue;
                 FieldInfo f = null; PropertyInfo pi = null;
                 for (Type t = target.GetType(); t != null && f == null && pi == null; t = t.BaseType)
                 {
@@ -175,6 +178,11 @@ namespace UnityEngine
                 MethodInfo op = t.GetMethods(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t
                     && (v.ValueKind == JsonValueKind.String ? m.GetParameters()[0].ParameterType == typeof(string) : m.GetParameters()[0].ParameterType.IsPrimitive));
                 if (op != null) return op.Invoke(null, new[] { Value(v, op.GetParameters()[0].ParameterType, root) });
+            }
+            if (v.ValueKind == JsonValueKind.Object && v.TryGetProperty("$type", out x))
+            {
+                Type sub = Engine.FindType(x.GetString());
+                if (sub != null && t.IsAssignableFrom(sub)) t = sub; else Debug.LogError("Resources: " + x.GetString() + " is no " + t.Name);
             }
             object o = Activator.CreateInstance(t, true);
             if (v.ValueKind == JsonValueKind.Array)

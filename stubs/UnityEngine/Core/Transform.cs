@@ -44,6 +44,7 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string name) { return Find(name); }
+        public bool IsChildOf(Transform parent) { for (Transform t = this; t != null; t = t.parent) if (t == parent) return true; return false; }
 
         public Vector3 position
         {
