@@ -12,91 +12,9 @@ using Host = UnityPlayer.Program;
 
 namespace Tests.Start
 {
-    // The player's own start (scene table, frame loop, commands) against the server stand-in on free loopback ports.
     [Collection("Engine")]
-    public class StartTests
+    public class StartTests : GameSession
     {
-        static int port;
-        static readonly object sync = new object();
-        List<string> loaded = new List<string>();
-        StringWriter screen;
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int p = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return p;
-        }
-
-        static void Server()
-        {
-            lock (sync)
-            {
-                if (port != 0) return;
-                int p = FreePort(), chat = FreePort();
-                string[] args = { "--port", p.ToString(), "--chat-port", chat.ToString(), "--behavior-port", FreePort().ToString() };
-                new Thread(() => { try { GameServer.Program.Main(args); } catch (Exception e) { Console.WriteLine(e); } }) { IsBackground = true }.Start();
-                for (int i = 0; i < 200; i++)
-                {
-                    try { using (new TcpClient("127.0.0.1", p)) { port = p; return; } }
-                    catch (SocketException) { Thread.Sleep(50); }
-                }
-                throw new Exception("game server did not start");
-            }
-        }
-
-        static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-        }
-
-        // Scene 0 on a fresh device; the web client points at the stand-in's port (the code's name resolves only through /etc/hosts).
-        void Boot(string device, int server_port = 0)
-        {
-            Server();
-            Engine.Reset();
-            Application.RunFolder = Path.Combine(Path.GetTempPath(), "start-tests", device + "-" + Guid.NewGuid().ToString("N"));
-            SystemInfo.deviceUniqueIdentifier = device;
-            GooglePlayConnection.signedInAccount = null;
-            GooglePlayConnection.state = GPConnectionState.STATE_DISCONNECTED;
-            Host.Out = screen = new StringWriter();
-            Host.Load();
-            Action<int, string> build = Scenes.Builder;
-            Scenes.Builder = (i, n) => { loaded.Add(n); build(i, n); };
-            object client = Field(WebController.Instance, "bmWebClient");
-            client.GetType().GetField("serverURL", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(client, "http://127.0.0.1:" + (server_port == 0 ? port : server_port) + "/game/proxy");
-            Host.Settle();
-        }
-
-        string Do(params string[] commands)
-        {
-            screen.GetStringBuilder().Clear();
-            foreach (string c in commands) Host.Command(c);
-            return screen.ToString();
-        }
-
-        static GameServer.User User(string device)
-        {
-            lock (GameServer.Program.store.sync) return GameServer.Program.store.users.Values.FirstOrDefault(u => u.devices.Contains(device));
-        }
-
-        void GuestLogin(string device)
-        {
-            Boot(device);
-            Assert.Contains("Guest Login", Do("call LoginGUI LoginUseDevice", "show"));
-            Do("call Popup OnOK");
-        }
-
-        void ToCamp(string device)
-        {
-            GuestLogin(device);
-            Do("type nickname Camp" + device.Substring(0, 2), "call CreateCharacterGUI OnDecide");
-            Boot(device);
-            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
-        }
-
         [Fact]
         public void B1_Boot_LoadsOrDefaultsTheOptionsAndSavesThem()
         {
