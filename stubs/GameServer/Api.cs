@@ -119,7 +119,7 @@ namespace GameServer
                 res.character_data = s.Data(c);
                 res.my_rank_data = s.Rank(c);
                 res.achievement_list = s.Achieves(c);
-                res.strore_key = string.Empty;
+                res.strore_key = "stand-in-billing-key";
                 res.is_new_post = c.posts.Count > 0;
                 res.is_new_friend_request = s.HasRequest(c);
                 res.is_friends_exist = c.friends.Count > 0;
@@ -234,7 +234,7 @@ namespace GameServer
                 character_sn = c.character_sn,
                 character_data = s.Data(c),
                 achievement_list = s.Achieves(c),
-                strore_key = string.Empty,
+                strore_key = "stand-in-billing-key",
             };
         }
 
@@ -590,7 +590,11 @@ namespace GameServer
             if (next != null)
                 a.grade = next.I("Grade");
             else
+            {
+                // past the last grade: the client shows it rewarded
                 a.completed = true;
+                a.grade = row.I("Grade") + 1;
+            }
             res.gold = c.gold;
             res.cash = s.users[c.user_sn].cash;
             res.bone = c.bone;

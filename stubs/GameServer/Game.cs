@@ -7,7 +7,7 @@ namespace GameServer
 {
     public partial class Api
     {
-        public static int hide_hours = 24, win_fame = 10, lose_fame = 5, attend_gold = 100;
+        public static int hide_hours = 24, win_fame = 10, lose_fame = 5, attend_gold = 100, free_revives = 1;
 
         Row QuestRow(int index, int level)
         {
@@ -19,7 +19,7 @@ namespace GameServer
 
         Play NewPlay(Row q, byte match_type)
         {
-            return new Play { quest_index = q.I("Index"), quest_level = (byte)q.I("QuestLevel"), match_type = match_type, revive = q.I("ReviveLimit"), recovery = q.I("RecoveryPotion") };
+            return new Play { quest_index = q.I("Index"), quest_level = (byte)q.I("QuestLevel"), match_type = match_type, revive = Math.Min(free_revives, q.I("ReviveLimit")), recovery = q.I("RecoveryPotion") };
         }
 
         SpawnComradeData Spawn(int uid, SpawnerType type, Character c)
@@ -32,6 +32,9 @@ namespace GameServer
             Character c = My();
             Row q = QuestRow(req.quest_index, req.quest_level);
             c.play = NewPlay(q, req.quest_type);
+            // the prologue ends with the player's death, without a success request: playing it opens the next quest
+            if (q.E<QuestType>("QuestType", QuestType.Quest) == QuestType.Prologue && !c.quests.ContainsKey(req.quest_index))
+                c.quests[req.quest_index] = new SortedDictionary<byte, byte> { { req.quest_level, (byte)ClearRankType.D } };
             Res_CreateQuest res = new Res_CreateQuest();
             res.quest_index = req.quest_index;
             res.dungeon_level = req.quest_level;
@@ -359,7 +362,9 @@ namespace GameServer
         List<FriendsData> Recommends(Character c)
         {
             List<FriendsData> list = new List<FriendsData>();
-            foreach (Character x in s.chars.Values)
+            List<Character> all = new List<Character>(s.chars.Values);
+            all.Sort((p, q) => q.last_login.CompareTo(p.last_login));
+            foreach (Character x in all)
                 if (x != c && !c.friends.Contains(x.character_sn) && !s.requests.Exists(r => (r.from == c.character_sn && r.to == x.character_sn) || (r.to == c.character_sn && r.from == x.character_sn)) && list.Count < 10)
                     list.Add(s.Friend(x, c));
             return list;

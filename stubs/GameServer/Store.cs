@@ -324,7 +324,12 @@ namespace GameServer
                 MyAchievementData a = c.achieves[u.index];
                 if (u.count > a.count)
                     a.count = u.count;
-                list.Add(CopyAchieve(a));
+                // reaching the current grade's count is reported as completed (the client's banner); the reward request moves the grade on
+                MyAchievementData done = CopyAchieve(a);
+                foreach (Row r in Tables.Get("Achievement"))
+                    if (r.I("Index") == a.index && r.I("Grade") == a.grade && a.count >= r.I("SubjectCount"))
+                        done.completed = true;
+                list.Add(done);
             }
             return list;
         }

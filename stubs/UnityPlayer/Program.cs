@@ -58,7 +58,7 @@ namespace UnityPlayer
             Engine.Step();
         }
 
-        // One command line: call CLASS METHOD [args], type CONTROL TEXT, key KEYCODE, wait SECONDS, show, quit.
+        // One command line: call CLASS METHOD [args], press CONTROL [N] (the Nth visible control of that name), tap X Y (a screen point), type CONTROL TEXT, key KEYCODE, wait SECONDS, show, quit.
         public static bool Command(string line)
         {
             string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -78,12 +78,21 @@ namespace UnityPlayer
                     dfControl c = w.Length > 1 ? dfControl.FindVisible(w[1]) : null;
                     if (c == null || !c.SetByUser(string.Join(" ", w.Skip(2)))) Out.WriteLine("> no control " + (w.Length > 1 ? w[1] : "") + " to type into");
                     Settle(); return true;
+                case "tap":
+                    Input.mousePosition = new Vector3(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture), 0);
+                    Input.MouseUp[0] = true;
+                    Engine.Step();
+                    Settle(); return true;
+                case "press":
+                    dfControl b = w.Length > 1 ? dfControl.VisibleControls().Where(x => x.name == w[1]).Skip(w.Length > 2 ? int.Parse(w[2]) : 0).FirstOrDefault() : null;
+                    if (b == null || !b.DoClick()) Out.WriteLine("> no control " + (w.Length > 1 ? w[1] : "") + " to press");
+                    Settle(); return true;
                 case "call":
                     if (w.Length < 3) Out.WriteLine("> call CLASS METHOD [args]");
                     else Call(w[1], w[2], w.Skip(3).ToArray());
                     Settle(); return true;
             }
-            Out.WriteLine("> commands: call CLASS METHOD [args], type CONTROL TEXT, key KEYCODE, wait SECONDS, show, quit");
+            Out.WriteLine("> commands: call CLASS METHOD [args], press CONTROL [N], tap X Y, type CONTROL TEXT, key KEYCODE, wait SECONDS, show, quit");
             return true;
         }
 

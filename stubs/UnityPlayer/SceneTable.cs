@@ -21,8 +21,8 @@ namespace UnityPlayer
             { "DevLogin", new string[0] },
             { "CreateCharacter", new[] { "CreateCharacterGUI", "TabController", "DummySpawner" } },
             { "Loading", new[] { "LoadingGUI" } },
-            { "Camp", new[] { "CampMgr", "Altar", "Barracks", "Manufacture", "Pact: Pact, BloodPact", "FriendsSection", "PostBox", "AchievementSection", "Shop", "Option: Option, DeviceLink", "NoticeSection", "GuideSection", "Comunity", "DummySpawner", "ToastController", "EventToastController" } },
-            { "Game", new[] { "GameMgr", "PlayerHUD", "PlayerSpawner", "Main Camera: Camera, CameraMan" } },
+            { "Camp", new[] { "CampMgr", "Altar", "Barracks", "Manufacture", "Pact: Pact, BloodPact", "FriendsSection", "PostBox", "AchievementSection", "Shop", "Option: Option, DeviceLink", "NoticeSection", "GuideSection", "Comunity", "DummySpawner", "ToastController", "EventToastController", "Main Camera: Camera" } },
+            { "Game", new[] { "GameMgr", "PlayerHUD", "PlayerSpawner", "Main Camera: Camera, CameraMan", "toast: ToastController", "bossHPList: ToastController", "event_toast: EventToastController", "notice_toast: EventToastController", "PotionCount: ItemCount", "Ground: BoxCollider" } },
         };
 
         // Inspector values the scenes hold.
@@ -32,6 +32,8 @@ namespace UnityPlayer
             { "SceneMgr.all_scenes", () => Names.Select(n => "Scene_" + n).ToList() },
             { "LoadingGUI.tips", () => Enumerable.Repeat(new Vector2(1, 2), 100).ToArray() },
             { "GameMgr.systemDataPrefabAll", () => Resources.Load("SystemDataPrefabAll") },
+            { "GameMgr.playerMaterial", () => new GameMgr.SkinMaterial() },
+            { "GameMgr.monsterMaterial", () => new GameMgr.SkinMaterial() },
         };
 
         public static void Build(int index, string name)
@@ -42,19 +44,21 @@ namespace UnityPlayer
             foreach (string entry in entries)
             {
                 string[] parts = entry.Split(':');
-                var go = new GameObject(parts[0].Trim());
+                var go = Layout(entries == Entries["Game"] ? "Game" : name, parts[0].Trim());
                 if (go.name == "Main Camera") go.tag = "MainCamera";
+                if (go.name == "GameMgr") go.tag = "GameManager";
                 foreach (string type in (parts.Length > 1 ? parts[1] : parts[0]).Split(','))
-                    made.Add(go.AddComponent(Engine.FindType(type.Trim())));
+                    made.Add(go.GetComponent(Engine.FindType(type.Trim())) ?? go.AddComponent(Engine.FindType(type.Trim())));
             }
             var gui = new GameObject("GUI Manager");
             gui.AddComponent<dfGUIManager>();
             Control(typeof(dfPanel), gui.transform, "PopupPanel");
-            new GameObject("AudioController").AddComponent<AudioController>();
+            new GameObject("AudioController").AddComponent<AudioController>().AudioCategories = new[] { new AudioCategory { Name = "BGM" }, new AudioCategory { Name = "SFX" } };
 
             if (name == "CreateCharacter") Tabs(made);
             foreach (Component c in made) Fill(c, made);
             foreach (Component c in made) Placeholder.FillAll(c.gameObject);
+            if (entries == Entries["Game"]) Map(made);
         }
 
         // Inspector fields: listed values, the scene's own component of that type, a control named after the field.
@@ -79,8 +83,17 @@ namespace UnityPlayer
                     f.SetValue(c, Control(f.FieldType, root.transform, f.Name));
                 }
                 else if (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType))
-                    f.SetValue(c, made.FirstOrDefault(m => f.FieldType.IsInstanceOfType(m) && m != c));
+                    f.SetValue(c, made.FirstOrDefault(m => f.FieldType.IsInstanceOfType(m) && m.name == f.Name) ?? made.FirstOrDefault(m => f.FieldType.IsInstanceOfType(m) && m != c));
             }
+        }
+
+        // An object may come from a layout prefab, Resources/Layout/<scene>/<object>.json (its inner controls and the fields pointing at them).
+        static GameObject Layout(string scene, string name)
+        {
+            bool has = System.IO.File.Exists(System.IO.Path.Combine(Resources.Root, "Layout", scene, name + ".json"));
+            var go = has ? (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Layout/" + scene + "/" + name)) : new GameObject(name);
+            go.name = name;
+            return go;
         }
 
         static dfControl Control(Type type, Transform parent, string name)
@@ -90,6 +103,25 @@ namespace UnityPlayer
             c.name = name;
             if (p == null) c.transform.parent = parent;
             return c;
+        }
+
+        // A quest map: the ground at the player's spawn point and the HUD's buff icons and picker button (whose script hands it to the HUD).
+        static void Map(List<Component> made)
+        {
+            var ground = made.OfType<BoxCollider>().First().gameObject;
+            ground.layer = LayerMask.NameToLayer("ground");
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+            ground.GetComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+            var hud = made.OfType<PlayerHUD>().First();
+            for (int i = 0; i < 3; i++)
+            {
+                var icon = (dfSprite)Control(typeof(dfSprite), hud.hud.transform, "BuffIcon" + i);
+                icon.AddControl<dfLabel>();
+                icon.gameObject.AddComponent<BuffIcon>();
+            }
+            var picker = (dfButton)Control(typeof(dfButton), hud.hud.transform, "picker");
+            Control(typeof(dfLabel), picker.transform, "picker_bone");
+            hud.SetPickerButton(picker);
         }
 
         // Character creation: a tab per starter weapon set, each page driving the preview.

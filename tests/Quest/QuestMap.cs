@@ -47,6 +47,7 @@ namespace Tests.Quest
         {
             Application.RunFolder = Path.Combine(Path.GetTempPath(), "quest-" + Guid.NewGuid().ToString("N"));
             Engine.Reset();
+            Scenes.Builder = null; // this map is built below, not by the scene table an earlier session left
             typeof(global::Player).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             SystemDataMgr.Instance.Initialize(Resources.Load<GameObject>("SystemDataPrefabAll"));
             GameCore.IsInitialized = true;

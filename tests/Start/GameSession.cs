@@ -57,6 +57,8 @@ namespace Tests.Start
         {
             Server();
             Engine.Reset();
+            foreach (FieldInfo f in typeof(SaveDataMgr).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                if (!f.IsLiteral && f.FieldType != typeof(string)) f.SetValue(null, null);
             Application.RunFolder = Path.Combine(Path.GetTempPath(), "start-tests", device + "-" + Guid.NewGuid().ToString("N"));
             SystemInfo.deviceUniqueIdentifier = device;
             GooglePlayConnection.signedInAccount = null;

@@ -90,4 +90,17 @@ public class UniWebView : MonoBehaviour
 	{
 		Debug.Log("UniWebView: Hide " + url);
 	}
+
+	// Host-facing: the page sends a "uniwebview://path?args" link; the device's back button.
+	public void Receive(string rawMessage)
+	{
+		if(OnReceivedMessage != null)
+			OnReceivedMessage(this, new UniWebViewMessage(rawMessage));
+	}
+
+	public void Back()
+	{
+		if(OnWebViewShouldClose == null || OnWebViewShouldClose(this))
+			Debug.Log("UniWebView: closed " + url);
+	}
 }

@@ -79,7 +79,8 @@ namespace UnityEngine
         public string error { get { return isDone ? err : null; } }
         public byte[] bytes { get { Wait(); return result ?? new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public Texture2D texture { get { Wait(); return new Texture2D(2, 2) { name = url }; } }
+        public Texture2D texture { get { byte[] b = bytes; bool png = b.Length >= 24 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G'; return new Texture2D(png ? Be(b, 16) : 2, png ? Be(b, 20) : 2) { name = url }; } }
+        static int Be(byte[] b, int i) { return b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3]; }
         public AssetBundle assetBundle { get { return err != null ? null : AssetBundle.FromBytes(bytes, Path.GetFileNameWithoutExtension(new Uri(url, UriKind.RelativeOrAbsolute).IsAbsoluteUri ? new Uri(url).AbsolutePath : url)); } }
         void Wait() { try { task.Wait(); } catch { } }
         public void Dispose() { }

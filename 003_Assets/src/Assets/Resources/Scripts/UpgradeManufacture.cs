@@ -126,7 +126,7 @@ using BMNet;
 			{
 				InventoryData item = equiped_items[i];
 				SecureSDataItem item_data = SystemDataMgr.Instance.ItemMgr.Find(item.item_index);
-				if((target_data.Category == ItemCategory.PRIMARY && item_data.Category == ItemCategory.PRIMARY) || target_data.Type == item_data.Type)
+				if((target_data.Category == ItemCategory.Weapon && item_data.Category == ItemCategory.Weapon) || target_data.Type == item_data.Type)
 				{
 					AbilityCalculator.GetSkillPoint(target_item, ref skill_point);
 				}
@@ -568,13 +568,13 @@ using BMNet;
 			price.Text = Util.AppendString(Util.SpriteMarkup("Icon_Gold"), 0);
 
 			var prefab = ResourcesMgr.LoadResource("UI/Camp/UpgradeItem") as GameObject;
-			if(target_data.Category == ItemCategory.PRIMARY)
+			if(target_data.Category == ItemCategory.Weapon)
 			{
-				own_materials = Player.Instance.InvenMgr.GetOwnItemsByType(ItemType.T_POTION);
+				own_materials = Player.Instance.InvenMgr.GetOwnItemsByType(ItemType.WeaponUpgrade);
 			}
-			else if(target_data.Category == ItemCategory.SPECIAL)
+			else if(target_data.Category == ItemCategory.Armor)
 			{
-				own_materials = Player.Instance.InvenMgr.GetOwnItemsByType(ItemType.TM_POTION);
+				own_materials = Player.Instance.InvenMgr.GetOwnItemsByType(ItemType.ArmorUpgrade);
 			}
 			own_materials.Sort((InventoryData x, InventoryData y)=>
 				{

@@ -21,7 +21,7 @@ public class InAppPurchaseMgr
         if (curProcess != Process.None)
             return;
 
-        List<SDataPremiumShop> shop_list = SystemDataMgr.Instance.PremiumMgr.GetPremiumsByTradeType(TradeType.Gem);
+        List<SDataPremiumShop> shop_list = SystemDataMgr.Instance.PremiumMgr.GetPremiumsByTradeType(TradeType.Pay);
         foreach (var item in shop_list)
             SA_Singleton<AndroidInAppPurchaseManager>.instance.addProduct(IndexToPID(item.Index));
 

@@ -107,7 +107,7 @@ public class Barracks : Section {
                         preview_items.Remove(data.Type);
                     }
                 }
-                preview_items.Add(data.Type, data);
+                preview_items[data.Type] = data;
 
                 upgrade_button.IsEnabled = true;
                 enchant_button.IsEnabled = true;

@@ -84,7 +84,7 @@ public class Manufacture : Section {
                     preview_items.Remove(data.Type);
                 }
             }
-            preview_items.Add(data.Type, data);
+            preview_items[data.Type] = data;
         }
 
         bool isNewAble = false;

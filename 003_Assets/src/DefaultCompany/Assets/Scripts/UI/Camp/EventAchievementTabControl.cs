@@ -90,7 +90,7 @@ public class EventAchievementTabControl : AchievementTabControl
 
                     case "Button":
                         dfButton button = data as dfButton;
-                        if (achievement.GetState() == AchievementState.Reward)
+                        if (achievement.GetState() == AchievementState.Complete)
                         {
                             button.Text = Util.LocalizedNameString("GETREWARD");
                             ButtonDataBinding bind = button.GetComponent<ButtonDataBinding>();
@@ -99,7 +99,7 @@ public class EventAchievementTabControl : AchievementTabControl
                             button.IsInteractive = true;
                             button.IsEnabled = true;
                         }
-                        else if (achievement.GetState() == AchievementState.Complete)
+                        else if (achievement.GetState() == AchievementState.Reward)
                         {
                             button.Text = Util.LocalizedNameString("COMPLETE");
                             button.IsInteractive = true;

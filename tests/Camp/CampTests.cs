@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Camp
+{
+    // K1-K6: the camp hub, its sections, tooltips, toasts and the achievement banner; CH1/CH2: chat login and notices.
+    [Collection("Engine")]
+    public class CampTests : CampSession
+    {
+        [Fact]
+        public void K1_EnterTheCamp_ShowsTheHeaderAndPlaysTheCampMusic()
+        {
+            Camp("k1-device-0001");
+            string shown = Do("show");
+            Assert.Contains("gold: 1,000", shown);
+            Assert.Contains("gem: 50", shown);
+            Assert.Contains("bone: 100", shown);
+            Assert.Contains("level: 1", shown);
+            Assert.Contains("quest_highlight", shown);
+            Assert.Equal("BGM_Camp_01", AudioController.GetCurrentMusic().audioID);
+        }
+
+        [Fact]
+        public void K2_OpenAndCloseASection_SetsTheTitleAndThePanel()
+        {
+            Camp("k2-device-0001");
+            Assert.Contains("title: Inventory", Do("call CampMgr ViewBarracks", "show"));
+            Assert.True(Object.FindObjectOfType<Barracks>().panel.IsVisible);
+            Assert.Contains("title: Camp", Do("call CampMgr HideSection", "show"));
+            Assert.False(Object.FindObjectOfType<Barracks>().panel.IsVisible);
+            Assert.Contains("title: Shop", Do("call CampMgr ViewGemShop", "show"));
+        }
+
+        [Fact]
+        public void K2_LockedSection_ShowsANeedLevelToast()
+        {
+            Camp("k2-device-0002");
+            string shown = Do("call CampMgr ViewBloodPact", "show");
+            Assert.Contains("Requires level 10", shown);
+            Assert.DoesNotContain("title: Blood", shown);
+        }
+
+        [Fact]
+        public void K3_Tooltip_ShowsTheKeywordsTooltipAndHides()
+        {
+            Camp("k3-device-0001", (st, ch) => ch.exp = 1000);
+            Do("call CampMgr ViewManufacture");
+            dfControl icon = dfControl.VisibleControls().First(c => c.name == "Sprite" && c.Parent.name == "material2");
+            CampMgr.Instance.ViewTooltip(icon);
+            Assert.Contains("tooltip: Iron Ore: mined in the Ruin Village", Do("show"));
+            Do("call CampMgr HideTooltip");
+            Assert.False(CampMgr.Instance.tooltipPanel.IsVisible);
+            icon.Tooltip = "NOSUCHKEYWORD";
+            CampMgr.Instance.ViewTooltip(icon);
+            Assert.False(CampMgr.Instance.tooltipPanel.IsVisible);
+        }
+
+        [Fact]
+        public void K5_CH2_ServerNotice_ShowsAsANoticeToast()
+        {
+            Camp("k5-device-0001");
+            using (var http = new HttpClient())
+            {
+                var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "text", "Double gold this weekend!" } });
+                var post = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:" + port + "/admin/notice") { Content = form };
+                Assert.True(http.Send(post).IsSuccessStatusCode);
+            }
+            Assert.Contains("label: Double gold this weekend!", Do("wait 1", "show"));
+        }
+
+        [Fact]
+        public void K6_AchievementComplete_ShowsTheBanner()
+        {
+            Camp("k6-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 90000, 3); st.AddItem(ch, 90002, 2); });
+            Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press ManufactureItem", "call ManufactureConfirm StartManufacture");
+            Assert.Equal("Achievement: Smith", CampMgr.Instance.achievementPanel.GetComponentInChildren<dfLabel>().Text);
+        }
+
+        [Fact]
+        public void CH1_AfterLogin_TheChatClientIsLoggedIn()
+        {
+            Camp("ch1-device-0001");
+            Assert.Equal(ChatClient.ChatStaus.CONNECTED, ChatClient.Instance.chatStatus);
+            Assert.True(GameServer.ChatServer.Broadcast("hello") >= 1);
+            Assert.Contains("label: hello", Do("wait 1", "show"));
+        }
+    }
+}

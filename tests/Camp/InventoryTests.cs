@@ -1,0 +1,142 @@
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Camp
+{
+    // I1-I9: the inventory (Barracks section).
+    [Collection("Engine")]
+    public class InventoryTests : CampSession
+    {
+        static BMNet.InventoryData Item(string device, int index, int nth = 0)
+        {
+            Store st = GameServer.Program.store;
+            lock (st.sync) return st.Char(User(device).character_sn).inven.Values.Where(i => i.item_index == index).ElementAt(nth);
+        }
+
+        [Fact]
+        public void I1_OpenTheInventory_ListsTheEquippedWeapon()
+        {
+            Camp("i1-device-0001");
+            string shown = Do("call CampMgr ViewBarracks", "show");
+            Assert.Contains("title: Inventory", shown);
+            Assert.Contains("Name: Novice Gauntlet", shown);
+            Assert.Contains("Equip", shown);
+        }
+
+        [Fact]
+        public void I2_InspectAnItem_ShowsItsInformationAndButtons()
+        {
+            Camp("i2-device-0001");
+            string shown = Do("call CampMgr ViewBarracks", "press Item", "show");
+            Assert.Contains("item_name: Novice Gauntlet", shown);
+            Assert.Contains("AttackValue: 20", shown);
+            Barracks barracks = Object.FindObjectOfType<Barracks>();
+            Assert.True(barracks.equip_button.IsEnabled);
+            Assert.True(barracks.upgrade_button.IsEnabled);
+            Assert.False(barracks.sell_button.IsEnabled);
+        }
+
+        [Fact]
+        public void I3_Equip_EquipsTheSelectedItem()
+        {
+            Camp("i3-device-0001", (st, ch) => st.AddItem(ch, 30000, 1));
+            Do("call CampMgr ViewBarracks", "press Item 1", "call Barracks EquipItem");
+            Assert.Equal(BMNet.InventoryData.ITEM_STATE.EQUIP, Item("i3-device-0001", 30000, 1).item_state);
+            Assert.Equal(BMNet.InventoryData.ITEM_STATE.IDLE, Item("i3-device-0001", 30000, 0).item_state);
+        }
+
+        [Fact]
+        public void I4_Sell_NothingSelectedOpensNothingThenSellsThree()
+        {
+            Camp("i4-device-0001", (st, ch) => st.AddItem(ch, 90000, 5));
+            Assert.DoesNotContain("sell_panel", Do("call CampMgr ViewBarracks", "call Barracks SellItem", "show"));
+            string shown = Do("type strip 3", "press Item", "call Barracks SellItem", "press up", "press up", "show");
+            Assert.Contains("count: 3 / 5", shown);
+            Assert.Contains("price: [sprite \"Icon_Gold\"] 30", shown);
+            Assert.Contains("gold: 1,030", Do("call SellConfirm SellItem", "show"));
+            Assert.Equal(2, Item("i4-device-0001", 90000).item_count);
+        }
+
+        [Fact]
+        public void I5_UpgradeWithStones_RaisesTheGrade()
+        {
+            Camp("i5-device-0001", (st, ch) => st.AddItem(ch, 91000, 10));
+            Do("call CampMgr ViewBarracks", "press Item", "call Barracks UpgradeItem");
+            Assert.Contains("Choose upgrade stones first.", Do("call UpgradeConfirm StartUpgrade", "show"));
+            Assert.Contains("price: [sprite \"Icon_Gold\"] 1,000", Do("call UpgradeConfirm AutoSelect", "show"));
+            string shown = Do("call UpgradeConfirm StartUpgrade", "show");
+            Assert.Contains("item_name: Novice Gauntlet +1", shown);
+            Assert.Contains("gold: 0", shown);
+            Assert.Equal(30001, Item("i5-device-0001", 30001).item_index);
+        }
+
+        [Fact]
+        public void I5_NotEnoughGold_AutoSelectStopsWithAToast()
+        {
+            Camp("i5-device-0002", (st, ch) => { ch.gold = 300; st.AddItem(ch, 91000, 10); });
+            string shown = Do("call CampMgr ViewBarracks", "press Item", "call Barracks UpgradeItem", "call UpgradeConfirm AutoSelect", "show");
+            Assert.Contains("Not enough gold.", shown);
+            Assert.Contains("Count: 3 / 10", shown);
+        }
+
+        [Fact]
+        public void I6_SocketAShard_FillsTheFirstSlot()
+        {
+            Camp("i6-device-0001", (st, ch) => st.AddItem(ch, 92000, 2));
+            Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
+            Assert.Contains("ShardName: Shard of Might", Do("press View", "press Socket", "show"));
+            Assert.Equal(92000, Item("i6-device-0001", 30000).item_socket1);
+            Assert.Equal(1, Item("i6-device-0001", 92000).item_count);
+        }
+
+        [Fact]
+        public void I6_ItemWithoutSlots_ShowsANoSlotToast()
+        {
+            Camp("i6-device-0002", (st, ch) => st.AddItem(ch, 80000, 1));
+            Assert.Contains("No empty shard slot.", Do("call CampMgr ViewBarracks", "type strip 2", "press Item", "call Barracks EnchantItem", "show"));
+        }
+
+        [Fact]
+        public void I7_RemoveAShard_DestroysIt()
+        {
+            Camp("i7-device-0001", (st, ch) => ch.inven.Values.First(i => i.item_index == 30000).item_socket1 = 92000);
+            Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
+            Assert.Contains("ShardName: Empty", Do("call EnchantConfirm RemoveSlot1", "show"));
+            Assert.Equal(0, Item("i7-device-0001", 30000).item_socket1);
+            Store st = GameServer.Program.store;
+            lock (st.sync) Assert.DoesNotContain(st.Char(User("i7-device-0001").character_sn).inven.Values, i => i.item_index == 92000);
+        }
+
+        [Fact]
+        public void I8_KeepAShard_PaysAGemAndReturnsIt()
+        {
+            Camp("i8-device-0001", (st, ch) => ch.inven.Values.First(i => i.item_index == 30000).item_socket1 = 92000);
+            Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
+            Assert.Contains("Price: [sprite \"Icon_Gem\"] 1", Do("call EnchantConfirm PreserveSlot1", "show"));
+            string shown = Do("call Popup OnOK", "show");
+            Assert.Contains("ShardName: Empty", shown);
+            Assert.Contains("gem: 49", shown);
+            Assert.Equal(1, Item("i8-device-0001", 92000).item_count);
+        }
+
+        [Fact]
+        public void I8_NotEnoughGems_ShowsAPopupAndKeepsTheShard()
+        {
+            Camp("i8-device-0002", (st, ch) => { st.users[ch.user_sn].cash = 0; ch.inven.Values.First(i => i.item_index == 30000).item_socket1 = 92000; });
+            Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
+            Assert.Contains("Not enough gems.", Do("call EnchantConfirm PreserveSlot1", "show"));
+            Assert.Equal(92000, Item("i8-device-0002", 30000).item_socket1);
+        }
+
+        [Fact]
+        public void I9_GoToManufacture_OpensThatTypesRecipes()
+        {
+            Camp("i9-device-0001", (st, ch) => ch.exp = 1000);
+            string shown = Do("call CampMgr ViewBarracks", "call Barracks GoToManufacture", "show");
+            Assert.Contains("title: Manufacture", shown);
+            Assert.Contains("Name: Novice Gauntlet +1", shown);
+        }
+    }
+}

@@ -1,0 +1,135 @@
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Camp
+{
+    // M1-M5: manufacture; S1-S3: the shop.
+    [Collection("Engine")]
+    public class ManufactureShopTests : CampSession
+    {
+        static int Count(string device, int index)
+        {
+            Store st = GameServer.Program.store;
+            lock (st.sync) return st.Char(User(device).character_sn).inven.Values.Where(i => i.item_index == index).Sum(i => i.item_count);
+        }
+
+        [Fact]
+        public void M1_OpenManufacture_ListsTheRecipesOfTheWeaponType()
+        {
+            Camp("m1-device-0001", (st, ch) => ch.exp = 1000);
+            string shown = Do("call CampMgr ViewManufacture", "show");
+            Assert.Contains("title: Manufacture", shown);
+            Assert.Contains("Name: Novice Gauntlet +1", shown);
+            Assert.Contains("price: 500", shown);
+        }
+
+        [Fact]
+        public void M1_BelowLevel5_ShowsANeedLevelToast()
+        {
+            Camp("m1-device-0002");
+            string shown = Do("call CampMgr ViewManufacture", "show");
+            Assert.Contains("Requires level 5", shown);
+            Assert.False(Object.FindObjectOfType<Manufacture>().panel.IsVisible);
+        }
+
+        [Fact]
+        public void M2_InspectALockedRecipe_ShowsTheLockAndDisablesMaking()
+        {
+            Camp("m2-device-0001", (st, ch) => ch.exp = 1000);
+            string shown = Do("call CampMgr ViewManufacture", "press Armors", "press Upper", "press Item", "show");
+            Assert.Contains("target_name: Leather Armour", shown);
+            Assert.Contains("Lock", shown);
+            Assert.False(Object.FindObjectOfType<Manufacture>().manufacture_btn.IsEnabled);
+        }
+
+        [Fact]
+        public void M3_BuyAMissingMaterial_PaysGems()
+        {
+            Camp("m3-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 90000, 1); });
+            Assert.Contains("Price: [sprite \"Icon_Gem\"] 10", Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press Buy", "show"));
+            string shown = Do("call Popup OnOK", "show");
+            Assert.Contains("gem: 40", shown);
+            Assert.Contains("Count: 3 / 3", shown);
+            Assert.Equal(3, Count("m3-device-0001", 90000));
+        }
+
+        [Fact]
+        public void M3_NotEnoughGems_ShowsAToast()
+        {
+            Camp("m3-device-0002", (st, ch) => { ch.exp = 1000; st.users[ch.user_sn].cash = 5; });
+            Assert.Contains("Not enough gems.", Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press Buy", "call Popup OnOK", "show"));
+            Assert.Equal(0, Count("m3-device-0002", 90000));
+        }
+
+        [Fact]
+        public void M4_MakeAnItem_ShowsTheResult()
+        {
+            Camp("m4-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 90000, 3); st.AddItem(ch, 90002, 2); });
+            string shown = Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press ManufactureItem", "call ManufactureConfirm StartManufacture", "show");
+            Assert.Contains("item_name: Novice Gauntlet +1", shown);
+            Assert.Contains("gold: 500", shown);
+            Assert.Equal(1, Count("m4-device-0001", 30001));
+            Assert.Equal(0, Count("m4-device-0001", 30000));
+        }
+
+        [Fact]
+        public void M4_NotEnoughGold_ShowsAToast()
+        {
+            Camp("m4-device-0002", (st, ch) => { ch.exp = 1000; ch.gold = 400; st.AddItem(ch, 90000, 3); st.AddItem(ch, 90002, 2); });
+            Assert.Contains("Not enough gold.", Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press ManufactureItem", "call ManufactureConfirm StartManufacture", "show"));
+            Assert.Equal(0, Count("m4-device-0002", 30001));
+        }
+
+        [Fact]
+        public void M5_GoToInventory_OpensThatType()
+        {
+            Camp("m5-device-0001", (st, ch) => ch.exp = 1000);
+            string shown = Do("call CampMgr ViewManufacture", "call Manufacture GoToBarracks", "show");
+            Assert.Contains("title: Inventory", shown);
+            Assert.Contains("Name: Novice Gauntlet", shown);
+        }
+
+        [Fact]
+        public void S1_BrowseTheShop_ListsBoxesAndGems()
+        {
+            Camp("s1-device-0001");
+            string shown = Do("call CampMgr ViewBoxShop", "show");
+            Assert.Contains("strip: tab 3", shown);
+            Assert.Contains("Price: [sprite \"Icon_Gold\"] 1,000", shown);
+            Assert.Contains("Price: [sprite \"Icon_Bone\"] 50", shown);
+            Assert.Contains("Name: 100 Gems", Do("call CampMgr HideSection", "call CampMgr ViewGemShop", "show"));
+        }
+
+        [Fact]
+        public void S2_BuyWithBoneAndGem_PaysAndShowsTheReward()
+        {
+            Camp("s2-device-0001");
+            string shown = Do("call CampMgr ViewBoxShop", "press PremiumItem 1", "show");
+            Assert.Contains("bone: 50", shown);
+            Assert.Contains("PremiumRewardItem", shown);
+            Do("call ShopReward Close", "call CampMgr HideSection", "call CampMgr ViewGemShop", "type strip 1");
+            Assert.Contains("Contents: Buy 1,000 Gold?", Do("press PremiumItem", "show"));
+            Assert.Contains("gem: 40", Do("call Popup OnOK", "show"));
+        }
+
+        [Fact]
+        public void S2_NotEnoughBones_ShowsAToast()
+        {
+            Camp("s2-device-0002", (st, ch) => ch.bone = 10);
+            Assert.Contains("Not enough bones.", Do("call CampMgr ViewBoxShop", "press PremiumItem 1", "show"));
+            Store st = GameServer.Program.store;
+            lock (st.sync) Assert.Equal(10, st.Char(User("s2-device-0002").character_sn).bone);
+        }
+
+        [Fact]
+        public void S3_BuyGemsForMoney_UnpaidChangesNothingPaidAddsGems()
+        {
+            Camp("s3-device-0001");
+            Assert.Contains("gem: 50", Do("call CampMgr ViewGemShop", "press PremiumItem", "show"));
+            AndroidInAppPurchaseManager.SetTestPurchase("com.mivafen.ire.1001");
+            Assert.Contains("gem: 60", Do("press PremiumItem", "show"));
+        }
+    }
+}

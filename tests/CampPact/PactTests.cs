@@ -1,0 +1,197 @@
+using System;
+using System.Linq;
+using BMNet;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.CampPact
+{
+    // Blood pact (V1–V7): the Pact section from the camp, against the server stand-in.
+    [Collection("Engine")]
+    public class PactTests : Tests.Start.GameSession
+    {
+        static GameServer.Character Char(string device)
+        {
+            return GameServer.Program.store.Char(User(device).character_sn);
+        }
+
+        // A character at level 10 (played up to it), optionally already pacted, back in the camp.
+        protected void Level10(string device, bool pact = false, int bone = 100)
+        {
+            ToCamp(device);
+            lock (GameServer.Program.store.sync) { var c = Char(device); c.exp = 4500; c.bloodpact = pact; c.bone = bone; }
+            Boot(device);
+            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+        }
+
+        protected static GameServer.Character Corrupt(string device)
+        {
+            var g = new PactTests();
+            g.ToCamp(device);
+            lock (GameServer.Program.store.sync) { var c = Char(device); c.bloodpact = true; c.rank_point = 50; return c; }
+        }
+
+        [Fact]
+        public void V1_SignTheBloodPact()
+        {
+            Level10("v1-device-0001");
+            string s = Do("show");
+            Assert.Contains("title: Blood Pact", s);
+            Assert.Contains("Sign: Blood Pact", s);
+            s = Do("call Pact BloodPact", "show");
+            Assert.True(Char("v1-device-0001").bloodpact);
+            Assert.True(Player.Instance.BLOODPACT);
+            Assert.DoesNotContain("pactPanel", s);
+            Assert.Contains("salvation_price: [sprite \"Icon_Bone\"] 30", s);
+            Assert.Contains("search_highlight", s);
+        }
+
+        [Fact]
+        public void V1_BelowLevel10_OnlyAToast()
+        {
+            ToCamp("w1-device-0002");
+            string s = Do("call CampMgr ViewBloodPact", "show");
+            Assert.Contains("Requires level 10", s);
+            Assert.DoesNotContain("corruptPanel", s);
+            Assert.DoesNotContain("pactPanel", s);
+        }
+        // Records: a lost salvation (retry) and a lost fight against a corrupt's attack (revenge); the ranking holds x2.
+        protected GameServer.Character Records(string device, string corrupt, int bone = 100)
+        {
+            var x = Corrupt(corrupt);
+            Level10(device, true, bone);
+            lock (GameServer.Program.store.sync)
+            {
+                var c = Char(device);
+                c.matches.Add(new BloodPactMatchData { match_sn = GameServer.Program.store.NextSn(), character_sn = x.character_sn, character_name = x.name, play_type = 10, reg_date = DateTime.UtcNow.AddHours(-2) });
+                c.matches.Add(new BloodPactMatchData { match_sn = GameServer.Program.store.NextSn(), character_sn = x.character_sn, character_name = x.name, play_type = 0, rewardfame = 5, reg_date = DateTime.UtcNow.AddHours(-1) });
+                c.rank_point = 10;
+            }
+            return x;
+        }
+
+        [Fact]
+        public void V2_RecordsAndRanking()
+        {
+            var x = Records("v2-device-0001", "x2-device-0001");
+            string s = Do("call CampMgr ViewBloodPact", "show");
+            Assert.Contains("Result: Salvation lost", s);
+            Assert.Contains("Retry: Retry", s);
+            Assert.Contains("Price: [sprite \"Icon_Bone\"] 20", s);
+            Assert.Contains("Result: Fell to a corrupt", s);
+            Assert.Contains("Retry: Revenge", s);
+            Assert.Contains("Price: [sprite \"Icon_Bone\"] 40", s);
+            Assert.Contains("Time: 2h ago", s);
+            Assert.Contains("Time: 1h ago", s);
+            var rows = dfControl.VisibleControls().Where(c => c.name == "RankList").ToList();
+            Assert.Contains(rows, r => r.Find<dfLabel>("Name").Text == x.name && r.Find<dfLabel>("Point").Text == "50");
+            dfControl mine = dfControl.FindVisible("my_rank");
+            Assert.Equal("Campv2", mine.Find<dfLabel>("Name").Text);
+            Assert.Equal("10", mine.Find<dfLabel>("Point").Text);
+        }
+
+        [Fact]
+        public void V3_HuntACorrupt_StartsASalvationQuest()
+        {
+            var x = Corrupt("x3-device-0001");
+            Level10("v3-device-0001", true);
+            Do("call CampMgr ViewBloodPact", "call Pact StartSalvation", "wait 2");
+            var c = Char("v3-device-0001");
+            Assert.Equal(70, c.bone);
+            Assert.Equal(10, c.matches.Single().play_type);
+            Assert.NotNull(GameMgr.salvation);
+            Assert.InRange(GameMgr.quest_data.Index, 29700, 29702);
+            Assert.True(SaveDataMgr.ExistUserData("?tag=FIRSTSALVATION"));
+            Assert.Equal(new[] { "Loading", GameMgr.quest_data.Scene }, loaded.Skip(loaded.Count - 2));
+        }
+
+        [Fact]
+        public void V3_ShortOfBone_ShowsAPopupAndSendsNothing()
+        {
+            Level10("w3-device-0001", true, 10);
+            string s = Do("call CampMgr ViewBloodPact", "call Pact StartSalvation", "show");
+            Assert.Contains("Not enough bones.", s);
+            Do("call Popup OnOK");
+            Assert.Empty(Char("w3-device-0001").matches);
+            Assert.Equal(10, Char("w3-device-0001").bone);
+        }
+
+        [Fact]
+        public void V4_RetryFromARecord()
+        {
+            Records("v4-device-0001", "x4-device-0001");
+            Do("call CampMgr ViewBloodPact", "press Retry", "wait 2");
+            var c = Char("v4-device-0001");
+            Assert.Equal(80, c.bone);
+            Assert.Contains(c.matches, m => m.play_type == 12);
+            Assert.InRange(GameMgr.quest_data.Index, 29800, 29802);
+            Assert.Equal(new[] { "Loading", GameMgr.quest_data.Scene }, loaded.Skip(loaded.Count - 2));
+        }
+
+        [Fact]
+        public void V4_RevengeShortOfBone_ShowsAPopup()
+        {
+            Records("w4-device-0001", "y4-device-0001", 30);
+            string s = Do("call CampMgr ViewBloodPact", "press Retry 1", "show");
+            Assert.Contains("Not enough bones.", s);
+            Assert.Equal(30, Char("w4-device-0001").bone);
+        }
+
+        [Fact]
+        public void V5_ViewAPlayer()
+        {
+            var x = Records("v5-device-0001", "x5-device-0001");
+            Do("call CampMgr ViewBloodPact");
+            int row = dfControl.VisibleControls().Where(c => c.name == "Info").ToList().FindIndex(c => c.Parent.name == "RecordList");
+            string s = Do("press Info " + row, "show");
+            Assert.Contains("user_tip: " + string.Format(Util.LocalizedContentsString("FRIENDSINFORMATION"), x.name), s);
+            Assert.Contains("item_list", s);
+            Assert.True(dfControl.FindVisible("item_list").Controls.Count > 0);
+            s = Do("call BloodPact ClosePlayerInfo", "show");
+            Assert.DoesNotContain("user_tip", s);
+        }
+
+        [Fact]
+        public void V6_HideFromAttacks()
+        {
+            Level10("v6-device-0001", true);
+            string s = Do("call CampMgr HideBloodPact", "show");
+            Assert.Contains("Hide from blood pact hunters for a while?", s);
+            s = Do("call Popup OnOK", "show");
+            Assert.Equal(40, User("v6-device-0001").cash);
+            Assert.Contains("hideTime: Hiding", s);
+            Assert.True(Player.Instance.IsHiding);
+            s = Do("call Pact StartSalvation", "show");
+            Assert.Contains("Starting this cancels your hiding. Continue?", s);
+        }
+
+        [Fact]
+        public void V6_WithoutThePact_NothingHappens()
+        {
+            Level10("w6-device-0001");
+            string s = Do("call CampMgr HideBloodPact", "show");
+            Assert.DoesNotContain("Hide from blood pact hunters", s);
+            Assert.Equal(50, User("w6-device-0001").cash);
+        }
+
+        [Fact]
+        public void V6_ShortOfGems_TheServerRefuses()
+        {
+            Level10("x6-device-0001", true);
+            lock (GameServer.Program.store.sync) User("x6-device-0001").cash = 5;
+            string s = Do("call CampMgr HideBloodPact", "call Popup OnOK", "show");
+            Assert.Contains("ToastText: " + Util.LocalizedContentsString("SHORTAGE_GEM"), s);
+            Assert.Contains("hideTime: Hide", s);
+            Assert.False(Player.Instance.IsHiding);
+        }
+
+        [Fact]
+        public void V7_CompensationPanel()
+        {
+            Level10("v7-device-0001", true);
+            Assert.DoesNotContain("Weekly rewards", Do("call CampMgr ViewBloodPact", "show"));
+            Assert.Contains("Weekly rewards", Do("call BloodPact OpenCompensation", "show"));
+            Assert.DoesNotContain("Weekly rewards", Do("call BloodPact CloseCompensation", "show"));
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Linq;
+using BMNet;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.CampSocial
+{
+    [Collection("Engine")]
+    public class AchievementTests : CampSocialSession
+    {
+        [Fact]
+        public void A1_ViewAchievements_EventAndDailyTabs()
+        {
+            ToCamp(Unique("a1-"), Unique("A1a"));
+            string shown = Do("call CampMgr ViewAchivement", "show");
+            Assert.Contains("Name: Welcome event", shown);
+            Assert.Contains("Progress: 0 / 1", shown);
+            Assert.Contains("Reward: [sprite \"Icon_Gem\"] 10", shown);
+            Assert.Equal("Google Play Achievements", Shown("branding"));
+            shown = Do("type strip 1", "show");
+            Assert.Contains("Name: Daily visit", shown);
+            Assert.Contains("Name: Daily hunt", shown);
+        }
+
+        [Fact]
+        public void A2_ClaimRewards_OnlyOnceReached()
+        {
+            string a = Unique("a2-");
+            NewPlayer(a, Unique("A2a"));
+            Server(s => { Char(a).achieves[2004] = new MyAchievementData { index = 2004, grade = 1, count = 1 }; Char(a).achieves[3001] = new MyAchievementData { index = 3001, grade = 1, count = 1 }; });
+            Login(a);
+            Assert.True(Visible("achievement_alram"));
+            Do("call CampMgr ViewAchivement", "type strip 1");
+            Assert.Contains("no control Button to press", Do("press Button"));
+            Assert.Equal("1,000", Shown("gold"));
+
+            Do("type strip 3");
+            Assert.Equal("1 / 1", InRow("Progress", "Comrades"));
+            Do("press Button " + Row("Button", "Comrades"));
+            Assert.Equal("You received the reward.Goldx500", Toast());
+            Assert.Equal("1,500", Shown("gold"));
+            Assert.True(Char(a).achieves[2004].completed);
+            Assert.Equal("Complete", InRow("Button", "Comrades"));
+
+            Do("type strip 0");
+            Do("press Button " + Row("Button", "Welcome event"));
+            Assert.Equal("You received the reward.Gemx10", Toast());
+            Assert.Equal("60", Shown("gem"));
+            Assert.False(Visible("achievement_alram"));
+        }
+
+        [Fact]
+        public void A3_Progress_NewFriendIsUploaded()
+        {
+            string a = Unique("a3a-"), b = Unique("a3b-");
+            NewPlayer(b, Unique("A3b"));
+            NewPlayer(a, Unique("A3a"));
+            Requested(b, a);
+            Login(a);
+            Assert.Equal(0, Char(a).achieves[2004].count);
+            Do("call CampMgr ViewFriends", "type strip 2", "press Accept");
+            Assert.Equal(1, Char(a).achieves[2004].count);
+            Assert.True(Visible("achievement_alram"));
+        }
+
+        [Fact]
+        public void A4_GooglePlayAchievements_OnlyWithAnAccount()
+        {
+            string a = Unique("a4-");
+            var log = new StringWriter();
+            TextWriter was = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                ToCamp(a, Unique("A4a"));
+                Do("call CampMgr ViewAchivement", "press googleplay");
+                Assert.DoesNotContain("ShowAchievementsUI", log.ToString());
+
+                Boot(a);
+                GooglePlayConnection.signedInAccount = new GooglePlayerTemplate("g-" + a, "A4 Player");
+                Do("call LoginGUI LoginUseSNS", "type nickname " + Unique("A4g"), "call CreateCharacterGUI OnDecide");
+                Boot(a);
+                GooglePlayConnection.signedInAccount = new GooglePlayerTemplate("g-" + a, "A4 Player");
+                Do("call LoginGUI LoginUseSNS", "call CampMgr ViewAchivement", "press googleplay");
+            }
+            finally { Console.SetOut(was); }
+            Assert.Contains("GooglePlayManager: ShowAchievementsUI", log.ToString());
+        }
+    }
+}

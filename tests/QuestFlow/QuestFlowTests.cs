@@ -1,0 +1,235 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.QuestFlow
+{
+    // A quest run from the start: the camp's altar (or character creation) through Loading into the quest map,
+    // the HUD, pause, death and revive, and the end popups back to the camp.
+    [Collection("Engine")]
+    public class QuestFlowTests : Tests.Start.GameSession
+    {
+        static GameMgr Gm { get { return UnityEngine.Object.FindObjectOfType<GameMgr>(); } }
+
+        static GameServer.Character Char(string device)
+        {
+            lock (GameServer.Program.store.sync) return GameServer.Program.store.Char(User(device).character_sn);
+        }
+
+        string[] Last(int n) { return loaded.Skip(loaded.Count - n).ToArray(); }
+
+        // A new character (its prologue left at once), then in the camp; change sets the server's data before that login.
+        void Camp(string device, string name, Action<GameServer.Character, GameServer.User> change = null)
+        {
+            GuestLogin(device);
+            Do("type nickname " + name, "call CreateCharacterGUI OnDecide");
+            if (change != null) lock (GameServer.Program.store.sync) change(Char(device), User(device));
+            Boot(device);
+            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+        }
+
+        // The altar's first quest (Ruined Village, level 1) started, the fade-in done.
+        void Quest(string device, string name, Action<GameServer.Character, GameServer.User> change = null)
+        {
+            Camp(device, name, change);
+            Do("call CampMgr ViewAltar", "press Start", "wait 4");
+        }
+
+        string Die(float seconds = 3)
+        {
+            Gm.LocalPlayer.HP.KillMySelf(false);
+            return Do("wait " + seconds, "show");
+        }
+
+        [Fact]
+        public void G1_G2_QuestChosenInTheCamp_IsBuiltFromTheServerAndStartsTheClock()
+        {
+            Camp("qf-g1-device", "QuestG1");
+            Do("call CampMgr ViewAltar", "press Start");
+            Assert.Equal(new[] { "Camp", "Loading", "RuinVillage02" }, Last(3));
+            Assert.Equal(20001, GameMgr.quest.quest_index);
+            Assert.NotNull(Gm.LocalPlayer);
+            Assert.Equal(1, Gm.Revive);
+            Assert.Equal(3, Gm.Recovery);
+            Do("wait 4");
+            Assert.True(Char("qf-g1-device").play.started);
+            Assert.Equal(GameMgr.GameProcess.Play, Gm.CurProcess);
+            Assert.Equal(SCENE_ID.Scene_Game, SceneMgr.Instance.CurScene.scene);
+        }
+
+        [Fact]
+        public void G19_Hud_ShowsHealthPotionsAndTheTimerCountingDown()
+        {
+            Quest("qf-g19-device", "QuestG19");
+            string shown = Do("show");
+            Assert.Contains("hp: 1", shown);
+            Assert.Contains("count: 3", shown);
+            Assert.Contains("timer: 14:5", shown);
+            string timer = dfControl.FindVisible("timer").ShownText;
+            Do("wait 2");
+            Assert.NotEqual(timer, dfControl.FindVisible("timer").ShownText);
+        }
+
+        [Fact]
+        public void G20_PauseMenu_PausesResumesAndLeavesForTheCampWithoutAFailRequest()
+        {
+            Quest("qf-g20-device", "QuestG20");
+            string shown = Do("key Escape", "show");
+            Assert.Contains("Title: Paused", shown);
+            Assert.Equal(GameMgr.GameProcess.Pause, Gm.CurProcess);
+            Assert.Equal(0f, Time.timeScale);
+            Do("press Resume");
+            Assert.Equal(GameMgr.GameProcess.Play, Gm.CurProcess);
+            Assert.Equal(1f, Time.timeScale);
+            Do("key Escape", "press Exit");
+            Assert.Equal(new[] { "Loading", "Camp" }, Last(2));
+            Assert.NotNull(Char("qf-g20-device").play);
+        }
+
+        [Fact]
+        public void G20_FocusLostOpensTheMenu_RetryCreatesTheQuestAgainAndReloadsTheMap()
+        {
+            Quest("qf-g20-device2", "QuestG20b");
+            Engine.ApplicationFocus(false);
+            Assert.Contains("Title: Paused", Do("show"));
+            Do("press Retry", "wait 4");
+            Assert.Equal(new[] { "RuinVillage02", "Loading", "RuinVillage02" }, Last(3));
+            Assert.False(Char("qf-g20-device2").play == null);
+            Assert.Equal(GameMgr.GameProcess.Play, Gm.CurProcess);
+        }
+
+        [Fact]
+        public void G21_TimeRunningOut_KillsThePlayerAndOffersARevive()
+        {
+            Quest("qf-g21-device", "QuestG21");
+            FieldInfo limit = typeof(GameMgr).GetField("limit_time", BindingFlags.Instance | BindingFlags.NonPublic);
+            limit.SetValue(Gm, Gm.ElapsedTime + 2);
+            string shown = Do("wait 5", "show");
+            Assert.False(Gm.LocalPlayer.HP.IsAlive);
+            Assert.Contains("Contents: Revive? (3 left)", shown);
+            Assert.Contains("GoldPrice: [sprite \"Icon_Gold\"] Free", shown);
+        }
+
+        [Fact]
+        public void G21_Revive_FreeThenPaidInGoldThenInGems()
+        {
+            Quest("qf-g21-device2", "QuestG21b", (c, u) => { c.gold = 1000; u.cash = 50; });
+            Assert.Contains("REVIVEPopup", Die());
+            Do("press GoldRevive");
+            Assert.True(Gm.LocalPlayer.HP.IsAlive);
+            Assert.Equal(0, Gm.Revive);
+            Assert.Equal(1000, Char("qf-g21-device2").gold);
+
+            Assert.Contains("GoldPrice: [sprite \"Icon_Gold\"] 500", Die());
+            Do("press GoldRevive");
+            Assert.True(Gm.LocalPlayer.HP.IsAlive);
+            Assert.Equal(500, Char("qf-g21-device2").gold);
+            Assert.Equal(500, global::Player.Instance.Gold);
+
+            Die();
+            Do("press GemRevive");
+            Assert.True(Gm.LocalPlayer.HP.IsAlive);
+            Assert.Equal(45, User("qf-g21-device2").cash);
+            Assert.Equal(3, Gm.Recorder.ReviveCount);
+        }
+
+        [Fact]
+        public void G21_ReviveWithoutEnoughGoldOrGems_IsRefused()
+        {
+            Quest("qf-g21-device3", "QuestG21c", (c, u) => { c.gold = 100; u.cash = 0; });
+            Die();
+            Do("press GemRevive");
+            Assert.False(Gm.LocalPlayer.HP.IsAlive);
+            Assert.Equal(1, Gm.Revive);
+            Do("press GoldRevive");
+            Die();
+            string shown = Do("press GoldRevive", "show");
+            Assert.Contains("Not enough gold.", shown);
+            Assert.Contains("REVIVEPopup", shown);
+            Assert.False(Gm.LocalPlayer.HP.IsAlive);
+            Assert.Equal(100, Char("qf-g21-device3").gold);
+            Assert.Equal(1, Gm.Recorder.ReviveCount);
+        }
+
+        [Fact]
+        public void G22_Success_SendsTheRunShowsTheRewardsAndReturnsToTheCamp()
+        {
+            Quest("qf-g22-device", "QuestG22", (c, u) => c.gold = 1000);
+            Assert.Contains("Leaving in 5", Do("call GameMgr KeyMotherEnd", "show"));
+            string shown = Do("wait 6", "show");
+            Assert.Contains("Title: Success", shown);
+            Assert.Contains("clear_rank: SS", shown);
+            Assert.Equal(1150, Char("qf-g22-device").gold);
+            Assert.Null(Char("qf-g22-device").play);
+            Assert.Contains("totalGold: 1,150", Do("key Joystick1Button0", "show"));
+            Do("key Joystick1Button0", "key Joystick1Button0", "press Camp", "wait 2");
+            Assert.Equal(new[] { "Loading", "Camp" }, Last(2));
+            Assert.Equal((byte)BMNet.ClearRankType.SS, Char("qf-g22-device").quests[20001][1]);
+            Assert.Contains("New quest:", Do("show"));
+        }
+
+        [Fact]
+        public void G23_ReviveRefused_SendsFailQuestShowsTheCountdownThenTheCamp()
+        {
+            Quest("qf-g23-device", "QuestG23");
+            Die();
+            string shown = Do("press Cancel", "wait 3", "show");
+            Assert.Null(Char("qf-g23-device").play);
+            Assert.Contains("Title: Fail", shown);
+            Assert.Contains("Timer: Leaving in", shown);
+            Do("wait 12");
+            Assert.Equal(new[] { "Loading", "Camp" }, Last(2));
+        }
+
+        // The hunter (level 10) and a corrupt to hunt, both in the blood pact.
+        void Salvation(string device, string name)
+        {
+            Camp(device + "-t", name + "T", (c, u) => c.bloodpact = true);
+            Camp(device, name, (c, u) => { c.bloodpact = true; c.exp = 4500; c.hide_end = DateTime.UtcNow.AddMinutes(-1); });
+            Do("call CampMgr ViewBloodPact", "call Pact StartSalvation", "wait 4");
+        }
+
+        [Fact]
+        public void G24_SalvationWon_SendsMatchEndShowsTheFameAndReturnsToTheCamp()
+        {
+            Salvation("qf-g24-device", "HuntG24");
+            Assert.Equal("Loading", Last(2)[0]);
+            Assert.Equal(GameMgr.GameProcess.Play, Gm.CurProcess);
+            Assert.False(Char("qf-g24-device").play.started);
+            string shown = Do("call GameMgr KeyMotherEnd", "wait 3", "show");
+            Assert.Contains("Title: Salvation won", shown);
+            Assert.Contains("total_faith: 10", shown);
+            Assert.Equal(1, Char("qf-g24-device").win_count);
+            Do("press OK", "wait 2");
+            Assert.Equal(new[] { "Loading", "Camp" }, Last(2));
+        }
+
+        [Fact]
+        public void G24_SalvationLost_WhenThePlayerDies()
+        {
+            Salvation("qf-g24-device2", "HuntG24b");
+            string shown = Die(4);
+            Assert.Contains("Title: Salvation lost", shown);
+            Assert.Equal(1, Char("qf-g24-device2").lose_count);
+            Do("press OK", "wait 2");
+            Assert.Equal(new[] { "Loading", "Camp" }, Last(2));
+        }
+
+        [Fact]
+        public void G25_Prologue_ShowsTheProphecyWithoutAClockAndEndsInTheCampAtDeath()
+        {
+            GuestLogin("qf-g25-device");
+            string shown = Do("type nickname ProG25", "call CreateCharacterGUI OnDecide", "show");
+            Assert.Equal(new[] { "Loading", "RuinVillage01" }, Last(2));
+            Assert.Contains("Contents: The prophecy has begun.", shown);
+            Do("wait 10");
+            Assert.Equal(GameMgr.GameProcess.Play, Gm.CurProcess);
+            Assert.False(Char("qf-g25-device").play.started);
+            Assert.Contains("The prologue is over.", Die(4));
+            Do("wait 8");
+            Assert.Equal(new[] { "Loading", "Camp" }, Last(2));
+        }
+    }
+}
