@@ -7,7 +7,7 @@ namespace Tests.CampPact
 {
     // Device link (D1–D2): Options → account link, with Google Play connected on the device.
     [Collection("Engine")]
-    public class DeviceLinkTests : Tests.Start.GameSession
+    public class DeviceLinkTests : PactSession
     {
         // Google Play login on this device (a new account gets a character first), then the camp.
         void GooglePlayCamp(string device, string player_id)

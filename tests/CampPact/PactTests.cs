@@ -8,7 +8,7 @@ namespace Tests.CampPact
 {
     // Blood pact (V1–V7): the Pact section from the camp, against the server stand-in.
     [Collection("Engine")]
-    public class PactTests : Tests.Start.GameSession
+    public class PactTests : PactSession
     {
         static GameServer.Character Char(string device)
         {
@@ -24,10 +24,10 @@ namespace Tests.CampPact
             Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
         }
 
-        protected static GameServer.Character Corrupt(string device)
+        // Another player who signed the pact: the corrupt a salvation finds.
+        protected GameServer.Character Corrupt(string device)
         {
-            var g = new PactTests();
-            g.ToCamp(device);
+            ToCamp(device);
             lock (GameServer.Program.store.sync) { var c = Char(device); c.bloodpact = true; c.rank_point = 50; return c; }
         }
 
@@ -55,6 +55,7 @@ namespace Tests.CampPact
             Assert.DoesNotContain("corruptPanel", s);
             Assert.DoesNotContain("pactPanel", s);
         }
+
         // Records: a lost salvation (retry) and a lost fight against a corrupt's attack (revenge); the ranking holds x2.
         protected GameServer.Character Records(string device, string corrupt, int bone = 100)
         {
@@ -93,7 +94,7 @@ namespace Tests.CampPact
         [Fact]
         public void V3_HuntACorrupt_StartsASalvationQuest()
         {
-            var x = Corrupt("x3-device-0001");
+            Corrupt("x3-device-0001");
             Level10("v3-device-0001", true);
             Do("call CampMgr ViewBloodPact", "call Pact StartSalvation", "wait 2");
             var c = Char("v3-device-0001");

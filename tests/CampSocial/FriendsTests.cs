@@ -118,6 +118,7 @@ namespace Tests.CampSocial
             Do("type infoStrip 1");
             Assert.Equal("1", Shown("LevelValue"));
             Assert.Equal("1,000", Shown("HPValue"));
+            Assert.Contains("Sprite: [AddMaxHP]", Do("type infoStrip 2", "show"));
             Do("press close");
             Assert.Null(Shown("friends_tip"));
         }

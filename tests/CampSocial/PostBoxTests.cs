@@ -69,18 +69,19 @@ namespace Tests.CampSocial
         [Fact]
         public void P4_TakeRevenge_StartsTheSalvationQuest()
         {
-            string a = Unique("p4a-"), b = Unique("p4b-"), nb = Unique("P4b");
-            NextDay(a, b, nb);
-            Server(s => Char(a).bloodpact = true);
-            Player.Instance.HideTime = DateTime.Now.AddHours(1);
-            Do("call CampMgr HideSection", "call CampMgr ViewPost");
+            string a = Unique("p4a-"), b = Unique("p4b-");
+            NewPlayer(b, Unique("P4b"));
+            NewPlayer(a, Unique("P4a"));
+            Server(s => { s.Post(Char(a), PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); Char(a).bloodpact = true; Char(a).hide_end = DateTime.UtcNow.AddHours(1); });
+            Login(a);
+            Do("call CampMgr ViewPost");
             Assert.Contains("Starting this cancels your hiding. Continue?", Do("press Revenge", "show"));
             Do("call Popup OnCancel");
-            Assert.Single(Char(a).posts, p => p.post_type == (int)PostSendType.QUEST_SALVATION);
+            Assert.Single(Char(a).posts);
+            Assert.Empty(Char(a).matches);
 
-            Player.Instance.HideTime = DateTime.Now;
             loaded.Clear();
-            Do("press Revenge");
+            Do("press Revenge", "call Popup OnOK");
             Assert.NotNull(GameMgr.salvation);
             Assert.InRange(GameMgr.quest_data.Index, 29900, 29902);
             Assert.Equal("Loading", loaded.First());

@@ -13,7 +13,9 @@ namespace Tests.CampSocial
         [Fact]
         public void Q1_QuestBoard_ShowsTheActAndItsLocks()
         {
-            ToCamp(Unique("q1-"), Unique("Q1a"));
+            string a = Unique("q1-");
+            ToCamp(a, Unique("Q1a"));
+            Cleared(a, 20000);
             string shown = Do("call CampMgr ViewAltar", "show");
             Assert.Equal("Quest", Shown("title"));
             Assert.Contains("Label: Prologue", shown);
@@ -30,7 +32,9 @@ namespace Tests.CampSocial
         [Fact]
         public void Q2_Difficulty_ShowsTheBriefOrWhatIsMissing()
         {
-            ToCamp(Unique("q2-"), Unique("Q2a"));
+            string a = Unique("q2-");
+            ToCamp(a, Unique("Q2a"));
+            Cleared(a, 20000);
             string shown = Do("call CampMgr ViewAltar", "show");
             Assert.Contains("GoalValue: Ruined Village", shown);
             Assert.Contains("EXPValue: 60", shown);
@@ -40,7 +44,7 @@ namespace Tests.CampSocial
             Assert.Equal("Clear Ruined Village 1 first.", Toast());
             Do("press L5");
             Assert.Equal("Requires level 3.", Toast());
-            Assert.Equal("EXPValue: 60", "EXPValue: " + Shown("EXPValue"));
+            Assert.Equal("60", Shown("EXPValue"));
         }
 
         [Fact]
@@ -48,14 +52,17 @@ namespace Tests.CampSocial
         {
             string a = Unique("q3-");
             ToCamp(a, Unique("Q3a"));
+            Cleared(a, 20000);
+            GameServer.Play before = Char(a).play;
             Do("call CampMgr ViewAltar");
             Assert.Contains("no control Start to press", Do("press Start 1"));
-            Assert.Equal(20000, Char(a).play.quest_index);
+            Assert.Same(before, Char(a).play);
 
             loaded.Clear();
             Do("press Start");
             Assert.Equal(new[] { "Loading", "RuinVillage02" }, loaded.Take(2));
             Assert.Equal(20001, GameMgr.quest_data.Index);
+            Assert.Equal(20001, Char(a).play.quest_index);
             int act;
             Assert.True(SaveDataMgr.LoadUserData("?tag=LASTACT", out act));
             Assert.Equal(1, act);
@@ -66,6 +73,7 @@ namespace Tests.CampSocial
         {
             string a = Unique("q4-");
             ToCamp(a, Unique("Q4a"));
+            Cleared(a, 20000);
             string shown = Do("call CampMgr ViewAltar", "press Guide", "show");
             Assert.Equal("Ruined Village Novice", Shown("questName"));
             Assert.Contains("Name: Deadman", shown);
