@@ -16,7 +16,7 @@ public class VirtualSkill : MonoBehaviour {
 		Send();
 	}
 
-	public void Send() {
+	public virtual void Send() {
 		GameMgr gm = Util.GetGameManager();
 		if (gm == null || gm.LocalPlayer == null) {
 			return;
