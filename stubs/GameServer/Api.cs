@@ -259,9 +259,7 @@ namespace GameServer
         public Res_ItemMaterialBuy Req_ItemMaterialBuy(Req_ItemMaterialBuy req)
         {
             Character c = My();
-            Row r = Tables.Item(req.item_index);
-            if (r == null)
-                throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+            Row r = Store.ItemRow(req.item_index);
             if (req.buy_count <= 0)
                 throw new Fail(SERVER_ERROR.INVALID_REQUEST);
             TradeType type = r.E<TradeType>("BuyType", TradeType.None);
@@ -316,8 +314,7 @@ namespace GameServer
                 throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_RECIPE);
             if (Tables.Level(c.exp) < recipe.I("MakeNeedLevel"))
                 throw new Fail(SERVER_ERROR.NOT_ENOUHG_PLAYER_LEVEL);
-            if (Tables.Item(recipe.I("ResultIndex")) == null)
-                throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+            Store.ItemRow(recipe.I("ResultIndex"));
             if (c.gold < recipe.I("Price"))
                 throw new Fail(SERVER_ERROR.SHORTAGE_GOLD);
             // Every material of the recipe must come from one of the player's stacks.
@@ -352,9 +349,7 @@ namespace GameServer
         {
             Character c = My();
             InventoryData item = s.Own(c, req.inven_sn, req.item_index);
-            Row r = Tables.Item(item.item_index);
-            if (r == null)
-                throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+            Row r = Store.ItemRow(item.item_index);
             TradeType type = r.E<TradeType>("SellType", TradeType.None);
             if (item.item_state == InventoryData.ITEM_STATE.EQUIP || type == TradeType.None || type == TradeType.Pay)
                 throw new Fail(SERVER_ERROR.CAN_NOT_SELL);
@@ -369,17 +364,13 @@ namespace GameServer
         {
             Character c = My();
             InventoryData item = s.Own(c, req.inven_sn, req.item_index);
-            Row target = Tables.Item(item.item_index);
-            if (target == null)
-                throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+            Row target = Store.ItemRow(item.item_index);
             int exp = 0, price = 0;
             List<KeyValuePair<InventoryData, int>> uses = new List<KeyValuePair<InventoryData, int>>();
             foreach (ItemData stone in req.ugr_stone ?? new List<ItemData>())
             {
                 InventoryData own = s.Own(c, stone.inven_sn, stone.item_index);
-                Row r = Tables.Item(own.item_index);
-                if (r == null)
-                    throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+                Row r = Store.ItemRow(own.item_index);
                 if (stone.item_count <= 0 || own.item_count < stone.item_count)
                     throw new Fail(SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT);
                 exp += r.I("UpgradeExp") * stone.item_count;
@@ -417,9 +408,8 @@ namespace GameServer
             Character c = My();
             InventoryData item = s.Own(c, req.inven_sn, req.item_index);
             InventoryData shard = s.Own(c, req.shard_inven_sn, req.shard_item_index);
-            Row r = Tables.Item(item.item_index);
-            if (r == null || Tables.Item(shard.item_index) == null)
-                throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+            Row r = Store.ItemRow(item.item_index);
+            Store.ItemRow(shard.item_index);
             if (req.shard_slot_num < 1 || req.shard_slot_num > Math.Min(3, r.I("MaxGemSocket")))
                 throw new Fail(SERVER_ERROR.NOT_ENOUHG_SHARD_SLOT);
             if (Socket(item, req.shard_slot_num) != 0)
@@ -448,9 +438,7 @@ namespace GameServer
             Res_ItemEnchantDel res = new Res_ItemEnchantDel();
             if (req.del_type)
             {
-                Row r = Tables.Item(shard);
-                if (r == null)
-                    throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+                Row r = Store.ItemRow(shard);
                 s.Pay(c, TradeType.Gem, r.I("Grade"));
                 res.new_shard = s.AddItem(c, shard, 1);
             }

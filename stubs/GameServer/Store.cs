@@ -146,9 +146,7 @@ namespace GameServer
         // Adds count of an item: onto a stack of the same index when the item stacks, else as a new entry.
         public InventoryData AddItem(Character c, int item_index, int count)
         {
-            Row r = Tables.Item(item_index);
-            if (r == null)
-                throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
+            Row r = ItemRow(item_index);
             int max = r.I("MaxCount");
             if (max > 1)
                 foreach (InventoryData i in c.inven.Values)
@@ -214,10 +212,15 @@ namespace GameServer
 
         public int PriceOf(int item_index)
         {
+            return ItemRow(item_index).I("BuyPrice");
+        }
+
+        public static Row ItemRow(int item_index)
+        {
             Row r = Tables.Item(item_index);
             if (r == null)
                 throw new Fail(SERVER_ERROR.NOT_FIND_SYSTEMDATA_ITEM);
-            return r.I("BuyPrice");
+            return r;
         }
 
         // Views

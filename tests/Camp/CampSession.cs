@@ -9,20 +9,8 @@ namespace Tests.Camp
     {
         protected void Camp(string device, Action<Store, Character> setup = null)
         {
-            GuestLogin(device);
-            Do("type nickname C" + device.Replace("-device-", ""), "call CreateCharacterGUI OnDecide");
-            Store st = GameServer.Program.store;
-            if (setup != null)
-                lock (st.sync) setup(st, st.Char(User(device).character_sn));
-            Boot(device);
-            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+            ToCamp(device, "C" + device.Replace("-device-", ""), setup);
             Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
-        }
-
-        protected static int Gold(string device)
-        {
-            Store st = GameServer.Program.store;
-            lock (st.sync) return st.Char(User(device).character_sn).gold;
         }
     }
 }

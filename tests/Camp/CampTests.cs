@@ -15,11 +15,7 @@ namespace Tests.Camp
         {
             Camp("k1-device-0001");
             string shown = Do("show");
-            Assert.Contains("gold: 1,000", shown);
-            Assert.Contains("gem: 50", shown);
-            Assert.Contains("bone: 100", shown);
-            Assert.Contains("level: 1", shown);
-            Assert.Contains("quest_highlight", shown);
+            Shows(shown, "gold: 1,000", "gem: 50", "bone: 100", "level: 1", "quest_highlight");
             Assert.Equal("BGM_Camp_01", AudioController.GetCurrentMusic().audioID);
         }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -11,8 +10,7 @@ namespace Tests.Camp
     {
         static BMNet.InventoryData Item(string device, int index, int nth = 0)
         {
-            Store st = GameServer.Program.store;
-            lock (st.sync) return st.Char(User(device).character_sn).inven.Values.Where(i => i.item_index == index).ElementAt(nth);
+            return Server(s => Char(device).inven.Values.Where(i => i.item_index == index).ElementAt(nth));
         }
 
         [Fact]
@@ -20,9 +18,7 @@ namespace Tests.Camp
         {
             Camp("i1-device-0001");
             string shown = Do("call CampMgr ViewBarracks", "show");
-            Assert.Contains("title: Inventory", shown);
-            Assert.Contains("Name: Novice Gauntlet", shown);
-            Assert.Contains("Equip", shown);
+            Shows(shown, "title: Inventory", "Name: Novice Gauntlet", "Equip");
         }
 
         [Fact]
@@ -105,8 +101,7 @@ namespace Tests.Camp
             Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
             Assert.Contains("ShardName: Empty", Do("call EnchantConfirm RemoveSlot1", "show"));
             Assert.Equal(0, Item("i7-device-0001", 30000).item_socket1);
-            Store st = GameServer.Program.store;
-            lock (st.sync) Assert.DoesNotContain(st.Char(User("i7-device-0001").character_sn).inven.Values, i => i.item_index == 92000);
+            Server(s => Assert.DoesNotContain(Char("i7-device-0001").inven.Values, i => i.item_index == 92000));
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System.Linq;
-using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -11,8 +10,7 @@ namespace Tests.Camp
     {
         static int Count(string device, int index)
         {
-            Store st = GameServer.Program.store;
-            lock (st.sync) return st.Char(User(device).character_sn).inven.Values.Where(i => i.item_index == index).Sum(i => i.item_count);
+            return Server(s => Char(device).inven.Values.Where(i => i.item_index == index).Sum(i => i.item_count));
         }
 
         [Fact]
@@ -20,9 +18,7 @@ namespace Tests.Camp
         {
             Camp("m1-device-0001", (st, ch) => ch.exp = 1000);
             string shown = Do("call CampMgr ViewManufacture", "show");
-            Assert.Contains("title: Manufacture", shown);
-            Assert.Contains("Name: Novice Gauntlet +1", shown);
-            Assert.Contains("price: 500", shown);
+            Shows(shown, "title: Manufacture", "Name: Novice Gauntlet +1", "price: 500");
         }
 
         [Fact]
@@ -96,9 +92,7 @@ namespace Tests.Camp
         {
             Camp("s1-device-0001");
             string shown = Do("call CampMgr ViewBoxShop", "show");
-            Assert.Contains("strip: tab 3", shown);
-            Assert.Contains("Price: [sprite \"Icon_Gold\"] 1,000", shown);
-            Assert.Contains("Price: [sprite \"Icon_Bone\"] 50", shown);
+            Shows(shown, "strip: tab 3", "Price: [sprite \"Icon_Gold\"] 1,000", "Price: [sprite \"Icon_Bone\"] 50");
             Assert.Contains("Name: 100 Gems", Do("call CampMgr HideSection", "call CampMgr ViewGemShop", "show"));
         }
 
@@ -119,8 +113,7 @@ namespace Tests.Camp
         {
             Camp("s2-device-0002", (st, ch) => ch.bone = 10);
             Assert.Contains("Not enough bones.", Do("call CampMgr ViewBoxShop", "press PremiumItem 1", "show"));
-            Store st = GameServer.Program.store;
-            lock (st.sync) Assert.Equal(10, st.Char(User("s2-device-0002").character_sn).bone);
+            Assert.Equal(10, Char("s2-device-0002").bone);
         }
 
         [Fact]

@@ -20,12 +20,7 @@ namespace Tests.CampPact
         {
             ToCamp("o1-device-0001");
             string s = Do("call CampMgr ViewOption", "show");
-            Assert.Contains("title: Options", s);
-            Assert.Contains("bgm: 1", s);
-            Assert.Contains("use_light: [x] Light", s);
-            Assert.Contains("use_everyplay: [ ] Everyplay", s);
-            Assert.Contains("language: English", s);
-            Assert.Contains("version: v1.0", s);
+            Shows(s, "title: Options", "bgm: 1", "use_light: [x] Light", "use_everyplay: [ ] Everyplay", "language: English", "version: v1.0");
             Assert.DoesNotContain("The options were saved.", s);
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -15,16 +14,6 @@ namespace Tests.CampPact
         {
             for (int i = 0; i < options.Length; i++) options[i].SetValue(null, saved[i]);
             GameMgr.salvation = null;
-        }
-
-        // What the program printed to standard output (Debug.Log, the stand-ins' reports) while the commands ran.
-        protected string Printed(params string[] commands)
-        {
-            var old = Console.Out;
-            var w = new StringWriter();
-            Console.SetOut(w);
-            try { Do(commands); } finally { Console.SetOut(old); }
-            return w.ToString();
         }
     }
 }

@@ -10,25 +10,17 @@ namespace Tests.CampPact
     [Collection("Engine")]
     public class PactTests : PactSession
     {
-        static GameServer.Character Char(string device)
-        {
-            return GameServer.Program.store.Char(User(device).character_sn);
-        }
-
         // A character at level 10 (played up to it), optionally already pacted, back in the camp.
         protected void Level10(string device, bool pact = false, int bone = 100)
         {
-            ToCamp(device);
-            lock (GameServer.Program.store.sync) { var c = Char(device); c.exp = 4500; c.bloodpact = pact; c.bone = bone; }
-            Boot(device);
-            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+            ToCamp(device, "Camp" + device.Substring(0, 2), (s, c) => { c.exp = 4500; c.bloodpact = pact; c.bone = bone; });
         }
 
         // Another player who signed the pact: the corrupt a salvation finds.
         protected GameServer.Character Corrupt(string device)
         {
             ToCamp(device);
-            lock (GameServer.Program.store.sync) { var c = Char(device); c.bloodpact = true; c.rank_point = 50; return c; }
+            return Server(s => { var c = Char(device); c.bloodpact = true; c.rank_point = 50; return c; });
         }
 
         [Fact]
@@ -76,14 +68,8 @@ namespace Tests.CampPact
         {
             var x = Records("v2-device-0001", "x2-device-0001");
             string s = Do("call CampMgr ViewBloodPact", "show");
-            Assert.Contains("Result: Salvation lost", s);
-            Assert.Contains("Retry: Retry", s);
-            Assert.Contains("Price: [sprite \"Icon_Bone\"] 20", s);
-            Assert.Contains("Result: Fell to a corrupt", s);
-            Assert.Contains("Retry: Revenge", s);
-            Assert.Contains("Price: [sprite \"Icon_Bone\"] 40", s);
-            Assert.Contains("Time: 2h ago", s);
-            Assert.Contains("Time: 1h ago", s);
+            Shows(s, "Result: Salvation lost", "Retry: Retry", "Price: [sprite \"Icon_Bone\"] 20", "Result: Fell to a corrupt", "Retry: Revenge",
+                "Price: [sprite \"Icon_Bone\"] 40", "Time: 2h ago", "Time: 1h ago");
             var rows = dfControl.VisibleControls().Where(c => c.name == "RankList").ToList();
             Assert.Contains(rows, r => r.Find<dfLabel>("Name").Text == x.name && r.Find<dfLabel>("Point").Text == "50");
             dfControl mine = dfControl.FindVisible("my_rank");
@@ -179,7 +165,7 @@ namespace Tests.CampPact
         public void V6_ShortOfGems_TheServerRefuses()
         {
             Level10("x6-device-0001", true);
-            lock (GameServer.Program.store.sync) User("x6-device-0001").cash = 5;
+            Server(s => User("x6-device-0001").cash = 5);
             string s = Do("call CampMgr HideBloodPact", "call Popup OnOK", "show");
             Assert.Contains("ToastText: " + Util.LocalizedContentsString("SHORTAGE_GEM"), s);
             Assert.Contains("hideTime: Hide", s);

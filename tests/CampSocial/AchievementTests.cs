@@ -15,9 +15,7 @@ namespace Tests.CampSocial
         {
             ToCamp(Unique("a1-"), Unique("A1a"));
             string shown = Do("call CampMgr ViewAchivement", "show");
-            Assert.Contains("Name: Welcome event", shown);
-            Assert.Contains("Progress: 0 / 1", shown);
-            Assert.Contains("Reward: [sprite \"Icon_Gem\"] 10", shown);
+            Shows(shown, "Name: Welcome event", "Progress: 0 / 1", "Reward: [sprite \"Icon_Gem\"] 10");
             Assert.Equal("Google Play Achievements", Shown("branding"));
             shown = Do("type strip 1", "show");
             Assert.Contains("Name: Daily visit", shown);
@@ -28,9 +26,7 @@ namespace Tests.CampSocial
         public void A2_ClaimRewards_OnlyOnceReached()
         {
             string a = Unique("a2-");
-            NewPlayer(a, Unique("A2a"));
-            Server(s => { Char(a).achieves[2004] = new MyAchievementData { index = 2004, grade = 1, count = 1 }; Char(a).achieves[3001] = new MyAchievementData { index = 3001, grade = 1, count = 1 }; });
-            Login(a);
+            ToCamp(a, Unique("A2a"), (s, c) => { c.achieves[2004] = new MyAchievementData { index = 2004, grade = 1, count = 1 }; c.achieves[3001] = new MyAchievementData { index = 3001, grade = 1, count = 1 }; });
             Assert.True(Visible("achievement_alram"));
             Do("call CampMgr ViewAchivement", "type strip 1");
             Assert.Contains("no control Button to press", Do("press Button"));
@@ -56,9 +52,7 @@ namespace Tests.CampSocial
         {
             string a = Unique("a3a-"), b = Unique("a3b-");
             NewPlayer(b, Unique("A3b"));
-            NewPlayer(a, Unique("A3a"));
-            Requested(b, a);
-            Login(a);
+            ToCamp(a, Unique("A3a"), (s, c) => Requested(b, a));
             Assert.Equal(0, Char(a).achieves[2004].count);
             Do("call CampMgr ViewFriends", "type strip 2", "press Accept");
             Assert.Equal(1, Char(a).achieves[2004].count);

@@ -14,40 +14,6 @@ namespace Tests.CampSocial
             return name + Guid.NewGuid().ToString("N").Substring(0, 6);
         }
 
-        // A new player with a character, left where character creation ends.
-        protected void NewPlayer(string device, string name)
-        {
-            GuestLogin(device);
-            Do("type nickname " + name, "call CreateCharacterGUI OnDecide");
-        }
-
-        protected void Login(string device)
-        {
-            Boot(device);
-            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
-        }
-
-        protected void ToCamp(string device, string name)
-        {
-            NewPlayer(device, name);
-            Login(device);
-        }
-
-        protected static T Server<T>(Func<GameServer.Store, T> read)
-        {
-            lock (GameServer.Program.store.sync) return read(GameServer.Program.store);
-        }
-
-        protected static void Server(Action<GameServer.Store> change)
-        {
-            lock (GameServer.Program.store.sync) change(GameServer.Program.store);
-        }
-
-        protected static GameServer.Character Char(string device)
-        {
-            return Server(s => s.chars[User(device).character_sn]);
-        }
-
         // What a won quest leaves in the server's record; the quest board fetches it.
         protected static void Cleared(string device, int quest)
         {

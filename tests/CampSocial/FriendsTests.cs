@@ -12,9 +12,7 @@ namespace Tests.CampSocial
         void Friends(string a, string na, string b, string nb)
         {
             NewPlayer(b, nb);
-            NewPlayer(a, na);
-            Server(s => { Char(a).friends.Add(Char(b).character_sn); Char(b).friends.Add(Char(a).character_sn); });
-            Login(a);
+            ToCamp(a, na, (s, c) => { c.friends.Add(Char(b).character_sn); Char(b).friends.Add(c.character_sn); });
         }
 
         [Fact]
@@ -39,9 +37,7 @@ namespace Tests.CampSocial
             string a = Unique("f2a-"), b = Unique("f2b-"), nb = Unique("F2b");
             Friends(a, Unique("F2a"), b, nb);
             string shown = Do("call CampMgr ViewFriends", "show");
-            Assert.Contains("Name: " + nb, shown);
-            Assert.Contains("Level: 1Lv", shown);
-            Assert.Contains("Summon: Summon ready", shown);
+            Shows(shown, "Name: " + nb, "Level: 1Lv", "Summon: Summon ready");
             Assert.Equal("Friends 1", Shown("friendsCount"));
         }
 
@@ -90,10 +86,7 @@ namespace Tests.CampSocial
             string a = Unique("f6a-"), b = Unique("f6b-"), c = Unique("f6c-"), na = Unique("F6a"), nc = Unique("F6c");
             NewPlayer(a, na);
             NewPlayer(c, nc);
-            NewPlayer(b, Unique("F6b"));
-            Requested(a, b);
-            Requested(c, b);
-            Login(b);
+            ToCamp(b, Unique("F6b"), (s, ch) => { Requested(a, b); Requested(c, b); });
             Assert.True(dfControl.FindVisible("friend_alram") != null);
             string shown = Do("call CampMgr ViewFriends", "type strip 2", "show");
             Assert.Contains("Name: " + na, shown);

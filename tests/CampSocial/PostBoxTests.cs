@@ -13,9 +13,7 @@ namespace Tests.CampSocial
         void NextDay(string a, string b, string nb)
         {
             NewPlayer(b, nb);
-            NewPlayer(a, Unique("Pa"));
-            Server(s => { Char(a).last_login = DateTime.UtcNow.AddDays(-1); s.Post(Char(a), PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); });
-            Login(a);
+            ToCamp(a, Unique("Pa"), (s, c) => { c.last_login = DateTime.UtcNow.AddDays(-1); s.Post(c, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); });
         }
 
         [Fact]
@@ -25,9 +23,7 @@ namespace Tests.CampSocial
             NextDay(a, Unique("p1b-"), nb);
             Assert.True(Player.Instance.new_post);
             string shown = Do("call CampMgr HideSection", "call CampMgr ViewPost", "show");
-            Assert.Contains("Name: Daily attendance reward", shown);
-            Assert.Contains("Count: Gold x100", shown);
-            Assert.Contains("Name: " + nb + " judged you in a salvation.", shown);
+            Shows(shown, "Name: Daily attendance reward", "Count: Gold x100", "Name: " + nb + " judged you in a salvation.");
             Assert.False(Player.Instance.new_post);
             Assert.Null(Shown("post_alram"));
         }
@@ -36,9 +32,7 @@ namespace Tests.CampSocial
         public void P2_TakeAttachments_OneThenAll()
         {
             string a = Unique("p2a-");
-            NewPlayer(a, Unique("P2a"));
-            Server(s => { s.Post(Char(a), PostSendType.Attend, PostAttachType.Gold, 100, null); s.Post(Char(a), PostSendType.RankReward, PostAttachType.Gem, 5, null); s.Post(Char(a), PostSendType.Other, PostAttachType.Bone, 7, null); });
-            Login(a);
+            ToCamp(a, Unique("P2a"), (s, c) => { s.Post(c, PostSendType.Attend, PostAttachType.Gold, 100, null); s.Post(c, PostSendType.RankReward, PostAttachType.Gem, 5, null); s.Post(c, PostSendType.Other, PostAttachType.Bone, 7, null); });
             Do("call CampMgr ViewPost");
             Do("press Receive " + Row("Receive", "Daily attendance reward"));
             Assert.Equal("You received the reward.", Toast());
@@ -71,9 +65,7 @@ namespace Tests.CampSocial
         {
             string a = Unique("p4a-"), b = Unique("p4b-");
             NewPlayer(b, Unique("P4b"));
-            NewPlayer(a, Unique("P4a"));
-            Server(s => { s.Post(Char(a), PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); Char(a).bloodpact = true; Char(a).hide_end = DateTime.UtcNow.AddHours(1); });
-            Login(a);
+            ToCamp(a, Unique("P4a"), (s, c) => { s.Post(c, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); c.bloodpact = true; c.hide_end = DateTime.UtcNow.AddHours(1); });
             Do("call CampMgr ViewPost");
             Assert.Contains("Starting this cancels your hiding. Continue?", Do("press Revenge", "show"));
             Do("call Popup OnCancel");

@@ -10,19 +10,23 @@ namespace Tests.CampSocial
     [Collection("Engine")]
     public class QuestBoardTests : CampSocialSession
     {
+        // A new player in the camp who has since won the prologue (20000).
+        string PastPrologue(string job)
+        {
+            string a = Unique(job + "-");
+            ToCamp(a, Unique(job.ToUpper() + "a"));
+            Cleared(a, 20000);
+            return a;
+        }
+
         [Fact]
         public void Q1_QuestBoard_ShowsTheActAndItsLocks()
         {
-            string a = Unique("q1-");
-            ToCamp(a, Unique("Q1a"));
-            Cleared(a, 20000);
+            string a = PastPrologue("q1");
             string shown = Do("call CampMgr ViewAltar", "show");
             Assert.Equal("Quest", Shown("title"));
-            Assert.Contains("Label: Prologue", shown);
-            Assert.Contains("Title: Ruined Village Novice", shown);
-            Assert.Contains("Title: Village Outskirts Novice", shown);
-            Assert.Contains("Terms: Level 2 or higher", shown);
-            Assert.Contains("Terms: After clearing Village Outskirts 1", shown);
+            Shows(shown, "Label: Prologue", "Title: Ruined Village Novice", "Title: Village Outskirts Novice", "Terms: Level 2 or higher",
+                "Terms: After clearing Village Outskirts 1");
             Dictionary<int, int> cleared;
             Assert.True(SaveDataMgr.LoadUserDictionaryData("?tag=CLEARQUEST", out cleared));
             Assert.Contains(20000, cleared.Keys);
@@ -32,14 +36,9 @@ namespace Tests.CampSocial
         [Fact]
         public void Q2_Difficulty_ShowsTheBriefOrWhatIsMissing()
         {
-            string a = Unique("q2-");
-            ToCamp(a, Unique("Q2a"));
-            Cleared(a, 20000);
+            string a = PastPrologue("q2");
             string shown = Do("call CampMgr ViewAltar", "show");
-            Assert.Contains("GoalValue: Ruined Village", shown);
-            Assert.Contains("EXPValue: 60", shown);
-            Assert.Contains("GoldValue: 150", shown);
-            Assert.Contains("RecommendLevelValue: Recommended level 1", shown);
+            Shows(shown, "GoalValue: Ruined Village", "EXPValue: 60", "GoldValue: 150", "RecommendLevelValue: Recommended level 1");
             Do("press L2");
             Assert.Equal("Clear Ruined Village 1 first.", Toast());
             Do("press L5");
@@ -50,9 +49,7 @@ namespace Tests.CampSocial
         [Fact]
         public void Q3_StartAQuest_GoesToItsMap()
         {
-            string a = Unique("q3-");
-            ToCamp(a, Unique("Q3a"));
-            Cleared(a, 20000);
+            string a = PastPrologue("q3");
             GameServer.Play before = Char(a).play;
             Do("call CampMgr ViewAltar");
             Assert.Contains("no control Start to press", Do("press Start 1"));
@@ -71,16 +68,10 @@ namespace Tests.CampSocial
         [Fact]
         public void Q4_QuestGuide_ShowsMonstersAndGear()
         {
-            string a = Unique("q4-");
-            ToCamp(a, Unique("Q4a"));
-            Cleared(a, 20000);
+            string a = PastPrologue("q4");
             string shown = Do("call CampMgr ViewAltar", "press Guide", "show");
             Assert.Equal("Ruined Village Novice", Shown("questName"));
-            Assert.Contains("Name: Deadman", shown);
-            Assert.Contains("Name: Undead Soldier", shown);
-            Assert.Contains("Name: Novice Helm", shown);
-            Assert.Contains("Button: Equipped", shown);
-            Assert.Contains("Button: Manufacture", shown);
+            Shows(shown, "Name: Deadman", "Name: Undead Soldier", "Name: Novice Helm", "Button: Equipped", "Button: Manufacture");
             Do("press Button " + Button("Manufacture"));
             Assert.Equal("Requires level 3.", Toast());
 

@@ -17,40 +17,19 @@ namespace Tests.Quest
                 var boss = new SpawnBossData { uid = BossUID, spawner_type = SpawnerType.Boss, parts1_item = new ItemData { item_index = 90002, item_count = 1 } };
                 boss.drop_items.Add(new ItemData { item_index = 90000, item_count = 5 });
                 q.boss_data.Add(boss);
-            }, build: m =>
-            {
-                var mother_go = new GameObject("BossMother");
-                mother_go.transform.position = new Vector3(40, 0, 0);
-                SphereCollider area = mother_go.AddComponent<SphereCollider>();
-                area.radius = 8f;
-                area.isTrigger = true;
-                Mother mother = mother_go.AddComponent<Mother>();
-                BossSpawner spawner = new GameObject("BossSpawner").AddComponent<BossSpawner>();
-                spawner.transform.parent = mother_go.transform;
-                spawner.transform.localPosition = Vector3.zero;
-                spawner.UID = BossUID;
-                spawner.monster_index = new[] { 10101, 10101, 10101, 10101, 10101 };
-                mother.InAttackDistance = new[] { new ComponentBinding(spawner, "OnAttack") };
-                Placeholder.FillAll(mother_go);
-            });
+            }, build: m => QuestMap.Group<BossSpawner>(new Vector3(40, 0, 0), BossUID, "OnAttack").monster_index = new[] { 10101, 10101, 10101, 10101, 10101 });
         }
 
         [Fact]
         public void G12_BreakingTheGroggyBossHeadDropsItsPart()
         {
-            QuestMap map = BossMap();
-            try
+            using (QuestMap map = BossMap())
             {
                 map.Play();
                 map.Walk(new Vector3(40, 0, -3));
                 Assert.True(map.StepUntil(() => map.gm.Enemies.Exists(e => e is BossController), 5f));
                 BossController boss = (BossController)map.gm.Enemies.Find(e => e is BossController);
-                boss.GetComponent<global::BehaviorTree>().DisableBehavior();
-                boss.GetComponent<NavMeshAgent>().Stop();
-                boss.transform.position = new Vector3(40, 0, 0);
-                boss.transform.rotation = Quaternion.LookRotation(Vector3.back);
-                map.Player.transform.position = new Vector3(40, 0, -2.5f);
-                map.Player.transform.rotation = Quaternion.LookRotation(Vector3.forward);
+                map.Hold(boss, new Vector3(40, 0, 0), Vector3.back, new Vector3(40, 0, -2.5f));
 
                 // the player's motions hit until the boss is groggy
                 for (int i = 0; i < 10 && !boss.Status.IsGroggy; i++)
@@ -81,7 +60,6 @@ namespace Tests.Quest
                 map.Walk(drop.transform.position);
                 Assert.Equal(90002, Assert.Single(map.gm.Recorder.DropItems).item_index);
             }
-            finally { map.Close(); }
         }
     }
 }

@@ -7,28 +7,12 @@ namespace Tests.Quest
     [Collection("Engine")]
     public class ControlTests
     {
-        // The player 1.5 m in front of the spawned Deadman, which stands still.
-        static MonsterController Face(QuestMap map)
-        {
-            map.Play();
-            map.Walk(new Vector3(0, 0, 18.5f));
-            Assert.True(map.StepUntil(() => map.gm.Enemies.Count > 0, 5f));
-            MonsterController monster = map.gm.Enemies[0];
-            monster.GetComponent<global::BehaviorTree>().DisableBehavior();
-            monster.GetComponent<NavMeshAgent>().Stop();
-            monster.transform.position = new Vector3(0, 0, 20);
-            map.Player.transform.position = new Vector3(0, 0, 18.5f);
-            map.Player.transform.rotation = Quaternion.LookRotation(Vector3.forward);
-            return monster;
-        }
-
         [Fact]
         public void G9_SkillCommandPlaysSkillMotionWhoseEventHits()
         {
-            QuestMap map = QuestMap.Open();
-            try
+            using (QuestMap map = QuestMap.Open())
             {
-                MonsterController monster = Face(map);
+                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f));
                 Animator animator = map.Player.GetComponentInChildren<Animator>();
                 map.Player.SetCommand(Vector3.forward, Command.Skill1);
                 Engine.Step(2);
@@ -37,16 +21,14 @@ namespace Tests.Quest
                 Engine.RunFor(1f);
                 Assert.True(monster.HP.health < 300f);
             }
-            finally { map.Close(); }
         }
 
         [Fact]
         public void G9_AttackCommandSetsTheMotionAndItsEventHits()
         {
-            QuestMap map = QuestMap.Open();
-            try
+            using (QuestMap map = QuestMap.Open())
             {
-                MonsterController monster = Face(map);
+                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f));
                 Animator animator = map.Player.GetComponentInChildren<Animator>();
                 map.Player.SetCommand(Vector3.zero, Command.Attack);
                 Engine.Step(3);
@@ -56,14 +38,12 @@ namespace Tests.Quest
                 Engine.RunFor(1f);
                 Assert.True(monster.HP.health < 300f);
             }
-            finally { map.Close(); }
         }
 
         [Fact]
         public void G9_SkillWithoutStaminaIsRefused()
         {
-            QuestMap map = QuestMap.Open();
-            try
+            using (QuestMap map = QuestMap.Open())
             {
                 map.Play();
                 Animator animator = map.Player.GetComponentInChildren<Animator>();
@@ -73,7 +53,6 @@ namespace Tests.Quest
                 Assert.NotEqual(Animator.StringToHash("Base Layer.Skill1"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
                 Assert.Equal(0, map.gm.Recorder.UseSkillCount);
             }
-            finally { map.Close(); }
         }
 
         static VirtualItem PotionButton()
@@ -84,10 +63,9 @@ namespace Tests.Quest
         [Fact]
         public void G13_PotionButtonDrinksAndIsSent()
         {
-            QuestMap map = QuestMap.Open();
-            map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { return_type = (int)TradeType.GAMECOIN, remain_count = 2 } : null;
-            try
+            using (QuestMap map = QuestMap.Open())
             {
+                map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { return_type = (int)TradeType.GAMECOIN, remain_count = 2 } : null;
                 map.Play();
                 map.Player.HP.health = 100f;
                 PotionButton().Send();
@@ -97,29 +75,25 @@ namespace Tests.Quest
                 Assert.Equal((int)ItemType.Recovery, map.server.Find(PACKET_ID.Req_UseConsumable).GetPacket<Req_UseConsumable>().use_type);
                 Assert.Contains(Util.LocalizedContentsString("USEPORTION"), map.Toasts());
             }
-            finally { map.Close(); }
         }
 
         [Fact]
         public void G13_PotionRefusedByServerKillsThePlayer()
         {
-            QuestMap map = QuestMap.Open();
-            map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { error_code = (int)SERVER_ERROR.ALREADY_USE_HP_BONUS, return_type = (int)ItemType.Recovery } : null;
-            try
+            using (QuestMap map = QuestMap.Open())
             {
+                map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { error_code = (int)SERVER_ERROR.ALREADY_USE_HP_BONUS, return_type = (int)ItemType.Recovery } : null;
                 map.Play();
                 PotionButton().Send();
                
                 Assert.True(map.StepUntil(() => !map.Player.HP.IsAlive));
             }
-            finally { map.Close(); }
         }
 
         [Fact]
         public void G13_NoPotionLeftIsNotDrunk()
         {
-            QuestMap map = QuestMap.Open();
-            try
+            using (QuestMap map = QuestMap.Open())
             {
                 map.Play();
                 map.gm.Recovery = 0;
@@ -129,7 +103,6 @@ namespace Tests.Quest
                 Assert.Equal(100f, map.Player.HP.health);
                 Assert.Null(map.server.Find(PACKET_ID.Req_UseConsumable));
             }
-            finally { map.Close(); }
         }
     }
 }

@@ -6,22 +6,6 @@ namespace Tests.Quest
     [Collection("Engine")]
     public class DamageTests
     {
-        // The player stands 1.5 m from the spawned Deadman, the two facing each other.
-        static MonsterController Face(QuestMap map)
-        {
-            map.Play();
-            map.Walk(new Vector3(0, 0, 18.5f));
-            Assert.True(map.StepUntil(() => map.gm.Enemies.Count > 0, 5f));
-            MonsterController monster = map.gm.Enemies[0];
-            monster.GetComponent<global::BehaviorTree>().DisableBehavior();
-            monster.GetComponent<NavMeshAgent>().Stop();
-            monster.transform.position = new Vector3(0, 0, 20);
-            monster.transform.rotation = Quaternion.LookRotation(Vector3.back);
-            map.Player.transform.position = new Vector3(0, 0, 18.5f);
-            map.Player.transform.rotation = Quaternion.LookRotation(Vector3.forward);
-            return monster;
-        }
-
         static float Hit(MoveController attacker, MoveController victim, string action)
         {
             float before = victim.HP.health;
@@ -33,10 +17,9 @@ namespace Tests.Quest
         [Fact]
         public void G15_CriticalHitDoesMoreDamageAndMakesGroggy()
         {
-            QuestMap map = QuestMap.Open();
-            try
+            using (QuestMap map = QuestMap.Open())
             {
-                MonsterController monster = Face(map);
+                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f), Vector3.back);
                 map.Player.Ability.CriticalRate = 0;
                 float normal = Hit(map.Player, monster, "Attack_1");
                 Assert.True(normal > 0f);
@@ -45,16 +28,14 @@ namespace Tests.Quest
                 float critical = Hit(map.Player, monster, "Attack_1");
                 Assert.InRange(critical, normal * 1.3f - 1f, normal * 1.3f + 1f);
             }
-            finally { map.Close(); }
         }
 
         [Fact]
         public void G15_GuardFacingTheAttackerBlocksTheHit()
         {
-            QuestMap map = QuestMap.Open();
-            try
+            using (QuestMap map = QuestMap.Open())
             {
-                MonsterController monster = Face(map);
+                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f), Vector3.back);
                 Animator animator = map.Player.GetComponentInChildren<Animator>();
                 float open = Hit(monster, map.Player, "Attack_1_1");
                 Assert.True(open > 0f);
@@ -62,7 +43,6 @@ namespace Tests.Quest
                 float guarded = Hit(monster, map.Player, "Attack_1_1");
                 Assert.True(guarded < open);
             }
-            finally { map.Close(); }
         }
     }
 }

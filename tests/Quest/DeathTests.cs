@@ -10,18 +10,9 @@ namespace Tests.Quest
         [Fact]
         public void G16_G4_KillingTheKeyGroupRecordsTheKillAndEndsTheQuest()
         {
-            QuestMap map = QuestMap.Open(build: mother => mother.GetComponent<Mother>().is_key = true);
-            try
+            using (QuestMap map = QuestMap.Open(build: mother => mother.GetComponent<Mother>().is_key = true))
             {
-                map.Play();
-                map.Walk(new Vector3(0, 0, 18.5f));
-                Assert.True(map.StepUntil(() => map.gm.Enemies.Count > 0, 5f));
-                MonsterController monster = map.gm.Enemies[0];
-                monster.GetComponent<global::BehaviorTree>().DisableBehavior();
-                monster.GetComponent<NavMeshAgent>().Stop();
-                monster.transform.position = new Vector3(0, 0, 20);
-                map.Player.transform.position = new Vector3(0, 0, 18.5f);
-                map.Player.transform.rotation = Quaternion.LookRotation(Vector3.forward);
+                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f));
                 monster.HP.health = 1f;
 
                 map.Player.SetCommand(Vector3.forward, Command.Skill1);
@@ -30,7 +21,6 @@ namespace Tests.Quest
                 Assert.True(map.StepUntil(() => map.server.Find(PACKET_ID.Req_SuccessQuest) != null, 15f));
                 Assert.Empty(map.gm.Enemies);
             }
-            finally { map.Close(); }
         }
     }
 }

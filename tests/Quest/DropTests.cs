@@ -31,8 +31,7 @@ namespace Tests.Quest
         public void G18_ChestDropIsPickedUpAndSentWithSuccessQuest()
         {
             var chest = new ItemSpawner[1];
-            QuestMap map = ChestMap(chest, new ItemData { item_index = 90000, item_count = 3 });
-            try
+            using (QuestMap map = ChestMap(chest, new ItemData { item_index = 90000, item_count = 3 }))
             {
                 map.Play();
                 map.Walk(new Vector3(10, 0, 0));
@@ -54,20 +53,17 @@ namespace Tests.Quest
                 Assert.Equal(90000, item.item_index);
                 Assert.Equal(3, item.item_count);
             }
-            finally { map.Close(); }
         }
 
         [Fact]
         public void G18_ChestWithoutDropsIsRemoved()
         {
             var chest = new ItemSpawner[1];
-            QuestMap map = ChestMap(chest);
-            try
+            using (QuestMap map = ChestMap(chest))
             {
                 map.Play();
                 Assert.Null(Object.FindObjectOfType<Picker>());
             }
-            finally { map.Close(); }
         }
     }
 }

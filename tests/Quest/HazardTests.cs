@@ -9,14 +9,13 @@ namespace Tests.Quest
         [Fact]
         public void G17_PitKillsThePlayerWhoFallsIn()
         {
-            QuestMap map = QuestMap.Open(build: m =>
+            using (QuestMap map = QuestMap.Open(build: m =>
             {
                 var pit = new GameObject("Pit");
                 pit.transform.position = new Vector3(-20, 0, 0);
                 pit.AddComponent<BoxCollider>().size = new Vector3(4, 2, 4);
                 pit.AddComponent<DeathController>();
-            });
-            try
+            }))
             {
                 map.Play();
                 map.Walk(new Vector3(-5, 0, 0));
@@ -25,7 +24,6 @@ namespace Tests.Quest
                 Assert.False(map.Player.HP.IsAlive);
                 Assert.Equal(1, map.gm.Recorder.DeathCount);
             }
-            finally { map.Close(); }
         }
     }
 }

@@ -29,8 +29,7 @@ namespace Tests.Quest
         [Fact]
         public void G14_TreeChasesThePlayerAfterStartCombat()
         {
-            QuestMap map = ChaseMap();
-            try
+            using (QuestMap map = ChaseMap())
             {
                 map.Play();
                 map.Walk(new Vector3(0, 0, 12));
@@ -42,7 +41,6 @@ namespace Tests.Quest
                 Assert.True(Flat(monster, map.Player) < start - 1f);
                 Assert.True(monster.HP.IsAlive);
             }
-            finally { map.Close(); }
         }
     }
 }

@@ -29,8 +29,7 @@ namespace Tests.Quest
         [Fact]
         public void G7_RuneStoneBuffIsPaidInBoneAndSent()
         {
-            QuestMap map = BuffMap(100);
-            try
+            using (QuestMap map = BuffMap(100))
             {
                 map.Play();
                 float attack = map.Player.Ability.AttackPower, defense = map.Player.Ability.DefensePower;
@@ -43,14 +42,12 @@ namespace Tests.Quest
                 Assert.Equal((int)ItemType.I_BUFF_BONUS, sent.use_type);
                 Assert.Equal((int)TradeType.ETC_COST, sent.trade_type);
             }
-            finally { map.Close(); }
         }
 
         [Fact]
         public void G7_BoneShortageIsRefused()
         {
-            QuestMap map = BuffMap(5);
-            try
+            using (QuestMap map = BuffMap(5))
             {
                 map.Play();
                 float attack = map.Player.Ability.AttackPower;
@@ -62,14 +59,12 @@ namespace Tests.Quest
                 Assert.Equal(attack, (float)map.Player.Ability.AttackPower);
                 Assert.Null(map.server.Find(PACKET_ID.Req_UseConsumable));
             }
-            finally { map.Close(); }
         }
 
         [Fact]
         public void G6_TombstoneWithoutCompanionShowsNoFriends()
         {
-            QuestMap map = QuestMap.Open(build: m => Stone(QuestMap.Picker<CompanionSpawner>(new Vector3(-10, 0, 0), 4, "VisiblePickerBone", "OnPicked")));
-            try
+            using (QuestMap map = QuestMap.Open(build: m => Stone(QuestMap.Picker<CompanionSpawner>(new Vector3(-10, 0, 0), 4, "VisiblePickerBone", "OnPicked"))))
             {
                 map.Play();
                 map.Walk(new Vector3(-10, 0, 0));
@@ -79,7 +74,6 @@ namespace Tests.Quest
                 Assert.Empty(map.gm.Recorder.SummonComapnions);
                 Assert.Null(map.server.Find(PACKET_ID.Req_UseConsumable));
             }
-            finally { map.Close(); }
         }
     
         static CharacterData Friend(long sn)
@@ -93,9 +87,8 @@ namespace Tests.Quest
         [Fact]
         public void G6_TombstoneSummonsTheFriendForBone()
         {
-            QuestMap map = QuestMap.Open(server_data: q => q.comrade_data.Add(new SpawnComradeData { uid = 4, spawner_type = SpawnerType.Companion, comrade_data = Friend(77) }),
-                build: m => Stone(QuestMap.Picker<CompanionSpawner>(new Vector3(-10, 0, 0), 4, "VisiblePickerBone", "OnPicked")));
-            try
+            using (QuestMap map = QuestMap.Open(server_data: q => q.comrade_data.Add(new SpawnComradeData { uid = 4, spawner_type = SpawnerType.Companion, comrade_data = Friend(77) }),
+                build: m => Stone(QuestMap.Picker<CompanionSpawner>(new Vector3(-10, 0, 0), 4, "VisiblePickerBone", "OnPicked"))))
             {
                 map.Play();
                 map.Walk(new Vector3(-10, 0, 0));
@@ -108,7 +101,6 @@ namespace Tests.Quest
                 Assert.True(map.StepUntil(() => map.server.Find(PACKET_ID.Req_UseConsumable) != null));
                 Assert.Equal((int)ItemType.I_SUMMON_FAMILIAR, map.server.Find(PACKET_ID.Req_UseConsumable).GetPacket<Req_UseConsumable>().use_type);
             }
-            finally { map.Close(); }
         }
     }
 }

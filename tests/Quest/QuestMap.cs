@@ -8,12 +8,13 @@ using System.Text;
 using System.Threading;
 using BMNet;
 using UnityEngine;
+using Xunit;
 
 namespace Tests.Quest
 {
     // A quest map as its scene holds it: Init's WebController and SceneMgr, then GameMgr, PlayerHUD, PlayerSpawner,
     // the main camera and a Mother with one MonsterSpawner (UID 1). The web client talks to a loopback server.
-    class QuestMap
+    class QuestMap : IDisposable
     {
         public const int SpawnerUID = 1;
         public readonly Server server = new Server();
@@ -116,19 +117,10 @@ namespace Tests.Quest
                 player_spawner.boots = 75000;
                 player_spawner.start_animation = new string[0];
 
-                var mother_go = new GameObject("Mother");
-                mother_go.transform.position = new Vector3(0, 0, 20);
-                SphereCollider detect = mother_go.AddComponent<SphereCollider>();
-                detect.radius = 8f;
-                detect.isTrigger = true;
-                map.mother = mother_go.AddComponent<Mother>();
-                map.spawner = new GameObject("MonsterSpawner").AddComponent<MonsterSpawner>();
-                map.spawner.transform.parent = mother_go.transform;
-                map.spawner.transform.localPosition = Vector3.zero;
-                map.spawner.UID = SpawnerUID;
+                map.spawner = Group<MonsterSpawner>(new Vector3(0, 0, 20), SpawnerUID, "OnAttack");
                 map.spawner.monster_index = new[] { monster, monster, monster, monster, monster };
-                map.mother.InAttackDistance = new[] { new ComponentBinding { component = map.spawner, method = "OnAttack" } };
-                Placeholder.FillAll(mother_go);
+                GameObject mother_go = map.spawner.transform.parent.gameObject;
+                map.mother = mother_go.GetComponent<Mother>();
 
                 var gm_go = new GameObject("GameMgr");
                 gm_go.tag = "GameManager";
@@ -148,6 +140,46 @@ namespace Tests.Quest
         {
             if (!StepUntil(() => gm.CurProcess == GameMgr.GameProcess.Play))
                 throw new Exception("the quest did not start");
+        }
+
+        // A group at pos: a Mother whose area (radius 8) calls method on its spawner child T when the player comes near.
+        public static T Group<T>(Vector3 pos, int uid, string method) where T : Spawner
+        {
+            var mother_go = new GameObject(typeof(T).Name.Replace("Spawner", "Mother"));
+            mother_go.transform.position = pos;
+            SphereCollider area = mother_go.AddComponent<SphereCollider>();
+            area.radius = 8f;
+            area.isTrigger = true;
+            Mother mother = mother_go.AddComponent<Mother>();
+            T spawner = new GameObject(typeof(T).Name).AddComponent<T>();
+            spawner.transform.parent = mother_go.transform;
+            spawner.transform.localPosition = Vector3.zero;
+            spawner.UID = uid;
+            mother.InAttackDistance = new[] { new ComponentBinding(spawner, method) };
+            Placeholder.FillAll(mother_go);
+            return spawner;
+        }
+
+        // The spawned Deadman held still at (0,0,20), facing monster_forward if given; the player at player_pos facing +z.
+        public MonsterController Meet(Vector3 player_pos, Vector3? monster_forward = null)
+        {
+            Play();
+            Walk(new Vector3(0, 0, 18.5f));
+            Assert.True(StepUntil(() => gm.Enemies.Count > 0, 5f));
+            MonsterController monster = gm.Enemies[0];
+            Hold(monster, new Vector3(0, 0, 20), monster_forward, player_pos);
+            return monster;
+        }
+
+        // Stops monster's behaviour and moves it to pos (facing forward if given); the player at player_pos facing +z.
+        public void Hold(MonsterController monster, Vector3 pos, Vector3? forward, Vector3 player_pos)
+        {
+            monster.GetComponent<global::BehaviorTree>().DisableBehavior();
+            monster.GetComponent<NavMeshAgent>().Stop();
+            monster.transform.position = pos;
+            if (forward != null) monster.transform.rotation = Quaternion.LookRotation(forward.Value);
+            Player.transform.position = player_pos;
+            Player.transform.rotation = Quaternion.LookRotation(Vector3.forward);
         }
 
         // A picker (trigger) at pos holding a spawner child, with its InTrigger and HitTrigger bindings.
@@ -177,18 +209,10 @@ namespace Tests.Quest
 
         public bool StepUntil(Func<bool> done, float seconds = 10f)
         {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!done())
-            {
-                if (DateTime.Now > end)
-                    return false;
-                Engine.Step();
-                Thread.Sleep(2);
-            }
-            return true;
+            return Tests.Systems.Game.StepUntil(done, seconds, 2);
         }
 
-        public void Close() { server.Stop(); GameCore.IsInitialized = false; }
+        public void Dispose() { server.Stop(); GameCore.IsInitialized = false; }
 
         // Keeps the characters, which the map puts with their feet below the ground's top, standing on it.
         public class Floor : MonoBehaviour

@@ -9,8 +9,7 @@ namespace Tests.Quest
         [Fact]
         public void G3_PlayerNearMotherSpawnsMonsterFromSpawner()
         {
-            QuestMap map = QuestMap.Open();
-            try
+            using (QuestMap map = QuestMap.Open())
             {
                 Engine.Step(3);
                 Assert.NotNull(map.Player);
@@ -21,14 +20,12 @@ namespace Tests.Quest
                 Assert.Equal(300f, monster.HP.health);
                 Assert.Equal(Tribe.Fallen, monster.Tribe);
             }
-            finally { map.Close(); }
         }
     
         [Fact]
         public void G3_SpawnerOfUnknownMonsterIsRemovedWithItsGroup()
         {
-            QuestMap map = QuestMap.Open(monster: 19999);
-            try
+            using (QuestMap map = QuestMap.Open(monster: 19999))
             {
                 map.Play();
                 Assert.Null(Object.FindObjectOfType<MonsterSpawner>());
@@ -37,7 +34,6 @@ namespace Tests.Quest
                 Engine.Step(10);
                 Assert.Empty(map.gm.Enemies);
             }
-            finally { map.Close(); }
         }
     }
 }

@@ -13,27 +13,12 @@ namespace Tests.QuestFlow
     {
         static GameMgr Gm { get { return UnityEngine.Object.FindObjectOfType<GameMgr>(); } }
 
-        static GameServer.Character Char(string device)
-        {
-            lock (GameServer.Program.store.sync) return GameServer.Program.store.Char(User(device).character_sn);
-        }
-
         string[] Last(int n) { return loaded.Skip(loaded.Count - n).ToArray(); }
 
-        // A new character (its prologue left at once), then in the camp; change sets the server's data before that login.
-        void Camp(string device, string name, Action<GameServer.Character, GameServer.User> change = null)
-        {
-            GuestLogin(device);
-            Do("type nickname " + name, "call CreateCharacterGUI OnDecide");
-            if (change != null) lock (GameServer.Program.store.sync) change(Char(device), User(device));
-            Boot(device);
-            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
-        }
-
         // The altar's first quest (Ruined Village, level 1) started, the fade-in done.
-        void Quest(string device, string name, Action<GameServer.Character, GameServer.User> change = null)
+        void Quest(string device, string name, Action<GameServer.Store, GameServer.Character> change = null)
         {
-            Camp(device, name, change);
+            ToCamp(device, name, change);
             Do("call CampMgr ViewAltar", "press Start", "wait 4");
         }
 
@@ -46,7 +31,7 @@ namespace Tests.QuestFlow
         [Fact]
         public void G1_G2_QuestChosenInTheCamp_IsBuiltFromTheServerAndStartsTheClock()
         {
-            Camp("qf-g1-device", "QuestG1");
+            ToCamp("qf-g1-device", "QuestG1");
             Do("call CampMgr ViewAltar", "press Start");
             Assert.Equal(new[] { "Camp", "Loading", "RuinVillage02" }, Last(3));
             Assert.Equal(20001, GameMgr.quest.quest_index);
@@ -64,9 +49,7 @@ namespace Tests.QuestFlow
         {
             Quest("qf-g19-device", "QuestG19");
             string shown = Do("show");
-            Assert.Contains("hp: 1", shown);
-            Assert.Contains("count: 3", shown);
-            Assert.Contains("timer: 14:5", shown);
+            Shows(shown, "hp: 1", "count: 3", "timer: 14:5");
             string timer = dfControl.FindVisible("timer").ShownText;
             Do("wait 2");
             Assert.NotEqual(timer, dfControl.FindVisible("timer").ShownText);
@@ -115,7 +98,7 @@ namespace Tests.QuestFlow
         [Fact]
         public void G21_Revive_FreeThenPaidInGoldThenInGems()
         {
-            Quest("qf-g21-device2", "QuestG21b", (c, u) => { c.gold = 1000; u.cash = 50; });
+            Quest("qf-g21-device2", "QuestG21b", (s, c) => { c.gold = 1000; s.users[c.user_sn].cash = 50; });
             Assert.Contains("REVIVEPopup", Die());
             Do("press GoldRevive");
             Assert.True(Gm.LocalPlayer.HP.IsAlive);
@@ -138,7 +121,7 @@ namespace Tests.QuestFlow
         [Fact]
         public void G21_ReviveWithoutEnoughGoldOrGems_IsRefused()
         {
-            Quest("qf-g21-device3", "QuestG21c", (c, u) => { c.gold = 100; u.cash = 0; });
+            Quest("qf-g21-device3", "QuestG21c", (s, c) => { c.gold = 100; s.users[c.user_sn].cash = 0; });
             Die();
             Do("press GemRevive");
             Assert.False(Gm.LocalPlayer.HP.IsAlive);
@@ -156,7 +139,7 @@ namespace Tests.QuestFlow
         [Fact]
         public void G22_Success_SendsTheRunShowsTheRewardsAndReturnsToTheCamp()
         {
-            Quest("qf-g22-device", "QuestG22", (c, u) => c.gold = 1000);
+            Quest("qf-g22-device", "QuestG22", (s, c) => c.gold = 1000);
             Assert.Contains("Leaving in 5", Do("call GameMgr KeyMotherEnd", "show"));
             string shown = Do("wait 6", "show");
             Assert.Contains("Title: Success", shown);
@@ -186,8 +169,8 @@ namespace Tests.QuestFlow
         // The hunter (level 10) and a corrupt to hunt, both in the blood pact.
         void Salvation(string device, string name)
         {
-            Camp(device + "-t", name + "T", (c, u) => c.bloodpact = true);
-            Camp(device, name, (c, u) => { c.bloodpact = true; c.exp = 4500; c.hide_end = DateTime.UtcNow.AddMinutes(-1); });
+            ToCamp(device + "-t", name + "T", (s, c) => c.bloodpact = true);
+            ToCamp(device, name, (s, c) => { c.bloodpact = true; c.exp = 4500; c.hide_end = DateTime.UtcNow.AddMinutes(-1); });
             Do("call CampMgr ViewBloodPact", "call Pact StartSalvation", "wait 4");
         }
 

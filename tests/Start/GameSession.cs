@@ -56,9 +56,7 @@ namespace Tests.Start
         protected void Boot(string device, int server_port = 0)
         {
             Server();
-            Engine.Reset();
-            foreach (FieldInfo f in typeof(SaveDataMgr).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-                if (!f.IsLiteral && f.FieldType != typeof(string)) f.SetValue(null, null);
+            Tests.Systems.Game.Restart();
             Application.RunFolder = Path.Combine(Path.GetTempPath(), "start-tests", device + "-" + Guid.NewGuid().ToString("N"));
             SystemInfo.deviceUniqueIdentifier = device;
             GooglePlayConnection.signedInAccount = null;
@@ -79,9 +77,40 @@ namespace Tests.Start
             return screen.ToString();
         }
 
+        // What the program printed to standard output (Debug.Log, the stand-ins' reports) while the commands ran.
+        protected string Printed(params string[] commands)
+        {
+            var old = Console.Out;
+            var w = new StringWriter();
+            Console.SetOut(w);
+            try { Do(commands); } finally { Console.SetOut(old); }
+            return w.ToString();
+        }
+
+        // Asserts that shown holds each of the texts.
+        protected static void Shows(string shown, params string[] texts)
+        {
+            foreach (string t in texts) Assert.Contains(t, shown);
+        }
+
         protected static GameServer.User User(string device)
         {
             lock (GameServer.Program.store.sync) return GameServer.Program.store.users.Values.FirstOrDefault(u => u.devices.Contains(device));
+        }
+
+        protected static T Server<T>(Func<GameServer.Store, T> read)
+        {
+            lock (GameServer.Program.store.sync) return read(GameServer.Program.store);
+        }
+
+        protected static void Server(Action<GameServer.Store> change)
+        {
+            lock (GameServer.Program.store.sync) change(GameServer.Program.store);
+        }
+
+        protected static GameServer.Character Char(string device)
+        {
+            return Server(s => s.Char(User(device).character_sn));
         }
 
         protected void GuestLogin(string device)
@@ -91,12 +120,30 @@ namespace Tests.Start
             Do("call Popup OnOK");
         }
 
-        protected void ToCamp(string device)
+        // A new player with a character, left where character creation ends (the prologue).
+        protected void NewPlayer(string device, string name)
         {
             GuestLogin(device);
-            Do("type nickname Camp" + device.Substring(0, 2), "call CreateCharacterGUI OnDecide");
+            Do("type nickname " + name, "call CreateCharacterGUI OnDecide");
+        }
+
+        protected void Login(string device)
+        {
             Boot(device);
             Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+        }
+
+        // A new character in the camp; setup sets its server-side state before that login.
+        protected void ToCamp(string device, string name, Action<GameServer.Store, GameServer.Character> setup = null)
+        {
+            NewPlayer(device, name);
+            if (setup != null) Server(s => setup(s, Char(device)));
+            Login(device);
+        }
+
+        protected void ToCamp(string device)
+        {
+            ToCamp(device, "Camp" + device.Substring(0, 2));
         }
     }
 }

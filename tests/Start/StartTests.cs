@@ -48,8 +48,7 @@ namespace Tests.Start
         [Fact]
         public void B4_Loading_ShowsATipThenTheCamp()
         {
-            GuestLogin("b4-device-0001");
-            Do("type nickname Campb4", "call CreateCharacterGUI OnDecide");
+            NewPlayer("b4-device-0001", "Campb4");
             Boot("b4-device-0001");
             Do("call LoginGUI LoginUseDevice");
             UnityEngine.Object.FindObjectOfType<Popup>().OnOK();
@@ -104,16 +103,8 @@ namespace Tests.Start
         public void B10_InjectedAssembly_IsReportedToTheServer()
         {
             Boot("b10-device-001");
-            var log = new StringWriter();
-            TextWriter was = Console.Out;
-            Console.SetOut(log);
-            try
-            {
-                Assembly.Load(File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "Microsoft.VisualBasic.Core.dll")));
-                Do("wait 1");
-            }
-            finally { Console.SetOut(was); }
-            Assert.Contains("Req_ReportAbuse -> Res_ReportAbuse error_code=0", log.ToString());
+            Assembly.Load(File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "Microsoft.VisualBasic.Core.dll")));
+            Assert.Contains("Req_ReportAbuse -> Res_ReportAbuse error_code=0", Printed("wait 1"));
         }
 
         [Fact]
@@ -147,7 +138,7 @@ namespace Tests.Start
         {
             Boot("l4-device-0001");
             Assert.Contains("WebController.Join replied: Res_UserCreate", Do("call WebController Join l4user secret L4"));
-            lock (GameServer.Program.store.sync) Assert.Contains(GameServer.Program.store.users.Values, u => u.user_id == "l4user");
+            Server(s => Assert.Contains(s.users.Values, u => u.user_id == "l4user"));
         }
 
         [Fact]
@@ -165,7 +156,7 @@ namespace Tests.Start
         {
             GuestLogin("c2-device-0001");
             Do("type nickname Hero C2", "call CreateCharacterGUI OnDecide");
-            Assert.Equal("HeroC2", GameServer.Program.store.chars[User("c2-device-0001").character_sn].name);
+            Assert.Equal("HeroC2", Char("c2-device-0001").name);
             Assert.NotNull(GameMgr.quest);
             Assert.Equal(new[] { "Loading", GameMgr.quest_data.Scene }, loaded.Skip(loaded.Count - 2));
         }

@@ -28,7 +28,7 @@ namespace Tests.Systems
             return new GameObject(name).AddComponent<T>();
         }
 
-        public static bool StepUntil(Func<bool> done, float seconds = 10f)
+        public static bool StepUntil(Func<bool> done, float seconds = 10f, int sleep = 5)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!done())
@@ -36,7 +36,7 @@ namespace Tests.Systems
                 if (DateTime.Now > end)
                     return false;
                 Engine.Step();
-                System.Threading.Thread.Sleep(5);
+                System.Threading.Thread.Sleep(sleep);
             }
             return true;
         }

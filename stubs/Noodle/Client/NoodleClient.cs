@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using Com.Noodle;
 
@@ -15,7 +14,6 @@ namespace Com.Noodle.Client
     public delegate void eventCustomPacketReceived(object sender, PurePacket e);
     public delegate void eventSystemPacketReceived(object sender, PurePacket e);
 
-    // Socket frames: a 4-byte big-endian length, then that many bytes of UTF-8 PurePacket JSON.
     public class NoodleClient
     {
         public eventConnect EventConnect;
@@ -62,13 +60,11 @@ namespace Com.Noodle.Client
             try
             {
                 NetworkStream s = client.GetStream();
-                byte[] head = new byte[4];
-                while (ReadFull(s, head))
+                while (true)
                 {
-                    byte[] body = new byte[(head[0] << 24) | (head[1] << 16) | (head[2] << 8) | head[3]];
-                    if (!ReadFull(s, body))
+                    PurePacket packet = NoodleFrame.Read(s);
+                    if (packet == null)
                         break;
-                    PurePacket packet = PurePacket.Deserialize(Encoding.UTF8.GetString(body));
                     if (Enum.IsDefined(typeof(PACKET_TYPE), packet.n4PacketID))
                         Post(() => { if (EventSystemPacketReceived != null) EventSystemPacketReceived(this, packet); });
                     else
@@ -79,19 +75,6 @@ namespace Com.Noodle.Client
             {
             }
             Close(client);
-        }
-
-        static bool ReadFull(Stream s, byte[] buf)
-        {
-            int got = 0;
-            while (got < buf.Length)
-            {
-                int n = s.Read(buf, got, buf.Length - got);
-                if (n <= 0)
-                    return false;
-                got += n;
-            }
-            return true;
         }
 
         void Post(Action a)
@@ -125,13 +108,7 @@ namespace Com.Noodle.Client
 
         public void SendPacket(object packet)
         {
-            byte[] body = Encoding.UTF8.GetBytes(PurePacket.Create(packet).Serialize());
-            byte[] frame = new byte[body.Length + 4];
-            frame[0] = (byte)(body.Length >> 24);
-            frame[1] = (byte)(body.Length >> 16);
-            frame[2] = (byte)(body.Length >> 8);
-            frame[3] = (byte)body.Length;
-            Buffer.BlockCopy(body, 0, frame, 4, body.Length);
+            byte[] frame = NoodleFrame.Bytes(packet);
             try
             {
                 lock (sendLock)
