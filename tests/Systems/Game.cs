@@ -18,6 +18,7 @@ namespace Tests.Systems
         public static void Restart()
         {
             Engine.Reset();
+            SystemInfo.processorCount = 4; // the test device: GameCore's default options turn the lights on from 4 cores
             foreach (FieldInfo f in typeof(SaveDataMgr).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                 if (!f.IsLiteral && f.FieldType != typeof(string))
                     f.SetValue(null, null);

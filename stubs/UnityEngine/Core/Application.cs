@@ -183,7 +183,7 @@ namespace UnityEngine
         public static string graphicsDeviceName = "StandIn GPU";
         public static int graphicsDeviceVendorID = 0;
         public static int graphicsShaderLevel = 30;
-        public static int processorCount { get { return Environment.ProcessorCount; } }
+        public static int processorCount = Environment.ProcessorCount;
         public static bool supportsShadows = true;
     }
 
