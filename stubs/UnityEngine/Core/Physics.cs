@@ -216,7 +216,7 @@ namespace UnityEngine
         public static int GetNavMeshLayerFromName(string layerName) { return Array.IndexOf(layers, layerName); }
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int allowedMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true, mask = allowedMask };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
     }
