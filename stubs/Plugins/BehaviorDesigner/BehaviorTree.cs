@@ -18,8 +18,6 @@ namespace BehaviorDesigner.Runtime
         bool active, paused;
         TaskStatus status = TaskStatus.Inactive;
 
-        public TaskStatus ExecutionStatus { get { return status; } }
-
         public void EnableBehavior()
         {
             if (RootTask == null) return;

@@ -11,7 +11,6 @@ namespace BehaviorDesigner.Runtime.Tasks
     {
         [NonSerialized] BehaviorTree owner;
 
-        public BehaviorTree Owner { get { return owner; } }
         public GameObject gameObject { get { return owner == null ? null : owner.gameObject; } }
         public Transform transform { get { return owner == null ? null : owner.transform; } }
 

@@ -44,6 +44,5 @@ namespace RadicalFramework
         public float deltaTime;
 
         public FloatDamping() { }
-        public FloatDamping(float value, float damping) { this.value = value; this.damping = damping; }
     }
 }

@@ -19,11 +19,6 @@ public class StateDefinition
 
     public static readonly StateDefinition nothing = new StateDefinition();
 
-    public static StateDefinition New
-    {
-        get { return new StateDefinition(); }
-    }
-
     public int myLayer;
     public string stateName;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 public enum RopeAttachmentJointType
 {
 	Fixed,
-	Hinge,
 }
 
 public class QuickRope2Prefab : MonoBehaviour

@@ -31,8 +31,6 @@ public class AchievementTemplate
 
 public class GameCenterPlayerTemplate
 {
-	public string playerId;
-	public string displayName;
 }
 
 public static class GameCenterManager

@@ -43,7 +43,6 @@ namespace HTTP
         public Headers headers = new Headers();
 
         public string Text { get { return Encoding.UTF8.GetString(bytes); } }
-        public string GetHeader(string name) { return headers.Get(name) ?? ""; }
     }
 
     public class Request

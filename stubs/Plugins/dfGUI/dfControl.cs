@@ -196,8 +196,6 @@ public class dfControl : MonoBehaviour
 		Notify("OnControlRemoved", this, child);
 	}
 
-	public dfControl Find(string name) { return Find<dfControl>(name); }
-
 	public T Find<T>(string name) where T : dfControl
 	{
 		foreach (dfControl c in Subtree())

@@ -8,10 +8,6 @@ public class dfPanel : dfControl
 {
 }
 
-public class dfTabContainer : dfPanel
-{
-}
-
 public class dfLabel : dfControl
 {
 	[SerializeField] protected string text = "";
@@ -188,8 +184,6 @@ public class dfDropdown : dfControl
 	[SerializeField] protected int selectedIndex = -1;
 
 	public event PropertyChangedEventHandler<int> SelectedIndexChanged;
-
-	public string[] Items { get { return items; } set { items = value ?? new string[0]; } }
 
 	public int SelectedIndex
 	{

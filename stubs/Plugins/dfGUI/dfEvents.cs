@@ -49,7 +49,7 @@ public class dfFocusEventArgs : dfControlEventArgs
 
 public enum dfPivotPoint
 {
-	TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight
+	TopLeft = 0, MiddleCenter = 4
 }
 
 public enum dfEasingType

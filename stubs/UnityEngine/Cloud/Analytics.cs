@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine.Cloud.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+    public enum AnalyticsResult { Ok, NotInitialized }
 
     public static class UnityAnalytics
     {
@@ -20,10 +20,6 @@ namespace UnityEngine.Cloud.Analytics
         {
             Console.WriteLine("UnityAnalytics.Transaction " + productId + " " + amount + " " + currency);
             return started ? AnalyticsResult.Ok : AnalyticsResult.NotInitialized;
-        }
-        public static AnalyticsResult Transaction(string productId, decimal amount, string currency, string receiptPurchaseData, string signature)
-        {
-            return Transaction(productId, amount, currency);
         }
     }
 }

@@ -107,14 +107,10 @@ namespace UnityEngine
 
         static string Dir(string sub) { string d = Path.Combine(RunFolder, sub); Directory.CreateDirectory(d); return d; }
         public static string persistentDataPath { get { return Dir("persistent"); } }
-        public static string temporaryCachePath { get { return Dir("cache"); } }
-        public static string dataPath { get { return Dir("data"); } }
 
-        public static int loadedLevel { get { return Scenes.loaded; } }
         public static string loadedLevelName { get { return Scenes.loadedName; } }
         public static bool isLoadingLevel { get { return Scenes.pending; } }
         public static void LoadLevel(int index) { Scenes.Request(index, null, null); }
-        public static void LoadLevel(string name) { Scenes.Request(-2, name, null); }
         public static AsyncOperation LoadLevelAsync(int index) { var op = new AsyncOperation(); Scenes.Request(index, null, op); return op; }
         public static AsyncOperation LoadLevelAsync(string name) { var op = new AsyncOperation(); Scenes.Request(-2, name, op); return op; }
 
@@ -131,7 +127,6 @@ namespace UnityEngine
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
     }
 
     // Kept in <Application.persistentDataPath>/playerprefs.json, written on every change.
@@ -157,17 +152,9 @@ namespace UnityEngine
         static string Get(string key, char kind) { string v; return Data.TryGetValue(key, out v) && v.Length > 1 && v[0] == kind ? v.Substring(2) : null; }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Data)); }
         public static void SetInt(string key, int value) { Set(key, "i:" + value); }
-        public static void SetFloat(string key, float value) { Set(key, "f:" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public static void SetString(string key, string value) { Set(key, "s:" + value); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v = Get(key, 'i'); return v == null ? defaultValue : int.Parse(v); }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { string v = Get(key, 'f'); return v == null ? defaultValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture); }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, 's') ?? defaultValue; }
-        public static bool HasKey(string key) { return Data.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
     }
 
     public static class Screen

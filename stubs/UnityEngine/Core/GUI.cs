@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         public int left, right, top, bottom;
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
     }
     public class GUIStyleState { public Texture2D background; public Color textColor = Color.black; }
     public class GUIStyle
@@ -14,7 +13,6 @@ namespace UnityEngine
         public Font font;
         public int fontSize;
         public FontStyle fontStyle;
-        public GUIStyleState normal = new GUIStyleState();
     }
     public class GUISkin : ScriptableObject
     {
@@ -31,7 +29,6 @@ namespace UnityEngine
 
     public static class GUI
     {
-        public static GUISkin skin = new GUISkin();
         public static Color color = Color.white, backgroundColor = Color.white;
         public static bool changed;
         static string focused = "";

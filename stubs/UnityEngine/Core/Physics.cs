@@ -46,7 +46,6 @@ namespace UnityEngine
         public Vector3 velocity { get; private set; }
         public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), new Vector3(2 * radius, Mathf.Max(height, 2 * radius), 2 * radius)); } }
         public CollisionFlags collisionFlags { get; private set; }
-        public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
         // Ground: a solid collider outside this hierarchy whose top was at or below the feet and whose x/z extent holds the centre stops a downward move at its top.
         public CollisionFlags Move(Vector3 motion)
         {
@@ -76,8 +75,6 @@ namespace UnityEngine
     }
     public class Collision
     {
-        public Collider collider { get; internal set; }
-        public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
     }
 
     public class Rigidbody : Component
@@ -97,7 +94,7 @@ namespace UnityEngine
         public void Sleep() { velocity = Vector3.zero; }
     }
 
-    public class Joint : Component { public Rigidbody connectedBody; public Vector3 anchor, axis = Vector3.right; }
+    public class Joint : Component { public Rigidbody connectedBody; }
     public class FixedJoint : Joint { }
     public class ConfigurableJoint : Joint { public Quaternion targetRotation = Quaternion.identity; }
 

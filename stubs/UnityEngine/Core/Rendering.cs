@@ -7,10 +7,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public static Camera main { get { var g = GameObject.FindWithTag("MainCamera"); return g == null ? null : g.GetComponent<Camera>(); } }
-        public float fieldOfView = 60f, depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
-        public Rect rect = new Rect(0, 0, 1, 1);
+        public float fieldOfView = 60f;
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
 
@@ -34,7 +31,6 @@ namespace UnityEngine
         public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
         public Material[] materials { get { return shared; } set { shared = value; } }
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer
@@ -46,7 +42,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh ?? (sharedMesh = new Mesh()); } set { sharedMesh = value; } }
     }
 
     public class Mesh : Object
@@ -60,7 +55,6 @@ namespace UnityEngine
         public Bounds bounds;
         public int subMeshCount = 1;
         public int vertexCount { get { return vertices.Length; } }
-        public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }
         public void RecalculateBounds()
         {
             if (vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -71,7 +65,6 @@ namespace UnityEngine
         public void RecalculateNormals() { normals = new Vector3[vertices.Length]; }
         public void MarkDynamic() { }
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
             var vs = new List<Vector3>(); var ts = new List<int>();
@@ -98,7 +91,6 @@ namespace UnityEngine
         public int renderQueue = 2000;
         internal Material() { }
         public Material(Shader shader) { name = shader == null ? "" : shader.name; }
-        public Material(Material source) { name = source.name; props = new Dictionary<string, object>(source.props); }
         T Get<T>(string n, T d) { object v; return props.TryGetValue(n, out v) && v is T ? (T)v : d; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return Get<Texture>("_MainTex", null); } set { SetTexture("_MainTex", value); } }
@@ -127,9 +119,7 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public Rect[] PackTextures(Texture2D[] textures, int padding) { return PackTextures(textures, padding, 2048, false); }
-        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize) { return PackTextures(textures, padding, maximumAtlasSize, false); }
         public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize, bool makeNoLongerReadable)
         {
             float n = Mathf.Max(1, textures.Length);
@@ -140,10 +130,7 @@ namespace UnityEngine
 
     public class Font : Object
     {
-        public Material material = new Material();
         public bool dynamic = true;
-        public void RequestCharactersInTexture(string characters) { }
-        public void RequestCharactersInTexture(string characters, int size) { }
         public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
     }
 
@@ -159,19 +146,14 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         bool playing;
-        public bool isPlaying { get { return playing; } }
         IEnumerable<ParticleSystem> All(bool children) { return children ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
         public void Play() { Play(true); }
         public void Play(bool withChildren) { foreach (var p in All(withChildren)) p.playing = true; }
-        public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { foreach (var p in All(withChildren)) p.playing = false; }
-        public void Clear() { }
         public void Clear(bool withChildren) { }
     }
 
     public class AudioListener : Behaviour
     {
-        public static float volume = 1f;
-        public static bool pause;
     }
 }

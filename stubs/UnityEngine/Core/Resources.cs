@@ -60,7 +60,6 @@ namespace UnityEngine
             return null;
         }
         public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             string dir = Path.Combine(Root, path);
@@ -207,11 +206,7 @@ namespace UnityEngine
             return new AssetBundle { folder = text, name = text };
         }
         public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return FromBytes(binary, ""); }
-        public Object mainAsset { get { return LoadAll().FirstOrDefault(); } }
-        public Object Load(string name) { return Resources.Load(folder + "/" + name); }
-        public Object Load(string name, Type type) { return Resources.Load(folder + "/" + name, type); }
         public Object[] LoadAll() { return Resources.LoadAll(folder); }
-        public Object[] LoadAll(Type type) { return Resources.LoadAll(folder, type); }
         public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
     }
 }

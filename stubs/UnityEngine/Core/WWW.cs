@@ -15,11 +15,9 @@ namespace UnityEngine
         public Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
         internal HttpContent Content() { return new FormUrlEncodedContent(fields); }
         public byte[] data { get { return Content().ReadAsByteArrayAsync().Result; } }
-        internal string contentType { get { return Content().Headers.ContentType.ToString(); } }
     }
 
     public class WWW : IDisposable
@@ -33,8 +31,6 @@ namespace UnityEngine
         public Dictionary<string, string> responseHeaders { get; private set; }
 
         public WWW(string url) : this(url, (byte[])null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, Merge(form.headers, "Content-Type", form.contentType)) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;

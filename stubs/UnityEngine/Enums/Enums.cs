@@ -19,27 +19,27 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13,
-        PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34, ATC_RGB4 = 35, ATC_RGBA8 = 36,
-        ETC2_RGB = 45, ETC2_RGBA1 = 46, ETC2_RGBA8 = 47, ASTC_RGB_4x4 = 48, ASTC_RGBA_4x4 = 54
+        RGB24 = 3, DXT5 = 12,
+        PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ATC_RGB4 = 35, ATC_RGBA8 = 36,
+        ETC2_RGB = 45, ETC2_RGBA8 = 47, ASTC_RGB_4x4 = 48, ASTC_RGBA_4x4 = 54
     }
 
     public enum TextureWrapMode { Repeat, Clamp }
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2 }
+    public enum TouchPhase { Began, Ended = 3 }
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown
+        Arabic = 1, Chinese = 6, Czech, Danish, Dutch, English,
+        Finnish = 13, French, German, Hungarian = 18, Italian = 21, Japanese, Korean,
+        Norwegian = 26, Polish, Portuguese, Russian = 30,
+        Spanish = 34, Swedish, Thai, Turkish
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
+        IPhonePlayer = 8, Android = 11
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -47,23 +47,17 @@ namespace UnityEngine
     public sealed class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-    public enum LightShadows { None, Hard, Soft }
-    public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
-    public enum AnisotropicFiltering { Disable, Enable, ForceEnable }
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum PhysicMaterialCombine { Average = 0, Multiply = 1, Minimum = 2, Maximum = 3 }
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
-    public enum Space { World, Self }
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
-    [System.Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+    public enum PrimitiveType { Sphere, Cube = 3, Plane, Quad }
+    public enum LightShadows { None }
+    public enum LightRenderMode { Auto }
+    public enum AnisotropicFiltering { Disable, Enable }
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics }
+    public enum FontStyle { Normal }
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, Repaint = 7, Layout = 8, Ignore = 11 }
+    public enum RigidbodyInterpolation { None }
+    public enum PhysicMaterialCombine { Average = 0, Minimum = 2 }
+    public enum NavMeshPathStatus { PathComplete }
+    public enum CollisionFlags { None = 0, Below = 4 }
 }

@@ -20,19 +20,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; Sort(); }
         public AnimationCurve() : this(new Keyframe[0]) { }
 
-        public int length { get { return keys.Length; } }
-        public Keyframe this[int index] { get { return keys[index]; } }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-        public int AddKey(Keyframe key)
-        {
-            List<Keyframe> list = new List<Keyframe>(keys);
-            list.Add(key);
-            keys = list.ToArray();
-            Sort();
-            return Array.IndexOf(keys, key);
-        }
-
         void Sort() { Array.Sort(keys, (a, b) => a.time.CompareTo(b.time)); }
 
         // cubic Hermite between keys using their tangents (straight lines where the tangents are the slopes)
@@ -57,9 +44,5 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
     }
 }

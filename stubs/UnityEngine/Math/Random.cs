@@ -21,17 +21,9 @@ namespace UnityEngine
         {
             get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f); return v; }
         }
-        public static Vector2 insideUnitCircle
-        {
-            get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f); return v; }
-        }
         public static Vector3 onUnitSphere
         {
             get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1E-04f); return v.normalized; }
-        }
-        public static Quaternion rotation
-        {
-            get { return Quaternion.AngleAxis(Range(0f, 360f), onUnitSphere) * Quaternion.AngleAxis(Range(0f, 360f), onUnitSphere); }
         }
     }
 }
