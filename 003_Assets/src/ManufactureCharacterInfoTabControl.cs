@@ -44,8 +44,8 @@ public class ManufactureCharacterInfoTabControl : PlayerCharacterInfoTabControl
 				switch (equippingItemData.Type)
 				{
 					case ItemType.Weapon:
-					case ItemType.Clothes:
-					case ItemType.Hat:
+					case ItemType.Upper:
+					case ItemType.Head:
 					case ItemType.Gloves:
 						break;
 
@@ -176,8 +176,8 @@ public class ManufactureCharacterInfoTabControl : PlayerCharacterInfoTabControl
 					switch (itemData.Type)
 					{
 						case ItemType.Weapon:
-						case ItemType.Clothes:
-						case ItemType.Hat:
+						case ItemType.Upper:
+						case ItemType.Head:
 						case ItemType.Gloves:
 						{
 							SecureSDataItem afterItemData = SystemDataMgr.Instance.ItemMgr.Find(itemData.Index);
@@ -240,8 +240,8 @@ public class ManufactureCharacterInfoTabControl : PlayerCharacterInfoTabControl
 					switch (itemData.Type)
 					{
 						case ItemType.Weapon:
-						case ItemType.Clothes:
-						case ItemType.Hat:
+						case ItemType.Upper:
+						case ItemType.Head:
 						case ItemType.Gloves:
 						{
 							SecureSDataItem afterItemData = SystemDataMgr.Instance.ItemMgr.Find(itemData.Index);

@@ -172,7 +172,7 @@ public class ManufactureTabControl : TabControl
 									}
 									break;
 
-								case ItemCategory.Consume:
+								case ItemCategory.Expendable:
 									if (Player.Instance.InvenMgr.GetOwnItemsByIndex(item.Index).Count == 0)
 										columnChild.IsVisible = false;
 									break;

@@ -171,10 +171,10 @@ namespace GameServer
                 res.remain_count = p.revive;
                 res.recovery_count = p.recovery;
             }
-            else if (use == ItemType.I_BUFF_BONUS || use == ItemType.I_SUMMON_FAMILIAR)
+            else if (use == ItemType.Buff || use == ItemType.Summon)
             {
-                s.Pay(c, TradeType.Bone, s.PriceOf(use == ItemType.I_BUFF_BONUS ? 96000 : 96001));
-                res.return_type = use == ItemType.I_BUFF_BONUS ? Names.Trade("BONUS_HP", TradeType.BONUS_HP) : Names.Trade("BONE", TradeType.Bone);
+                s.Pay(c, TradeType.Bone, s.PriceOf(use == ItemType.Buff ? 96000 : 96001));
+                res.return_type = use == ItemType.Buff ? Names.Trade("BONUS_HP", TradeType.BONUS_HP) : Names.Trade("BONE", TradeType.Bone);
                 res.remain_count = c.bone;
             }
             else

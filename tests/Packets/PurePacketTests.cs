@@ -50,10 +50,10 @@ namespace Tests.Packets
         [Fact]
         public void ResponseWithErrorCodeKeepsIt()
         {
-            Res_UseConsumable res = new Res_UseConsumable { error_code = (int)SERVER_ERROR.ALREADY_USE_HP_BONUS, return_type = (int)ItemType.AF_REMOVE };
+            Res_UseConsumable res = new Res_UseConsumable { error_code = (int)SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT, return_type = (int)ItemType.Buff };
             PurePacket back = PurePacket.Deserialize(PurePacket.Create(res).Serialize());
-            Assert.Equal((int)SERVER_ERROR.ALREADY_USE_HP_BONUS, back.GetPacket<ResponseBase>().error_code);
-            Assert.Equal((int)ItemType.AF_REMOVE, back.GetPacket<Res_UseConsumable>().return_type);
+            Assert.Equal((int)SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT, back.GetPacket<ResponseBase>().error_code);
+            Assert.Equal((int)ItemType.Buff, back.GetPacket<Res_UseConsumable>().return_type);
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace Tests.Quest
                 Assert.True(map.Player.Ability.AttackPower == attack + 15 || map.Player.Ability.DefensePower == defense + 15);
                 Assert.True(map.StepUntil(() => map.server.Find(PACKET_ID.Req_UseConsumable) != null));
                 var sent = map.server.Find(PACKET_ID.Req_UseConsumable).GetPacket<Req_UseConsumable>();
-                Assert.Equal((int)ItemType.I_BUFF_BONUS, sent.use_type);
+                Assert.Equal((int)ItemType.Buff, sent.use_type);
                 Assert.Equal((int)TradeType.ETC_COST, sent.trade_type);
             }
         }
@@ -99,7 +99,7 @@ namespace Tests.Quest
                 Assert.Equal("friend", friend.Comrade_Name);
                 Assert.Contains(77L, map.gm.Recorder.SummonComapnions);
                 Assert.True(map.StepUntil(() => map.server.Find(PACKET_ID.Req_UseConsumable) != null));
-                Assert.Equal((int)ItemType.I_SUMMON_FAMILIAR, map.server.Find(PACKET_ID.Req_UseConsumable).GetPacket<Req_UseConsumable>().use_type);
+                Assert.Equal((int)ItemType.Summon, map.server.Find(PACKET_ID.Req_UseConsumable).GetPacket<Req_UseConsumable>().use_type);
             }
         }
     }

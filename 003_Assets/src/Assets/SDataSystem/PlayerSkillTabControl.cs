@@ -32,8 +32,8 @@ public class PlayerSkillTabControl : SkillTabControl
             InventoryData equipped_item = equipped_items[i];
             if (equipped_item != null) {
                 SecureSDataItem sdata_item = SystemDataMgr.Instance.ItemMgr.Find (equipped_item.item_index);
-                if ((sdata_item.Category == ItemCategory.Equippable && sitem.Category != ItemCategory.Equippable)
-                    || (sdata_item.Category != ItemCategory.Equippable && sdata_item.Type != sitem.Type)) {
+                if ((sdata_item.Category == ItemCategory.Weapon && sitem.Category != ItemCategory.Weapon)
+                    || (sdata_item.Category != ItemCategory.Weapon && sdata_item.Type != sitem.Type)) {
                     changed_items.Add (equipped_item);
                 }
             }

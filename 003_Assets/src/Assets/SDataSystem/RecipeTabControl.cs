@@ -42,18 +42,18 @@ public class RecipeTabControl : TabControl
             target_name.Text = Util.LocalizedNameString (recipe.Index.ToString ());
 
         switch (item.Category) {
-        case ItemCategory.Equippable:
+        case ItemCategory.Weapon:
             string consum_str = Util.LocalizedContentsString ("COUNT");
             target_own.Text = string.Format (consum_str, Player.Instance.InvenMgr.GetOwnItemsBySubGroup (Player.Instance.InvenMgr.GetOwnItemsByGroup ( item.Group ), item.SubGroup ).Count);
             break;
-        case ItemCategory.Wearable:
+        case ItemCategory.Armor:
             string equipped_str = Util.LocalizedContentsString ("COUNT");
             target_own.Text = string.Format (equipped_str, Player.Instance.InvenMgr.GetOwnItemsByGroup (item.Type, item.Group).Count);
             break;
-        case ItemCategory.Etc:
+        case ItemCategory.Accessory:
             target_own.Text = "-";
             break;
-        case ItemCategory.Consumable:
+        case ItemCategory.Expendable:
             if(item.Type == ItemType.RIDE_WINGS) {
                 target_own.Text = "-";
             } else {

@@ -210,7 +210,7 @@ public class QuestGuide : MonoBehaviour
 			{
 				if (needItem.Category == ItemCategory.Weapon)
 				{
-					for (ItemType type = ItemType.AXE;type <= ItemType.STAFF;type++)
+					for (ItemType type = ItemType.Gauntlet;type <= ItemType.Shackle;type++)
 					{
 						ownItems = Player.Instance.InvenMgr.GetOwnItemsByGroup(type, Util.AppendString(quest.Weapon, type));
 						if (ownItems != null && ownItems.Count > 0)

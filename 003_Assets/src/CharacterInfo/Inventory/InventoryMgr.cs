@@ -238,22 +238,16 @@ public class InventoryMgr
     {
         switch (type)
         {
-            case ItemType.Head:
-            case ItemType.Helm:         return EquipSlot.Head;
+            case ItemType.Head:         return EquipSlot.Head;
             case ItemType.Upper:        return EquipSlot.Upper;
-            case ItemType.Lower:
-            case ItemType.Pants:        return EquipSlot.Lower;
+            case ItemType.Lower:        return EquipSlot.Lower;
             case ItemType.Gloves:       return EquipSlot.Gloves;
             case ItemType.Boots:        return EquipSlot.Boots;
-            case ItemType.Necklace:
-            case ItemType.Amulet:       return EquipSlot.Necklace;
+            case ItemType.Necklace:     return EquipSlot.Necklace;
+            case ItemType.Blade:
             case ItemType.Gauntlet:
             case ItemType.Lance:
-            case ItemType.Shackle:
-            case ItemType.Blade:
-            case ItemType.BoneSword:
-            case ItemType.Axe:
-            case ItemType.Hammer:       return EquipSlot.Weapons;
+            case ItemType.Shackle:      return EquipSlot.Weapons;
             case ItemType.Ring:         return EquipSlot.Ring;
             case ItemType.Bracelet:     return EquipSlot.Bracelet;
         }

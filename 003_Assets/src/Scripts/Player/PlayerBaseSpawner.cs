@@ -45,11 +45,8 @@ public class PlayerBaseSpawner : Spawner
             SecureSDataItem item = items[ i ];
             switch( item.Type )
             {
-                case ItemType.WarPick:
-                case ItemType.WarPickPlus:
-                case ItemType.BattleAxe:
-                case ItemType.DwarfAxe:
                 case ItemType.Gauntlet:
+                case ItemType.Blade:
                 case ItemType.Lance:
                 case ItemType.Shackle:
                     weapon = item.Index;
@@ -60,22 +57,18 @@ public class PlayerBaseSpawner : Spawner
                     break;
 
                 case ItemType.Upper:
-                case ItemType.Body:
                     upper = item.Index;
                     break;
 
                 case ItemType.Lower:
-                case ItemType.Legs:
                     lower = item.Index;
                     break;
 
                 case ItemType.Gloves:
-                case ItemType.Arms:
                     gloves = item.Index;
                     break;
 
                 case ItemType.Boots:
-                case ItemType.Feet:
                     boots = item.Index;
                     break;
             }

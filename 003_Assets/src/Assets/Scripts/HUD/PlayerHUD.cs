@@ -818,11 +818,11 @@ public class PlayerHUD : MonoBehaviour
 
 		switch(type)
 		{
-		case ItemType.AF_REMOVE:
+		case ItemType.Buff:
 			this.gm.LocalPlayer.ClearBuff();
 			this.player.ResetAbility();
 			break;
-		case ItemType.MONSTER:
+		case ItemType.Summon:
 			int length = gm.Players.Count;
 			for(int i = 0; i < length; i ++) {
 				MoveController controller = gm.Players[i];

@@ -75,7 +75,7 @@ public class BuffSpawner : Spawner
                 //버프 사용을 서버에 전송 
                 if( GameCore.IsInitialized )
                 {
-                    WebController.Instance.UseConsumable(BMNet.ItemType.I_BUFF_BONUS, TradeType.ETC_COST, null);
+                    WebController.Instance.UseConsumable(BMNet.ItemType.Buff, TradeType.ETC_COST, null);
                 }
             }
             else

@@ -213,7 +213,7 @@ public class CompanionSpawner : PlayerBaseSpawner
                 //소환 토템 소환했다고 서버에게 알려주기 
                 if (GameCore.IsInitialized)
                 {
-                    WebController.Instance.UseConsumable(BMNet.ItemType.I_SUMMON_FAMILIAR, TradeType.ETC_COST, null);
+                    WebController.Instance.UseConsumable(BMNet.ItemType.Summon, TradeType.ETC_COST, null);
                 }
             }
             else
@@ -250,11 +250,8 @@ public class CompanionSpawner : PlayerBaseSpawner
             item_data = SystemDataMgr.Instance.ItemMgr.Find(item.item_index);
             switch (item_data.Type)
             {
-                case ItemType.I_WEAPON_1H:
-                case ItemType.I_WEAPON_2H:
-                case ItemType.I_WEAPON_MAGIC_DAGGER:
-                case ItemType.I_WEAPON_MAGIC:
                 case ItemType.Gauntlet:
+                case ItemType.Blade:
                 case ItemType.Lance:
                 case ItemType.Shackle:
                     if (weapon == 0)
@@ -264,7 +261,6 @@ public class CompanionSpawner : PlayerBaseSpawner
                     }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_HELMET:
                 case ItemType.Head:
                     if (head == 0)
                     {
@@ -273,7 +269,6 @@ public class CompanionSpawner : PlayerBaseSpawner
                     }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_ARMOR:
                 case ItemType.Upper:
                     if (upper == 0)
                     {
@@ -282,7 +277,6 @@ public class CompanionSpawner : PlayerBaseSpawner
                      }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_SHORTS:
                 case ItemType.Lower:
                     if (lower == 0)
                     {
@@ -291,7 +285,6 @@ public class CompanionSpawner : PlayerBaseSpawner
                     }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_GLOVES:
                 case ItemType.Gloves:
                     if (gloves == 0)
                     {
@@ -300,7 +293,6 @@ public class CompanionSpawner : PlayerBaseSpawner
                     }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_SHOES:
                 case ItemType.Boots:
                     if (boots == 0)
                     {

@@ -179,11 +179,8 @@ public class CorruptSpawner : MonsterBaseSpawner
             item_data = SystemDataMgr.Instance.ItemMgr.Find(item.item_index);
             switch (item_data.Type)
             {
-                case ItemType.I_WEAPON_1H:
-                case ItemType.I_WEAPON_2H:
-                case ItemType.I_WEAPON_MAGIC_DAGGER:
-                case ItemType.I_WEAPON_MAGIC:
                 case ItemType.Gauntlet:
+                case ItemType.Blade:
                 case ItemType.Lance:
                 case ItemType.Shackle:
                     if (weapon == 0)
@@ -193,7 +190,6 @@ public class CorruptSpawner : MonsterBaseSpawner
                     }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_HELMET:
                 case ItemType.Head:
                     if (head == 0)
                     {
@@ -202,7 +198,6 @@ public class CorruptSpawner : MonsterBaseSpawner
                     }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_ARMOR:
                 case ItemType.Upper:
                     if (upper == 0)
                     {
@@ -211,7 +206,6 @@ public class CorruptSpawner : MonsterBaseSpawner
                      }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_SHORTS:
                 case ItemType.Lower:
                     if (lower == 0)
                     {
@@ -220,7 +214,6 @@ public class CorruptSpawner : MonsterBaseSpawner
                     }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_GLOVES:
                 case ItemType.Gloves:
                     if (gloves == 0)
                     {
@@ -229,7 +222,6 @@ public class CorruptSpawner : MonsterBaseSpawner
                     }
                     break;
 
-                case ItemType.I_CLOTH_HEAVY_SHOES:
                 case ItemType.Boots:
                     if (boots == 0)
                     {

@@ -33,7 +33,7 @@ public class RevengeCharacterInfoTabControl : CharacterInfoTabControl
             if (data.Type == ItemType.Head ||
                 data.Type == ItemType.Upper ||
                 data.Type == ItemType.Gloves ||
-                data.Type == ItemType.Shoes)
+                data.Type == ItemType.Boots)
             {
                 element = wear;
                 break;

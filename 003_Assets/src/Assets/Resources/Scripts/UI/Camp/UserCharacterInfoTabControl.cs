@@ -34,7 +34,7 @@ public class UserCharacterInfoTabControl : CharacterInfoTabControl
             if (data.Type == ItemType.Head ||
                 data.Type == ItemType.Upper ||
                 data.Type == ItemType.Gloves ||
-                data.Type == ItemType.Shoes)
+                data.Type == ItemType.Boots)
             {
                 element = wear;
                 break;

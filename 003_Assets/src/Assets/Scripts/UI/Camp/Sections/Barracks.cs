@@ -89,17 +89,17 @@ public class Barracks : Section {
             }
             else {
                 if (data.Category == ItemCategory.Weapon) {
-                    if (preview_items.ContainsKey(ItemType.WEAPON_WEAPON)) {
-                        preview_items.Remove(ItemType.WEAPON_WEAPON);
+                    if (preview_items.ContainsKey(ItemType.Gauntlet)) {
+                        preview_items.Remove(ItemType.Gauntlet);
                     }
-                    if (preview_items.ContainsKey(ItemType.WEAPON_SHIELD)) {
-                        preview_items.Remove(ItemType.WEAPON_SHIELD);
+                    if (preview_items.ContainsKey(ItemType.Blade)) {
+                        preview_items.Remove(ItemType.Blade);
                     }
-                    if (preview_items.ContainsKey(ItemType.WEAPON_SUB)) {
-                        preview_items.Remove(ItemType.WEAPON_SUB);
+                    if (preview_items.ContainsKey(ItemType.Lance)) {
+                        preview_items.Remove(ItemType.Lance);
                     }
-                    if (preview_items.ContainsKey(ItemType.WEAPON_ETC)) {
-                        preview_items.Remove(ItemType.WEAPON_ETC);
+                    if (preview_items.ContainsKey(ItemType.Shackle)) {
+                        preview_items.Remove(ItemType.Shackle);
                     }
                 }
                 else {
@@ -107,7 +107,7 @@ public class Barracks : Section {
                         preview_items.Remove(data.Type);
                     }
                 }
-                preview_items[data.Type] = data;
+                preview_items.Add(data.Type, data);
 
                 upgrade_button.IsEnabled = true;
                 enchant_button.IsEnabled = true;
@@ -264,28 +264,28 @@ public class Barracks : Section {
     public void SetStartTab(ItemType type) {
         byte startTabIndex = 0;
         switch (type) {
-            case ItemType.WEAPON_WEAPON:
-            case ItemType.WEAPON_SHIELD:
-            case ItemType.WEAPON_SUB:
-            case ItemType.WEAPON_ETC:
+            case ItemType.Gauntlet:
+            case ItemType.Blade:
+            case ItemType.Lance:
+            case ItemType.Shackle:
                 startTabIndex = 0;
                 break;
-            case ItemType.ARMOR_HEAD:
-            case ItemType.ARMOR_BODY:
-            case ItemType.ARMOR_HAND:
-            case ItemType.ARMOR_FOOT:
-            case ItemType.ARMOR_ETC:
+            case ItemType.Head:
+            case ItemType.Upper:
+            case ItemType.Gloves:
+            case ItemType.Boots:
+            case ItemType.Lower:
                 startTabIndex = 1;
                 break;
-            case ItemType.ACCESSORY_RING:
-            case ItemType.ACCESSORY_GLOVES:
-            case ItemType.ACCESSORY_ETC:
+            case ItemType.Ring:
+            case ItemType.Bracelet:
+            case ItemType.Necklace:
                 startTabIndex = 2;
                 break;
-            case ItemType.EXPENDABLE_GEM:
-            case ItemType.EXPENDABLE_MAIN:
-            case ItemType.EXPENDABLE_STONE:
-            case ItemType.EXPENDABLE_SCROLL:
+            case ItemType.Shard:
+            case ItemType.Material:
+            case ItemType.WeaponUpgrade:
+            case ItemType.Recovery:
                 startTabIndex = 3;
                 break;
         }

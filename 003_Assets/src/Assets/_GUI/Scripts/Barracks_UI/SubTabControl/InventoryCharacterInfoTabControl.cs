@@ -39,8 +39,8 @@ public class InventoryCharacterInfoTabControl : PlayerCharacterInfoTabControl
 				switch(temp_data.Type)
 				{
 				case ItemType.Weapon:
-				case ItemType.Overcoat:
-				case ItemType.Headgear:
+				case ItemType.Upper:
+				case ItemType.Head:
 				case ItemType.Tail:
 					continue;
 				}
@@ -135,7 +135,7 @@ public class InventoryCharacterInfoTabControl : PlayerCharacterInfoTabControl
 				SecureSDataItem weapon_data = SystemDataMgr.Instance.ItemMgr.Find(weapon.item_index);
 				ElementType current_element = weapon_data.Lookup.ElementType;
 
-				if(equiped_item_data.Type == ItemType.Weapon || equiped_item_data.Type == ItemType.Overcoat || equiped_item_data.Type == ItemType.Headgear || equiped_item_data.Type == ItemType.Tail)
+				if(equiped_item_data.Category == ItemCategory.Weapon || equiped_item_data.Type == ItemType.Upper || equiped_item_data.Type == ItemType.Head || equiped_item_data.Type == ItemType.Tail)
 				{
 					SecureSDataItem new_item_data = SystemDataMgr.Instance.ItemMgr.Find(equiped_item.item_index);
 					ElementType item_ele = new_item_data.Lookup.ElementType;
@@ -180,7 +180,7 @@ public class InventoryCharacterInfoTabControl : PlayerCharacterInfoTabControl
 					SecureSDataItem weapon_data = SystemDataMgr.Instance.ItemMgr.Find(weapon.item_index);
 					AbnormalType current_abnormal = weapon_data.Lookup.AbnormalType;
 					
-					if(equiped_item_data.Type == ItemType.Weapon || equiped_item_data.Type == ItemType.Overcoat || equiped_item_data.Type == ItemType.Headgear || equiped_item_data.Type == ItemType.Tail)
+					if(equiped_item_data.Category == ItemCategory.Weapon || equiped_item_data.Type == ItemType.Upper || equiped_item_data.Type == ItemType.Head || equiped_item_data.Type == ItemType.Tail)
 					{
 						SecureSDataItem new_item_data = SystemDataMgr.Instance.ItemMgr.Find(equiped_item.item_index);
 						AbnormalType item_abn = new_item_data.Lookup.AbnormalType;

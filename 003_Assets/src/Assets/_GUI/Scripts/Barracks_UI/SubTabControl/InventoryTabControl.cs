@@ -143,7 +143,7 @@ public class InventoryTabControl : TabControl
 					grade.Color = Util.GetItemGradeColor(item_data.Grade);
 					break;
 				case "Count":
-					if((int)itemType == (int)ItemType.EagleCardPack || (int)itemType == (int)ItemType.FairyCardPack || (int)itemType == (int)ItemType.FairyEquipmentCardPack || (int)ItemType.Expendable == (int)itemType)
+					if((int)itemType == (int)ItemType.EagleCardPack || (int)itemType == (int)ItemType.FairyCardPack || (int)itemType == (int)ItemType.FairyEquipmentCardPack || (int)ItemCategory.Expendable == (int)item_data.Category)
 					{
 						dfLabel count = childControl as dfLabel;
 						count.Text = Util.AppendString("x", produce_data.item_count);
