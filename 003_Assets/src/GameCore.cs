@@ -750,7 +750,7 @@ public class GameCore : MonoBehaviour
 			{
 				switch(quest.QuestType)
 				{
-				case QuestType.NORMAL:
+				case QuestType.Quest:
 					{
 						string localize_name = Util.LocalizedNameString(quest.Index.ToString());
 						string scene_name = string.Format(localize_name, quest.QuestLevel);
@@ -759,8 +759,8 @@ public class GameCore : MonoBehaviour
 					}
 					break;
 
-				case QuestType.ELITE:
-				case QuestType.EMERGENCY:
+				case QuestType.SalvationRetry:
+				case QuestType.SalvationRevenge:
 				case QuestType.SalvationJudge:
 					{
 						metadata.Add("scene_name", quest.Scene);

@@ -150,9 +150,14 @@ namespace GameServer
             {
                 Play p = Playing(c, c.play != null && c.play.match_type >= (byte)QuestType.SalvationJudge);
                 if (p.recovery <= 0)
-                    throw new Fail(SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT);
+                {
+                    // the client rolls back what the refused item did by return_type
+                    res.error_code = (int)SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT;
+                    res.return_type = (int)use;
+                    return res;
+                }
                 p.recovery--;
-                res.return_type = Names.Trade("GAMECOIN", TradeType.GAMECOIN);
+                res.return_type = (int)TradeType.Gold;
                 res.remain_count = p.recovery;
             }
             else if (use == ItemType.Revive)
@@ -325,7 +330,7 @@ namespace GameServer
                 if (!req.is_win || !s.chars.TryGetValue(sn, out t))
                     continue;
                 t.matches.Add(new BloodPactMatchData { match_sn = s.NextSn(), character_sn = c.character_sn, character_name = c.name, play_type = 0, reg_date = DateTime.UtcNow });
-                s.Post(t, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, c);
+                s.Post(t, PostSendType.Corrupt, PostAttachType.None, 0, c);
             }
             foreach (PvpComradeData d in req.comrade_combat_datas ?? new List<PvpComradeData>())
                 res.comrade_datas.Add(s.Comrade(d.character_sn, d.is_key));

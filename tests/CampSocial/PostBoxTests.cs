@@ -13,7 +13,7 @@ namespace Tests.CampSocial
         void NextDay(string a, string b, string nb)
         {
             NewPlayer(b, nb);
-            ToCamp(a, Unique("Pa"), (s, c) => { c.last_login = DateTime.UtcNow.AddDays(-1); s.Post(c, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); });
+            ToCamp(a, Unique("Pa"), (s, c) => { c.last_login = DateTime.UtcNow.AddDays(-1); s.Post(c, PostSendType.Corrupt, PostAttachType.None, 0, Char(b)); });
         }
 
         [Fact]
@@ -65,7 +65,7 @@ namespace Tests.CampSocial
         {
             string a = Unique("p4a-"), b = Unique("p4b-");
             NewPlayer(b, Unique("P4b"));
-            ToCamp(a, Unique("P4a"), (s, c) => { s.Post(c, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); c.bloodpact = true; c.hide_end = DateTime.UtcNow.AddHours(1); });
+            ToCamp(a, Unique("P4a"), (s, c) => { s.Post(c, PostSendType.Corrupt, PostAttachType.None, 0, Char(b)); c.bloodpact = true; c.hide_end = DateTime.UtcNow.AddHours(1); });
             Do("call CampMgr ViewPost");
             Assert.Contains("Starting this cancels your hiding. Continue?", Do("press Revenge", "show"));
             Do("call Popup OnCancel");
@@ -77,7 +77,7 @@ namespace Tests.CampSocial
             Assert.NotNull(GameMgr.salvation);
             Assert.InRange(GameMgr.quest_data.Index, 29900, 29902);
             Assert.Equal("Loading", loaded.First());
-            Assert.DoesNotContain(Char(a).posts, p => p.post_type == (int)PostSendType.QUEST_SALVATION);
+            Assert.DoesNotContain(Char(a).posts, p => p.post_type == (int)PostSendType.Corrupt);
             Assert.Equal(Char(b).character_sn, Char(a).matches.Single().character_sn);
         }
     }

@@ -65,7 +65,7 @@ namespace Tests.Quest
         {
             using (QuestMap map = QuestMap.Open())
             {
-                map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { return_type = (int)TradeType.GAMECOIN, remain_count = 2 } : null;
+                map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { return_type = (int)TradeType.Gold, remain_count = 2 } : null;
                 map.Play();
                 map.Player.HP.health = 100f;
                 PotionButton().Send();
@@ -82,7 +82,7 @@ namespace Tests.Quest
         {
             using (QuestMap map = QuestMap.Open())
             {
-                map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { error_code = (int)SERVER_ERROR.ALREADY_USE_HP_BONUS, return_type = (int)ItemType.Recovery } : null;
+                map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { error_code = (int)SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT, return_type = (int)ItemType.Recovery } : null;
                 map.Play();
                 PotionButton().Send();
                

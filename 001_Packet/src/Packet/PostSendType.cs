@@ -9,7 +9,6 @@ namespace BMNet {
         Other = 9,
 
         // 클라이언트에서 쓰는 이름
-        QUEST_SALVATION = 6,
         REVENGEQUEST_CHALLENGE_FAIL = 7,
     }
 

@@ -15,11 +15,8 @@ namespace BMNet {
         Arena = 21,
         Dungeon = 22,
         DungeonHard = 23,
-        ELITE = 24,
-        EMERGENCY = 25,
         legacy = 26,
         MONSTER_LANTING = 27,
-        NORMAL = 28,
         VERYEASY = 29,
     }
 }

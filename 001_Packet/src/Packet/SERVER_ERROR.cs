@@ -222,9 +222,5 @@ namespace BMNet {
 
         [Description("잘못된 요청")]
         INVALID_REQUEST = 9999,
-
-        // 클라이언트에서 쓰는 이름
-        DEFAULT = OK,
-        ALREADY_USE_HP_BONUS = 319,
     }
 }

@@ -9,7 +9,6 @@ namespace BMNet {
         // 클라이언트에서 쓰는 이름
         ETC_COST = 4,
         BONUS_HP = 5,
-        GAMECOIN = 6,
         REVIVE = 7,
     }
 }

@@ -812,7 +812,7 @@ public class WebController : MonoBehaviour
         var response = purePacket.GetPacket<ResponseBase>();
         if (this.ErrorParse(response.error_code) == false)
         {
-            if (response.error_code == (int)SERVER_ERROR.ALREADY_USE_HP_BONUS && PlayerHUD.Instance != null)
+            if (response.error_code == (int)SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT && PlayerHUD.Instance != null)
             {
                 var using_consumable = purePacket.GetPacket<Res_UseConsumable>();
                 PlayerHUD.Instance.FailUseConsumables(using_consumable);
@@ -1152,7 +1152,7 @@ public class WebController : MonoBehaviour
                 {
                     Player.Instance.Bone = using_consumable.remain_count;
                 }
-                else if (using_consumable.return_type == (int)BMNet.TradeType.GAMECOIN)
+                else if (using_consumable.return_type == (int)BMNet.TradeType.Gold)
                 {
                     var game_manager = Util.GetGameManager();
                     game_manager.Recovery = using_consumable.remain_count;
@@ -1298,7 +1298,7 @@ public class WebController : MonoBehaviour
                     Application.OpenURL("market://details?id=com.MivaFen.BMTest");
                     break;
 
-                case SERVER_ERROR.DEFAULT:
+                case SERVER_ERROR.OK:
                     return true;
 
                 case SERVER_ERROR.USER_SESSION_END:

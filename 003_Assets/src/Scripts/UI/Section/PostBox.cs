@@ -74,7 +74,7 @@ public class PostBox : Section
 			GameObject prefab = null;
 			switch ((PostSendType)cur_post.post_type)
 			{
-			case PostSendType.QUEST_SALVATION:
+			case PostSendType.Corrupt:
 				prefab = this.corrupt_prefab;
 				break;
 			case PostSendType.REVENGEQUEST_CHALLENGE_FAIL:
