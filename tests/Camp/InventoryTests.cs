@@ -16,9 +16,11 @@ namespace Tests.Camp
         [Fact]
         public void I1_OpenTheInventory_ListsTheEquippedWeapon()
         {
-            Camp("i1-device-0001");
+            Camp("i1-device-0001", (st, ch) => st.AddItem(ch, 90000, 5));
             string shown = Do("call CampMgr ViewBarracks", "show");
             Shows(shown, "title: Inventory", "Name: Novice Gauntlet", "Equip");
+            Assert.Contains("Name: Novice Armour", Do("call CampMgr HideSection", "call CampMgr ViewBarracks Upper", "show"));
+            Shows(Do("call CampMgr HideSection", "call CampMgr ViewBarracks Material", "show"), "Name: Iron Ore", "Count: x5");
         }
 
         [Fact]
@@ -128,10 +130,13 @@ namespace Tests.Camp
         [Fact]
         public void I9_GoToManufacture_OpensThatTypesRecipes()
         {
-            Camp("i9-device-0001", (st, ch) => ch.exp = 1000);
+            Camp("i9-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 93000, 2); });
             string shown = Do("call CampMgr ViewBarracks", "call Barracks GoToManufacture", "show");
             Assert.Contains("title: Manufacture", shown);
             Assert.Contains("Name: Novice Gauntlet +1", shown);
+            shown = Do("call CampMgr HideSection", "call CampMgr ViewBarracks Recovery", "press Item", "call Barracks GoToManufacture", "show");
+            Assert.Contains("Name: Recovery Potion", shown);
+            Assert.DoesNotContain("Name: Novice Gauntlet +1", shown);
         }
     }
 }

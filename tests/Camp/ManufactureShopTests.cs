@@ -33,9 +33,10 @@ namespace Tests.Camp
         [Fact]
         public void M2_InspectALockedRecipe_ShowsTheLockAndDisablesMaking()
         {
-            Camp("m2-device-0001", (st, ch) => ch.exp = 1000);
+            Camp("m2-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 55001, 1); });
             string shown = Do("call CampMgr ViewManufacture", "press Armors", "press Upper", "press Item", "show");
             Assert.Contains("target_name: Leather Armour", shown);
+            Assert.Contains("target_own: x1", shown);
             Assert.Contains("Lock", shown);
             Assert.False(Object.FindObjectOfType<Manufacture>().manufacture_btn.IsEnabled);
         }
@@ -85,6 +86,8 @@ namespace Tests.Camp
             string shown = Do("call CampMgr ViewManufacture", "call Manufacture GoToBarracks", "show");
             Assert.Contains("title: Inventory", shown);
             Assert.Contains("Name: Novice Gauntlet", shown);
+            shown = Do("call CampMgr HideSection", "call CampMgr ViewManufacture", "press Armors", "press Upper", "call Manufacture GoToBarracks", "show");
+            Assert.Contains("Name: Novice Armour", shown);
         }
 
         [Fact]

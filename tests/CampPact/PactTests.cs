@@ -113,6 +113,7 @@ namespace Tests.CampPact
             Assert.Contains(c.matches, m => m.play_type == 12);
             Assert.InRange(GameMgr.quest_data.Index, 29800, 29802);
             Assert.Equal(new[] { "Loading", GameMgr.quest_data.Scene }, loaded.Skip(loaded.Count - 2));
+            Assert.Contains("scene_name=" + GameMgr.quest_data.Scene, Printed("call PlayerHUD EveryPlay", "call PlayerHUD EveryPlay"));
         }
 
         [Fact]

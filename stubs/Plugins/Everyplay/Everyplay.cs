@@ -64,7 +64,10 @@ public static class Everyplay
 
 	public static void ShowSharingModal()
 	{
-		Debug.Log("Everyplay: ShowSharingModal (" + metadata.Count + " metadata values" + (hasRecording ? "" : ", no recording") + ")");
+		string values = string.Empty;
+		foreach(KeyValuePair<string, object> kv in metadata)
+			values += " " + kv.Key + "=" + kv.Value;
+		Debug.Log("Everyplay: ShowSharingModal (" + metadata.Count + " metadata values" + (hasRecording ? "" : ", no recording") + ")" + values);
 	}
 
 	public static void PlayLastRecording()
