@@ -10,7 +10,7 @@ namespace GameServer
         public static string min_version = "0";
         public static string chat_addr = "127.0.0.1";
         public static int chat_port;
-        public static int start_gold = 1000, start_gem = 50, start_bone = 100;
+        public static int start_gold = 1000, start_bone = 100;
 
         public Store s;
         public string session;
@@ -217,7 +217,6 @@ namespace GameServer
             if (s.Named(name) != null)
                 throw new Fail(SERVER_ERROR.OVERLAP_CHARACTER_NAME);
             Character c = new Character { character_sn = s.NextSn(), user_sn = u.user_sn, name = name, gold = start_gold, bone = start_bone, last_login = DateTime.UtcNow };
-            u.cash += start_gem;
             int[] parts = { StarterWeapon(req.weapon_item_type), 65000, 55000, 60000, 70000, 75000 };
             int[] types = { (int)ItemType.Gauntlet, (int)ItemType.Head, (int)ItemType.Upper, (int)ItemType.Lower, (int)ItemType.Gloves, (int)ItemType.Boots };
             for (int i = 0; i < parts.Length; i++)

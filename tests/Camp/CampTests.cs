@@ -15,7 +15,7 @@ namespace Tests.Camp
         {
             Camp("k1-device-0001");
             string shown = Do("show");
-            Shows(shown, "gold: 1,000", "gem: 50", "bone: 100", "level: 1", "quest_highlight");
+            Shows(shown, "gold: 1,000", "gem: 0", "bone: 100", "level: 1", "quest_highlight");
             Assert.Equal("BGM_Camp_01", AudioController.GetCurrentMusic().audioID);
         }
 

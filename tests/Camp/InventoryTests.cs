@@ -107,7 +107,7 @@ namespace Tests.Camp
         [Fact]
         public void I8_KeepAShard_PaysAGemAndReturnsIt()
         {
-            Camp("i8-device-0001", (st, ch) => ch.inven.Values.First(i => i.item_index == 30000).item_socket1 = 92000);
+            Camp("i8-device-0001", (st, ch) => { st.users[ch.user_sn].cash = 50; ch.inven.Values.First(i => i.item_index == 30000).item_socket1 = 92000; });
             Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
             Assert.Contains("Price: [sprite \"Icon_Gem\"] 1", Do("call EnchantConfirm PreserveSlot1", "show"));
             string shown = Do("call Popup OnOK", "show");

@@ -43,7 +43,7 @@ namespace Tests.Camp
         [Fact]
         public void M3_BuyAMissingMaterial_PaysGems()
         {
-            Camp("m3-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 90000, 1); });
+            Camp("m3-device-0001", (st, ch) => { ch.exp = 1000; st.users[ch.user_sn].cash = 50; st.AddItem(ch, 90000, 1); });
             Assert.Contains("Price: [sprite \"Icon_Gem\"] 10", Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press Buy", "show"));
             string shown = Do("call Popup OnOK", "show");
             Assert.Contains("gem: 40", shown);
@@ -99,7 +99,7 @@ namespace Tests.Camp
         [Fact]
         public void S2_BuyWithBoneAndGem_PaysAndShowsTheReward()
         {
-            Camp("s2-device-0001");
+            Camp("s2-device-0001", (st, ch) => st.users[ch.user_sn].cash = 50);
             string shown = Do("call CampMgr ViewBoxShop", "press PremiumItem 1", "show");
             Assert.Contains("bone: 50", shown);
             Assert.Contains("PremiumRewardItem", shown);

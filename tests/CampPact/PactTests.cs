@@ -13,7 +13,7 @@ namespace Tests.CampPact
         // A character at level 10 (played up to it), optionally already pacted, back in the camp.
         protected void Level10(string device, bool pact = false, int bone = 100)
         {
-            ToCamp(device, "Camp" + device.Substring(0, 2), (s, c) => { c.exp = 4500; c.bloodpact = pact; c.bone = bone; });
+            ToCamp(device, "Camp" + device.Substring(0, 2), (s, c) => { c.exp = 4500; c.bloodpact = pact; c.bone = bone; s.users[c.user_sn].cash = 50; });
         }
 
         // Another player who signed the pact: the corrupt a salvation finds.

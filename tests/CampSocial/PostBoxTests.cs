@@ -40,7 +40,7 @@ namespace Tests.CampSocial
             Assert.Equal(2, dfControl.VisibleControls().Count(c => c.name == "Receive"));
 
             Do("press all_receive");
-            Assert.Equal("55", Shown("gem"));
+            Assert.Equal("5", Shown("gem"));
             Assert.Equal("107", Shown("bone"));
             Assert.Empty(Char(a).posts);
             Assert.Null(Shown("Receive"));

@@ -157,6 +157,7 @@ namespace Tests.Start
             GuestLogin("c2-device-0001");
             Do("type nickname Hero C2", "call CreateCharacterGUI OnDecide");
             Assert.Equal("HeroC2", Char("c2-device-0001").name);
+            Assert.Equal(User("c2-device-0001").cash, Player.Instance.Gem);
             Assert.NotNull(GameMgr.quest);
             Assert.Equal(new[] { "Loading", GameMgr.quest_data.Scene }, loaded.Skip(loaded.Count - 2));
         }
