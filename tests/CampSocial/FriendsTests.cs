@@ -64,6 +64,8 @@ namespace Tests.CampSocial
             string shown = Do("press Request " + Row("Request", nb), "show");
             Assert.DoesNotContain("Name: " + nb, shown);
             Assert.True(Server(s => s.requests.Exists(r => r.from == Char(a).character_sn && r.to == Char(b).character_sn)));
+            Do("type nickname " + nb, "press search", "press Request");
+            Assert.Equal("You have already sent a request to this player.", Toast());
         }
 
         [Fact]

@@ -139,6 +139,7 @@ namespace Tests.Start
             Boot("l4-device-0001");
             Assert.Contains("WebController.Join replied: Res_UserCreate", Do("call WebController Join l4user secret L4"));
             Server(s => Assert.Contains(s.users.Values, u => u.user_id == "l4user"));
+            Assert.Contains("Contents: This ID is already taken.", Do("call WebController Join l4user secret L4", "show"));
         }
 
         [Fact]
