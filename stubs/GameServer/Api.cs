@@ -515,25 +515,11 @@ namespace GameServer
             return res;
         }
 
-        // Real-money purchases: the client sends this only after the store reported a purchase.
+        // Real-money purchases: the stand-in cannot verify a Google receipt, so it refuses every one and credits nothing.
         public Res_InAppPurchase Req_InAppPurchase(Req_InAppPurchase req)
         {
-            Character c = My();
-            int index;
-            Row premium = int.TryParse(req.SKU, out index) ? Tables.Find("PremiumShop", index) : null;
-            if (premium == null || premium.E<TradeType>("BuyType", TradeType.None) != TradeType.Pay || string.IsNullOrEmpty(req.message_json))
-                throw new Fail(SERVER_ERROR.BILLING_ERROR);
-            Reward(c, premium);
-            return new Res_InAppPurchase { remain_cash = s.users[c.user_sn].cash, SKU = req.SKU };
-        }
-
-        public Res_PremiumShopBuyCash Req_PremiumShopBuyCash(Req_PremiumShopBuyCash req)
-        {
-            Req_InAppPurchase iap = new Req_InAppPurchase();
-            iap.SKU = req.SKU;
-            iap.message_json = req.pay_load;
-            iap.signature = req.signature;
-            return new Res_PremiumShopBuyCash { remain_cash = Req_InAppPurchase(iap).remain_cash };
+            My();
+            throw new Fail(SERVER_ERROR.BILLING_ERROR);
         }
 
         public Res_UpdateAchieve Req_UpdateAchieve(Req_UpdateAchieve req)

@@ -117,12 +117,17 @@ namespace Tests.Camp
         }
 
         [Fact]
-        public void S3_BuyGemsForMoney_UnpaidChangesNothingPaidAddsGems()
+        public void S3_BuyGemsForMoney_UnpaidSendsNothingPaidIsRefusedByTheServer()
         {
             Camp("s3-device-0001");
-            Assert.Contains("gem: 50", Do("call CampMgr ViewGemShop", "press PremiumItem", "show"));
+            Assert.DoesNotContain("Req_InAppPurchase", Printed("call CampMgr ViewGemShop", "press PremiumItem"));
             AndroidInAppPurchaseManager.SetTestPurchase("com.mivafen.ire.1001");
-            Assert.Contains("gem: 60", Do("press PremiumItem", "show"));
+            Assert.Contains("Req_InAppPurchase -> Res_InAppPurchase error_code=901", Printed("press PremiumItem"));
+            string shown = Do("show");
+            Assert.Contains("ToastText: The purchase could not be completed.", shown);
+            Assert.Contains("gem: 0", shown);
+            Assert.Equal(0, User("s3-device-0001").cash);
+            Assert.Contains("consume com.mivafen.ire.1001", Printed("press PremiumItem"));   // ready again: the owned purchase is consumed first
         }
     }
 }
