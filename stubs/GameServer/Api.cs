@@ -459,31 +459,23 @@ namespace GameServer
             else i.item_socket3 = value;
         }
 
-        // Premium shop: amounts are not in the tables. A currency reward gives 10 x BuyPrice of it; a Box three random
-        // stackable expendables; any other reward one of the item whose Index is the row's (or the first of that type).
+        // Premium shop: a currency row gives RewardCount of it, a box RewardCount items drawn from its RewardItems.
         List<ItemData> Reward(Character c, Row premium)
         {
             List<ItemData> list = new List<ItemData>();
             ItemType reward = premium.E<ItemType>("RewardType", ItemType.None);
+            int count = premium.I("RewardCount");
             if (reward == ItemType.Gem || reward == ItemType.Gold || reward == ItemType.Bone)
             {
-                s.Give(c, reward == ItemType.Gem ? TradeType.Gem : reward == ItemType.Gold ? TradeType.Gold : TradeType.Bone, Math.Max(1, (int)Math.Round(premium.D("BuyPrice") * 10)));
+                s.Give(c, reward == ItemType.Gem ? TradeType.Gem : reward == ItemType.Gold ? TradeType.Gold : TradeType.Bone, count);
                 return list;
             }
-            List<Row> rows = new List<Row>(), picks = new List<Row>();
-            foreach (Row r in Tables.Get("Item"))
-                if (reward == ItemType.Box ? r.E<ItemCategory>("Category", ItemCategory.None) == ItemCategory.Expendable && r.I("MaxCount") > 1 : r.I("Index") == premium.I("Index") || r.E<ItemType>("Type", ItemType.None) == reward)
-                    rows.Add(r);
-            if (rows.Count == 0)
+            List<Row> pool = premium.List("RewardItems");
+            if (pool.Count == 0)
                 throw new Fail(SERVER_ERROR.NOT_FIND_ITEM_FROM_ITEMBOX);
-            if (reward == ItemType.Box)
-                for (int i = 0; i < 3; i++)
-                    picks.Add(rows[s.Random(rows.Count)]);
-            else
-                picks.Add(rows.Find(r => r.I("Index") == premium.I("Index")) ?? rows[0]);
-            foreach (Row r in picks)
+            for (int i = 0; i < count; i++)
             {
-                InventoryData got = s.AddItem(c, r.I("Index"), 1);
+                InventoryData got = s.AddItem(c, pool[s.Random(pool.Count)].I("Index"), 1);
                 list.Add(new ItemData { inven_sn = got.inven_sn, item_index = got.item_index, item_count = 1 });
             }
             return list;

@@ -103,9 +103,12 @@ namespace Tests.Camp
             string shown = Do("call CampMgr ViewBoxShop", "press PremiumItem 1", "show");
             Assert.Contains("bone: 50", shown);
             Assert.Contains("PremiumRewardItem", shown);
+            Assert.Equal(3, Server(s => Char("s2-device-0001").inven.Values.Where(i => i.item_index == 91000 || i.item_index == 91001).Sum(i => i.item_count)));   // the Bone Box: upgrade stones
             Do("call ShopReward Close", "call CampMgr HideSection", "call CampMgr ViewGemShop", "type strip 1");
             Assert.Contains("Contents: Buy 1,000 Gold?", Do("press PremiumItem", "show"));
-            Assert.Contains("gem: 40", Do("call Popup OnOK", "show"));
+            shown = Do("call Popup OnOK", "show");
+            Assert.Contains("gem: 40", shown);
+            Assert.Contains("gold: 2,000", shown);
         }
 
         [Fact]

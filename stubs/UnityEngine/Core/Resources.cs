@@ -136,7 +136,7 @@ namespace UnityEngine
                 }
                 if (f != null) f.SetValue(target, Value(p.Value, f.FieldType, root));
                 else if (pi != null && pi.CanWrite) pi.SetValue(target, Value(p.Value, pi.PropertyType, root));
-                else Debug.LogWarning("Resources: " + target.GetType().Name + " has no field " + p.Name);
+                else if (target is Object) Debug.LogWarning("Resources: " + target.GetType().Name + " has no field " + p.Name); // a data row drops what its class lacks, as Unity does
             }
         }
 
