@@ -103,7 +103,17 @@ namespace GameServer
         {
             if (string.IsNullOrEmpty(req.device_uid) && string.IsNullOrEmpty(req.sns_sn))
                 throw new Fail(SERVER_ERROR.NEED_ID_PASSWORD_VALUE);
-            User u = FindUser(req.device_uid, req.sns_sn, req.sns_type) ?? NewUser(null, req.device_uid, req.sns_sn, req.sns_type, req.sns_user_name);
+            User u = FindUser(req.device_uid, req.sns_sn, req.sns_type);
+            // a new sns id goes to the guest account of this device (a guest moving to Google Play)
+            User guest = u == null && !string.IsNullOrEmpty(req.sns_sn) && req.sns_type != 0 ? FindUser(req.device_uid, null, 0) : null;
+            if (guest != null && guest.sns_type == 0)
+            {
+                u = guest;
+                u.sns_sn = req.sns_sn;
+                u.sns_type = req.sns_type;
+                u.sns_user_name = req.sns_user_name ?? string.Empty;
+            }
+            u = u ?? NewUser(null, req.device_uid, req.sns_sn, req.sns_type, req.sns_user_name);
             if (!string.IsNullOrEmpty(req.device_uid) && !u.devices.Contains(req.device_uid))
                 u.devices.Add(req.device_uid);
             Open(u);

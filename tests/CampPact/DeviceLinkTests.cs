@@ -15,7 +15,7 @@ namespace Tests.CampPact
             for (int i = 0; i < 2; i++)
             {
                 Boot(device);
-                GooglePlayConnection.signedInAccount = new GooglePlayerTemplate(player_id, "Player " + player_id);
+                Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", player_id + ":Player " + player_id);
                 Do("call LoginGUI LoginUseSNS");
                 if (i == 0) Do("type nickname Camp" + device.Substring(0, 2), "call CreateCharacterGUI OnDecide");
             }

@@ -73,10 +73,7 @@ namespace Tests.CampSocial
                 Assert.DoesNotContain("ShowAchievementsUI", log.ToString());
 
                 Boot(a);
-                GooglePlayConnection.signedInAccount = new GooglePlayerTemplate("g-" + a, "A4 Player");
-                Do("call LoginGUI LoginUseSNS", "type nickname " + Unique("A4g"), "call CreateCharacterGUI OnDecide");
-                Boot(a);
-                GooglePlayConnection.signedInAccount = new GooglePlayerTemplate("g-" + a, "A4 Player");
+                Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", "g-" + a + ":A4 Player");
                 Do("call LoginGUI LoginUseSNS", "call CampMgr ViewAchivement", "press googleplay");
             }
             finally { Console.SetOut(was); }

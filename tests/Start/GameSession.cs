@@ -59,7 +59,7 @@ namespace Tests.Start
             Tests.Systems.Game.Restart();
             Application.RunFolder = Path.Combine(Path.GetTempPath(), "start-tests", device + "-" + Guid.NewGuid().ToString("N"));
             SystemInfo.deviceUniqueIdentifier = device;
-            GooglePlayConnection.signedInAccount = null;
+            Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", null);
             GooglePlayConnection.state = GPConnectionState.STATE_DISCONNECTED;
             Host.Out = screen = new StringWriter();
             Host.Load();

@@ -111,7 +111,7 @@ namespace Tests.Start
         public void L1_GooglePlayLogin_SendsThePlayerIdAndOpensCharacterCreation()
         {
             Boot("l1-device-0001");
-            GooglePlayConnection.signedInAccount = new GooglePlayerTemplate("g-l1-player", "L1 Player");
+            Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", "g-l1-player:L1 Player");
             Assert.Contains("nickname", Do("call LoginGUI LoginUseSNS", "show"));
             Assert.Equal("g-l1-player", User("l1-device-0001").sns_sn);
         }
@@ -131,6 +131,11 @@ namespace Tests.Start
             Assert.Contains("Link this account to Google Play?", Do("call CampMgr GameCenter", "show"));
             Do("call Popup OnOK");
             Assert.Contains("sns_label: Google Play Login", Do("show"));
+            Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", "g-l3-player:L3 Player");
+            Do("call LoginGUI LoginUseSNS");
+            Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
+            Assert.Equal("g-l3-player", User("l3-device-0001").sns_sn);
+            Assert.Equal("Campl3", Char("l3-device-0001").name);
         }
 
         [Fact]

@@ -28,8 +28,15 @@ public class GooglePlayConnectionResult
 
 public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
 {
-	// the Google account signed in on the device; none by default (a test or the host may set one)
-	public static GooglePlayerTemplate signedInAccount;
+	// the Google account signed in on the device: the run's setting GOOGLE_PLAY_ACCOUNT, "PLAYERID" or "PLAYERID:NAME"; none when unset
+	static GooglePlayerTemplate SignedInAccount()
+	{
+		string account = Environment.GetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT");
+		if(string.IsNullOrEmpty(account))
+			return null;
+		int colon = account.IndexOf(':');
+		return colon < 0 ? new GooglePlayerTemplate(account, account) : new GooglePlayerTemplate(account.Substring(0, colon), account.Substring(colon + 1));
+	}
 
 	public static event Action<GooglePlayConnectionResult> ActionConnectionResultReceived = delegate {};
 
@@ -48,7 +55,7 @@ public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
 			return;
 
 		state = GPConnectionState.STATE_CONNECTING;
-		GooglePlayerTemplate account = signedInAccount;
+		GooglePlayerTemplate account = SignedInAccount();
 		if(account != null)
 		{
 			Debug.Log("GooglePlayConnection: connect as " + account.name + " (" + account.playerId + ")");
