@@ -124,6 +124,7 @@ namespace GameServer
                 res.is_today_first_login = c.last_login.Date != DateTime.UtcNow.Date;
                 if (res.is_today_first_login)
                     s.Post(c, PostSendType.Attend, PostAttachType.Gold, attend_gold, null);
+                s.ServerAchieves(c, res.is_today_first_login);
                 c.last_login = DateTime.UtcNow;
                 res.cash = u.cash;
                 res.character_data = s.Data(c);
@@ -238,6 +239,7 @@ namespace GameServer
             }
             s.chars[c.character_sn] = c;
             u.character_sn = c.character_sn;
+            s.ServerAchieves(c, true);
             return new Res_CharacterCreate
             {
                 character_sn = c.character_sn,

@@ -98,6 +98,7 @@ namespace GameServer
             byte best;
             if (!ranks.TryGetValue(p.quest_level, out best) || best == 0 || (byte)rank < best)
                 ranks[p.quest_level] = (byte)rank;
+            res.achieve_update_datas.AddRange(s.ServerAchieves(c, false));
             foreach (long sn in req.summonedCompanions ?? new List<long>())
             {
                 c.summon_dates[sn] = DateTime.UtcNow;
@@ -319,6 +320,7 @@ namespace GameServer
                 match.iscomplete = req.is_win;
                 match.rewardfame = res.reward_fame;
             }
+            res.achieve_update_datas.AddRange(s.ServerAchieves(c, false));
             foreach (long sn in p.corrupts)
             {
                 Character t;

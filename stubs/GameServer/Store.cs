@@ -313,6 +313,36 @@ namespace GameServer
             return new MyAchievementData { index = a.index, grade = a.grade, count = a.count, completed = a.completed };
         }
 
+        // Rows of what the client never reports: logins (once a day, when the Daily rows start over), the level and cleared quests.
+        public List<MyAchievementData> ServerAchieves(Character c, bool new_day)
+        {
+            foreach (Row r in Tables.Get("Achievement"))
+                if (new_day && r.E<AchievementType>("Type", AchievementType.None) == AchievementType.Daily)
+                    c.achieves.Remove(r.I("Index"));
+            InitAchieves(c);
+            List<AchievementUpdateData> updates = new List<AchievementUpdateData>();
+            foreach (Row r in Tables.Get("Achievement"))
+            {
+                MyAchievementData a = c.achieves[r.I("Index")];
+                if (r.I("Grade") != a.grade)
+                    continue;
+                AchievementSubject subject = r.E<AchievementSubject>("Subject", AchievementSubject.None);
+                SortedDictionary<byte, byte> ranks;
+                int count = a.count;
+                if (subject == AchievementSubject.Login && new_day)
+                    count++;
+                else if (subject == AchievementSubject.LevelUp)
+                    count = Tables.Level(c.exp);
+                else if (subject == AchievementSubject.ClearQuest && c.quests.TryGetValue(r.I("SubjectIndex"), out ranks))
+                    foreach (KeyValuePair<byte, byte> rank in ranks)
+                        if (rank.Key >= r.I("SubjectGrade") && rank.Value != 0)
+                            count = Math.Max(count, 1);
+                if (count > a.count)
+                    updates.Add(new AchievementUpdateData { index = a.index, grade = a.grade, count = count });
+            }
+            return UpdateAchieves(c, updates);
+        }
+
         public List<MyAchievementData> UpdateAchieves(Character c, List<AchievementUpdateData> updates)
         {
             InitAchieves(c);
