@@ -324,10 +324,15 @@ namespace GameServer
             foreach (long sn in p.corrupts)
             {
                 Character t;
-                if (!req.is_win || !s.chars.TryGetValue(sn, out t))
+                if (!s.chars.TryGetValue(sn, out t))
                     continue;
-                t.matches.Add(new BloodPactMatchData { match_sn = s.NextSn(), character_sn = c.character_sn, character_name = c.name, play_type = 0, reg_date = DateTime.UtcNow });
-                s.Post(t, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, c);
+                if (req.is_win)
+                    t.matches.Add(new BloodPactMatchData { match_sn = s.NextSn(), character_sn = c.character_sn, character_name = c.name, play_type = 0, reg_date = DateTime.UtcNow });
+                // the target of a revenge (11) hears of it won or lost; of a judge or retry, only when it is won
+                if (p.match_type == 11)
+                    s.Post(t, req.is_win ? PostSendType.Revenge : PostSendType.REVENGEQUEST_CHALLENGE_FAIL, PostAttachType.None, 0, c);
+                else if (req.is_win)
+                    s.Post(t, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, c);
             }
             foreach (PvpComradeData d in req.comrade_combat_datas ?? new List<PvpComradeData>())
                 res.comrade_datas.Add(s.Comrade(d.character_sn, d.is_key));

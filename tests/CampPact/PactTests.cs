@@ -112,6 +112,7 @@ namespace Tests.CampPact
             Assert.Equal(80, c.bone);
             Assert.Contains(c.matches, m => m.play_type == 12);
             Assert.InRange(GameMgr.quest_data.Index, 29800, 29802);
+            Assert.Equal(QuestType.SalvationRetry, GameMgr.quest_data.QuestType);
             Assert.Equal(new[] { "Loading", GameMgr.quest_data.Scene }, loaded.Skip(loaded.Count - 2));
         }
 

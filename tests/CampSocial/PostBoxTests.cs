@@ -61,11 +61,11 @@ namespace Tests.CampSocial
         }
 
         [Fact]
-        public void P4_TakeRevenge_StartsTheSalvationQuest()
+        public void P4_TakeRevenge_StartsTheSalvationQuestAndItsEndIsPostedToTheTarget()
         {
-            string a = Unique("p4a-"), b = Unique("p4b-");
-            NewPlayer(b, Unique("P4b"));
-            ToCamp(a, Unique("P4a"), (s, c) => { s.Post(c, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); c.bloodpact = true; c.hide_end = DateTime.UtcNow.AddHours(1); });
+            string a = Unique("p4a-"), b = Unique("p4b-"), na = Unique("P4a"), nb = Unique("P4b");
+            NewPlayer(b, nb);
+            ToCamp(a, na, (s, c) => { s.Post(c, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); c.bloodpact = true; c.hide_end = DateTime.UtcNow.AddHours(1); });
             Do("call CampMgr ViewPost");
             Assert.Contains("Starting this cancels your hiding. Continue?", Do("press Revenge", "show"));
             Do("call Popup OnCancel");
@@ -76,9 +76,24 @@ namespace Tests.CampSocial
             Do("press Revenge", "call Popup OnOK");
             Assert.NotNull(GameMgr.salvation);
             Assert.InRange(GameMgr.quest_data.Index, 29900, 29902);
+            Assert.Equal(QuestType.SalvationRevenge, GameMgr.quest_data.QuestType);
             Assert.Equal("Loading", loaded.First());
             Assert.DoesNotContain(Char(a).posts, p => p.post_type == (int)PostSendType.QUEST_SALVATION);
             Assert.Equal(Char(b).character_sn, Char(a).matches.Single().character_sn);
+
+            // lost: the target may take revenge in turn; won: the target only hears of it
+            Do("wait 4");
+            UnityEngine.Object.FindObjectOfType<GameMgr>().LocalPlayer.HP.KillMySelf(false);
+            Do("wait 4");
+            Server(s => Char(b).bloodpact = true);
+            Login(b);
+            Do("call CampMgr ViewPost");
+            Assert.Contains("Name: " + na + " failed to take revenge on you.", Do("show"));
+            Do("press Revenge", "wait 4", "call GameMgr KeyMotherEnd", "wait 3");
+            Assert.Equal((int)PostSendType.Revenge, Char(a).posts.Single().post_type);
+            Login(a);
+            Do("call CampMgr ViewPost");
+            Assert.Contains("Name: " + nb + " took revenge on you.", Do("show"));
         }
     }
 }
