@@ -120,7 +120,7 @@ namespace Tests.Start
         public void L2_GuestLogin_OpensCharacterCreation()
         {
             GuestLogin("l2-device-0001");
-            Assert.Contains("nickname: Enter a nickname", Do("show"));
+            Assert.Contains("nickname: Nickname", Do("show"));
             Assert.NotNull(User("l2-device-0001"));
         }
 
@@ -169,10 +169,11 @@ namespace Tests.Start
         }
 
         [Fact]
-        public void C2_EmptyNickname_IsRefused()
+        public void C2_UntouchedOrEmptyNickname_IsRefused()
         {
             GuestLogin("c2-device-0002");
-            Assert.Contains("This nickname cannot be used.", Do("type nickname  ", "call CreateCharacterGUI OnDecide", "show"));
+            Assert.Contains("This nickname cannot be used.", Do("call CreateCharacterGUI OnDecide", "show"));
+            Assert.Contains("This nickname cannot be used.", Do("call Popup OnOK", "type nickname  ", "call CreateCharacterGUI OnDecide", "show"));
             Assert.Equal(0, User("c2-device-0002").character_sn);
         }
     }

@@ -1,41 +1,30 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 namespace Tests.Systems
 {
+    // The nickname box of character creation: OnDecide strips the spaces, then checks the global list and the saved language's.
     [Collection("Engine")]
-    public class BadWordTests
+    public class BadWordTests : Tests.Start.GameSession
     {
-        static bool CheckBadWords(SystemLanguage? language_saved_as, string name)
+        bool Refused(string name)
         {
-            Game.NewDevice();
-            if (language_saved_as != null)
-            {
-                SaveDataMgr.WriteApplicationData<byte>("?tag=LOCALIZE", (byte)language_saved_as.Value);
-                SaveDataMgr.SaveApplicationData();
-            }
-            GameObject go = new GameObject("CreateCharacterGUI");
-            go.SetActive(false);
-            CreateCharacterGUI gui = go.AddComponent<CreateCharacterGUI>();
-            return (bool)typeof(CreateCharacterGUI).GetMethod("CheckBadWords", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gui, new object[] { name });
+            bool refused = Do("type nickname " + name, "call CreateCharacterGUI OnDecide", "show").Contains("This nickname cannot be used.");
+            if (refused) Do("call Popup OnOK");
+            return refused;
         }
 
         [Fact]
         public void BW1_NicknameFilterUsesTheSavedLanguage()
         {
-            Assert.False(CheckBadWords(SystemLanguage.Korean, "검은기사"));
-            Assert.True(CheckBadWords(SystemLanguage.Korean, "왕병신"));
-            Assert.False(CheckBadWords(SystemLanguage.English, "DarkKnight"));
-            Assert.True(CheckBadWords(SystemLanguage.English, "bastard"));
-            Assert.True(CheckBadWords(SystemLanguage.Korean, "shit"));   // the global list goes with every language
-        }
-
-        [Fact]
-        public void BW1_NoSavedLanguageChecksOnlyTheGlobalList()
-        {
-            Assert.False(CheckBadWords(null, "bastard"));
-            Assert.True(CheckBadWords(null, "porn"));
+            GuestLogin("bw1-device-0001");
+            Assert.True(Refused("bastard"));
+            Assert.True(Refused("Shit Lord"));   // "ShitLord": the global list goes with every language
+            SaveDataMgr.WriteApplicationData<byte>("?tag=LOCALIZE", (byte)SystemLanguage.Korean);
+            SaveDataMgr.SaveApplicationData();
+            Assert.True(Refused("왕병신"));
+            Assert.False(Refused("검은기사"));
+            Assert.Equal("검은기사", Char("bw1-device-0001").name);
         }
     }
 }

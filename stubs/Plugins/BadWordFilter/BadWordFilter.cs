@@ -48,8 +48,7 @@ namespace Crosstales.BadWord
         static string Pattern(string word)
         {
             if (FuzzyMode) return string.Join(@"[\W_]*", word.Select(c => Regex.Escape(c.ToString()) + "+"));
-            bool latin = word.All(c => c < 128);
-            return latin ? @"\b" + Regex.Escape(word) + @"\b" : Regex.Escape(word);
+            return Regex.Escape(word);
         }
 
         static Regex Words(string[] sources)
