@@ -49,6 +49,9 @@ namespace Tests.Camp
             Assert.Contains("gem: 40", shown);
             Assert.Contains("Count: 3 / 3", shown);
             Assert.Equal(3, Count("m3-device-0001", 90000));
+            Assert.Contains("Price: [sprite \"Icon_Gem\"] 12", Do("press Buy", "show"));   // Ghoul Fang
+            Assert.Contains("gem: 28", Do("call Popup OnOK", "show"));
+            Assert.Equal(2, Count("m3-device-0001", 90002));
         }
 
         [Fact]
