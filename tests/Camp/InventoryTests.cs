@@ -64,6 +64,7 @@ namespace Tests.Camp
             Assert.Contains("price: [sprite \"Icon_Gold\"] 1,000", Do("call UpgradeConfirm AutoSelect", "show"));
             string shown = Do("call UpgradeConfirm StartUpgrade", "show");
             Assert.Contains("item_name: Novice Gauntlet +1", shown);
+            Assert.Contains("CriticalValue: 7%", shown);
             Assert.Contains("gold: 0", shown);
             Assert.Equal(30001, Item("i5-device-0001", 30001).item_index);
         }
