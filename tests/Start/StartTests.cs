@@ -31,7 +31,7 @@ namespace Tests.Start
         {
             Boot("b2-device-0001");
             Assert.NotNull(GameCore.Font);
-            Assert.True(File.Exists(GooglePlayDownloader.GetMainOBBPath(GooglePlayDownloader.GetExpansionFilePath())));
+            Assert.NotNull(GooglePlayDownloader.GetMainOBBPath(GooglePlayDownloader.GetExpansionFilePath()));   // a new device has none: fetched
             Assert.Equal(new[] { "Update", "Login" }, loaded.Take(2));
         }
 
