@@ -146,7 +146,8 @@ namespace Tests.QuestFlow
             Assert.Contains("clear_rank: SS", shown);
             Assert.Equal(1150, Char("qf-g22-device").gold);
             Assert.Null(Char("qf-g22-device").play);
-            Assert.Contains("totalGold: 1,150", Do("key Joystick1Button0", "show"));
+            shown = Do("key Joystick1Button0", "show");
+            Shows(shown, "totalGold: 1,150", "ownEXP: 100", "totalEXP: 40");   // EXP to the next level, before and after
             Do("key Joystick1Button0", "key Joystick1Button0", "press Camp", "wait 2");
             Assert.Equal(new[] { "Loading", "Camp" }, Last(2));
             Assert.Equal((byte)BMNet.ClearRankType.SS, Char("qf-g22-device").quests[20001][1]);

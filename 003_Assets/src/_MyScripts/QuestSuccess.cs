@@ -113,12 +113,12 @@ public class QuestSuccess : Popup
         long ownPlayerExp = Player.Instance.EXP - (res.get_exp + res.reward_exp);
         SecureSDataPlayer ownPlayer = SystemDataMgr.Instance.PlayerMgr.FindByExp(ownPlayerExp);
         SecureSDataPlayer curPlayer = Player.Instance.GetPlayerData();
-        ownEXP.Text = Util.ConvertNumberForm((int)ownPlayer.End_Exp - ownPlayerExp);
+        ownEXP.Text = Util.ConvertNumberForm((int)ownPlayer.End_Exp + 1 - ownPlayerExp);
         rewardEXP.Text = Util.ConvertNumberForm(res.get_exp);
         bonusEXP.Text = Util.ConvertNumberForm(res.reward_exp);
         if (curPlayer.Level < Define.MaxPlayerLv)
         {
-            totalEXP.Text = Util.ConvertNumberForm((int)curPlayer.End_Exp - Player.Instance.EXP);
+            totalEXP.Text = Util.ConvertNumberForm((int)curPlayer.End_Exp + 1 - Player.Instance.EXP);
         }
         else
         {
