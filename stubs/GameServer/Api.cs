@@ -10,7 +10,7 @@ namespace GameServer
         public static string min_version = "0";
         public static string chat_addr = "127.0.0.1";
         public static int chat_port;
-        public static int start_gold = 1000, start_gem = 50, start_bone = 100;
+        public static int start_gold = 1000, start_bone = 100;
 
         public Store s;
         public string session;
@@ -103,7 +103,17 @@ namespace GameServer
         {
             if (string.IsNullOrEmpty(req.device_uid) && string.IsNullOrEmpty(req.sns_sn))
                 throw new Fail(SERVER_ERROR.NEED_ID_PASSWORD_VALUE);
-            User u = FindUser(req.device_uid, req.sns_sn, req.sns_type) ?? NewUser(null, req.device_uid, req.sns_sn, req.sns_type, req.sns_user_name);
+            User u = FindUser(req.device_uid, req.sns_sn, req.sns_type);
+            // a new sns id goes to the guest account of this device (a guest moving to Google Play)
+            User guest = u == null && !string.IsNullOrEmpty(req.sns_sn) && req.sns_type != 0 ? FindUser(req.device_uid, null, 0) : null;
+            if (guest != null && guest.sns_type == 0)
+            {
+                u = guest;
+                u.sns_sn = req.sns_sn;
+                u.sns_type = req.sns_type;
+                u.sns_user_name = req.sns_user_name ?? string.Empty;
+            }
+            u = u ?? NewUser(null, req.device_uid, req.sns_sn, req.sns_type, req.sns_user_name);
             if (!string.IsNullOrEmpty(req.device_uid) && !u.devices.Contains(req.device_uid))
                 u.devices.Add(req.device_uid);
             Open(u);
@@ -114,6 +124,7 @@ namespace GameServer
                 res.is_today_first_login = c.last_login.Date != DateTime.UtcNow.Date;
                 if (res.is_today_first_login)
                     s.Post(c, PostSendType.Attend, PostAttachType.Gold, attend_gold, null);
+                s.ServerAchieves(c, res.is_today_first_login);
                 c.last_login = DateTime.UtcNow;
                 res.cash = u.cash;
                 res.character_data = s.Data(c);
@@ -217,7 +228,6 @@ namespace GameServer
             if (s.Named(name) != null)
                 throw new Fail(SERVER_ERROR.OVERLAP_CHARACTER_NAME);
             Character c = new Character { character_sn = s.NextSn(), user_sn = u.user_sn, name = name, gold = start_gold, bone = start_bone, last_login = DateTime.UtcNow };
-            u.cash += start_gem;
             int[] parts = { StarterWeapon(req.weapon_item_type), 65000, 55000, 60000, 70000, 75000 };
             int[] types = { (int)ItemType.Gauntlet, (int)ItemType.Head, (int)ItemType.Upper, (int)ItemType.Lower, (int)ItemType.Gloves, (int)ItemType.Boots };
             for (int i = 0; i < parts.Length; i++)
@@ -229,6 +239,7 @@ namespace GameServer
             }
             s.chars[c.character_sn] = c;
             u.character_sn = c.character_sn;
+            s.ServerAchieves(c, true);
             return new Res_CharacterCreate
             {
                 character_sn = c.character_sn,
@@ -460,31 +471,23 @@ namespace GameServer
             else i.item_socket3 = value;
         }
 
-        // Premium shop: amounts are not in the tables. A currency reward gives 10 x BuyPrice of it; a Box three random
-        // stackable expendables; any other reward one of the item whose Index is the row's (or the first of that type).
+        // Premium shop: a currency row gives RewardCount of it, a box RewardCount items drawn from its RewardItems.
         List<ItemData> Reward(Character c, Row premium)
         {
             List<ItemData> list = new List<ItemData>();
             ItemType reward = premium.E<ItemType>("RewardType", ItemType.None);
+            int count = premium.I("RewardCount");
             if (reward == ItemType.Gem || reward == ItemType.Gold || reward == ItemType.Bone)
             {
-                s.Give(c, reward == ItemType.Gem ? TradeType.Gem : reward == ItemType.Gold ? TradeType.Gold : TradeType.Bone, Math.Max(1, (int)Math.Round(premium.D("BuyPrice") * 10)));
+                s.Give(c, reward == ItemType.Gem ? TradeType.Gem : reward == ItemType.Gold ? TradeType.Gold : TradeType.Bone, count);
                 return list;
             }
-            List<Row> rows = new List<Row>(), picks = new List<Row>();
-            foreach (Row r in Tables.Get("Item"))
-                if (reward == ItemType.Box ? r.E<ItemCategory>("Category", ItemCategory.None) == ItemCategory.Expendable && r.I("MaxCount") > 1 : r.I("Index") == premium.I("Index") || r.E<ItemType>("Type", ItemType.None) == reward)
-                    rows.Add(r);
-            if (rows.Count == 0)
+            List<Row> pool = premium.List("RewardItems");
+            if (pool.Count == 0)
                 throw new Fail(SERVER_ERROR.NOT_FIND_ITEM_FROM_ITEMBOX);
-            if (reward == ItemType.Box)
-                for (int i = 0; i < 3; i++)
-                    picks.Add(rows[s.Random(rows.Count)]);
-            else
-                picks.Add(rows.Find(r => r.I("Index") == premium.I("Index")) ?? rows[0]);
-            foreach (Row r in picks)
+            for (int i = 0; i < count; i++)
             {
-                InventoryData got = s.AddItem(c, r.I("Index"), 1);
+                InventoryData got = s.AddItem(c, pool[s.Random(pool.Count)].I("Index"), 1);
                 list.Add(new ItemData { inven_sn = got.inven_sn, item_index = got.item_index, item_count = 1 });
             }
             return list;
@@ -516,25 +519,11 @@ namespace GameServer
             return res;
         }
 
-        // Real-money purchases: the client sends this only after the store reported a purchase.
+        // Real-money purchases: the stand-in cannot verify a Google receipt, so it refuses every one and credits nothing.
         public Res_InAppPurchase Req_InAppPurchase(Req_InAppPurchase req)
         {
-            Character c = My();
-            int index;
-            Row premium = int.TryParse(req.SKU, out index) ? Tables.Find("PremiumShop", index) : null;
-            if (premium == null || premium.E<TradeType>("BuyType", TradeType.None) != TradeType.Pay || string.IsNullOrEmpty(req.message_json))
-                throw new Fail(SERVER_ERROR.BILLING_ERROR);
-            Reward(c, premium);
-            return new Res_InAppPurchase { remain_cash = s.users[c.user_sn].cash, SKU = req.SKU };
-        }
-
-        public Res_PremiumShopBuyCash Req_PremiumShopBuyCash(Req_PremiumShopBuyCash req)
-        {
-            Req_InAppPurchase iap = new Req_InAppPurchase();
-            iap.SKU = req.SKU;
-            iap.message_json = req.pay_load;
-            iap.signature = req.signature;
-            return new Res_PremiumShopBuyCash { remain_cash = Req_InAppPurchase(iap).remain_cash };
+            My();
+            throw new Fail(SERVER_ERROR.BILLING_ERROR);
         }
 
         public Res_UpdateAchieve Req_UpdateAchieve(Req_UpdateAchieve req)

@@ -44,12 +44,15 @@ namespace Tests.Camp
         [Fact]
         public void M3_BuyAMissingMaterial_PaysGems()
         {
-            Camp("m3-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 90000, 1); });
+            Camp("m3-device-0001", (st, ch) => { ch.exp = 1000; st.users[ch.user_sn].cash = 50; st.AddItem(ch, 90000, 1); });
             Assert.Contains("Price: [sprite \"Icon_Gem\"] 10", Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press Buy", "show"));
             string shown = Do("call Popup OnOK", "show");
             Assert.Contains("gem: 40", shown);
             Assert.Contains("Count: 3 / 3", shown);
             Assert.Equal(3, Count("m3-device-0001", 90000));
+            Assert.Contains("Price: [sprite \"Icon_Gem\"] 12", Do("press Buy", "show"));   // Ghoul Fang
+            Assert.Contains("gem: 28", Do("call Popup OnOK", "show"));
+            Assert.Equal(2, Count("m3-device-0001", 90002));
         }
 
         [Fact]
@@ -102,13 +105,16 @@ namespace Tests.Camp
         [Fact]
         public void S2_BuyWithBoneAndGem_PaysAndShowsTheReward()
         {
-            Camp("s2-device-0001");
+            Camp("s2-device-0001", (st, ch) => st.users[ch.user_sn].cash = 50);
             string shown = Do("call CampMgr ViewBoxShop", "press PremiumItem 1", "show");
             Assert.Contains("bone: 50", shown);
             Assert.Contains("PremiumRewardItem", shown);
+            Assert.Equal(3, Server(s => Char("s2-device-0001").inven.Values.Where(i => i.item_index == 91000 || i.item_index == 91001).Sum(i => i.item_count)));   // the Bone Box: upgrade stones
             Do("call ShopReward Close", "call CampMgr HideSection", "call CampMgr ViewGemShop", "type strip 1");
             Assert.Contains("Contents: Buy 1,000 Gold?", Do("press PremiumItem", "show"));
-            Assert.Contains("gem: 40", Do("call Popup OnOK", "show"));
+            shown = Do("call Popup OnOK", "show");
+            Assert.Contains("gem: 40", shown);
+            Assert.Contains("gold: 2,000", shown);
         }
 
         [Fact]
@@ -120,12 +126,17 @@ namespace Tests.Camp
         }
 
         [Fact]
-        public void S3_BuyGemsForMoney_UnpaidChangesNothingPaidAddsGems()
+        public void S3_BuyGemsForMoney_UnpaidSendsNothingPaidIsRefusedByTheServer()
         {
             Camp("s3-device-0001");
-            Assert.Contains("gem: 50", Do("call CampMgr ViewGemShop", "press PremiumItem", "show"));
+            Assert.DoesNotContain("Req_InAppPurchase", Printed("call CampMgr ViewGemShop", "press PremiumItem"));
             AndroidInAppPurchaseManager.SetTestPurchase("com.mivafen.ire.1001");
-            Assert.Contains("gem: 60", Do("press PremiumItem", "show"));
+            Assert.Contains("Req_InAppPurchase -> Res_InAppPurchase error_code=901", Printed("press PremiumItem"));
+            string shown = Do("show");
+            Assert.Contains("ToastText: The purchase could not be completed.", shown);
+            Assert.Contains("gem: 0", shown);
+            Assert.Equal(0, User("s3-device-0001").cash);
+            Assert.Contains("consume com.mivafen.ire.1001", Printed("press PremiumItem"));   // ready again: the owned purchase is consumed first
         }
     }
 }

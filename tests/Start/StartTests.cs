@@ -31,7 +31,7 @@ namespace Tests.Start
         {
             Boot("b2-device-0001");
             Assert.NotNull(GameCore.Font);
-            Assert.True(File.Exists(GooglePlayDownloader.GetMainOBBPath(GooglePlayDownloader.GetExpansionFilePath())));
+            Assert.NotNull(GooglePlayDownloader.GetMainOBBPath(GooglePlayDownloader.GetExpansionFilePath()));   // a new device has none: fetched
             Assert.Equal(new[] { "Update", "Login" }, loaded.Take(2));
         }
 
@@ -111,7 +111,7 @@ namespace Tests.Start
         public void L1_GooglePlayLogin_SendsThePlayerIdAndOpensCharacterCreation()
         {
             Boot("l1-device-0001");
-            GooglePlayConnection.signedInAccount = new GooglePlayerTemplate("g-l1-player", "L1 Player");
+            Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", "g-l1-player:L1 Player");
             Assert.Contains("nickname", Do("call LoginGUI LoginUseSNS", "show"));
             Assert.Equal("g-l1-player", User("l1-device-0001").sns_sn);
         }
@@ -120,7 +120,7 @@ namespace Tests.Start
         public void L2_GuestLogin_OpensCharacterCreation()
         {
             GuestLogin("l2-device-0001");
-            Assert.Contains("nickname: Enter a nickname", Do("show"));
+            Assert.Contains("nickname: Nickname", Do("show"));
             Assert.NotNull(User("l2-device-0001"));
         }
 
@@ -131,6 +131,11 @@ namespace Tests.Start
             Assert.Contains("Link this account to Google Play?", Do("call CampMgr GameCenter", "show"));
             Do("call Popup OnOK");
             Assert.Contains("sns_label: Google Play Login", Do("show"));
+            Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", "g-l3-player:L3 Player");
+            Do("call LoginGUI LoginUseSNS");
+            Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
+            Assert.Equal("g-l3-player", User("l3-device-0001").sns_sn);
+            Assert.Equal("Campl3", Char("l3-device-0001").name);
         }
 
         [Fact]
@@ -139,6 +144,7 @@ namespace Tests.Start
             Boot("l4-device-0001");
             Assert.Contains("WebController.Join replied: Res_UserCreate", Do("call WebController Join l4user secret L4"));
             Server(s => Assert.Contains(s.users.Values, u => u.user_id == "l4user"));
+            Assert.Contains("Contents: This ID is already taken.", Do("call WebController Join l4user secret L4", "show"));
         }
 
         [Fact]
@@ -157,15 +163,17 @@ namespace Tests.Start
             GuestLogin("c2-device-0001");
             Do("type nickname Hero C2", "call CreateCharacterGUI OnDecide");
             Assert.Equal("HeroC2", Char("c2-device-0001").name);
+            Assert.Equal(User("c2-device-0001").cash, Player.Instance.Gem);
             Assert.NotNull(GameMgr.quest);
             Assert.Equal(new[] { "Loading", GameMgr.quest_data.Scene }, loaded.Skip(loaded.Count - 2));
         }
 
         [Fact]
-        public void C2_EmptyNickname_IsRefused()
+        public void C2_UntouchedOrEmptyNickname_IsRefused()
         {
             GuestLogin("c2-device-0002");
-            Assert.Contains("This nickname cannot be used.", Do("type nickname  ", "call CreateCharacterGUI OnDecide", "show"));
+            Assert.Contains("This nickname cannot be used.", Do("call CreateCharacterGUI OnDecide", "show"));
+            Assert.Contains("This nickname cannot be used.", Do("call Popup OnOK", "type nickname  ", "call CreateCharacterGUI OnDecide", "show"));
             Assert.Equal(0, User("c2-device-0002").character_sn);
         }
     }
