@@ -58,7 +58,7 @@ namespace UnityPlayer
             Engine.Step();
         }
 
-        // One command line: call CLASS METHOD [args], press CONTROL [N] (the Nth visible control of that name), tap X Y (a screen point), type CONTROL TEXT, key KEYCODE, wait SECONDS, show, quit.
+        // One command line: call CLASS METHOD [args], press CONTROL [N] (the Nth visible control of that name), hover CONTROL [N] (the mouse over it), tap X Y (a screen point), type CONTROL TEXT, key KEYCODE, wait SECONDS, show, quit.
         public static bool Command(string line)
         {
             string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -84,15 +84,16 @@ namespace UnityPlayer
                     Engine.Step();
                     Settle(); return true;
                 case "press":
+                case "hover":
                     dfControl b = w.Length > 1 ? dfControl.VisibleControls().Where(x => x.name == w[1]).Skip(w.Length > 2 ? int.Parse(w[2]) : 0).FirstOrDefault() : null;
-                    if (b == null || !b.DoClick()) Out.WriteLine("> no control " + (w.Length > 1 ? w[1] : "") + " to press");
+                    if (b == null || !(w[0] == "press" ? b.DoClick() : b.DoHover())) Out.WriteLine("> no control " + (w.Length > 1 ? w[1] : "") + " to " + w[0]);
                     Settle(); return true;
                 case "call":
                     if (w.Length < 3) Out.WriteLine("> call CLASS METHOD [args]");
                     else Call(w[1], w[2], w.Skip(3).ToArray());
                     Settle(); return true;
             }
-            Out.WriteLine("> commands: call CLASS METHOD [args], press CONTROL [N], tap X Y, type CONTROL TEXT, key KEYCODE, wait SECONDS, show, quit");
+            Out.WriteLine("> commands: call CLASS METHOD [args], press CONTROL [N], hover CONTROL [N], tap X Y, type CONTROL TEXT, key KEYCODE, wait SECONDS, show, quit");
             return true;
         }
 

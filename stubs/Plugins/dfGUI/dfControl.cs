@@ -270,11 +270,24 @@ public class dfControl : MonoBehaviour
 
 	public bool CanUse { get { return this != null && gameObject.activeInHierarchy && IsVisible && IsEnabled && IsInteractive; } }
 
-	public bool DoClick()
+	static dfControl hovered;
+
+	// The mouse moves over this control (and off the one it was over).
+	public bool DoHover()
 	{
 		if (!CanUse) return false;
-		var args = new dfMouseEventArgs(this);
+		if (hovered == this) return true;
+		if (hovered != null) hovered.RaiseMouse("MouseLeave", new dfMouseEventArgs(hovered));
+		hovered = this;
 		RaiseMouse("MouseEnter", new dfMouseEventArgs(this));
+		return true;
+	}
+
+	public bool DoClick()
+	{
+		if (!DoHover()) return false;
+		hovered = null;
+		var args = new dfMouseEventArgs(this);
 		RaiseMouse("MouseDown", new dfMouseEventArgs(this));
 		RaiseMouse("Click", args);
 		if (!args.Used) OnPressed();

@@ -80,13 +80,15 @@ public static class dfMessages
 		}
 	}
 
-	internal static MethodInfo Handler(Type type, string name, object[] args)
+	// generic: a method of one type parameter is made for the type of the first argument (an event binding's target, CampMgr.ViewTooltip<T>).
+	internal static MethodInfo Handler(Type type, string name, object[] args, bool generic = false)
 	{
 		MethodInfo best = null;
 		for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-			foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			foreach (MethodInfo d in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (m.Name != name || m.IsGenericMethodDefinition) continue;
+				if (d.Name != name || (d.IsGenericMethodDefinition && (!generic || d.GetGenericArguments().Length != 1 || args.Length == 0 || args[0] == null))) continue;
+				MethodInfo m = d.IsGenericMethodDefinition ? d.MakeGenericMethod(args[0].GetType()) : d;
 				ParameterInfo[] ps = m.GetParameters();
 				if (ps.Length > args.Length) continue;
 				bool fits = true;

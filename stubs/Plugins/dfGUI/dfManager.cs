@@ -83,7 +83,7 @@ public class dfEventBinding : MonoBehaviour
 	void Fire(object[] args)
 	{
 		if (DataTarget.Component == null) return;
-		MethodInfo m = dfMessages.Handler(DataTarget.Component.GetType(), DataTarget.MemberName, args);
+		MethodInfo m = dfMessages.Handler(DataTarget.Component.GetType(), DataTarget.MemberName, args, true);
 		if (m == null)
 		{
 			Debug.LogError("dfEventBinding: no method " + DataTarget.MemberName + " on " + DataTarget.Component.GetType().Name);

@@ -409,7 +409,7 @@ namespace UnityEngine
             if (v == null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
             object m;
             if (map.TryGetValue(v, out m)) return m;
-            if (v is Object) return v;
+            if (v is Object) return Scene((Object)v);
             Type t = v.GetType();
             if (t.IsArray)
             {
@@ -429,6 +429,14 @@ namespace UnityEngine
             map[v] = n;
             foreach (FieldInfo f in Fields(t, false)) f.SetValue(n, Deep(f.GetValue(v), map));
             return n;
+        }
+
+        // A prefab's reference to a scene object (Resources' "$ref":"/path") is that object once the prefab is instantiated.
+        static object Scene(Object o)
+        {
+            var c = o as Component;
+            GameObject g = c != null && c.gameObject.asset && c.gameObject.name.StartsWith("/") ? GameObject.Find(c.gameObject.name) : null;
+            return g != null && g.GetComponent(c.GetType()) != null ? g.GetComponent(c.GetType()) : o;
         }
 
         // As Unity's serializer leaves a loaded or instantiated script: null strings "", null arrays/lists empty, null [Serializable] class fields new.

@@ -17,7 +17,8 @@ namespace UnityEngine
     // enum names, arrays (arrays/List<T>), objects (nested classes/structs, e.g. {"x":1,"y":2,"z":0}),
     // {"$res":"path"} (another asset) and {"$ref":"child/path"} (a GameObject/component of the same prefab, "" = root:
     // the GameObject for a GameObject/Object field, else the first component of the field's type, not the Transform if another
-    // fits; {"$ref":"child/path","type":"dfButton"} names the component's type);
+    // fits; {"$ref":"child/path","type":"dfButton"} names the component's type; {"$ref":"/Object","type":"CampMgr"}, a component
+    // of an object of the scene, is found when the prefab is instantiated into it);
     // a number or string for a type with an implicit conversion (e.g. ObscuredInt) goes through that conversion;
     // a nested object may name its class with "$type":"Full.TypeName" (resolved as component types are), for a subclass
     // in a field typed as its base, e.g. "RootTask":{"$type":"BehaviorDesigner.Runtime.Tasks.BM_Interrupt", "children":[{"$type":...}]}.
@@ -147,9 +148,11 @@ namespace UnityEngine
             if (v.ValueKind == JsonValueKind.Object && v.TryGetProperty("$res", out x)) return Load(x.GetString(), t);
             if (v.ValueKind == JsonValueKind.Object && v.TryGetProperty("$ref", out x))
             {
-                Transform tr = x.GetString() == "" ? root.transform : root.transform.Find(x.GetString());
-                if (tr == null) return null;
+                string path = x.GetString();
                 Type want = v.TryGetProperty("type", out x) ? Engine.FindType(x.GetString()) : null;
+                if (path.StartsWith("/")) return Placeholder.Make(want ?? t, path);
+                Transform tr = path == "" ? root.transform : root.transform.Find(path);
+                if (tr == null) return null;
                 if (want == null && t.IsAssignableFrom(typeof(GameObject))) return tr.gameObject;
                 Func<Component, bool> fits = c => !c.destroyed && t.IsInstanceOfType(c) && (want == null || want.IsInstanceOfType(c));
                 return tr.gameObject.components.FirstOrDefault(c => fits(c) && !(c is Transform)) ?? tr.gameObject.components.FirstOrDefault(fits);
