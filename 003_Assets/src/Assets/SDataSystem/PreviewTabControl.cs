@@ -35,19 +35,19 @@ public class PreviewTabControl : TabControl
 
         for (int i = 0, max = equipped_items.Count; i < max; ++i) {
             SecureSDataItem equipped_item = equipped_items[i];
-            if (equipped_item.Category == ItemCategory.Equippable) {
+            if (equipped_item.Category == ItemCategory.Weapon) {
                 if (items.ContainsKey (ItemType.Blade)) {
 					data_items.Add (items [ItemType.Blade]);
-				} else if (items.ContainsKey (ItemType.CROSS_BOW)) {
-					data_items.Add (items [ItemType.CROSS_BOW]);
-				} else if (items.ContainsKey (ItemType.WAND)) {
-					data_items.Add (items [ItemType.WAND]);
-				} else if (items.ContainsKey (ItemType.SHOTGUN)) {
-					data_items.Add (items [ItemType.SHOTGUN]);
+				} else if (items.ContainsKey (ItemType.Gauntlet)) {
+					data_items.Add (items [ItemType.Gauntlet]);
+				} else if (items.ContainsKey (ItemType.Lance)) {
+					data_items.Add (items [ItemType.Lance]);
+				} else if (items.ContainsKey (ItemType.Shackle)) {
+					data_items.Add (items [ItemType.Shackle]);
 				} else {
 					data_items.Add (equipped_item);
 				}
-            } else if (equipped_item.Category == ItemCategory.Wearable) {
+            } else if (equipped_item.Category == ItemCategory.Armor) {
                 if (items.ContainsKey (equipped_item.Type)) {
                     data_items.Add (items[equipped_item.Type]);
                 } else {
