@@ -27,6 +27,7 @@ namespace Tests.Camp
             Assert.True(Object.FindObjectOfType<Barracks>().panel.IsVisible);
             Assert.Contains("title: Camp", Do("call CampMgr HideSection", "show"));
             Assert.False(Object.FindObjectOfType<Barracks>().panel.IsVisible);
+            Assert.Contains("title: Quest", Do("tap 141 547", "show"));
             Assert.Contains("title: Shop", Do("call CampMgr ViewGemShop", "show"));
         }
 
@@ -44,13 +45,13 @@ namespace Tests.Camp
         {
             Camp("k3-device-0001", (st, ch) => ch.exp = 1000);
             Do("call CampMgr ViewManufacture");
-            dfControl icon = dfControl.VisibleControls().First(c => c.name == "Sprite" && c.Parent.name == "material2");
-            CampMgr.Instance.ViewTooltip(icon);
-            Assert.Contains("tooltip: Iron Ore: mined in the Ruin Village", Do("show"));
-            Do("call CampMgr HideTooltip");
+            var sprites = dfControl.VisibleControls().Where(c => c.name == "Sprite").ToList();
+            int icon = sprites.FindIndex(c => c.Parent.name == "material2");
+            Assert.Contains("tooltip: Iron Ore: mined in the Ruin Village", Do("hover Sprite " + icon, "show"));
+            Do("hover title");
             Assert.False(CampMgr.Instance.tooltipPanel.IsVisible);
-            icon.Tooltip = "NOSUCHKEYWORD";
-            CampMgr.Instance.ViewTooltip(icon);
+            sprites[icon].Tooltip = "NOSUCHKEYWORD";
+            Do("hover Sprite " + icon);
             Assert.False(CampMgr.Instance.tooltipPanel.IsVisible);
         }
 

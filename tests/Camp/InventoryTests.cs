@@ -32,6 +32,9 @@ namespace Tests.Camp
             Assert.True(barracks.equip_button.IsEnabled);
             Assert.True(barracks.upgrade_button.IsEnabled);
             Assert.False(barracks.sell_button.IsEnabled);
+            Assert.Contains("Icon: [Icon_NoviceHead]", Do("press Preview", "show"));
+            Assert.Contains("item_name: Novice Helm", Do("press Head", "show"));
+            Assert.Contains("Sprite: [AddMaxHP]", Do("press Skills", "show"));
         }
 
         [Fact]

@@ -38,6 +38,11 @@ namespace Tests.Camp
             Assert.Contains("target_name: Leather Armour", shown);
             Assert.Contains("Lock", shown);
             Assert.False(Object.FindObjectOfType<Manufacture>().manufacture_btn.IsEnabled);
+            Do("press Preview");
+            Assert.Equal(55001, Object.FindObjectOfType<Manufacture>().GetComponentInChildren<DummySpawner>().upper);
+            Assert.Contains("DefenseValue: 39 (+8)", Do("press Character", "show"));
+            Do("press Skills");
+            Assert.Equal("10", dfControl.FindVisible("Point").ShownText);
         }
 
         [Fact]
@@ -63,7 +68,7 @@ namespace Tests.Camp
         public void M4_MakeAnItem_ShowsTheResult()
         {
             Camp("m4-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 90000, 3); st.AddItem(ch, 90002, 2); });
-            string shown = Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press ManufactureItem", "call ManufactureConfirm StartManufacture", "show");
+            string shown = Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press ManufactureItem", "press make", "show");
             Assert.Contains("item_name: Novice Gauntlet +1", shown);
             Assert.Contains("gold: 500", shown);
             Assert.Equal(1, Count("m4-device-0001", 30001));

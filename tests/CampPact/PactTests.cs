@@ -30,7 +30,7 @@ namespace Tests.CampPact
             string s = Do("show");
             Assert.Contains("title: Blood Pact", s);
             Assert.Contains("Sign: Blood Pact", s);
-            s = Do("call Pact BloodPact", "show");
+            s = Do("press Sign", "show");
             Assert.True(Char("v1-device-0001").bloodpact);
             Assert.True(Player.Instance.BLOODPACT);
             Assert.DoesNotContain("pactPanel", s);
@@ -82,7 +82,7 @@ namespace Tests.CampPact
         {
             Corrupt("x3-device-0001");
             Level10("v3-device-0001", true);
-            Do("call CampMgr ViewBloodPact", "call Pact StartSalvation", "wait 2");
+            Do("call CampMgr ViewBloodPact", "press Salvation", "wait 2");
             var c = Char("v3-device-0001");
             Assert.Equal(70, c.bone);
             Assert.Equal(10, c.matches.Single().play_type);
@@ -96,9 +96,9 @@ namespace Tests.CampPact
         public void V3_ShortOfBone_ShowsAPopupAndSendsNothing()
         {
             Level10("w3-device-0001", true, 10);
-            string s = Do("call CampMgr ViewBloodPact", "call Pact StartSalvation", "show");
+            string s = Do("call CampMgr ViewBloodPact", "press Salvation", "show");
             Assert.Contains("Not enough bones.", s);
-            Do("call Popup OnOK");
+            Do("press OK");
             Assert.Empty(Char("w3-device-0001").matches);
             Assert.Equal(10, Char("w3-device-0001").bone);
         }
@@ -134,7 +134,11 @@ namespace Tests.CampPact
             Assert.Contains("user_tip: " + string.Format(Util.LocalizedContentsString("FRIENDSINFORMATION"), x.name), s);
             Assert.Contains("item_list", s);
             Assert.True(dfControl.FindVisible("item_list").Controls.Count > 0);
-            s = Do("call BloodPact ClosePlayerInfo", "show");
+            Assert.Equal(30000, UnityEngine.Object.FindObjectOfType<BloodPact>().GetComponentInChildren<DummySpawner>().weapon);
+            Do("press Character");
+            Assert.Equal("1", dfControl.FindVisible("LevelValue").ShownText);
+            Assert.Contains("Sprite: [AddMaxHP]", Do("press Skills", "show"));
+            s = Do("press Close", "show");
             Assert.DoesNotContain("user_tip", s);
         }
 
@@ -144,11 +148,11 @@ namespace Tests.CampPact
             Level10("v6-device-0001", true);
             string s = Do("call CampMgr HideBloodPact", "show");
             Assert.Contains("Hide from blood pact hunters for a while?", s);
-            s = Do("call Popup OnOK", "show");
+            s = Do("press OK", "show");
             Assert.Equal(40, User("v6-device-0001").cash);
             Assert.Contains("hideTime: Hiding", s);
             Assert.True(Player.Instance.IsHiding);
-            s = Do("call Pact StartSalvation", "show");
+            s = Do("press Salvation", "show");
             Assert.Contains("Starting this cancels your hiding. Continue?", s);
         }
 
@@ -166,7 +170,7 @@ namespace Tests.CampPact
         {
             Level10("x6-device-0001", true);
             Server(s => User("x6-device-0001").cash = 5);
-            string s = Do("call CampMgr HideBloodPact", "call Popup OnOK", "show");
+            string s = Do("call CampMgr HideBloodPact", "press OK", "show");
             Assert.Contains("ToastText: " + Util.LocalizedContentsString("SHORTAGE_GEM"), s);
             Assert.Contains("hideTime: Hide", s);
             Assert.False(Player.Instance.IsHiding);
@@ -177,8 +181,8 @@ namespace Tests.CampPact
         {
             Level10("v7-device-0001", true);
             Assert.DoesNotContain("Weekly rewards", Do("call CampMgr ViewBloodPact", "show"));
-            Assert.Contains("Weekly rewards", Do("call BloodPact OpenCompensation", "show"));
-            Assert.DoesNotContain("Weekly rewards", Do("call BloodPact CloseCompensation", "show"));
+            Assert.Contains("Weekly rewards", Do("press Compensation", "show"));
+            Assert.DoesNotContain("Weekly rewards", Do("press Close", "show"));
         }
     }
 }

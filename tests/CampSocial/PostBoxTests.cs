@@ -68,12 +68,12 @@ namespace Tests.CampSocial
             ToCamp(a, Unique("P4a"), (s, c) => { s.Post(c, PostSendType.QUEST_SALVATION, PostAttachType.None, 0, Char(b)); c.bloodpact = true; c.hide_end = DateTime.UtcNow.AddHours(1); });
             Do("call CampMgr ViewPost");
             Assert.Contains("Starting this cancels your hiding. Continue?", Do("press Revenge", "show"));
-            Do("call Popup OnCancel");
+            Do("press Close");
             Assert.Single(Char(a).posts);
             Assert.Empty(Char(a).matches);
 
             loaded.Clear();
-            Do("press Revenge", "call Popup OnOK");
+            Do("press Revenge", "press OK");
             Assert.NotNull(GameMgr.salvation);
             Assert.InRange(GameMgr.quest_data.Index, 29900, 29902);
             Assert.Equal("Loading", loaded.First());

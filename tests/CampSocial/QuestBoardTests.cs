@@ -75,9 +75,15 @@ namespace Tests.CampSocial
             Do("press Button " + Button("Manufacture"));
             Assert.Equal("Requires level 3.", Toast());
 
-            Server(s => s.AddItem(Char(a), 55001, 1));
+            // Made through the guide's confirm from a spare Novice Armour, then equipped.
+            Cleared(a, 20001);
+            Server(s => { Char(a).exp = 1000; s.AddItem(Char(a), 55000, 1); s.AddItem(Char(a), 90001, 5); s.AddItem(Char(a), 90000, 2); });
             Login(a);
             Do("call CampMgr ViewAltar", "press Guide");
+            Do("press Button " + Button("Manufacture"), "press ManufactureItem 1", "press make");
+            Assert.Equal("Leather Armour", Shown("item_name"));
+            Do("press close");
+            Assert.Null(Shown("item_name"));
             Do("press Button " + Button("Equip"));
             Assert.Equal(6, dfControl.VisibleControls().Count(c => c.name == "Button" && c.ShownText == "Equipped"));
             Assert.Equal(BMNet.InventoryData.ITEM_STATE.EQUIP, Char(a).inven.Values.Single(i => i.item_index == 55001).item_state);
@@ -99,6 +105,8 @@ namespace Tests.CampSocial
             Login(a);
             Do("call CampMgr ViewAltar", "press Read");
             Assert.Equal("A lone survivor tells of the night the village fell.", Shown("Contents"));
+            Do("press OK");
+            Assert.Null(Shown("Contents"));
         }
 
         [Fact]
