@@ -94,9 +94,9 @@ namespace Tests.CampPact
             Do("call CampMgr ViewOption", "type use_everyplay true", "call CampMgr HideSection", "call Popup OnOK", "wait 2");
             Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
             Assert.Contains("rec_btn", Do("show"));
-            Assert.Contains("Everyplay: StartRecording (max 5 min", Printed("call CampMgr EveryPlay"));
+            Assert.Contains("Everyplay: StartRecording (max 5 min", Printed("press rec_btn"));
             Assert.True(GameCore.IsRecording());
-            string p = Printed("call CampMgr EveryPlay");
+            string p = Printed("press rec_btn");
             Assert.Contains("Everyplay: StopRecording", p);
             Assert.Contains("Everyplay: ShowSharingModal (4 metadata values)", p);
             Assert.False(GameCore.IsRecording());
