@@ -87,6 +87,15 @@ namespace Tests.CampSocial
             Do("press Button " + Button("Equip"));
             Assert.Equal(6, dfControl.VisibleControls().Count(c => c.name == "Button" && c.ShownText == "Equipped"));
             Assert.Equal(BMNet.InventoryData.ITEM_STATE.EQUIP, Char(a).inven.Values.Single(i => i.item_index == 55001).item_state);
+
+            // Cliff at Dawn asks for Iron weapons: with no Iron Gauntlet, the owned Iron Lance stands in.
+            Cleared(a, 20005);
+            Server(s => s.AddItem(Char(a), 41000, 1));
+            Login(a);
+            Do("call CampMgr ViewAltar", "type strip 2", "press Guide");
+            Assert.Contains("Name: Iron Lance", Do("show"));
+            Do("press Button " + Button("Equip"));
+            Assert.Equal(BMNet.InventoryData.ITEM_STATE.EQUIP, Char(a).inven.Values.Single(i => i.item_index == 41000).item_state);
         }
 
         static int Button(string text)
