@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -77,9 +76,11 @@ namespace Tests.QuestFlow
             Quest("qf-g20-device2", "QuestG20b");
             Engine.ApplicationFocus(false);
             Assert.Contains("Title: Paused", Do("show"));
+            GameServer.Play first = Char("qf-g20-device2").play;
             Do("press Retry", "wait 4");
             Assert.Equal(new[] { "RuinVillage02", "Loading", "RuinVillage02" }, Last(3));
-            Assert.False(Char("qf-g20-device2").play == null);
+            Assert.NotNull(Char("qf-g20-device2").play);
+            Assert.NotSame(first, Char("qf-g20-device2").play);
             Assert.Equal(GameMgr.GameProcess.Play, Gm.CurProcess);
         }
 
@@ -87,9 +88,8 @@ namespace Tests.QuestFlow
         public void G21_TimeRunningOut_KillsThePlayerAndOffersARevive()
         {
             Quest("qf-g21-device", "QuestG21");
-            FieldInfo limit = typeof(GameMgr).GetField("limit_time", BindingFlags.Instance | BindingFlags.NonPublic);
-            limit.SetValue(Gm, Gm.ElapsedTime + 2);
-            string shown = Do("wait 5", "show");
+            string shown = Do("wait 900", "show");
+            Assert.Contains("timer: 00:00", shown);
             Assert.False(Gm.LocalPlayer.HP.IsAlive);
             Assert.Contains("Contents: Revive? (3 left)", shown);
             Assert.Contains("GoldPrice: [sprite \"Icon_Gold\"] Free", shown);
