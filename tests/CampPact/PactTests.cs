@@ -93,14 +93,14 @@ namespace Tests.CampPact
         }
 
         [Fact]
-        public void V3_ShortOfBone_ShowsAPopupAndSendsNothing()
+        public void V3_ShortOfBone_ShowsAPopupWhoseOkSendsTheHuntAndTheServerRefusesIt()
         {
+            Corrupt("y3-device-0001");
             Level10("w3-device-0001", true, 10);
             string s = Do("call CampMgr ViewBloodPact", "call Pact StartSalvation", "show");
             Assert.Contains("Not enough bones.", s);
-            Do("call Popup OnOK");
-            Assert.Empty(Char("w3-device-0001").matches);
-            Assert.Equal(10, Char("w3-device-0001").bone);
+            Assert.Contains("Req_BloodPactMatchStart -> Res_BloodPactMatchStart error_code=" + (int)SERVER_ERROR.SHORTAGE_BONE, Printed("call Popup OnOK", "wait 2"));
+            Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
         }
 
         [Fact]
