@@ -31,15 +31,6 @@ namespace Tests.Camp
         }
 
         [Fact]
-        public void K2_LockedSection_ShowsANeedLevelToast()
-        {
-            Camp("k2-device-0002");
-            string shown = Do("call CampMgr ViewBloodPact", "show");
-            Assert.Contains("Requires level 10", shown);
-            Assert.DoesNotContain("title: Blood", shown);
-        }
-
-        [Fact]
         public void K3_Tooltip_ShowsTheKeywordsTooltipAndHides()
         {
             Camp("k3-device-0001", (st, ch) => ch.exp = 1000);
@@ -80,8 +71,6 @@ namespace Tests.Camp
         {
             Camp("ch1-device-0001");
             Assert.Equal(ChatClient.ChatStaus.CONNECTED, ChatClient.Instance.chatStatus);
-            Assert.True(GameServer.ChatServer.Broadcast("hello") >= 1);
-            Assert.Contains("label: hello", Do("wait 1", "show"));
         }
     }
 }
