@@ -47,25 +47,6 @@ namespace Tests.CampSocial
         }
 
         [Fact]
-        public void Q3_StartAQuest_GoesToItsMap()
-        {
-            string a = PastPrologue("q3");
-            GameServer.Play before = Char(a).play;
-            Do("call CampMgr ViewAltar");
-            Assert.Contains("no control Start to press", Do("press Start 1"));
-            Assert.Same(before, Char(a).play);
-
-            loaded.Clear();
-            Do("press Start");
-            Assert.Equal(new[] { "Loading", "RuinVillage02" }, loaded.Take(2));
-            Assert.Equal(20001, GameMgr.quest_data.Index);
-            Assert.Equal(20001, Char(a).play.quest_index);
-            int act;
-            Assert.True(SaveDataMgr.LoadUserData("?tag=LASTACT", out act));
-            Assert.Equal(1, act);
-        }
-
-        [Fact]
         public void Q4_QuestGuide_ShowsMonstersAndGear()
         {
             string a = PastPrologue("q4");

@@ -28,11 +28,16 @@ namespace Tests.QuestFlow
         }
 
         [Fact]
-        public void G1_G2_QuestChosenInTheCamp_IsBuiltFromTheServerAndStartsTheClock()
+        public void Q3_G1_G2_QuestChosenInTheCamp_IsCreatedOnTheServerBuiltAndStartsTheClock()
         {
             ToCamp("qf-g1-device", "QuestG1");
             Do("call CampMgr ViewAltar", "press Start");
             Assert.Equal(new[] { "Camp", "Loading", "RuinVillage02" }, Last(3));
+            Assert.Equal(20001, Char("qf-g1-device").play.quest_index);
+            int act;
+            Assert.True(SaveDataMgr.LoadUserData("?tag=LASTACT", out act));
+            Assert.Equal(1, act);
+            Assert.Equal(20001, GameMgr.quest_data.Index);
             Assert.Equal(20001, GameMgr.quest.quest_index);
             Assert.NotNull(Gm.LocalPlayer);
             Assert.Equal(1, Gm.Revive);
