@@ -69,19 +69,43 @@ namespace Tests.Mecanim
             Assert.Equal(4f, animator.GetFloat("Speed"));
         }
 
+        class Door : MecanimStateMachineBehaviour { }
+
         [Fact]
-        public void ME4_SetStateOnClickSetsTheTargetsState()
+        public void ME3_BehaviourRunsItsStateAndACommandHoldsUntilTheStateEnds()
         {
             Engine.Reset();
-            var target = new GameObject("target");
-            var animator = target.AddComponent<Animator>();
+            var go = new GameObject("door");
+            var animator = go.AddComponent<Animator>();
+            var door = go.AddComponent<Door>();
+            var log = new List<string>();
+            door.state = SimpleStateDefinition.New.Start(() => log.Add("open start")).Finally(() => log.Add("open exit"));
+            Engine.Step();
+            door.IssueCommand("Open");
+            Assert.True(animator.GetBool("Open"));
+
+            door.state = SimpleStateDefinition.New.Start(() => log.Add("closed start"));
+            Engine.Step();
+            Assert.False(animator.GetBool("Open"));
+            Assert.Equal(new[] { "open start", "open exit", "closed start" }, log);
+        }
+
+        [Fact]
+        public void ME4_SetStateOnClick_StartsTheTargetsMecanimState()
+        {
+            Animator animator;
+            var states = Character(out animator);
+            var log = new List<string>();
+            states["Base Layer.Open"].Start(() => log.Add("open start"));
             var button = new GameObject("button").AddComponent<SetState>();
-            button.target = target;
+            button.target = states.gameObject;
             button.state = "Base Layer.Open";
+            Engine.Step();
 
             button.SendMessage("OnClick");
+            Engine.Step(2);
 
-            Assert.Equal(Animator.StringToHash("Base Layer.Open"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
+            Assert.Equal(new[] { "open start" }, log);
         }
 
         [Fact]
