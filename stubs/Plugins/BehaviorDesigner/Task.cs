@@ -49,7 +49,6 @@ namespace BehaviorDesigner.Runtime.Tasks
     [AttributeUsage(AttributeTargets.Class)]
     public class TaskIconAttribute : Attribute
     {
-        public readonly string IconPath;
-        public TaskIconAttribute(string path) { IconPath = path; }
+        public TaskIconAttribute(string path) { }
     }
 }

@@ -244,17 +244,6 @@ public class dfTextbox : dfControl
 		return true;
 	}
 
-	// The user focuses the box and presses escape.
-	public bool CancelText()
-	{
-		if (!CanUse) return false;
-		RaiseFocus(true);
-		if (TextCancelled != null) TextCancelled(this, text);
-		Notify("OnTextCancelled", this, text);
-		RaiseFocus(false);
-		return true;
-	}
-
 	public override bool SetByUser(string value) { return TypeText(value); }
 
 	public override string ShownText { get { return text; } }

@@ -53,7 +53,6 @@ namespace UnityEngine
         }
 
         public static void ApplicationFocus(bool focus) { SendToAll("OnApplicationFocus", focus); }
-        public static void ApplicationPause(bool pause) { SendToAll("OnApplicationPause", pause); }
         public static void ApplicationQuit() { SendToAll("OnApplicationQuit", null); }
         public static void SendToAll(string message, object arg)
         {
