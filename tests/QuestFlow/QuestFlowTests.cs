@@ -31,7 +31,7 @@ namespace Tests.QuestFlow
         public void Q3_G1_G2_QuestChosenInTheCamp_IsCreatedOnTheServerBuiltAndStartsTheClock()
         {
             ToCamp("qf-g1-device", "QuestG1");
-            Do("call CampMgr ViewAltar", "press Start");
+            Do("call CampMgr ViewAltar", "press Start", "wait 1");
             Assert.Equal(new[] { "Camp", "Loading", "RuinVillage02" }, Last(3));
             Assert.Equal(20001, Char("qf-g1-device").play.quest_index);
             int act;
