@@ -440,6 +440,14 @@ public class GameCore : MonoBehaviour
 		GameCore.last_input = DateTime.Now;
 	}
 
+	private void Update()
+	{
+		if(Input.anyKeyDown)
+		{
+			GameCore.RefreshInputTime();
+		}
+	}
+
 	//// network
 	public IEnumerator CheckNetworkTime()
 	{

@@ -63,6 +63,7 @@ namespace UnityPlayer
         {
             string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (w.Length == 0) return true;
+            if (w[0] == "press" || w[0] == "tap" || w[0] == "type") Input.MouseDown[0] = true; // a finger on the screen
             switch (w[0])
             {
                 case "quit": return false;

@@ -80,12 +80,18 @@ namespace Tests.Start
         }
 
         [Fact]
-        public void B6_IdleTimeOut_InCampShowsThePopupThenRestarts()
+        public void B6_IdleTimeOut_InputPutsItOff_ThenInCampShowsThePopupAndRestarts()
         {
             ToCamp("b6-device-0001");
-            UnityEngine.Object.FindObjectOfType<GameCore>().disconnect_input = 0.05;
+            UnityEngine.Object.FindObjectOfType<GameCore>().disconnect_input = 2;
+            Do("key Space");
             Engine.ApplicationFocus(true);
-            Thread.Sleep(100);
+            for (int i = 0; i < 3; i++)
+            {
+                Thread.Sleep(800);
+                Assert.DoesNotContain("No input for a long time.", Do("key Space", "show"));
+            }
+            Thread.Sleep(2100);
             Assert.Contains("No input for a long time.", Do("wait 1", "show"));
             loaded.Clear();
             Do("call Popup OnOK");

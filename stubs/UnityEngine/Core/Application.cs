@@ -185,15 +185,17 @@ namespace UnityEngine
         public static void Vibrate() { Console.WriteLine("Handheld.Vibrate"); }
     }
 
-    // Reads nothing by default; the host sets keys, mouse and touches before a frame (KeysDown/KeysUp/MouseUp clear after it).
+    // Reads nothing by default; the host sets keys, mouse and touches before a frame (KeysDown/KeysUp/MouseDown/MouseUp clear after it).
     public static class Input
     {
         public static HashSet<KeyCode> KeysDown = new HashSet<KeyCode>(), KeysUp = new HashSet<KeyCode>();
-        public static bool[] MouseUp = new bool[3];
+        public static bool[] MouseDown = new bool[3], MouseUp = new bool[3];
         public static List<Touch> Touches = new List<Touch>();
         public static Vector3 mousePosition;
         public static string[] Joysticks = new string[0];
-        internal static void EndFrame() { KeysDown.Clear(); KeysUp.Clear(); Array.Clear(MouseUp, 0, 3); }
+        internal static void EndFrame() { KeysDown.Clear(); KeysUp.Clear(); Array.Clear(MouseDown, 0, 3); Array.Clear(MouseUp, 0, 3); }
+
+        public static bool anyKeyDown { get { return KeysDown.Count > 0 || Array.IndexOf(MouseDown, true) >= 0; } }
 
         public static bool GetKeyDown(KeyCode key) { return KeysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return KeysUp.Contains(key); }
