@@ -102,7 +102,6 @@ public class MecanimEvents : MonoBehaviour
     {
         shouldRun = false;
         animator = GetComponentInChildren<Animator>();
-        for (int i = layerEnabled.Count; animator != null && i < animator.layerCount; i++) layerEnabled.Add(true);
         if (events != null)
         {
             foreach (Event e in events)
