@@ -40,6 +40,12 @@ namespace GameServer
             res.dungeon_level = req.quest_level;
             res.revive_count = c.play.revive;
             res.recovery_count = c.play.recovery;
+            Res_CreateQuest map;
+            if (s.maps.TryGetValue(req.quest_index, out map))
+            {
+                res.item_data.AddRange(map.item_data);
+                res.boss_data.AddRange(map.boss_data);
+            }
             foreach (long sn in c.friends)
                 if (res.comrade_data.Count < 3)
                     res.comrade_data.Add(Spawn(res.comrade_data.Count + 1, SpawnerType.Companion, s.Char(sn)));

@@ -85,6 +85,8 @@ namespace GameServer
         public Dictionary<string, long> sessions = new Dictionary<string, long>();
         public Dictionary<string, long> cert_codes = new Dictionary<string, long>();
         public List<FriendRequest> requests = new List<FriendRequest>();
+        // What the server keeps of each quest's map, by quest index (the scenes' export; none ships, as the scenes are not written): its item boxes and bosses with their drops.
+        public Dictionary<int, Res_CreateQuest> maps = new Dictionary<int, Res_CreateQuest>();
         long next_sn = 1000;
         Random random = new Random();
 

@@ -22,7 +22,7 @@ namespace UnityPlayer
             { "CreateCharacter", new[] { "CreateCharacterGUI", "TabController", "DummySpawner" } },
             { "Loading", new[] { "LoadingGUI" } },
             { "Camp", new[] { "CampMgr", "Altar", "Barracks", "Manufacture", "Pact: Pact, BloodPact", "FriendsSection", "PostBox", "AchievementSection", "Shop", "Option: Option, DeviceLink", "NoticeSection", "GuideSection", "Comunity", "DummySpawner", "ToastController", "EventToastController", "Main Camera: Camera" } },
-            { "Game", new[] { "GameMgr", "PlayerHUD", "PlayerSpawner", "Main Camera: Camera, CameraMan", "toast: ToastController", "bossHPList: ToastController", "event_toast: EventToastController", "notice_toast: EventToastController", "PotionCount: ItemCount", "Ground: BoxCollider" } },
+            { "Game", new[] { "GameMgr", "PlayerHUD", "PlayerSpawner", "Main Camera: Camera, CameraMan", "toast: ToastController", "bossHPList: ToastController", "event_toast: EventToastController", "notice_toast: EventToastController", "Ground: BoxCollider" } },
         };
 
         // Inspector values the scenes hold.
@@ -105,7 +105,7 @@ namespace UnityPlayer
             return c;
         }
 
-        // A quest map: the ground at the player's spawn point and the HUD's buff icons and picker button (whose script hands it to the HUD).
+        // A quest map: the ground at the player's spawn point; the HUD's picker button handed to the HUD (as its script would).
         static void Map(List<Component> made)
         {
             var ground = made.OfType<BoxCollider>().First().gameObject;
@@ -113,15 +113,7 @@ namespace UnityPlayer
             ground.transform.position = new Vector3(0, -0.5f, 0);
             ground.GetComponent<BoxCollider>().size = new Vector3(200, 1, 200);
             var hud = made.OfType<PlayerHUD>().First();
-            for (int i = 0; i < 3; i++)
-            {
-                var icon = (dfSprite)Control(typeof(dfSprite), hud.hud.transform, "BuffIcon" + i);
-                icon.AddControl<dfLabel>();
-                icon.gameObject.AddComponent<BuffIcon>();
-            }
-            var picker = (dfButton)Control(typeof(dfButton), hud.hud.transform, "picker");
-            Control(typeof(dfLabel), picker.transform, "picker_bone");
-            hud.SetPickerButton(picker);
+            hud.SetPickerButton(hud.hud.transform.Find("picker").GetComponent<dfButton>());
         }
 
         // Character creation: a tab per starter weapon set, each page driving the preview.

@@ -1,4 +1,3 @@
-using BMNet;
 using UnityEngine;
 using Xunit;
 
@@ -8,101 +7,71 @@ namespace Tests.Quest
     public class ControlTests
     {
         [Fact]
-        public void G9_SkillCommandPlaysSkillMotionWhoseEventHits()
+        public void G9_SkillButtonPlaysTheSkillMotionWhoseEventHits_ThenCoolsDown()
         {
-            using (QuestMap map = QuestMap.Open())
-            {
-                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f));
-                Animator animator = map.Player.GetComponentInChildren<Animator>();
-                map.Player.SetCommand(Vector3.forward, Command.Skill1);
-                Engine.Step(2);
-                Assert.Equal(Animator.StringToHash("Base Layer.Skill1"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
-                Assert.Equal(1, map.gm.Recorder.UseSkillCount);
-                Engine.RunFor(1f);
-                Assert.True(monster.HP.health < 300f);
-            }
-        }
-
-        [Fact]
-        public void G9_AttackCommandSetsTheMotionAndItsEventHits()
-        {
-            using (QuestMap map = QuestMap.Open())
-            {
-                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f));
-                Animator animator = map.Player.GetComponentInChildren<Animator>();
-                map.Player.SetCommand(Vector3.zero, Command.Attack);
-                Engine.Step(3);
-                Assert.Equal((int)Command.Attack, animator.GetInteger("Command"));
-                // the animator controller's transition on Command == Attack (the stand-in Animator has no state machine)
-                animator.Play("Base Layer.Attack.Right_Hook");
-                Engine.RunFor(1f);
-                Assert.True(monster.HP.health < 300f);
-            }
+            QuestMap map = QuestMap.Open();
+            MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f));
+            map.Press("Skill");
+            Assert.Equal(Animator.StringToHash("Base Layer.Skill1"), map.Player.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).nameHash);
+            Assert.Equal(1, map.gm.Recorder.UseSkillCount);
+            Assert.True(monster.HP.health < 300f);
+            Assert.Contains("cooltime", map.Show());
+            map.EndMotion();
+            Assert.Contains("no control Skill to press", map.Press("Skill"));
+            Assert.Equal(1, map.gm.Recorder.UseSkillCount);
         }
 
         [Fact]
         public void G9_SkillWithoutStaminaIsRefused()
         {
-            using (QuestMap map = QuestMap.Open())
-            {
-                map.Play();
-                Animator animator = map.Player.GetComponentInChildren<Animator>();
-                map.Player.Stamina.Resume(map.Player.Stamina.stamina);
-                map.Player.SetCommand(Vector3.forward, Command.Skill1);
-                Engine.Step(2);
-                Assert.NotEqual(Animator.StringToHash("Base Layer.Skill1"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
-                Assert.Equal(0, map.gm.Recorder.UseSkillCount);
-            }
-        }
-
-        static VirtualItem PotionButton()
-        {
-            return new GameObject("PotionButton").AddComponent<VirtualItem>();
+            QuestMap map = QuestMap.Open();
+            map.Play();
+            map.Player.Stamina.Resume(map.Player.Stamina.stamina);
+            map.Press("Skill");
+            Assert.NotEqual(Animator.StringToHash("Base Layer.Skill1"), map.Player.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).nameHash);
+            Assert.Equal(0, map.gm.Recorder.UseSkillCount);
         }
 
         [Fact]
         public void G13_PotionButtonDrinksAndIsSent()
         {
-            using (QuestMap map = QuestMap.Open())
-            {
-                map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { return_type = (int)TradeType.GAMECOIN, remain_count = 2 } : null;
-                map.Play();
-                map.Player.HP.health = 100f;
-                PotionButton().Send();
-                Engine.RunFor(1.5f);
-                Assert.Equal(400f, map.Player.HP.health);
-                Assert.True(map.StepUntil(() => map.gm.Recovery == 2));
-                Assert.Equal((int)ItemType.Recovery, map.server.Find(PACKET_ID.Req_UseConsumable).GetPacket<Req_UseConsumable>().use_type);
-                Assert.Contains(Util.LocalizedContentsString("USEPORTION"), map.Toasts());
-            }
-        }
-
-        [Fact]
-        public void G13_PotionRefusedByServerKillsThePlayer()
-        {
-            using (QuestMap map = QuestMap.Open())
-            {
-                map.server.answer = p => p.pid == (int)PACKET_ID.Req_UseConsumable ? new Res_UseConsumable { error_code = (int)SERVER_ERROR.ALREADY_USE_HP_BONUS, return_type = (int)ItemType.Recovery } : null;
-                map.Play();
-                PotionButton().Send();
-               
-                Assert.True(map.StepUntil(() => !map.Player.HP.IsAlive));
-            }
+            QuestMap map = QuestMap.Open();
+            map.Play();
+            map.Player.HP.health = 100f;
+            map.Press("Potion");
+            Assert.Equal(400f, map.Player.HP.health);
+            Assert.Equal(2, map.Stored().play.recovery);
+            Assert.Equal(2, map.gm.Recovery);
+            Assert.Contains("count: 2", map.Show());
+            Assert.Contains(Util.LocalizedContentsString("USEPORTION"), map.Toasts());
         }
 
         [Fact]
         public void G13_NoPotionLeftIsNotDrunk()
         {
-            using (QuestMap map = QuestMap.Open())
+            QuestMap map = QuestMap.Open();
+            map.Play();
+            for (int i = 0; i < 3; i++)
             {
-                map.Play();
-                map.gm.Recovery = 0;
-                map.Player.HP.health = 100f;
-                PotionButton().Send();
-                Engine.RunFor(1.5f);
-                Assert.Equal(100f, map.Player.HP.health);
-                Assert.Null(map.server.Find(PACKET_ID.Req_UseConsumable));
+                map.Press("Potion");
+                map.EndMotion();
             }
+            Assert.Equal(0, map.Stored().play.recovery);
+            map.Player.HP.health = 100f;
+            map.Press("Potion");
+            Assert.Equal(100f, map.Player.HP.health);
+            Assert.Contains("count: 0", map.Show());
+        }
+
+        // The server holds no potion the client believes it has: it refuses, and the client takes the drink back.
+        [Fact]
+        public void G13_PotionRefusedByTheServerKillsThePlayer()
+        {
+            QuestMap map = QuestMap.Open();
+            map.Play();
+            map.Stored().play.recovery = 0;
+            map.Press("Potion");
+            Assert.True(map.StepUntil(() => !map.Player.HP.IsAlive));
         }
     }
 }

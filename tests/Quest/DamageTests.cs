@@ -17,32 +17,28 @@ namespace Tests.Quest
         [Fact]
         public void G15_CriticalHitDoesMoreDamageAndMakesGroggy()
         {
-            using (QuestMap map = QuestMap.Open())
-            {
-                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f), Vector3.back);
-                map.Player.Ability.CriticalRate = 0;
-                float normal = Hit(map.Player, monster, "Attack_1");
-                Assert.True(normal > 0f);
-                Assert.True(monster.Status.IsGroggy);
-                map.Player.Ability.CriticalRate = 10000;
-                float critical = Hit(map.Player, monster, "Attack_1");
-                Assert.InRange(critical, normal * 1.3f - 1f, normal * 1.3f + 1f);
-            }
+            QuestMap map = QuestMap.Open();
+            MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f), Vector3.back);
+            map.Player.Ability.CriticalRate = 0;
+            float normal = Hit(map.Player, monster, "Attack_1");
+            Assert.True(normal > 0f);
+            Assert.True(monster.Status.IsGroggy);
+            map.Player.Ability.CriticalRate = 10000;
+            float critical = Hit(map.Player, monster, "Attack_1");
+            Assert.InRange(critical, normal * 1.3f - 1f, normal * 1.3f + 1f);
         }
 
         [Fact]
         public void G15_GuardFacingTheAttackerBlocksTheHit()
         {
-            using (QuestMap map = QuestMap.Open())
-            {
-                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f), Vector3.back);
-                Animator animator = map.Player.GetComponentInChildren<Animator>();
-                float open = Hit(monster, map.Player, "Attack_1_1");
-                Assert.True(open > 0f);
-                animator.Play("Base Layer.GuardIdle");
-                float guarded = Hit(monster, map.Player, "Attack_1_1");
-                Assert.True(guarded < open);
-            }
+            QuestMap map = QuestMap.Open();
+            MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f), Vector3.back);
+            Animator animator = map.Player.GetComponentInChildren<Animator>();
+            float open = Hit(monster, map.Player, "Attack_1_1");
+            Assert.True(open > 0f);
+            animator.Play("Base Layer.GuardIdle");
+            float guarded = Hit(monster, map.Player, "Attack_1_1");
+            Assert.True(guarded < open);
         }
     }
 }

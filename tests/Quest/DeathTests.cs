@@ -8,19 +8,22 @@ namespace Tests.Quest
     public class DeathTests
     {
         [Fact]
-        public void G16_G4_KillingTheKeyGroupRecordsTheKillAndEndsTheQuest()
+        public void G16_G4_A3_KillingTheKeyGroup_RecordsTheKillShowsTheAchievementAndEndsTheQuest()
         {
-            using (QuestMap map = QuestMap.Open(build: mother => mother.GetComponent<Mother>().is_key = true))
-            {
-                MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f));
-                monster.HP.health = 1f;
+            QuestMap map = QuestMap.Open(build: mother => mother.GetComponent<Mother>().is_key = true,
+                setup: (s, c) => c.achieves[2002] = new MyAchievementData { index = 2002, grade = 1, count = 9 });
+            MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f));
+            monster.HP.health = 1f;
 
-                map.Player.SetCommand(Vector3.forward, Command.Skill1);
-                Assert.True(map.StepUntil(() => !monster.HP.IsAlive, 5f));
-                Assert.Equal(1, map.gm.Recorder.KillMonsters[10001]);
-                Assert.True(map.StepUntil(() => map.server.Find(PACKET_ID.Req_SuccessQuest) != null, 15f));
-                Assert.Empty(map.gm.Enemies);
-            }
+            map.Press("Skill");
+            Assert.False(monster.HP.IsAlive);
+            Assert.Equal(1, map.gm.Recorder.KillMonsters[10001]);
+            Assert.Equal(10, map.Stored().achieves[2002].count);
+            Assert.True(map.StepUntil(() => map.hud.achievementPanel.IsVisible, 3f));
+            Assert.Contains("banner: [Battle] " + Util.LocalizedNameString("2002_1"), map.Show());
+            Assert.True(map.StepUntil(() => map.Stored().play == null, 15f));
+            Assert.True(map.Stored().quests.ContainsKey(20001));
+            Assert.Empty(map.gm.Enemies);
         }
     }
 }

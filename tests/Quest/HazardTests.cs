@@ -9,21 +9,19 @@ namespace Tests.Quest
         [Fact]
         public void G17_PitKillsThePlayerWhoFallsIn()
         {
-            using (QuestMap map = QuestMap.Open(build: m =>
+            QuestMap map = QuestMap.Open(build: m =>
             {
                 var pit = new GameObject("Pit");
                 pit.transform.position = new Vector3(-20, 0, 0);
                 pit.AddComponent<BoxCollider>().size = new Vector3(4, 2, 4);
                 pit.AddComponent<DeathController>();
-            }))
-            {
-                map.Play();
-                map.Walk(new Vector3(-5, 0, 0));
-                Assert.True(map.Player.HP.IsAlive);
-                map.Walk(new Vector3(-20, 0, 0));
-                Assert.False(map.Player.HP.IsAlive);
-                Assert.Equal(1, map.gm.Recorder.DeathCount);
-            }
+            });
+            map.Play();
+            map.Walk(new Vector3(-5, 0, 0));
+            Assert.True(map.Player.HP.IsAlive);
+            map.Walk(new Vector3(-20, 0, 0));
+            Assert.False(map.Player.HP.IsAlive);
+            Assert.Equal(1, map.gm.Recorder.DeathCount);
         }
     }
 }

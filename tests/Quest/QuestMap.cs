@@ -12,127 +12,71 @@ using Xunit;
 
 namespace Tests.Quest
 {
-    // A quest map as its scene holds it: Init's WebController and SceneMgr, then GameMgr, PlayerHUD, PlayerSpawner,
-    // the main camera and a Mother with one MonsterSpawner (UID 1). The web client talks to a loopback server.
-    class QuestMap : IDisposable
+    // A quest run from the start against the server stand-in: a new character (its server-side state set first) starts
+    // the altar's first quest in the camp, and the quest's map, which the scene would hold, gets the ground's floor and a
+    // Mother with one MonsterSpawner at (0,0,20), plus what a test builds (before the scene's own objects wake).
+    class QuestMap : Tests.Start.GameSession
     {
-        public const int SpawnerUID = 1;
-        public readonly Server server = new Server();
         public GameMgr gm;
-        public Mother mother;
-        public MonsterSpawner spawner;
-
         public PlayerHUD hud;
-        public ToastController toasts;
+        readonly string device = "q-" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
         public PlayerController Player { get { return gm.LocalPlayer; } }
+        // This character in the server's store.
+        public GameServer.Character Stored() { return Char(device); }
+
+        // bone: the character's bone; setup: more server-side state; build: the map's own objects;
+        // start: the camp's commands that start the quest (the altar's first quest unless given).
+        public static QuestMap Open(int bone = 100, int monster = 10001, Action<GameObject> build = null, Action<GameServer.Store, GameServer.Character> setup = null, params string[] start)
+        {
+            return new QuestMap().Start(bone, monster, build, setup, start);
+        }
+
+        public QuestMap Start(int bone = 100, int monster = 10001, Action<GameObject> build = null, Action<GameServer.Store, GameServer.Character> setup = null, params string[] start)
+        {
+            ToCamp(device, "Q" + device.Substring(2, 10), (s, c) => { c.bone = bone; if (setup != null) setup(s, c); });
+            Action<int, string> scene = Scenes.Builder;
+            Scenes.Builder = (i, n) =>
+            {
+                if (!UnityPlayer.SceneTable.Entries.ContainsKey(n)) Build(monster, build);
+                scene(i, n);
+            };
+            Do(start.Length > 0 ? start : new[] { "call CampMgr ViewAltar", "press Start" });
+            if (!StepUntil(() => (gm = UnityEngine.Object.FindObjectOfType<GameMgr>()) != null))
+                throw new Exception("the quest map did not load");
+            hud = PlayerHUD.Instance;
+            return this;
+        }
+
+        // Another player, made from the start on another device (before Start); its character in the server's store.
+        public GameServer.Character Other(Action<GameServer.Store, GameServer.Character> setup = null)
+        {
+            string other = "o-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            NewPlayer(other, "O" + other.Substring(2, 10));
+            if (setup != null) lock (GameServer.Program.store.sync) setup(GameServer.Program.store, Char(other));
+            return Char(other);
+        }
+
+        void Build(int monster, Action<GameObject> build)
+        {
+            new GameObject("Floor").AddComponent<Floor>();
+            MonsterSpawner spawner = Group<MonsterSpawner>(new Vector3(0, 0, 20), 10, "OnAttack");
+            spawner.monster_index = new[] { monster, monster, monster, monster, monster };
+            if (build != null) build(spawner.transform.parent.gameObject);
+        }
+
+        // The user's press on a control, and the screen (README's player).
+        public string Press(string control) { return Do("press " + control); }
+
+        public string Show() { return Do("show"); }
 
         // Texts of the HUD toasts shown so far.
         public List<string> Toasts()
         {
             var texts = new List<string>();
-            foreach (dfLabel label in toasts.GetComponentsInChildren<dfLabel>(true))
+            foreach (dfLabel label in hud.toast.GetComponentsInChildren<dfLabel>(true))
                 texts.Add(label.Text);
             return texts;
-        }
-
-        // The HUD's picker button (the HUD's button script, missing here, hands it to PlayerHUD.SetPickerButton).
-        static void PickerButton(PlayerHUD hud)
-        {
-            dfButton button = new GameObject("PickerButton").AddComponent<dfButton>();
-            button.AddControl<dfLabel>();
-            hud.SetPickerButton(button);
-        }
-
-        public static QuestMap Open(int bone = 100, int monster = 10001, Action<GameObject> build = null, Action<Res_CreateQuest> server_data = null)
-        {
-            Application.RunFolder = Path.Combine(Path.GetTempPath(), "quest-" + Guid.NewGuid().ToString("N"));
-            Engine.Reset();
-            Scenes.Builder = null; // this map is built below, not by the scene table an earlier session left
-            typeof(global::Player).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            SystemDataMgr.Instance.Initialize(Resources.Load<GameObject>("SystemDataPrefabAll"));
-            GameCore.IsInitialized = true;
-
-            var map = new QuestMap();
-            Engine.Batch(() =>
-            {
-                var scenes = new GameObject("SceneMgr").AddComponent<SceneMgr>();
-                foreach (string id in Enum.GetNames(typeof(SCENE_ID)))
-                    if (id != "Scene_None") scenes.all_scenes.Add(id);
-                new GameObject("WebController").AddComponent<WebController>();
-            });
-            Engine.Step();
-            object client = typeof(WebController).GetField("bmWebClient", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(WebController.Instance);
-            client.GetType().GetField("serverURL", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(client, map.server.url);
-
-            var info = new CharacterData { character_name = "tester", character_bone = bone };
-            int sn = 1;
-            foreach (int index in new[] { 30000, 55000, 60000, 65000, 70000, 75000 })
-                info.wear_item.Add(new WearItemData { inven_sn = sn++, item_index = index });
-            global::Player.Instance.Init(info, null, new List<MyAchievementData>(), "");
-
-            GameMgr.quest_data = SystemDataMgr.Instance.QuestMgr.Find("200011");
-            // the camp pushes the Game scene: Loading comes first, and the HUD ends it once the map is up
-            SceneMgr.Instance.PushScene(SCENE_ID.Scene_Game, GameMgr.quest_data.Scene);
-            Engine.Step(3);
-            GameMgr.quest = new Res_CreateQuest { revive_count = 1, recovery_count = 3 };
-            GameMgr.quest.monster_data.Add(new SpawnMonsterData { uid = SpawnerUID, spawner_type = SpawnerType.Mosnter });
-            if (server_data != null) server_data(GameMgr.quest);
-
-            GameCore.IsInitialized = true;
-            Engine.Batch(() =>
-            {
-                new GameObject("GUI Manager").AddComponent<dfGUIManager>();
-                new GameObject("PopupPanel").AddComponent<dfPanel>();
-                var ground = new GameObject("Ground");
-                ground.layer = LayerMask.NameToLayer("ground");
-                ground.transform.position = new Vector3(0, -0.5f, 0);
-                ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
-                ground.AddComponent<Floor>();
-                var camera = new GameObject("Main Camera");
-                camera.tag = "MainCamera";
-                camera.AddComponent<Camera>();
-                camera.AddComponent<CameraMan>();
-                map.hud = new GameObject("PlayerHUD").AddComponent<PlayerHUD>();
-                map.toasts = new GameObject("Toast").AddComponent<ToastController>();
-                map.toasts.panel = map.toasts.gameObject.AddComponent<dfPanel>();
-                map.hud.toast = map.toasts;
-                map.hud.bossHPList = new GameObject("BossHPList").AddComponent<ToastController>();
-                map.hud.bossHPList.panel = map.hud.bossHPList.gameObject.AddComponent<dfPanel>();
-                Placeholder.FillAll(map.hud.gameObject);
-                for (int i = 0; i < 3; i++)
-                {
-                    dfSprite icon = new GameObject("BuffIcon" + i).AddComponent<dfSprite>();
-                    icon.AddControl<dfLabel>();
-                    icon.gameObject.AddComponent<BuffIcon>();
-                }
-                new GameObject("PotionCount").AddComponent<ItemCount>().count = new GameObject("Count").AddComponent<dfLabel>();
-
-                var player_spawner = new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
-                player_spawner.weapon = 30000;
-                player_spawner.upper = 55000;
-                player_spawner.lower = 60000;
-                player_spawner.head = 65000;
-                player_spawner.gloves = 70000;
-                player_spawner.boots = 75000;
-                player_spawner.start_animation = new string[0];
-
-                map.spawner = Group<MonsterSpawner>(new Vector3(0, 0, 20), SpawnerUID, "OnAttack");
-                map.spawner.monster_index = new[] { monster, monster, monster, monster, monster };
-                GameObject mother_go = map.spawner.transform.parent.gameObject;
-                map.mother = mother_go.GetComponent<Mother>();
-
-                var gm_go = new GameObject("GameMgr");
-                gm_go.tag = "GameManager";
-                map.gm = gm_go.AddComponent<GameMgr>();
-                map.gm.systemDataPrefabAll = Resources.Load<GameObject>("SystemDataPrefabAll");
-                map.gm.playerSpawner = player_spawner;
-                map.gm.playerMaterial = new GameMgr.SkinMaterial();
-                map.gm.monsterMaterial = new GameMgr.SkinMaterial();
-                if (build != null) build(mother_go);
-            });
-            PickerButton(map.hud);
-            return map;
         }
 
         // Req_StartQuest answered and the fade-in done: the quest is in play.
@@ -182,6 +126,13 @@ namespace Tests.Quest
             Player.transform.rotation = Quaternion.LookRotation(Vector3.forward);
         }
 
+        // The motion the player is in ends (the animator controller goes back to idle; the stand-in Animator has no state machine).
+        public void EndMotion()
+        {
+            Player.GetComponentInChildren<Animator>().Play("Base Layer.Idle");
+            Engine.Step(2);
+        }
+
         // A picker (trigger) at pos holding a spawner child, with its InTrigger and HitTrigger bindings.
         public static T Picker<T>(Vector3 pos, int uid, string in_method, string hit_method) where T : Spawner
         {
@@ -212,8 +163,6 @@ namespace Tests.Quest
             return Tests.Systems.Game.StepUntil(done, seconds, 2);
         }
 
-        public void Dispose() { server.Stop(); GameCore.IsInitialized = false; }
-
         // Keeps the characters, which the map puts with their feet below the ground's top, standing on it.
         public class Floor : MonoBehaviour
         {
@@ -225,12 +174,11 @@ namespace Tests.Quest
             }
         }
 
-        // The game web server on loopback: keeps every request and answers the response class of the same name.
+        // The anti-cheat report's server (tests/Systems): keeps every request and answers the response class of the same name.
         public sealed class Server
         {
             public readonly List<PurePacket> requests = new List<PurePacket>();
             public readonly string url;
-            public Func<PurePacket, object> answer = p => null;
             readonly HttpListener http = new HttpListener();
 
             public Server()
@@ -255,7 +203,7 @@ namespace Tests.Quest
                                 if (field.StartsWith("payload="))
                                     req = PurePacket.Deserialize(WebUtility.UrlDecode(field.Substring(8)));
                             lock (requests) requests.Add(req);
-                            object res = answer(req) ?? Activator.CreateInstance(typeof(Res_CreateQuest).Assembly.GetType("BMNet.Res_" + ((PACKET_ID)req.pid).ToString().Substring(4)));
+                            object res = Activator.CreateInstance(typeof(Res_CreateQuest).Assembly.GetType("BMNet.Res_" + ((PACKET_ID)req.pid).ToString().Substring(4)));
                             MethodInfo create = typeof(PurePacket).GetMethod("Create").MakeGenericMethod(res.GetType());
                             byte[] bytes = Encoding.UTF8.GetBytes(((PurePacket)create.Invoke(null, new[] { res })).Serialize());
                             c.Response.OutputStream.Write(bytes, 0, bytes.Length);

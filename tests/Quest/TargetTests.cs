@@ -9,69 +9,58 @@ namespace Tests.Quest
         [Fact]
         public void G10_CameraFocusesTheNearMonsterAndUnlocks()
         {
-            using (QuestMap map = QuestMap.Open())
-            {
-                MonsterController monster = map.Meet(new Vector3(0, 0, 16), Vector3.back);
-                CameraMan camera = Camera.main.GetComponent<CameraMan>();
-                Assert.True(map.StepUntil(() => map.Player.TargetController == monster, 3f));
-                Assert.Same(monster, camera.FocusedMonster);
-                Assert.True(map.hud.aim.gameObject.activeSelf);
+            QuestMap map = QuestMap.Open();
+            MonsterController monster = map.Meet(new Vector3(0, 0, 16), Vector3.back);
+            CameraMan camera = Camera.main.GetComponent<CameraMan>();
+            Assert.True(map.StepUntil(() => map.Player.TargetController == monster, 3f));
+            Assert.Same(monster, camera.FocusedMonster);
+            Assert.True(map.hud.aim.gameObject.activeSelf);
 
-                map.Player.OnTargeting(false);
-                Engine.Step(2);
-                Assert.Null(camera.FocusedMonster);
-                Assert.Null(map.Player.TargetController);
+            map.Player.OnTargeting(false);
+            Engine.Step(2);
+            Assert.Null(camera.FocusedMonster);
+            Assert.Null(map.Player.TargetController);
 
-                map.Player.OnTargeting(true);
-                Assert.Same(monster, camera.FocusedMonster);
-            }
+            map.Player.OnTargeting(true);
+            Assert.Same(monster, camera.FocusedMonster);
         }
 
         [Fact]
         public void G10_FarMonsterIsNotFocused()
         {
-            using (QuestMap map = QuestMap.Open())
-            {
-                MonsterController monster = map.Meet(new Vector3(0, 0, 5), Vector3.back);
-                Engine.RunFor(1.5f);
-                Assert.Null(Camera.main.GetComponent<CameraMan>().FocusedMonster);
-                Assert.Null(map.Player.TargetController);
-            }
+            QuestMap map = QuestMap.Open();
+            MonsterController monster = map.Meet(new Vector3(0, 0, 5), Vector3.back);
+            Engine.RunFor(1.5f);
+            Assert.Null(Camera.main.GetComponent<CameraMan>().FocusedMonster);
+            Assert.Null(map.Player.TargetController);
         }
 
         [Fact]
         public void G11_BackAttackGrabsTheMonsterFromBehind()
         {
-            using (QuestMap map = QuestMap.Open())
-            {
-                MonsterController monster = map.Meet(new Vector3(0, 0, 19), Vector3.forward);
-                Animator animator = map.Player.GetComponentInChildren<Animator>();
-                map.Player.SetCommand(Vector3.zero, Command.BackAttack1);
-                Engine.Step(3);
-                Assert.Same(monster, map.Player.BackAttackTo);
-                Assert.Same(map.Player, monster.BackAttackBy);
-                Assert.Equal(1, map.gm.Recorder.BackAttackCount);
-                Assert.Equal(Animator.StringToHash("Base Layer.Back_Attack"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
+            QuestMap map = QuestMap.Open();
+            MonsterController monster = map.Meet(new Vector3(0, 0, 19), Vector3.forward);
+            Animator animator = map.Player.GetComponentInChildren<Animator>();
+            map.Press("BackAttack");
+            Assert.Same(monster, map.Player.BackAttackTo);
+            Assert.Same(map.Player, monster.BackAttackBy);
+            Assert.Equal(1, map.gm.Recorder.BackAttackCount);
+            Assert.Equal(Animator.StringToHash("Base Layer.Back_Attack"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
 
-                // the motion ends (the controller goes back to idle): the grab is released
-                animator.Play("Base Layer.Idle");
-                Engine.Step(2);
-                Assert.Null(monster.BackAttackBy);
-                Assert.False(map.Player.IsBackAttacking);
-            }
+            // the motion ends: the grab is released
+            map.EndMotion();
+            Assert.Null(monster.BackAttackBy);
+            Assert.False(map.Player.IsBackAttacking);
         }
 
         [Fact]
         public void G11_MonsterFacingThePlayerCannotBeGrabbed()
         {
-            using (QuestMap map = QuestMap.Open())
-            {
-                MonsterController monster = map.Meet(new Vector3(0, 0, 19), Vector3.back);
-                map.Player.SetCommand(Vector3.zero, Command.BackAttack1);
-                Engine.Step(3);
-                Assert.Null(monster.BackAttackBy);
-                Assert.Equal(0, map.gm.Recorder.BackAttackCount);
-            }
+            QuestMap map = QuestMap.Open();
+            MonsterController monster = map.Meet(new Vector3(0, 0, 19), Vector3.back);
+            map.Press("BackAttack");
+            Assert.Null(monster.BackAttackBy);
+            Assert.Equal(0, map.gm.Recorder.BackAttackCount);
         }
     }
 }

@@ -2,7 +2,6 @@ public enum Command
 {
 	None = -1,
 	Run,
-	Attack,
 	Guard,
 	Evade,
 	ForwardStep,
