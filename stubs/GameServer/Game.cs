@@ -156,7 +156,7 @@ namespace GameServer
             {
                 Play p = Playing(c, c.play != null && c.play.match_type >= (byte)QuestType.SalvationJudge);
                 if (p.recovery <= 0)
-                    throw new Fail(SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT);
+                    return new Res_UseConsumable { error_code = (int)Names.Error("ALREADY_USE_HP_BONUS", SERVER_ERROR.NOT_ENOUHG_ITEM_COUNT), return_type = (int)ItemType.Recovery };
                 p.recovery--;
                 res.return_type = Names.Trade("GAMECOIN", TradeType.GAMECOIN);
                 res.remain_count = p.recovery;
