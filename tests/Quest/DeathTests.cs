@@ -20,7 +20,7 @@ namespace Tests.Quest
             Assert.Equal(1, map.gm.Recorder.KillMonsters[10001]);
             Assert.Equal(10, map.Stored().achieves[2002].count);
             Assert.True(map.StepUntil(() => map.hud.achievementPanel.IsVisible, 3f));
-            Assert.Contains("banner: [Battle] " + Util.LocalizedNameString("2002_1"), map.Show());
+            Assert.Contains("banner: Achievement: " + Util.LocalizedNameString("2002_1"), map.Show());
             Assert.True(map.StepUntil(() => map.Stored().play == null, 15f));
             Assert.True(map.Stored().quests.ContainsKey(20001));
             Assert.Empty(map.gm.Enemies);
