@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
 using BMNet;
 using UnityEngine;
 using Xunit;
@@ -172,54 +167,6 @@ namespace Tests.Quest
                     if (c.transform.position.y < 0f)
                         c.transform.position = new Vector3(c.transform.position.x, 0f, c.transform.position.z);
             }
-        }
-
-        // The anti-cheat report's server (tests/Systems): keeps every request and answers the response class of the same name.
-        public sealed class Server
-        {
-            public readonly List<PurePacket> requests = new List<PurePacket>();
-            public readonly string url;
-            readonly HttpListener http = new HttpListener();
-
-            public Server()
-            {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                url = "http://127.0.0.1:" + port + "/game/proxy";
-                http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                http.Start();
-                new Thread(() =>
-                {
-                    try
-                    {
-                        while (http.IsListening)
-                        {
-                            HttpListenerContext c = http.GetContext();
-                            string form = new StreamReader(c.Request.InputStream).ReadToEnd();
-                            PurePacket req = null;
-                            foreach (string field in form.Split('&'))
-                                if (field.StartsWith("payload="))
-                                    req = PurePacket.Deserialize(WebUtility.UrlDecode(field.Substring(8)));
-                            lock (requests) requests.Add(req);
-                            object res = Activator.CreateInstance(typeof(Res_CreateQuest).Assembly.GetType("BMNet.Res_" + ((PACKET_ID)req.pid).ToString().Substring(4)));
-                            MethodInfo create = typeof(PurePacket).GetMethod("Create").MakeGenericMethod(res.GetType());
-                            byte[] bytes = Encoding.UTF8.GetBytes(((PurePacket)create.Invoke(null, new[] { res })).Serialize());
-                            c.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                            c.Response.Close();
-                        }
-                    }
-                    catch (HttpListenerException) { }
-                    catch (ObjectDisposedException) { }
-                }) { IsBackground = true }.Start();
-            }
-
-            public PurePacket Find(PACKET_ID id)
-            {
-                lock (requests) return requests.Find(p => p != null && p.pid == (int)id);
-            }
-            public void Stop() { http.Close(); }
         }
     }
 }
