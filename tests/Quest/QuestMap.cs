@@ -84,18 +84,25 @@ namespace Tests.Quest
         // A group at pos: a Mother whose area (radius 8) calls method on its spawner child T when the player comes near.
         public static T Group<T>(Vector3 pos, int uid, string method) where T : Spawner
         {
-            var mother_go = new GameObject(typeof(T).Name.Replace("Spawner", "Mother"));
-            mother_go.transform.position = pos;
-            SphereCollider area = mother_go.AddComponent<SphereCollider>();
-            area.radius = 8f;
+            T spawner = Area<T>(typeof(T).Name.Replace("Spawner", "Mother"), pos, 8f, uid);
+            GameObject mother_go = spawner.transform.parent.gameObject;
+            mother_go.AddComponent<Mother>().InAttackDistance = new[] { new ComponentBinding(spawner, method) };
+            Placeholder.FillAll(mother_go);
+            return spawner;
+        }
+
+        // A trigger sphere at pos holding a spawner child T.
+        static T Area<T>(string name, Vector3 pos, float radius, int uid) where T : Spawner
+        {
+            var go = new GameObject(name);
+            go.transform.position = pos;
+            SphereCollider area = go.AddComponent<SphereCollider>();
+            area.radius = radius;
             area.isTrigger = true;
-            Mother mother = mother_go.AddComponent<Mother>();
             T spawner = new GameObject(typeof(T).Name).AddComponent<T>();
-            spawner.transform.parent = mother_go.transform;
+            spawner.transform.parent = go.transform;
             spawner.transform.localPosition = Vector3.zero;
             spawner.UID = uid;
-            mother.InAttackDistance = new[] { new ComponentBinding(spawner, method) };
-            Placeholder.FillAll(mother_go);
             return spawner;
         }
 
@@ -131,16 +138,8 @@ namespace Tests.Quest
         // A picker (trigger) at pos holding a spawner child, with its InTrigger and HitTrigger bindings.
         public static T Picker<T>(Vector3 pos, int uid, string in_method, string hit_method) where T : Spawner
         {
-            var picker_go = new GameObject("Picker");
-            picker_go.transform.position = pos;
-            SphereCollider area = picker_go.AddComponent<SphereCollider>();
-            area.radius = 2f;
-            area.isTrigger = true;
-            Picker picker = picker_go.AddComponent<Picker>();
-            T spawner = new GameObject(typeof(T).Name).AddComponent<T>();
-            spawner.transform.parent = picker_go.transform;
-            spawner.transform.localPosition = Vector3.zero;
-            spawner.UID = uid;
+            T spawner = Area<T>("Picker", pos, 2f, uid);
+            Picker picker = spawner.transform.parent.gameObject.AddComponent<Picker>();
             picker.InTrigger = in_method == null ? new ComponentBinding[0] : new[] { new ComponentBinding(spawner, in_method) };
             picker.HitTrigger = new[] { new ComponentBinding(spawner, hit_method) };
             return spawner;
