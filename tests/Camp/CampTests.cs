@@ -23,12 +23,14 @@ namespace Tests.Camp
         public void K2_OpenAndCloseASection_SetsTheTitleAndThePanel()
         {
             Camp("k2-device-0001");
-            Assert.Contains("title: Inventory", Do("call CampMgr ViewBarracks", "show"));
+            Assert.Contains("title: Inventory", Do("press inventory_btn", "show"));
             Assert.True(Object.FindObjectOfType<Barracks>().panel.IsVisible);
-            Assert.Contains("title: Camp", Do("call CampMgr HideSection", "show"));
+            Assert.Contains("title: Camp", Do("press Back", "show"));
             Assert.False(Object.FindObjectOfType<Barracks>().panel.IsVisible);
-            Assert.Contains("title: Quest", Do("tap 141 547", "show"));
-            Assert.Contains("title: Shop", Do("call CampMgr ViewGemShop", "show"));
+            Assert.Contains("no control Back to press", Do("press Back"));
+            Assert.Contains("title: Camp", Do("tap 141 547", "show"));   // the altar is no picker: its menu button opens it
+            Assert.Contains("title: Quest", Do("press quest_btn", "show"));
+            Assert.Contains("title: Shop", Do("press gemshop_btn", "show"));
         }
 
         [Fact]
