@@ -17,17 +17,17 @@ namespace Tests.Camp
         public void I1_OpenTheInventory_ListsTheEquippedWeapon()
         {
             Camp("i1-device-0001", (st, ch) => st.AddItem(ch, 90000, 5));
-            string shown = Do("call CampMgr ViewBarracks", "show");
+            string shown = Do("press inventory_btn", "show");
             Shows(shown, "title: Inventory", "Name: Novice Gauntlet", "Equip");
-            Assert.Contains("Name: Novice Armour", Do("call CampMgr HideSection", "call CampMgr ViewBarracks Upper", "show"));
-            Shows(Do("call CampMgr HideSection", "call CampMgr ViewBarracks Material", "show"), "Name: Iron Ore", "Count: x5");
+            Assert.Contains("Name: Novice Armour", Do("press Armors", "press Upper", "show"));
+            Shows(Do("press Expendables", "show"), "Name: Iron Ore", "Count: x5");
         }
 
         [Fact]
         public void I2_InspectAnItem_ShowsItsInformationAndButtons()
         {
             Camp("i2-device-0001");
-            string shown = Do("call CampMgr ViewBarracks", "press Item", "show");
+            string shown = Do("press inventory_btn", "press Item", "show");
             Assert.Contains("item_name: Novice Gauntlet", shown);
             Assert.Contains("AttackValue: 20", shown);
             Barracks barracks = Object.FindObjectOfType<Barracks>();
@@ -43,7 +43,7 @@ namespace Tests.Camp
         public void I3_Equip_EquipsTheSelectedItem()
         {
             Camp("i3-device-0001", (st, ch) => st.AddItem(ch, 30000, 1));
-            Do("call CampMgr ViewBarracks", "press Item 1", "call Barracks EquipItem");
+            Do("press inventory_btn", "press Item 1", "press equip_button");
             Assert.Equal(BMNet.InventoryData.ITEM_STATE.EQUIP, Item("i3-device-0001", 30000, 1).item_state);
             Assert.Equal(BMNet.InventoryData.ITEM_STATE.IDLE, Item("i3-device-0001", 30000, 0).item_state);
         }
@@ -52,11 +52,11 @@ namespace Tests.Camp
         public void I4_Sell_NothingSelectedOpensNothingThenSellsThree()
         {
             Camp("i4-device-0001", (st, ch) => st.AddItem(ch, 90000, 5));
-            Assert.DoesNotContain("sell_panel", Do("call CampMgr ViewBarracks", "call Barracks SellItem", "show"));
-            string shown = Do("type strip 3", "press Item", "call Barracks SellItem", "press up", "press up", "show");
+            Assert.DoesNotContain("sell_panel", Do("press inventory_btn", "press sell_button", "show"));
+            string shown = Do("type strip 3", "press Item", "press sell_button", "press up", "press up", "show");
             Assert.Contains("count: 3 / 5", shown);
             Assert.Contains("price: [sprite \"Icon_Gold\"] 30", shown);
-            Assert.Contains("gold: 1,030", Do("call SellConfirm SellItem", "show"));
+            Assert.Contains("gold: 1,030", Do("press Sell", "show"));
             Assert.Equal(2, Item("i4-device-0001", 90000).item_count);
         }
 
@@ -64,10 +64,10 @@ namespace Tests.Camp
         public void I5_UpgradeWithStones_RaisesTheGrade()
         {
             Camp("i5-device-0001", (st, ch) => st.AddItem(ch, 91000, 10));
-            Do("call CampMgr ViewBarracks", "press Item", "call Barracks UpgradeItem");
-            Assert.Contains("Choose upgrade stones first.", Do("call UpgradeConfirm StartUpgrade", "show"));
-            Assert.Contains("price: [sprite \"Icon_Gold\"] 1,000", Do("call UpgradeConfirm AutoSelect", "show"));
-            string shown = Do("call UpgradeConfirm StartUpgrade", "show");
+            Do("press inventory_btn", "press Item", "press upgrade_button");
+            Assert.Contains("Choose upgrade stones first.", Do("press Upgrade", "show"));
+            Assert.Contains("price: [sprite \"Icon_Gold\"] 1,000", Do("press Auto", "show"));
+            string shown = Do("press Upgrade", "show");
             Assert.Contains("item_name: Novice Gauntlet +1", shown);
             Assert.Contains("CriticalValue: 7%", shown);
             Assert.Contains("gold: 0", shown);
@@ -78,7 +78,7 @@ namespace Tests.Camp
         public void I5_NotEnoughGold_AutoSelectStopsWithAToast()
         {
             Camp("i5-device-0002", (st, ch) => { ch.gold = 300; st.AddItem(ch, 91000, 10); });
-            string shown = Do("call CampMgr ViewBarracks", "press Item", "call Barracks UpgradeItem", "call UpgradeConfirm AutoSelect", "show");
+            string shown = Do("press inventory_btn", "press Item", "press upgrade_button", "press Auto", "show");
             Assert.Contains("Not enough gold.", shown);
             Assert.Contains("Count: 3 / 10", shown);
         }
@@ -87,25 +87,25 @@ namespace Tests.Camp
         public void I6_SocketAShard_FillsTheFirstSlot()
         {
             Camp("i6-device-0001", (st, ch) => st.AddItem(ch, 92000, 2));
-            Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
+            Do("press inventory_btn", "press Item", "press enchant_button");
             Assert.Contains("ShardName: Shard of Might", Do("press View", "press Socket", "show"));
             Assert.Equal(92000, Item("i6-device-0001", 30000).item_socket1);
             Assert.Equal(1, Item("i6-device-0001", 92000).item_count);
         }
 
         [Fact]
-        public void I6_ItemWithoutSlots_ShowsANoSlotToast()
+        public void I6_Accessory_HasNoEnchantButton()
         {
             Camp("i6-device-0002", (st, ch) => st.AddItem(ch, 80000, 1));
-            Assert.Contains("No empty shard slot.", Do("call CampMgr ViewBarracks", "type strip 2", "press Item", "call Barracks EnchantItem", "show"));
+            Assert.Contains("no control enchant_button to press", Do("press inventory_btn", "type strip 2", "press Item", "press enchant_button"));
         }
 
         [Fact]
         public void I7_RemoveAShard_DestroysIt()
         {
             Camp("i7-device-0001", (st, ch) => ch.inven.Values.First(i => i.item_index == 30000).item_socket1 = 92000);
-            Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
-            Assert.Contains("ShardName: Empty", Do("call EnchantConfirm RemoveSlot1", "show"));
+            Do("press inventory_btn", "press Item", "press enchant_button");
+            Assert.Contains("ShardName: Empty", Do("press Remove", "show"));
             Assert.Equal(0, Item("i7-device-0001", 30000).item_socket1);
             Server(s => Assert.DoesNotContain(Char("i7-device-0001").inven.Values, i => i.item_index == 92000));
         }
@@ -114,9 +114,9 @@ namespace Tests.Camp
         public void I8_KeepAShard_PaysAGemAndReturnsIt()
         {
             Camp("i8-device-0001", (st, ch) => { st.users[ch.user_sn].cash = 50; ch.inven.Values.First(i => i.item_index == 30000).item_socket1 = 92000; });
-            Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
-            Assert.Contains("Price: [sprite \"Icon_Gem\"] 1", Do("call EnchantConfirm PreserveSlot1", "show"));
-            string shown = Do("call Popup OnOK", "show");
+            Do("press inventory_btn", "press Item", "press enchant_button");
+            Assert.Contains("Price: [sprite \"Icon_Gem\"] 1", Do("press Preserve", "show"));
+            string shown = Do("press OK", "show");
             Assert.Contains("ShardName: Empty", shown);
             Assert.Contains("gem: 49", shown);
             Assert.Equal(1, Item("i8-device-0001", 92000).item_count);
@@ -126,8 +126,8 @@ namespace Tests.Camp
         public void I8_NotEnoughGems_ShowsAPopupAndKeepsTheShard()
         {
             Camp("i8-device-0002", (st, ch) => { st.users[ch.user_sn].cash = 0; ch.inven.Values.First(i => i.item_index == 30000).item_socket1 = 92000; });
-            Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
-            Assert.Contains("Not enough gems.", Do("call EnchantConfirm PreserveSlot1", "show"));
+            Do("press inventory_btn", "press Item", "press enchant_button");
+            Assert.Contains("Not enough gems.", Do("press Preserve", "show"));
             Assert.Equal(92000, Item("i8-device-0002", 30000).item_socket1);
         }
 
@@ -135,10 +135,10 @@ namespace Tests.Camp
         public void I9_GoToManufacture_OpensThatTypesRecipes()
         {
             Camp("i9-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 93000, 2); });
-            string shown = Do("call CampMgr ViewBarracks", "call Barracks GoToManufacture", "show");
+            string shown = Do("press inventory_btn", "press to_manufacture", "show");
             Assert.Contains("title: Manufacture", shown);
             Assert.Contains("Name: Novice Gauntlet +1", shown);
-            shown = Do("call CampMgr HideSection", "call CampMgr ViewBarracks Recovery", "press Item", "call Barracks GoToManufacture", "show");
+            shown = Do("press Back", "press inventory_btn", "press Expendables", "press Recovery", "press Item", "press to_manufacture", "show");
             Assert.Contains("Name: Recovery Potion", shown);
             Assert.DoesNotContain("Name: Novice Gauntlet +1", shown);
         }
