@@ -37,7 +37,7 @@ namespace Tests.Camp
         public void K3_Tooltip_ShowsTheKeywordsTooltipAndHides()
         {
             Camp("k3-device-0001", (st, ch) => ch.exp = 1000);
-            Do("call CampMgr ViewManufacture");
+            Do("press manufacture_btn");
             var sprites = dfControl.VisibleControls().Where(c => c.name == "Sprite").ToList();
             int icon = sprites.FindIndex(c => c.Parent.name == "material2");
             Assert.Contains("tooltip: Iron Ore: mined in the Ruin Village", Do("hover Sprite " + icon, "show"));
@@ -65,7 +65,7 @@ namespace Tests.Camp
         public void K6_AchievementComplete_ShowsTheBanner()
         {
             Camp("k6-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 90000, 3); st.AddItem(ch, 90002, 2); });
-            Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press ManufactureItem", "call ManufactureConfirm StartManufacture");
+            Do("press manufacture_btn", "press Craft", "press ManufactureItem", "press make");
             Assert.Equal("Achievement: Smith", CampMgr.Instance.achievementPanel.GetComponentInChildren<dfLabel>().Text);
         }
 
