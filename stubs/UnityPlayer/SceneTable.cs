@@ -121,7 +121,7 @@ namespace UnityPlayer
         {
             var tabs = made.OfType<TabController>().First();
             var gui = made.OfType<CreateCharacterGUI>().First();
-            var panel = gui.gameObject.AddComponent<dfPanel>();
+            var panel = gui.GetComponent<dfPanel>();
             var strip = (dfTabstrip)Control(typeof(dfTabstrip), panel.transform, "strip");
             var pages = (dfPanel)Control(typeof(dfPanel), panel.transform, "pages");
             foreach (BMNet.ItemType type in new[] { BMNet.ItemType.Disposable, BMNet.ItemType.Strong, BMNet.ItemType.Legendary })

@@ -116,21 +116,21 @@ namespace Tests.Start
         protected void GuestLogin(string device)
         {
             Boot(device);
-            Assert.Contains("Guest Login", Do("call LoginGUI LoginUseDevice", "show"));
-            Do("call Popup OnOK");
+            Assert.Contains("Name: Guest Login", Do("press guest_login", "show"));
+            Do("press OK");
         }
 
         // A new player with a character, left where character creation ends (the prologue).
         protected void NewPlayer(string device, string name)
         {
             GuestLogin(device);
-            Do("type nickname " + name, "call CreateCharacterGUI OnDecide");
+            Do("type nickname " + name, "press Decide");
         }
 
         protected void Login(string device)
         {
             Boot(device);
-            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+            Do("press guest_login", "press OK");
         }
 
         // A new character in the camp; setup sets its server-side state before that login.

@@ -50,8 +50,8 @@ namespace Tests.Start
         {
             NewPlayer("b4-device-0001", "Campb4");
             Boot("b4-device-0001");
-            Do("call LoginGUI LoginUseDevice");
-            UnityEngine.Object.FindObjectOfType<Popup>().OnOK();
+            Do("press guest_login");
+            dfControl.FindVisible("OK").DoClick();   // pressed without waiting: the loading screen shows
             for (int i = 0; i < 3000 && string.IsNullOrEmpty(dfControl.FindVisible("description")?.ShownText); i++) { Engine.Step(); Thread.Sleep(1); }
             Assert.Equal("Guard at the right moment to stagger your enemy.", dfControl.FindVisible("tip").ShownText);
             Assert.Equal("Loading...", dfControl.FindVisible("description").ShownText);
@@ -70,11 +70,11 @@ namespace Tests.Start
             down.Start();
             new Thread(() => { try { while (true) down.AcceptTcpClient().Close(); } catch (SocketException) { } }) { IsBackground = true }.Start();
             client.GetType().GetField("serverURL", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(client, "http://127.0.0.1:" + ((IPEndPoint)down.LocalEndpoint).Port + "/game/proxy");
-            string shown = Do("call LoginGUI LoginUseDevice", "call Popup OnOK", "show");
+            string shown = Do("press guest_login", "press OK", "show");
             Assert.Contains("Could not reach the server.", shown);
             loaded.Clear();
             client.GetType().GetField("serverURL", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(client, "http://127.0.0.1:" + port + "/game/proxy");
-            Do("call Popup OnOK");
+            Do("press OK");
             down.Stop();
             Assert.Equal(new[] { "Update", "Login" }, loaded);
         }
@@ -94,7 +94,7 @@ namespace Tests.Start
             Thread.Sleep(2100);
             Assert.Contains("No input for a long time.", Do("wait 1", "show"));
             loaded.Clear();
-            Do("call Popup OnOK");
+            Do("press OK");
             Assert.Equal("Update", loaded.First());
         }
 
@@ -118,7 +118,7 @@ namespace Tests.Start
         {
             Boot("l1-device-0001");
             Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", "g-l1-player:L1 Player");
-            Assert.Contains("nickname", Do("call LoginGUI LoginUseSNS", "show"));
+            Assert.Contains("nickname", Do("press sns_login", "show"));
             Assert.Equal("g-l1-player", User("l1-device-0001").sns_sn);
         }
 
@@ -134,11 +134,11 @@ namespace Tests.Start
         public void L3_MoveGuestToGooglePlay_GoesBackToLogin()
         {
             ToCamp("l3-device-0001");
-            Assert.Contains("Link this account to Google Play?", Do("call CampMgr GameCenter", "show"));
-            Do("call Popup OnOK");
+            Assert.Contains("Link this account to Google Play?", Do("press sns", "show"));
+            Do("press OK");
             Assert.Contains("sns_label: Google Play Login", Do("show"));
             Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", "g-l3-player:L3 Player");
-            Do("call LoginGUI LoginUseSNS");
+            Do("press sns_login");
             Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
             Assert.Equal("g-l3-player", User("l3-device-0001").sns_sn);
             Assert.Equal("Campl3", Char("l3-device-0001").name);
@@ -167,7 +167,7 @@ namespace Tests.Start
         public void C2_NameAndCreate_PlaysThePrologue()
         {
             GuestLogin("c2-device-0001");
-            Do("type nickname Hero C2", "call CreateCharacterGUI OnDecide");
+            Do("type nickname Hero C2", "press Decide");
             Assert.Equal("HeroC2", Char("c2-device-0001").name);
             Assert.Equal(User("c2-device-0001").cash, Player.Instance.Gem);
             Assert.NotNull(GameMgr.quest);
@@ -178,8 +178,8 @@ namespace Tests.Start
         public void C2_UntouchedOrEmptyNickname_IsRefused()
         {
             GuestLogin("c2-device-0002");
-            Assert.Contains("This nickname cannot be used.", Do("call CreateCharacterGUI OnDecide", "show"));
-            Assert.Contains("This nickname cannot be used.", Do("call Popup OnOK", "type nickname  ", "call CreateCharacterGUI OnDecide", "show"));
+            Assert.Contains("This nickname cannot be used.", Do("press Decide", "show"));
+            Assert.Contains("This nickname cannot be used.", Do("press OK", "type nickname  ", "press Decide", "show"));
             Assert.Equal(0, User("c2-device-0002").character_sn);
         }
     }

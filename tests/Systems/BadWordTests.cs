@@ -9,8 +9,8 @@ namespace Tests.Systems
     {
         bool Refused(string name)
         {
-            bool refused = Do("type nickname " + name, "call CreateCharacterGUI OnDecide", "show").Contains("This nickname cannot be used.");
-            if (refused) Do("call Popup OnOK");
+            bool refused = Do("type nickname " + name, "press Decide", "show").Contains("This nickname cannot be used.");
+            if (refused) Do("press OK");
             return refused;
         }
 
