@@ -16,8 +16,8 @@ namespace Tests.CampPact
             {
                 Boot(device);
                 Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", player_id + ":Player " + player_id);
-                Do("call LoginGUI LoginUseSNS");
-                if (i == 0) Do("type nickname Camp" + device.Substring(0, 2), "call CreateCharacterGUI OnDecide");
+                Do("press sns_login");
+                if (i == 0) Do("type nickname Camp" + device.Substring(0, 2), "press Decide");
             }
             Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
         }
@@ -25,9 +25,9 @@ namespace Tests.CampPact
         string Export(string device, string player_id)
         {
             GooglePlayCamp(device, player_id);
-            string s = Do("call CampMgr ViewOption", "call Option OpenAccountLink", "call DeviceLink Export", "show");
+            string s = Do("press option_btn", "press AccountLink", "press Export", "show");
             Assert.Contains("LinkSame: Link", s);
-            Do("call DeviceLink LinkDifferentDevice");
+            Do("press LinkDiff");
             return dfControl.FindVisible("code_output").ShownText;
         }
 
@@ -43,7 +43,7 @@ namespace Tests.CampPact
         public void D1_WithoutGooglePlay_NoCode()
         {
             ToCamp("e1-device-0001");
-            Do("call CampMgr ViewOption", "call Option OpenAccountLink", "call DeviceLink Export", "call DeviceLink LinkDifferentDevice");
+            Do("press option_btn", "press AccountLink", "press Export", "press LinkDiff");
             Assert.True(string.IsNullOrEmpty(dfControl.FindVisible("code_output").ShownText));
             lock (GameServer.Program.store.sync) Assert.DoesNotContain(User("e1-device-0001").user_sn, GameServer.Program.store.cert_codes.Values);
         }
@@ -55,9 +55,9 @@ namespace Tests.CampPact
             GooglePlayCamp("d3-device-0002", "gp-d3");
             Assert.Equal("Campd3", Player.Instance.Name);
             loaded.Clear();
-            Do("call CampMgr ViewOption", "call Option OpenAccountLink", "call DeviceLink Import", "type code_input " + code, "call DeviceLink Link", "wait 2");
+            Do("press option_btn", "press AccountLink", "press Import", "type code_input " + code, "press Link", "wait 2");
             Assert.Equal(new[] { "Update", "Login" }, loaded);
-            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+            Do("press guest_login", "press OK");
             Assert.Equal("Campd2", Player.Instance.Name);
         }
 
@@ -65,7 +65,7 @@ namespace Tests.CampPact
         public void D2_WrongCode_TheServerRefusesIt()
         {
             GooglePlayCamp("d4-device-0001", "gp-d4");
-            string s = Do("call CampMgr ViewOption", "call Option OpenAccountLink", "call DeviceLink Import", "type code_input 12", "call DeviceLink Link", "show");
+            string s = Do("press option_btn", "press AccountLink", "press Import", "type code_input 12", "press Link", "show");
             Assert.Contains("ToastText: The link code is wrong or has expired.", s);
             Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
             Assert.Contains("d4-device-0001", User("d4-device-0001").devices);

@@ -19,7 +19,7 @@ namespace Tests.CampPact
         public void O1_OpenOptions_ShowsTheSavedValues()
         {
             ToCamp("o1-device-0001");
-            string s = Do("call CampMgr ViewOption", "show");
+            string s = Do("press option_btn", "show");
             Shows(s, "title: Options", "bgm: 1", "use_light: [x] Light", "use_everyplay: [ ] Everyplay", "language: English", "version: v1.0");
             Assert.DoesNotContain("The options were saved.", s);
         }
@@ -28,7 +28,7 @@ namespace Tests.CampPact
         public void O2_VolumeSlidersApplyAtOnce()
         {
             ToCamp("o2-device-0001");
-            Do("call CampMgr ViewOption", "type bgm 0.25", "type etc 0.5");
+            Do("press option_btn", "type bgm 0.25", "type etc 0.5");
             Assert.Equal(0.25f, Category("BGM"));
             Assert.Equal(0.5f, Category("SFX"));
         }
@@ -37,11 +37,11 @@ namespace Tests.CampPact
         public void O3_SaveOptions_LightOffRestartsTheGame()
         {
             ToCamp("o3-device-0001");
-            string s = Do("call CampMgr ViewOption", "type bgm 0.5", "type use_light false", "show");
+            string s = Do("press option_btn", "type bgm 0.5", "type use_light false", "show");
             Assert.Contains("use_shadow: [ ] Shadow", s);
             s = Do("type use_bloom true", "show");
             Assert.Contains("The options were saved.", s);
-            s = Do("call CampMgr HideSection", "show");
+            s = Do("press Back", "show");
             Assert.Contains("The game restarts to apply the options. Apply now?", s);
             bool light; float bgm;
             Assert.True(SaveDataMgr.LoadApplicationData("?tag=USELIGHT", out light));
@@ -49,7 +49,7 @@ namespace Tests.CampPact
             Assert.True(SaveDataMgr.LoadApplicationData("?tag=BGMVOLUME", out bgm));
             Assert.Equal(0.5f, bgm);
             loaded.Clear();
-            Do("call Popup OnOK", "wait 2");
+            Do("press OK", "wait 2");
             Assert.Equal(new[] { "Update", "Login" }, loaded);
         }
 
@@ -57,7 +57,7 @@ namespace Tests.CampPact
         public void O3_LanguageChange_RestartsInKorean()
         {
             ToCamp("o4-device-0001");
-            Do("call CampMgr ViewOption", "type language 한국어", "call CampMgr HideSection", "call Popup OnOK", "wait 2");
+            Do("press option_btn", "type language 한국어", "press Back", "press OK", "wait 2");
             Assert.Contains("sns_label: 구글 플레이 로그인", Do("show"));
         }
 
@@ -65,7 +65,7 @@ namespace Tests.CampPact
         public void O3_NothingChanged_NoRestart()
         {
             ToCamp("o5-device-0001");
-            string s = Do("call CampMgr ViewOption", "call CampMgr HideSection", "show");
+            string s = Do("press option_btn", "press Back", "show");
             Assert.DoesNotContain("Apply now?", s);
             Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
         }
@@ -74,7 +74,7 @@ namespace Tests.CampPact
         public void O4_PrivacyPolicyAndTerms_OpenTheSite()
         {
             ToCamp("o6-device-0001");
-            string p = Printed("call CampMgr ViewOption", "call Option PrivacyPolicy", "call Option AccessTerms");
+            string p = Printed("press option_btn", "press PrivacyPolicy", "press AccessTerms");
             Assert.Contains("OpenURL: http://www.studio.example/Main/PrivacyPolicy", p);
             Assert.Contains("OpenURL: http://www.studio.example/Main/TermsofService", p);
         }
@@ -83,7 +83,7 @@ namespace Tests.CampPact
         public void O5_EveryplayVideos()
         {
             ToCamp("o7-device-0001");
-            Assert.Contains("Everyplay: Show", Printed("call CampMgr ViewOption", "call Option ShowEveryPlay"));
+            Assert.Contains("Everyplay: Show", Printed("press option_btn", "press EveryplayVideos"));
         }
 
         [Fact]
@@ -91,8 +91,8 @@ namespace Tests.CampPact
         {
             ToCamp("o8-device-0001");
             Assert.DoesNotContain("rec_btn", Do("show"));
-            Do("call CampMgr ViewOption", "type use_everyplay true", "call CampMgr HideSection", "call Popup OnOK", "wait 2");
-            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+            Do("press option_btn", "type use_everyplay true", "press Back", "press OK", "wait 2");
+            Do("press guest_login", "press OK");
             Assert.Contains("rec_btn", Do("show"));
             Assert.Contains("Everyplay: StartRecording (max 5 min", Printed("press rec_btn"));
             Assert.True(GameCore.IsRecording());
