@@ -16,7 +16,7 @@ namespace Tests.CampPact
         public void N1_Notices_LoadAndCloseFromThePage()
         {
             ToCamp("n1-device-0001");
-            string p = Printed("call CampMgr ViewNotice");
+            string p = Printed("press notice_btn");
             Assert.Contains("UniWebView: Load http://notice.ire.studio.example/Notice/NotiList/EN", p);
             Assert.Contains("UniWebView: Show http://notice.ire.studio.example/Notice/NotiList/EN", p);
             Assert.Contains("title: Notice", Do("show"));
@@ -30,7 +30,7 @@ namespace Tests.CampPact
         public void N1_OtherPageMessages_KeepTheNotices()
         {
             ToCamp("n2-device-0001");
-            Do("call CampMgr ViewNotice", "call UniWebView Receive uniwebview://open?id=3");
+            Do("press notice_btn", "call UniWebView Receive uniwebview://open?id=3");
             Assert.Contains("title: Notice", Do("show"));
         }
 
@@ -38,7 +38,7 @@ namespace Tests.CampPact
         public void N2_Guide_BackButtonCloses()
         {
             ToCamp("n3-device-0001");
-            Assert.Contains("UniWebView: Load http://notice.ire.studio.example/Guide/GuideList/EN", Printed("call CampMgr ViewGuide"));
+            Assert.Contains("UniWebView: Load http://notice.ire.studio.example/Guide/GuideList/EN", Printed("press guide_btn"));
             Assert.Contains("title: Guide", Do("show"));
             Assert.Contains("UniWebView: Hide", Printed("call UniWebView Back"));
             Assert.Contains("title: Camp", Do("show"));
@@ -76,7 +76,7 @@ namespace Tests.CampPact
                 catch (Exception) { }
             }) { IsBackground = true }.Start();
             ToCamp("n4-device-0001");
-            Do("call CampMgr ViewNotice");
+            Do("press notice_btn");
             var banner = (dfWebSprite)dfControl.FindVisible("banner");
             banner.URL = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/notice/banner.png";
             Do("wait 1");

@@ -42,7 +42,7 @@ namespace Tests.CampPact
         public void V1_BelowLevel10_OnlyAToast()
         {
             ToCamp("w1-device-0002");
-            string s = Do("call CampMgr ViewBloodPact", "show");
+            string s = Do("press bloodpact_btn", "show");
             Assert.Contains("Requires level 10", s);
             Assert.DoesNotContain("corruptPanel", s);
             Assert.DoesNotContain("pactPanel", s);
@@ -67,7 +67,7 @@ namespace Tests.CampPact
         public void V2_RecordsAndRanking()
         {
             var x = Records("v2-device-0001", "x2-device-0001");
-            string s = Do("call CampMgr ViewBloodPact", "show");
+            string s = Do("press bloodpact_btn", "show");
             Shows(s, "Result: Salvation lost", "Retry: Retry", "Price: [sprite \"Icon_Bone\"] 20", "Result: Fell to a corrupt", "Retry: Revenge",
                 "Price: [sprite \"Icon_Bone\"] 40", "Time: 2h ago", "Time: 1h ago");
             var rows = dfControl.VisibleControls().Where(c => c.name == "RankList").ToList();
@@ -82,7 +82,7 @@ namespace Tests.CampPact
         {
             Corrupt("x3-device-0001");
             Level10("v3-device-0001", true);
-            Do("call CampMgr ViewBloodPact", "press Salvation", "wait 2");
+            Do("press bloodpact_btn", "press Salvation", "wait 2");
             var c = Char("v3-device-0001");
             Assert.Equal(70, c.bone);
             Assert.Equal(10, c.matches.Single().play_type);
@@ -97,7 +97,7 @@ namespace Tests.CampPact
         {
             Corrupt("y3-device-0001");
             Level10("w3-device-0001", true, 10);
-            string s = Do("call CampMgr ViewBloodPact", "press Salvation", "show");
+            string s = Do("press bloodpact_btn", "press Salvation", "show");
             Assert.Contains("Not enough bones.", s);
             Assert.Contains("Req_BloodPactMatchStart -> Res_BloodPactMatchStart error_code=" + (int)SERVER_ERROR.SHORTAGE_BONE, Printed("press OK", "wait 2"));
             Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
@@ -107,21 +107,22 @@ namespace Tests.CampPact
         public void V4_RetryFromARecord()
         {
             Records("v4-device-0001", "x4-device-0001");
-            Do("call CampMgr ViewBloodPact", "press Retry", "wait 2");
+            Do("press option_btn", "type use_everyplay true", "press Back", "press OK", "wait 2", "press guest_login", "press OK");   // the record button shows
+            Do("press bloodpact_btn", "press Retry", "wait 2");
             var c = Char("v4-device-0001");
             Assert.Equal(80, c.bone);
             Assert.Contains(c.matches, m => m.play_type == 12);
             Assert.InRange(GameMgr.quest_data.Index, 29800, 29802);
             Assert.Equal(QuestType.SalvationRetry, GameMgr.quest_data.QuestType);
             Assert.Equal(new[] { "Loading", GameMgr.quest_data.Scene }, loaded.Skip(loaded.Count - 2));
-            Assert.Contains("scene_name=" + GameMgr.quest_data.Scene, Printed("call PlayerHUD EveryPlay", "call PlayerHUD EveryPlay"));
+            Assert.Contains("scene_name=" + GameMgr.quest_data.Scene, Printed("press rec_btn", "press rec_btn"));
         }
 
         [Fact]
         public void V4_RevengeShortOfBone_ShowsAPopup()
         {
             Records("w4-device-0001", "y4-device-0001", 30);
-            string s = Do("call CampMgr ViewBloodPact", "press Retry 1", "show");
+            string s = Do("press bloodpact_btn", "press Retry 1", "show");
             Assert.Contains("Not enough bones.", s);
             Assert.Equal(30, Char("w4-device-0001").bone);
         }
@@ -130,7 +131,7 @@ namespace Tests.CampPact
         public void V5_ViewAPlayer()
         {
             var x = Records("v5-device-0001", "x5-device-0001");
-            Do("call CampMgr ViewBloodPact");
+            Do("press bloodpact_btn");
             int row = dfControl.VisibleControls().Where(c => c.name == "Info").ToList().FindIndex(c => c.Parent.name == "RecordList");
             string s = Do("press Info " + row, "show");
             Assert.Contains("user_tip: " + string.Format(Util.LocalizedContentsString("FRIENDSINFORMATION"), x.name), s);
@@ -148,7 +149,7 @@ namespace Tests.CampPact
         public void V6_HideFromAttacks()
         {
             Level10("v6-device-0001", true);
-            string s = Do("call CampMgr HideBloodPact", "show");
+            string s = Do("press hide", "show");
             Assert.Contains("Hide from blood pact hunters for a while?", s);
             s = Do("press OK", "show");
             Assert.Equal(40, User("v6-device-0001").cash);
@@ -162,7 +163,7 @@ namespace Tests.CampPact
         public void V6_WithoutThePact_NothingHappens()
         {
             Level10("w6-device-0001");
-            string s = Do("call CampMgr HideBloodPact", "show");
+            string s = Do("press hide", "show");
             Assert.DoesNotContain("Hide from blood pact hunters", s);
             Assert.Equal(50, User("w6-device-0001").cash);
         }
@@ -172,7 +173,7 @@ namespace Tests.CampPact
         {
             Level10("x6-device-0001", true);
             Server(s => User("x6-device-0001").cash = 5);
-            string s = Do("call CampMgr HideBloodPact", "press OK", "show");
+            string s = Do("press hide", "press OK", "show");
             Assert.Contains("ToastText: " + Util.LocalizedContentsString("SHORTAGE_GEM"), s);
             Assert.Contains("hideTime: Hide", s);
             Assert.False(Player.Instance.IsHiding);
@@ -182,7 +183,7 @@ namespace Tests.CampPact
         public void V7_CompensationPanel()
         {
             Level10("v7-device-0001", true);
-            Assert.DoesNotContain("Weekly rewards", Do("call CampMgr ViewBloodPact", "show"));
+            Assert.DoesNotContain("Weekly rewards", Do("press bloodpact_btn", "show"));
             Assert.Contains("Weekly rewards", Do("press Compensation", "show"));
             Assert.DoesNotContain("Weekly rewards", Do("press Close", "show"));
         }
