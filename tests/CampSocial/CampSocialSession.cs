@@ -30,7 +30,7 @@ namespace Tests.CampSocial
         protected void Veteran(string device)
         {
             Cleared(device, 20005);
-            Do("call CampMgr ViewAltar", "call CampMgr HideSection");
+            Do("press quest_btn", "press Back");
         }
 
         // The visible text of a control, null if none is shown.

@@ -20,12 +20,12 @@ namespace Tests.CampSocial
         {
             string a = Unique("f1-");
             ToCamp(a, Unique("F1a"));
-            Do("call CampMgr ViewFriends");
+            Do("press friends_btn");
             Assert.Equal("Clear The Hound's Den 1 first.", Toast());
             Assert.Null(Shown("friendsCount"));
 
             Veteran(a);
-            Do("call CampMgr ViewFriends");
+            Do("press friends_btn");
             Assert.Equal("Friends", Shown("title"));
             Assert.Equal("Friends 0", Shown("friendsCount"));
             Assert.True(SaveDataMgr.ExistUserData("?tag=FIRSTFRIENDS"));
@@ -36,7 +36,7 @@ namespace Tests.CampSocial
         {
             string a = Unique("f2a-"), b = Unique("f2b-"), nb = Unique("F2b");
             Friends(a, Unique("F2a"), b, nb);
-            string shown = Do("call CampMgr ViewFriends", "show");
+            string shown = Do("press friends_btn", "show");
             Shows(shown, "Name: " + nb, "Level: 1Lv", "Summon: Summon ready");
             Assert.Equal("Friends 1", Shown("friendsCount"));
         }
@@ -46,7 +46,7 @@ namespace Tests.CampSocial
         {
             string a = Unique("f3a-"), b = Unique("f3b-"), nb = Unique("F3b");
             Friends(a, Unique("F3a"), b, nb);
-            Do("call CampMgr ViewFriends");
+            Do("press friends_btn");
             Do("press Remove " + Row("Remove", nb));
             Assert.Equal("Friends 0", Shown("friendsCount"));
             Assert.Empty(Char(a).friends);
@@ -60,7 +60,7 @@ namespace Tests.CampSocial
             NewPlayer(b, nb);
             ToCamp(a, Unique("F4a"));
             Veteran(a);
-            Assert.Contains("Name: " + nb, Do("call CampMgr ViewFriends", "type strip 1", "show"));
+            Assert.Contains("Name: " + nb, Do("press friends_btn", "type strip 1", "show"));
             string shown = Do("press Request " + Row("Request", nb), "show");
             Assert.DoesNotContain("Name: " + nb, shown);
             Assert.True(Server(s => s.requests.Exists(r => r.from == Char(a).character_sn && r.to == Char(b).character_sn)));
@@ -75,7 +75,7 @@ namespace Tests.CampSocial
             NewPlayer(Unique("f5b-"), nb);
             ToCamp(a, Unique("F5a"));
             Veteran(a);
-            Do("call CampMgr ViewFriends", "type strip 1", "type nickname " + nb, "press search");
+            Do("press friends_btn", "type strip 1", "type nickname " + nb, "press search");
             Assert.Equal(new[] { nb }, dfControl.VisibleControls().Where(c => c.name == "Name").Select(c => c.ShownText));
 
             Do("type nickname Nobody" + nb, "press search");
@@ -90,7 +90,7 @@ namespace Tests.CampSocial
             NewPlayer(c, nc);
             ToCamp(b, Unique("F6b"), (s, ch) => { Requested(a, b); Requested(c, b); });
             Assert.True(dfControl.FindVisible("friend_alram") != null);
-            string shown = Do("call CampMgr ViewFriends", "type strip 2", "show");
+            string shown = Do("press friends_btn", "type strip 2", "show");
             Assert.Contains("Name: " + na, shown);
             Assert.Contains("Name: " + nc, shown);
             Do("press Decline " + Row("Decline", nc));
@@ -106,7 +106,7 @@ namespace Tests.CampSocial
         {
             string a = Unique("f7a-"), b = Unique("f7b-"), nb = Unique("F7b");
             Friends(a, Unique("F7a"), b, nb);
-            Do("call CampMgr ViewFriends");
+            Do("press friends_btn");
             string shown = Do("press Info " + Row("Info", nb), "show");
             Assert.Equal(nb + "'s information", Shown("friends_tip"));
             Assert.Contains("Name: Novice Helm", shown);

@@ -22,7 +22,7 @@ namespace Tests.CampSocial
             string a = Unique("p1a-"), nb = Unique("P1b");
             NextDay(a, Unique("p1b-"), nb);
             Assert.True(Player.Instance.new_post);
-            string shown = Do("call CampMgr HideSection", "call CampMgr ViewPost", "show");
+            string shown = Do("press Back", "press post_btn", "show");
             Shows(shown, "Name: Daily attendance reward", "Count: Gold x100", "Name: " + nb + " judged you in a salvation.");
             Assert.False(Player.Instance.new_post);
             Assert.Null(Shown("post_alram"));
@@ -33,7 +33,7 @@ namespace Tests.CampSocial
         {
             string a = Unique("p2a-");
             ToCamp(a, Unique("P2a"), (s, c) => { s.Post(c, PostSendType.Attend, PostAttachType.Gold, 100, null); s.Post(c, PostSendType.RankReward, PostAttachType.Gem, 5, null); s.Post(c, PostSendType.Other, PostAttachType.Bone, 7, null); });
-            Do("call CampMgr ViewPost");
+            Do("press post_btn");
             Do("press Receive " + Row("Receive", "Daily attendance reward"));
             Assert.Equal("You received the reward.", Toast());
             Assert.Equal("1,100", Shown("gold"));
@@ -51,7 +51,7 @@ namespace Tests.CampSocial
         {
             string a = Unique("p3a-"), nb = Unique("P3b");
             NextDay(a, Unique("p3b-"), nb);
-            Do("call CampMgr HideSection", "call CampMgr ViewPost");
+            Do("press Back", "press post_btn");
             string shown = Do("press Info " + Row("Info", nb), "show");
             Assert.Equal(nb + "'s information", Shown("user_tip"));
             Assert.Contains("Name: Novice Gauntlet", shown);
@@ -66,7 +66,7 @@ namespace Tests.CampSocial
             string a = Unique("p4a-"), b = Unique("p4b-"), na = Unique("P4a"), nb = Unique("P4b");
             NewPlayer(b, nb);
             ToCamp(a, na, (s, c) => { s.Post(c, PostSendType.Corrupt, PostAttachType.None, 0, Char(b)); c.bloodpact = true; c.hide_end = DateTime.UtcNow.AddHours(1); });
-            Do("call CampMgr ViewPost");
+            Do("press post_btn");
             Assert.Contains("Starting this cancels your hiding. Continue?", Do("press Revenge", "show"));
             Do("press Close");
             Assert.Single(Char(a).posts);
@@ -87,12 +87,12 @@ namespace Tests.CampSocial
             Do("wait 4");
             Server(s => Char(b).bloodpact = true);
             Login(b);
-            Do("call CampMgr ViewPost");
+            Do("press post_btn");
             Assert.Contains("Name: " + na + " failed to take revenge on you.", Do("show"));
             Do("press Revenge", "wait 4", "call GameMgr KeyMotherEnd", "wait 3");
             Assert.Equal((int)PostSendType.Revenge, Char(a).posts.Single().post_type);
             Login(a);
-            Do("call CampMgr ViewPost");
+            Do("press post_btn");
             Assert.Contains("Name: " + nb + " took revenge on you.", Do("show"));
         }
     }

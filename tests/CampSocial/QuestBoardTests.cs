@@ -23,7 +23,7 @@ namespace Tests.CampSocial
         public void Q1_QuestBoard_ShowsTheActAndItsLocks()
         {
             string a = PastPrologue("q1");
-            string shown = Do("call CampMgr ViewAltar", "show");
+            string shown = Do("press quest_btn", "show");
             Assert.Equal("Quest", Shown("title"));
             Shows(shown, "Label: Prologue", "Title: Ruined Village Novice", "Title: Village Outskirts Novice", "Terms: Level 2 or higher",
                 "Terms: After clearing Village Outskirts 1");
@@ -37,7 +37,7 @@ namespace Tests.CampSocial
         public void Q2_Difficulty_ShowsTheBriefOrWhatIsMissing()
         {
             string a = PastPrologue("q2");
-            string shown = Do("call CampMgr ViewAltar", "show");
+            string shown = Do("press quest_btn", "show");
             Shows(shown, "GoalValue: Ruined Village", "EXPValue: 60", "GoldValue: 150", "RecommendLevelValue: Recommended level 1");
             Do("press L2");
             Assert.Equal("Clear Ruined Village 1 first.", Toast());
@@ -50,7 +50,7 @@ namespace Tests.CampSocial
         public void Q4_QuestGuide_ShowsMonstersAndGear()
         {
             string a = PastPrologue("q4");
-            string shown = Do("call CampMgr ViewAltar", "press Guide", "show");
+            string shown = Do("press quest_btn", "press Guide", "show");
             Assert.Equal("Ruined Village Novice", Shown("questName"));
             Shows(shown, "Name: Deadman", "Name: Undead Soldier", "Name: Novice Helm", "Button: Equipped", "Button: Manufacture");
             Do("press Button " + Button("Manufacture"));
@@ -60,7 +60,7 @@ namespace Tests.CampSocial
             Cleared(a, 20001);
             Server(s => { Char(a).exp = 1000; s.AddItem(Char(a), 55000, 1); s.AddItem(Char(a), 90001, 5); s.AddItem(Char(a), 90000, 2); });
             Login(a);
-            Do("call CampMgr ViewAltar", "press Guide");
+            Do("press quest_btn", "press Guide");
             Do("press Button " + Button("Manufacture"), "press ManufactureItem 1", "press make");
             Assert.Equal("Leather Armour", Shown("item_name"));
             Do("press close");
@@ -73,7 +73,7 @@ namespace Tests.CampSocial
             Cleared(a, 20005);
             Server(s => s.AddItem(Char(a), 41000, 1));
             Login(a);
-            Do("call CampMgr ViewAltar", "type strip 2", "press Guide");
+            Do("press quest_btn", "type strip 2", "press Guide");
             Assert.Contains("Name: Iron Lance", Do("show"));
             Do("press Button " + Button("Equip"));
             Assert.Equal(BMNet.InventoryData.ITEM_STATE.EQUIP, Char(a).inven.Values.Single(i => i.item_index == 41000).item_state);
@@ -89,11 +89,11 @@ namespace Tests.CampSocial
         {
             string a = Unique("q5-");
             ToCamp(a, Unique("Q5a"));
-            Assert.Contains("no control Read to press", Do("call CampMgr ViewAltar", "press Read"));
+            Assert.Contains("no control Read to press", Do("press quest_btn", "press Read"));
             Cleared(a, 20002);
             Server(s => Char(a).exp = 100);
             Login(a);
-            Do("call CampMgr ViewAltar", "press Read");
+            Do("press quest_btn", "press Read");
             Assert.Equal("A lone survivor tells of the night the village fell.", Shown("Contents"));
             Do("press OK");
             Assert.Null(Shown("Contents"));
@@ -105,7 +105,7 @@ namespace Tests.CampSocial
             string a = Unique("q6-");
             ToCamp(a, Unique("Q6a"));
             loaded.Clear();
-            Do("call CampMgr ViewAltar", "press Replay", "wait 2");
+            Do("press quest_btn", "press Replay", "wait 2");
             Assert.Equal(new[] { "Loading", "RuinVillage01" }, loaded.Take(2));
             Assert.Equal(QuestType.Prologue, GameMgr.quest_data.QuestType);
             Assert.Equal(20000, Char(a).play.quest_index);

@@ -18,7 +18,7 @@ namespace Tests.QuestFlow
         void Quest(string device, string name, Action<GameServer.Store, GameServer.Character> change = null)
         {
             ToCamp(device, name, change);
-            Do("call CampMgr ViewAltar", "press Start", "wait 4");
+            Do("press quest_btn", "press Start", "wait 4");
         }
 
         string Die(float seconds = 3)
@@ -31,7 +31,7 @@ namespace Tests.QuestFlow
         public void Q3_G1_G2_QuestChosenInTheCamp_IsCreatedOnTheServerBuiltAndStartsTheClock()
         {
             ToCamp("qf-g1-device", "QuestG1");
-            Do("call CampMgr ViewAltar", "press Start", "wait 1");
+            Do("press quest_btn", "press Start", "wait 1");
             Assert.Equal(new[] { "Camp", "Loading", "RuinVillage02" }, Last(3));
             Assert.Equal(20001, Char("qf-g1-device").play.quest_index);
             int act;
@@ -177,7 +177,7 @@ namespace Tests.QuestFlow
         {
             ToCamp(device + "-t", name + "T", (s, c) => c.bloodpact = true);
             ToCamp(device, name, (s, c) => { c.bloodpact = true; c.exp = 4500; c.hide_end = DateTime.UtcNow.AddMinutes(-1); });
-            Do("call CampMgr ViewBloodPact", "call Pact StartSalvation", "wait 4");
+            Do("press bloodpact_btn", "press Salvation", "wait 4");
         }
 
         [Fact]
@@ -210,7 +210,7 @@ namespace Tests.QuestFlow
         public void G25_Prologue_ShowsTheProphecyWithoutAClockAndEndsInTheCampAtDeath()
         {
             GuestLogin("qf-g25-device");
-            string shown = Do("type nickname ProG25", "call CreateCharacterGUI OnDecide", "show");
+            string shown = Do("type nickname ProG25", "press Decide", "show");
             Assert.Equal(new[] { "Loading", "RuinVillage01" }, Last(2));
             Assert.Contains("Contents: The prophecy has begun.", shown);
             Do("wait 10");
