@@ -72,6 +72,7 @@ namespace Tests.Camp
             Assert.Contains("CriticalValue: 7%", shown);
             Assert.Contains("gold: 0", shown);
             Assert.Equal(30001, Item("i5-device-0001", 30001).item_index);
+            Assert.DoesNotContain("upgrade_reward", Do("press Close", "show"));
         }
 
         [Fact]
