@@ -23,19 +23,21 @@ namespace Tests.Camp
         public void K2_OpenAndCloseASection_SetsTheTitleAndThePanel()
         {
             Camp("k2-device-0001");
-            Assert.Contains("title: Inventory", Do("call CampMgr ViewBarracks", "show"));
+            Assert.Contains("title: Inventory", Do("press inventory_btn", "show"));
             Assert.True(Object.FindObjectOfType<Barracks>().panel.IsVisible);
-            Assert.Contains("title: Camp", Do("call CampMgr HideSection", "show"));
+            Assert.Contains("title: Camp", Do("press Back", "show"));
             Assert.False(Object.FindObjectOfType<Barracks>().panel.IsVisible);
-            Assert.Contains("title: Quest", Do("tap 141 547", "show"));
-            Assert.Contains("title: Shop", Do("call CampMgr ViewGemShop", "show"));
+            Assert.Contains("no control Back to press", Do("press Back"));
+            Assert.Contains("title: Camp", Do("tap 141 547", "show"));   // the altar is no picker: its menu button opens it
+            Assert.Contains("title: Quest", Do("press quest_btn", "show"));
+            Assert.Contains("title: Shop", Do("press gemshop_btn", "show"));
         }
 
         [Fact]
         public void K3_Tooltip_ShowsTheKeywordsTooltipAndHides()
         {
             Camp("k3-device-0001", (st, ch) => ch.exp = 1000);
-            Do("call CampMgr ViewManufacture");
+            Do("press manufacture_btn");
             var sprites = dfControl.VisibleControls().Where(c => c.name == "Sprite").ToList();
             int icon = sprites.FindIndex(c => c.Parent.name == "material2");
             Assert.Contains("tooltip: Iron Ore: mined in the Ruin Village", Do("hover Sprite " + icon, "show"));
@@ -63,7 +65,7 @@ namespace Tests.Camp
         public void K6_AchievementComplete_ShowsTheBanner()
         {
             Camp("k6-device-0001", (st, ch) => { ch.exp = 1000; st.AddItem(ch, 90000, 3); st.AddItem(ch, 90002, 2); });
-            Do("call CampMgr ViewManufacture", "call Manufacture SelectManufacture", "press ManufactureItem", "call ManufactureConfirm StartManufacture");
+            Do("press manufacture_btn", "press Craft", "press ManufactureItem", "press make");
             Assert.Equal("Achievement: Smith", CampMgr.Instance.achievementPanel.GetComponentInChildren<dfLabel>().Text);
         }
 
