@@ -47,16 +47,23 @@ public static class MecanimEventManager
         eventDataSources = dataSources ?? new MecanimEventData[0];
     }
 
-    // Events of the loaded sources in the state whose time lies in (from, to].
+    // Events of the loaded sources in the state whose time lies in (from, to]; a state's hash is that of its own state machine
+    // and name, as Unity 4 gives it ("Attack.Right_Hook" for "Base Layer.Attack.Right_Hook").
     public static List<MecanimEvent> GetEvents(int stateHash, float from, float to)
     {
         var found = new List<MecanimEvent>();
         foreach (MecanimEventData data in eventDataSources)
             if (data != null && data.events != null)
                 foreach (MecanimEvent e in data.events)
-                    if (Animator.StringToHash(e.state) == stateHash && e.normalizedTime > from && e.normalizedTime <= to)
+                    if (StateHash(e.state) == stateHash && e.normalizedTime > from && e.normalizedTime <= to)
                         found.Add(e);
         return found;
+    }
+
+    static int StateHash(string path)
+    {
+        string[] p = path.Split('.');
+        return Animator.StringToHash(p.Length > 2 ? p[p.Length - 2] + "." + p[p.Length - 1] : path);
     }
 }
 

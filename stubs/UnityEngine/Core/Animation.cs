@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (Animator, AnimatorStateInfo, AnimatorTransitionInfo, Animation, AnimationClip): written from the project's callers; keeps parameters and states, moves no bones.
+// Stand-in for the Unity engine (Animator, AnimatorStateInfo, AnimatorTransitionInfo, Animation, AnimationClip; the transitions of an
+// animator controller): written from the project's callers; keeps parameters and states, follows the controller's transitions, moves no bones.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -19,6 +20,26 @@ namespace UnityEngine
         public float normalizedTime { get; internal set; }
     }
 
+    public enum AnimatorConditionMode { Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
+
+    [Serializable]
+    public class AnimatorCondition
+    {
+        public AnimatorConditionMode mode;
+        public string parameter;
+        public float threshold;
+    }
+
+    // A transition of the animator controller: from a state (full path, "Base Layer.Attack.Right_Hook") to another once every
+    // condition holds and, for exitTime > 0, the state's normalized time has reached it.
+    [Serializable]
+    public class AnimatorTransition
+    {
+        public string from, to;
+        public float exitTime;
+        public AnimatorCondition[] conditions = new AnimatorCondition[0];
+    }
+
     public class Animator : Behaviour
     {
         class State { public int hash; public float start, offset; }
@@ -28,6 +49,7 @@ namespace UnityEngine
         public float speed = 1f;
         public bool isHuman;
         public AnimatorUpdateMode updateMode;
+        public AnimatorTransition[] transitions = new AnimatorTransition[0];
         Dictionary<int, object> parameters = new Dictionary<int, object>();
         Dictionary<int, State> states = new Dictionary<int, State>();
 
@@ -85,6 +107,44 @@ namespace UnityEngine
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return new AnimatorTransitionInfo(); }
         public bool IsInTransition(int layerIndex) { return false; }
         public void Rebind() { states.Clear(); }
+
+        // Unity 4 names a state by its own state machine: "Base Layer.Idle", but "Attack.Right_Hook" for Base Layer.Attack.Right_Hook.
+        static int StateHash(string path)
+        {
+            string[] p = path.Split('.');
+            return StringToHash(p.Length > 2 ? p[p.Length - 2] + "." + p[p.Length - 1] : path);
+        }
+
+        bool Holds(AnimatorCondition c)
+        {
+            object v;
+            parameters.TryGetValue(StringToHash(c.parameter), out v);
+            float f = v is int ? (int)v : v is float ? (float)v : v is bool && (bool)v ? 1f : 0f;
+            switch (c.mode)
+            {
+                case AnimatorConditionMode.Greater: return f > c.threshold;
+                case AnimatorConditionMode.Less: return f < c.threshold;
+                case AnimatorConditionMode.Equals: return f == c.threshold;
+                default: return f != c.threshold;
+            }
+        }
+
+        // The animator's update after Update: each layer takes the first transition of its state that holds.
+        internal override void Tick()
+        {
+            if (!enabled || transitions.Length == 0) return;
+            for (int l = 0; l < layerCount; l++)
+            {
+                State s = Layer(l);
+                float time = GetCurrentAnimatorStateInfo(l).normalizedTime;
+                foreach (AnimatorTransition t in transitions)
+                    if (StateHash(t.from) == s.hash && time >= t.exitTime && Array.TrueForAll(t.conditions, Holds))
+                    {
+                        Set(l, StateHash(t.to), 0f);
+                        break;
+                    }
+            }
+        }
 
         T Get<T>(int id) { object v; return parameters.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
         public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }

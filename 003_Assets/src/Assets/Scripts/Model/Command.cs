@@ -2,6 +2,7 @@ public enum Command
 {
 	None = -1,
 	Run,
+	Attack,
 	Guard,
 	Evade,
 	ForwardStep,

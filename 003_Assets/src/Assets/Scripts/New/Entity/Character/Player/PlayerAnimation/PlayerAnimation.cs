@@ -128,6 +128,9 @@ public class PlayerAnimation : CharacterAnimation
 
 		switch (cmd)
 		{
+			case Command.Attack:
+				curCommand = Command.Attack;
+				break;
 			case Command.Skill1:
 			case Command.Skill2:
 				SkillTo(direction);
