@@ -303,7 +303,26 @@ public class dfControl : MonoBehaviour
 		if (strip != null) strip.SelectedIndex = strip.Controls.IndexOf(this);
 	}
 
-	public virtual bool SetByUser(string value) { return false; }
+	bool held;
+
+	// A plain control takes "X,Y": a finger held on it at X,Y from its centre (x right, y up); "0,0" lifts the finger.
+	public virtual bool SetByUser(string value)
+	{
+		string[] xy = value.Split(',');
+		float x, y;
+		if (!CanUse || xy.Length != 2 || !float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+			|| !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y)) return false;
+		var args = new dfMouseEventArgs(this);
+		if (x == 0f && y == 0f)
+		{
+			if (held) { held = false; RaiseMouse("MouseUp", args); RaiseMouse("MouseEnd", new dfMouseEventArgs(this)); }
+			return true;
+		}
+		args.Position += new Vector2(x, -y);
+		RaiseMouse(held ? "MouseMove" : "MouseDown", args);
+		held = true;
+		return true;
+	}
 
 	public virtual string ShownText { get { return null; } }
 

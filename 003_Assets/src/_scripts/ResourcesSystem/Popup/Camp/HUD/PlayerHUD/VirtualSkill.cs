@@ -1,6 +1,6 @@
 using UnityEngine;
 
-//@brief HUD 스킬 버튼: 누르면 플레이어에게 command를 보낸다.
+//@brief HUD 스킬 버튼: 누르면 플레이어에게 스틱 방향과 command를 보낸다.
 [AddComponentMenu("Game/HUD/PlayerHUD/VirtualSkill")]
 public class VirtualSkill : MonoBehaviour {
 	public Command command = Command.None;
@@ -24,6 +24,7 @@ public class VirtualSkill : MonoBehaviour {
 		if (PlayerHUD.Instance != null && PlayerHUD.Instance.CheckCooltime(command) == false) {
 			return;
 		}
-		gm.LocalPlayer.SetCommand(Vector3.zero, command);
+		VirtualStick stick = FindObjectOfType<VirtualStick>();
+		gm.LocalPlayer.SetCommand(stick != null ? stick.direction : Vector2.zero, command);
 	}
 }
