@@ -140,6 +140,8 @@ public class PlayerAnimation : CharacterAnimation
 				{
 					curCommand = Command.UsePortion;
 					animator.Play(usePortion_State, 0, 0.0f);
+					if (PlayerHUD.Instance != null)
+						PlayerHUD.Instance.PlayCooltime(Command.UsePortion, 30f);
 				}
 				break;
 			case Command.BackAttack1:
