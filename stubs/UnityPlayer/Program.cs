@@ -80,9 +80,16 @@ namespace UnityPlayer
                     if (c == null || !c.SetByUser(string.Join(" ", w.Skip(2)))) Out.WriteLine("> no control " + (w.Length > 1 ? w[1] : "") + " to type into");
                     Settle(); return true;
                 case "tap":
-                    Input.mousePosition = new Vector3(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture), 0);
+                    // a device's touch: it begins in one frame and ends in the next, where the mouse button it stands for comes up
+                    var at = new Vector2(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture));
+                    Input.mousePosition = at;
+                    Input.Touches.Clear();
+                    Input.Touches.Add(new Touch { position = at, phase = TouchPhase.Began });
+                    Engine.Step();
+                    Input.Touches[0] = new Touch { position = at, phase = TouchPhase.Ended };
                     Input.MouseUp[0] = true;
                     Engine.Step();
+                    Input.Touches.Clear();
                     Settle(); return true;
                 case "press":
                 case "hover":

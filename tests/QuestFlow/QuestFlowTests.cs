@@ -151,9 +151,9 @@ namespace Tests.QuestFlow
             Assert.Contains("clear_rank: SS", shown);
             Assert.Equal(1150, Char("qf-g22-device").gold);
             Assert.Null(Char("qf-g22-device").play);
-            shown = Do("key Joystick1Button0", "show");
+            shown = Do("tap 640 360", "show");   // a touch turns the popup's page
             Shows(shown, "totalGold: 1,150", "ownEXP: 100", "totalEXP: 40");   // EXP to the next level, before and after
-            Do("key Joystick1Button0", "key Joystick1Button0", "press Camp", "wait 2");
+            Do("tap 640 360", "key Joystick1Button0", "press Camp", "wait 2");
             Assert.Equal(new[] { "Loading", "Camp" }, Last(2));
             Assert.Equal((byte)BMNet.ClearRankType.SS, Char("qf-g22-device").quests[20001][1]);
             Assert.Contains("New quest:", Do("show"));
