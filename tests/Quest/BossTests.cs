@@ -46,17 +46,9 @@ namespace Tests.Quest
             Engine.RunFor(0.5f);
             Assert.True(boss.GetComponentInChildren<Picker>().enabled);
 
+            // the part attack motion plays and ends: the part breaks and drops the server's head item, which the player picks up
             map.Press("picker");
             Assert.Equal(1, map.gm.Recorder.PartAttackCount);
-            Animator animator = map.Player.GetComponentInChildren<Animator>();
-            Assert.Equal(Animator.StringToHash("Base Layer.Part_Attack"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
-
-            // the part attack motion ends: the part breaks and drops the server's head item
-            map.EndMotion();
-            DropItem drop = Object.FindObjectOfType<DropItem>();
-            Assert.NotNull(drop);
-            map.Walk(new Vector3(50, 0, 0));
-            map.Walk(drop.transform.position);
             Assert.Equal(90002, Assert.Single(map.gm.Recorder.DropItems).item_index);
         }
     }

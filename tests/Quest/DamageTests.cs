@@ -33,10 +33,9 @@ namespace Tests.Quest
         {
             QuestMap map = QuestMap.Open();
             MonsterController monster = map.Meet(new Vector3(0, 0, 18.5f), Vector3.back);
-            Animator animator = map.Player.GetComponentInChildren<Animator>();
             float open = Hit(monster, map.Player, "Attack_1_1");
             Assert.True(open > 0f);
-            animator.Play("Base Layer.GuardIdle");
+            map.Press("Guard");
             float guarded = Hit(monster, map.Player, "Attack_1_1");
             Assert.True(guarded < open);
         }

@@ -60,10 +60,23 @@ namespace Tests.Quest
             if (build != null) build(spawner.transform.parent.gameObject);
         }
 
-        // The user's press on a control, and the screen (README's player).
+        // The user's commands (README's player): a press on a control, the screen, any other.
         public string Press(string control) { return Do("press " + control); }
 
         public string Show() { return Do("show"); }
+
+        public new string Do(params string[] commands) { return base.Do(commands); }
+
+        // The player's motions (animator states) entered while the user's commands run.
+        public List<string> Motions(params string[] commands)
+        {
+            var names = new List<string>();
+            Action<MecanimEvents.AnimationPacket> entered = p => names.Add(MecanimStates.GetStateName(p.nextState));
+            MecanimEvents events = Player.GetComponentInChildren<MecanimEvents>();
+            events.OnStateChanged += entered;
+            try { Do(commands); } finally { events.OnStateChanged -= entered; }
+            return names;
+        }
 
         // Texts of the HUD toasts shown so far.
         public List<string> Toasts()
@@ -126,13 +139,6 @@ namespace Tests.Quest
             if (forward != null) monster.transform.rotation = Quaternion.LookRotation(forward.Value);
             Player.transform.position = player_pos;
             Player.transform.rotation = Quaternion.LookRotation(Vector3.forward);
-        }
-
-        // The motion the player is in ends (the animator controller goes back to idle; the stand-in Animator has no state machine).
-        public void EndMotion()
-        {
-            Player.GetComponentInChildren<Animator>().Play("Base Layer.Idle");
-            Engine.Step(2);
         }
 
         // A picker (trigger) at pos holding a spawner child, with its InTrigger and HitTrigger bindings.

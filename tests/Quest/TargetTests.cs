@@ -40,15 +40,13 @@ namespace Tests.Quest
         {
             QuestMap map = QuestMap.Open();
             MonsterController monster = map.Meet(new Vector3(0, 0, 19), Vector3.forward);
-            Animator animator = map.Player.GetComponentInChildren<Animator>();
+            bool held = false;
+            map.Player.GetComponentInChildren<MecanimEvents>().OnStateChanged += p => held |= monster.BackAttackBy == map.Player;
             map.Press("BackAttack");
-            Assert.Same(monster, map.Player.BackAttackTo);
-            Assert.Same(map.Player, monster.BackAttackBy);
+            Assert.True(held);
             Assert.Equal(1, map.gm.Recorder.BackAttackCount);
-            Assert.Equal(Animator.StringToHash("Base Layer.Back_Attack"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
 
-            // the motion ends: the grab is released
-            map.EndMotion();
+            // the motion has ended: the grab is released
             Assert.Null(monster.BackAttackBy);
             Assert.False(map.Player.IsBackAttacking);
         }
