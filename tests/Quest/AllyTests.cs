@@ -24,7 +24,7 @@ namespace Tests.Quest
             };
             if (map == null) return QuestMap.Open(build: build);
             return map.Start(build: build, setup: (s, c) => { c.bloodpact = true; c.exp = 4500; c.hide_end = System.DateTime.UtcNow.AddMinutes(-1); },
-                start: new[] { "call CampMgr ViewBloodPact", "call Pact StartSalvation" });
+                start: new[] { "press bloodpact_btn", "press Salvation" });
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace Tests.Quest
                 if (!UnityPlayer.SceneTable.Entries.ContainsKey(n)) Build(monster, build);
                 scene(i, n);
             };
-            Do(start.Length > 0 ? start : new[] { "call CampMgr ViewAltar", "press Start" });
+            Do(start.Length > 0 ? start : new[] { "press quest_btn", "press Start" });
             if (!StepUntil(() => (gm = UnityEngine.Object.FindObjectOfType<GameMgr>()) != null))
                 throw new Exception("the quest map did not load");
             hud = PlayerHUD.Instance;
