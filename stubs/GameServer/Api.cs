@@ -175,9 +175,15 @@ namespace GameServer
                 throw new Fail(SERVER_ERROR.NOT_EXIST_USER);
             if (!string.IsNullOrEmpty(req.sns_sn) && req.sns_type != 0)
             {
+                // the new device's own account lets its sns id go to the code's account; another device's keeps it
                 User other = FindUser(null, req.sns_sn, req.sns_type);
-                if (other != null && other != u)
+                if (other != null && other != u && !other.devices.Contains(req.device_uid ?? string.Empty))
                     throw new Fail(SERVER_ERROR.ALREADY_SAME_SNS_ID_ACCOUNT);
+                if (other != null && other != u)
+                {
+                    other.sns_sn = string.Empty;
+                    other.sns_type = 0;
+                }
                 u.sns_sn = req.sns_sn;
                 u.sns_type = req.sns_type;
                 u.sns_user_name = req.sns_user_name ?? string.Empty;

@@ -57,7 +57,7 @@ namespace Tests.CampPact
             loaded.Clear();
             Do("call CampMgr ViewOption", "call Option OpenAccountLink", "call DeviceLink Import", "type code_input " + code, "call DeviceLink Link", "wait 2");
             Assert.Equal(new[] { "Update", "Login" }, loaded);
-            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+            Do("call LoginGUI LoginUseSNS");
             Assert.Equal("Campd2", Player.Instance.Name);
         }
 
