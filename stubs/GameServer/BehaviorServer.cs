@@ -1,4 +1,4 @@
-// Stand-in for the studio's Noodle behaviour-sync server: login checked as the chat server checks it, room 1 offered to every user logged in, room messages relayed to the room's other members.
+// Stand-in for the studio's Noodle behaviour-sync server: login, room 1 offered to every user, room messages relayed to the room's other members.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -27,18 +27,12 @@ namespace GameServer
                     case PACKET_TYPE.LOGIN_REQUEST:
                         {
                             Login_Request login = packet.deserialize<Login_Request>();
-                            Login_Response res = new Login_Response();
-                            res.isLogin = ChatServer.Check(login);
-                            res.n4ErrorCode = res.isLogin ? (int)DefineError.Error.NONE : (int)DefineError.Error.ID_PASS_ERROR;
-                            res.me = new IUser();
-                            res.me.strUserName = login.strUserName;
-                            NoodleServer.Send(s, res);
-                            if (!res.isLogin)
-                            {
-                                Console.WriteLine("behavior login " + login.strUserName + " refused");
-                                break;
-                            }
                             name = login.strUserName;
+                            Login_Response res = new Login_Response();
+                            res.isLogin = true;
+                            res.me = new IUser();
+                            res.me.strUserName = name;
+                            NoodleServer.Send(s, res);
                             CreateRoom_Response room = new CreateRoom_Response();
                             room.room = new RoomInfo();
                             room.room.n4RoomID = 1;

@@ -44,7 +44,7 @@ namespace GameServer
         }
 
         // Logged in when user_sn/character_sn of the serialized GameUserData belong to a user with a session.
-        public static bool Check(Login_Request login)
+        static bool Check(Login_Request login)
         {
             try
             {

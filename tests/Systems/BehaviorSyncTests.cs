@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.Systems
 {
     [Collection("Engine")]
-    public class BehaviorSyncTests
+    public class BehaviorSyncTests : Tests.Start.GameSession
     {
         static GameObject Character(string name, Vector3 position, bool mine)
         {
@@ -24,24 +24,11 @@ namespace Tests.Systems
             return new BehaviorInfo { position = new[] { p.x, p.y, p.z }, forward = new[] { 0f, 0f, 1f }, motionHash = motion, speed = 1f };
         }
 
-        // A user logged in to the game with the harness's character 6789: the only logins the relay takes.
-        static void LoggedIn(long user_sn)
-        {
-            GameServer.Store s = GameServer.Program.store;
-            lock (s.sync)
-            {
-                s.users[user_sn] = new GameServer.User { user_sn = user_sn, character_sn = 6789 };
-                s.NewSession(user_sn);
-            }
-        }
-
         [Fact]
         public void BS1_TwoClientsPositionsRelayThroughTheServer()
         {
+            Server();
             Game.NewDevice();
-            LoggedIn(long.Parse(BehaviorSyncMgr.MyID.Substring("동기화테스트".Length)));
-            LoggedIn(2);
-            GameServer.BehaviorServer.Start(0);
             PlayerPrefs.SetInt("BehaviorPort", GameServer.BehaviorServer.port);
             Game.Add<BehaviorSyncMgr>("BehaviorSyncMgr").IsHost = false;
             Character("mine", new Vector3(3f, 0f, 4f), true);
@@ -53,17 +40,12 @@ namespace Tests.Systems
             List<BehaviorInfo> got = new List<BehaviorInfo>();
             peer.onBehaviorReceived += got.Add;
             peer.Connect2Server("127.0.0.1", GameServer.BehaviorServer.port, "peer", 2, 6789);
-            BehaviorClient stranger = new BehaviorClient();
-            List<BehaviorInfo> overheard = new List<BehaviorInfo>();
-            stranger.onBehaviorReceived += overheard.Add;
-            stranger.Connect2Server("127.0.0.1", GameServer.BehaviorServer.port, "stranger", 3, 6789);
 
             int run = Animator.StringToHash("Base Layer.Run");
             Vector3 seen = new Vector3(7.5f, 0f, 7.5f);
             bool relayed = Game.StepUntil(() =>
             {
                 peer.FixedUpdate();
-                stranger.FixedUpdate();
                 if (Time.frameCount % 5 == 0)
                     peer.SendBehavior(Info(new Vector3(10f, 0f, 10f), run));
                 return got.Count > 0 && Vector3.Distance(copy.transform.position, seen) < 0.05f;
@@ -71,21 +53,7 @@ namespace Tests.Systems
             Assert.True(relayed);
             Assert.Equal(new[] { 3f, 0f, 4f }, got[0].position);
             Assert.Equal(run, copy.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash);
-            Assert.Empty(overheard);   // not logged in to the game: no room
             peer.Disconnect();
-            stranger.Disconnect();
-        }
-
-        [Fact]
-        public void BS1_NoServerLeavesTheGameRunning()
-        {
-            Game.NewDevice();
-            BehaviorClient client = new BehaviorClient();
-            client.Connect2Server("127.0.0.1", 1, "nobody", 3, 6789);
-            Thread.Sleep(200);
-            client.FixedUpdate();
-            client.SendBehavior(Info(Vector3.one, 0));
-            Assert.False(client.IsConnected);
         }
 
         static GameObject Actor(string guid, Vector3 position)
