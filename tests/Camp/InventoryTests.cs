@@ -84,13 +84,14 @@ namespace Tests.Camp
         }
 
         [Fact]
-        public void I6_SocketAShard_FillsTheFirstSlot()
+        public void I6_SocketAShardFromTheShardBox_FillsTheFirstSlot()
         {
-            Camp("i6-device-0001", (st, ch) => st.AddItem(ch, 92000, 2));
-            Do("call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
-            Assert.Contains("ShardName: Shard of Might", Do("press View", "press Socket", "show"));
-            Assert.Equal(92000, Item("i6-device-0001", 30000).item_socket1);
-            Assert.Equal(1, Item("i6-device-0001", 92000).item_count);
+            Camp("i6-device-0001");
+            string name = Do("call CampMgr ViewBoxShop", "press PremiumItem 2", "show").Split("\n").First(l => l.Contains("Name: Shard of")).Split("Name: ")[1].Trim();
+            int shard = Server(s => Char("i6-device-0001").inven.Values.Single(i => i.item_index / 1000 == 92).item_index);
+            Do("call ShopReward Close", "call CampMgr HideSection", "call CampMgr ViewBarracks", "press Item", "call Barracks EnchantItem");
+            Assert.Contains("ShardName: " + name, Do("press " + new[] { "Offensive", "Defensive", "Assisted" }[shard - 92000], "press View", "press Socket", "show"));
+            Assert.Equal(shard, Item("i6-device-0001", 30000).item_socket1);
         }
 
         [Fact]
