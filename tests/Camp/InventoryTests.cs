@@ -16,11 +16,11 @@ namespace Tests.Camp
         [Fact]
         public void I1_OpenTheInventory_ListsTheEquippedWeapon()
         {
-            Camp("i1-device-0001", (st, ch) => st.AddItem(ch, 90000, 5));
+            Camp("i1-device-0001", (st, ch) => st.AddItem(ch, 91001, 5));
             string shown = Do("call CampMgr ViewBarracks", "show");
             Shows(shown, "title: Inventory", "Name: Novice Gauntlet", "Equip");
             Assert.Contains("Name: Novice Armour", Do("call CampMgr HideSection", "call CampMgr ViewBarracks Upper", "show"));
-            Shows(Do("call CampMgr HideSection", "call CampMgr ViewBarracks Material", "show"), "Name: Iron Ore", "Count: x5");
+            Shows(Do("call CampMgr HideSection", "call CampMgr ViewBarracks ArmorUpgrade", "show"), "Name: Armour Upgrade Stone", "Count: x5");
         }
 
         [Fact]

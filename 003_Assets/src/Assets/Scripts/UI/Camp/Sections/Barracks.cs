@@ -285,6 +285,7 @@ public class Barracks : Section {
             case ItemType.Shard:
             case ItemType.Material:
             case ItemType.WeaponUpgrade:
+            case ItemType.ArmorUpgrade:
             case ItemType.Recovery:
                 startTabIndex = 3;
                 break;

@@ -223,6 +223,7 @@ public class Manufacture : Section {
             case ItemType.Shard:
             case ItemType.Material:
             case ItemType.WeaponUpgrade:
+            case ItemType.ArmorUpgrade:
             case ItemType.Recovery:
                 startTabIndex = 3;
                 break;
