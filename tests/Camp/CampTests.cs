@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Camp
 {
-    // K1-K6: the camp hub, its sections, tooltips, toasts and the achievement banner; CH1/CH2: chat login and notices.
+    // K1-K6: the camp hub, its sections, tooltips, toasts and the achievement banner; CH1/CH2: chat login and notices; B7: quit.
     [Collection("Engine")]
     public class CampTests : CampSession
     {
@@ -68,10 +68,22 @@ namespace Tests.Camp
         }
 
         [Fact]
-        public void CH1_AfterLogin_TheChatClientIsLoggedIn()
+        public void CH1_AfterLogin_TheChatServerAcceptsTheUsersLogin()
         {
-            Camp("ch1-device-0001");
+            NewPlayer("ch1-device-0001", "Chatter");
+            Boot("ch1-device-0001");
+            string printed = Printed("call LoginGUI LoginUseDevice", "call Popup OnOK", "wait 1");
+            Assert.Contains("chat Login_Request Chatter -> Login_Response isLogin=True", printed);
             Assert.Equal(ChatClient.ChatStaus.CONNECTED, ChatClient.Instance.chatStatus);
+        }
+
+        [Fact]
+        public void B7_EscapeInTheCamp_AsksThenQuits()
+        {
+            Camp("b7-device-0001");
+            Assert.Contains("Contents: Quit the game?", Do("key Escape", "show"));
+            Do("press OK");
+            Assert.True(Application.quitRequested);
         }
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.CampPact
 {
-    // Options (O1–O6) and the device link (D1–D2) from the camp's Option section.
+    // Options (O1–O6) from the camp's Option section; the device link (D1–D2) is in DeviceLinkTests.
     [Collection("Engine")]
     public class OptionTests : PactSession
     {

@@ -52,12 +52,13 @@ namespace Tests.Start
             return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
         }
 
-        // Scene 0 on a fresh device; the web client points at the stand-in's port (the code's name resolves only through /etc/hosts).
-        protected void Boot(string device, int server_port = 0)
+        // Scene 0 on a fresh device (or, given its run folder, on a device that keeps its files); the web client points at
+        // the stand-in's port (the code's name resolves only through /etc/hosts).
+        protected void Boot(string device, int server_port = 0, string run_folder = null)
         {
             Server();
             Tests.Systems.Game.Restart();
-            Application.RunFolder = Path.Combine(Path.GetTempPath(), "start-tests", device + "-" + Guid.NewGuid().ToString("N"));
+            Application.RunFolder = run_folder ?? Path.Combine(Path.GetTempPath(), "start-tests", device + "-" + Guid.NewGuid().ToString("N"));
             SystemInfo.deviceUniqueIdentifier = device;
             Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", null);
             GooglePlayConnection.state = GPConnectionState.STATE_DISCONNECTED;

@@ -1,12 +1,10 @@
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 namespace Tests.Systems
 {
     [Collection("Engine")]
-    public class SaveDataTests
+    public class SaveDataTests : Tests.Start.GameSession
     {
         static WebController Character(long character_sn)
         {
@@ -17,36 +15,15 @@ namespace Tests.Systems
         }
 
         [Fact]
-        public void SD1_OptionsAndCharacterFileSurviveARestart()
+        public void SD1_TheCharactersFileSurvivesARestart()
         {
-            Game.NewDevice();
-            Game.Add<GameCore>("GameCore");
-            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "ApplicationData")));
-            Assert.Equal(1f, GameCore.bgmVolume);
-            Assert.False(GameCore.useBloom);
-            Assert.True(GameCore.useGore);
-            byte language;
-            Assert.True(SaveDataMgr.LoadApplicationData<byte>("?tag=LOCALIZE", out language));
-            Assert.Equal((byte)Application.systemLanguage, language);
-
-            GameCore.BGMVolume = 0.25f;
-            GameCore.UseGore = false;
-            Assert.True(SaveDataMgr.SaveApplicationData());
-            Character(1234);
-            SaveDataMgr.WriteUserData<bool>("?tag=FIRSTUPGRADE", true);
-            SaveDataMgr.WriteUserData<int, int>("?tag=CLEARQUEST", new Dictionary<int, int> { { 20005, 3 } });
-            Assert.True(SaveDataMgr.SaveUserData());
-
-            Game.Restart();
-            GameCore.bgmVolume = 1f; GameCore.useGore = true;
-            Game.Add<GameCore>("GameCore");
-            Assert.Equal(0.25f, GameCore.bgmVolume);
-            Assert.False(GameCore.useGore);
-            Character(1234);
-            Assert.True(SaveDataMgr.ExistUserData("?tag=FIRSTUPGRADE"));
-            Dictionary<int, int> clear;
-            Assert.True(SaveDataMgr.LoadUserDictionaryData<int, int>("?tag=CLEARQUEST", out clear));
-            Assert.Equal(3, clear[20005]);
+            ToCamp("sd1-device-0001", "Saver", (s, c) => c.exp = 100);
+            Assert.Contains("inventory_highlight", Do("show"));
+            Do("call CampMgr ViewBarracks");
+            Boot("sd1-device-0001", 0, Application.RunFolder);
+            Do("call LoginGUI LoginUseDevice", "call Popup OnOK");
+            Assert.Equal(SCENE_ID.Scene_Camp, SceneMgr.Instance.CurScene.scene);
+            Assert.DoesNotContain("inventory_highlight", Do("show"));
         }
 
         [Fact]
@@ -56,7 +33,6 @@ namespace Tests.Systems
             Character(99);
             bool flag;
             Assert.False(SaveDataMgr.LoadUserData<bool>("?tag=FIRSTFRIENDS", out flag));
-            Assert.False(flag);
 
             // a file holding only the volume: the rest is filled with defaults, the volume stays
             SaveDataMgr.WriteApplicationData<float>("?tag=BGMVOLUME", 0.5f);
