@@ -16,11 +16,11 @@ namespace Tests.Camp
         [Fact]
         public void I1_OpenTheInventory_ListsTheEquippedWeapon()
         {
-            Camp("i1-device-0001", (st, ch) => st.AddItem(ch, 90000, 5));
+            Camp("i1-device-0001", (st, ch) => st.AddItem(ch, 91001, 5));
             string shown = Do("press inventory_btn", "show");
             Shows(shown, "title: Inventory", "Name: Novice Gauntlet", "Equip");
             Assert.Contains("Name: Novice Armour", Do("press Armors", "press Upper", "show"));
-            Shows(Do("press Expendables", "show"), "Name: Iron Ore", "Count: x5");
+            Shows(Do("press Expendables", "press ArmorUpgrade", "press to_manufacture", "press to_inventory", "show"), "Name: Armour Upgrade Stone", "Count: x5");
         }
 
         [Fact]
@@ -85,13 +85,14 @@ namespace Tests.Camp
         }
 
         [Fact]
-        public void I6_SocketAShard_FillsTheFirstSlot()
+        public void I6_SocketAShardFromTheShardBox_FillsTheFirstSlot()
         {
-            Camp("i6-device-0001", (st, ch) => st.AddItem(ch, 92000, 2));
-            Do("press inventory_btn", "press Item", "press enchant_button");
-            Assert.Contains("ShardName: Shard of Might", Do("press View", "press Socket", "show"));
-            Assert.Equal(92000, Item("i6-device-0001", 30000).item_socket1);
-            Assert.Equal(1, Item("i6-device-0001", 92000).item_count);
+            Camp("i6-device-0001");
+            string name = Do("press boxshop_btn", "press PremiumItem 2", "show").Split("\n").First(l => l.Contains("Name: Shard of")).Split("Name: ")[1].Trim();
+            int shard = Server(s => Char("i6-device-0001").inven.Values.Single(i => i.item_index / 1000 == 92).item_index);
+            Do("press Close", "press Back", "press inventory_btn", "press Item", "press enchant_button");
+            Assert.Contains("ShardName: " + name, Do("press " + new[] { "Offensive", "Defensive", "Assisted" }[shard - 92000], "press View", "press Socket", "show"));
+            Assert.Equal(shard, Item("i6-device-0001", 30000).item_socket1);
         }
 
         [Fact]

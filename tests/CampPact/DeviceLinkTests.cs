@@ -57,7 +57,7 @@ namespace Tests.CampPact
             loaded.Clear();
             Do("press option_btn", "press AccountLink", "press Import", "type code_input " + code, "press Link", "wait 2");
             Assert.Equal(new[] { "Update", "Login" }, loaded);
-            Do("press guest_login", "press OK");
+            Do("press sns_login");
             Assert.Equal("Campd2", Player.Instance.Name);
         }
 
