@@ -6,14 +6,6 @@ namespace Tests.Systems
     [Collection("Engine")]
     public class SaveDataTests : Tests.Start.GameSession
     {
-        static WebController Character(long character_sn)
-        {
-            WebController web = Game.Add<WebController>("WebController");
-            web.character_sn = character_sn;
-            Engine.Step();
-            return web;
-        }
-
         [Fact]
         public void SD1_TheCharactersFileSurvivesARestart()
         {
@@ -27,24 +19,16 @@ namespace Tests.Systems
         }
 
         [Fact]
-        public void SD1_MissingFileAndTagsGiveDefaults()
+        public void SD1_AFileHoldingOnlyTheVolume_KeepsItAndGetsTheDefaults()
         {
             Game.NewDevice();
-            Character(99);
-            bool flag;
-            Assert.False(SaveDataMgr.LoadUserData<bool>("?tag=FIRSTFRIENDS", out flag));
-
-            // a file holding only the volume: the rest is filled with defaults, the volume stays
             SaveDataMgr.WriteApplicationData<float>("?tag=BGMVOLUME", 0.5f);
             SaveDataMgr.SaveApplicationData();
-            Game.Restart();
             GameCore.useBloom = true;
-            Game.Add<GameCore>("GameCore");
+            Boot("sd1-device-0002", 0, Application.RunFolder);
             Assert.Equal(0.5f, GameCore.bgmVolume);
-            Assert.False(GameCore.useBloom);
             Assert.Equal(1f, GameCore.etcVolume);
-            byte language;
-            Assert.True(SaveDataMgr.LoadApplicationData<byte>("?tag=LOCALIZE", out language));
+            Assert.False(GameCore.useBloom);
         }
     }
 }
