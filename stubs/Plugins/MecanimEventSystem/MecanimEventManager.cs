@@ -55,15 +55,9 @@ public static class MecanimEventManager
         foreach (MecanimEventData data in eventDataSources)
             if (data != null && data.events != null)
                 foreach (MecanimEvent e in data.events)
-                    if (StateHash(e.state) == stateHash && e.normalizedTime > from && e.normalizedTime <= to)
+                    if (Animator.StateHash(e.state) == stateHash && e.normalizedTime > from && e.normalizedTime <= to)
                         found.Add(e);
         return found;
-    }
-
-    static int StateHash(string path)
-    {
-        string[] p = path.Split('.');
-        return Animator.StringToHash(p.Length > 2 ? p[p.Length - 2] + "." + p[p.Length - 1] : path);
     }
 }
 

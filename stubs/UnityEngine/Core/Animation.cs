@@ -109,7 +109,7 @@ namespace UnityEngine
         public void Rebind() { states.Clear(); }
 
         // Unity 4 names a state by its own state machine: "Base Layer.Idle", but "Attack.Right_Hook" for Base Layer.Attack.Right_Hook.
-        static int StateHash(string path)
+        public static int StateHash(string path)
         {
             string[] p = path.Split('.');
             return StringToHash(p.Length > 2 ? p[p.Length - 2] + "." + p[p.Length - 1] : path);
