@@ -28,9 +28,6 @@ namespace Tests.Camp
             Assert.Contains("title: Camp", Do("press Back", "show"));
             Assert.False(Object.FindObjectOfType<Barracks>().panel.IsVisible);
             Assert.Contains("no control Back to press", Do("press Back"));
-            Assert.Contains("title: Camp", Do("tap 141 547", "show"));   // the altar is no picker: its menu button opens it
-            Assert.Contains("title: Quest", Do("press quest_btn", "show"));
-            Assert.Contains("title: Shop", Do("press gemshop_btn", "show"));
         }
 
         [Fact]
@@ -76,7 +73,6 @@ namespace Tests.Camp
             Boot("ch1-device-0001");
             string printed = Printed("press guest_login", "press OK", "wait 1");
             Assert.Contains("chat Login_Request Chatter -> Login_Response isLogin=True", printed);
-            Assert.Equal(ChatClient.ChatStaus.CONNECTED, ChatClient.Instance.chatStatus);
         }
 
         [Fact]

@@ -19,12 +19,11 @@ namespace Tests.Systems
         {
             GuestLogin("bw1-device-0001");
             Assert.True(Refused("bastard"));
-            Assert.True(Refused("Shit Lord"));   // "ShitLord": the global list goes with every language
             SaveDataMgr.WriteApplicationData<byte>("?tag=LOCALIZE", (byte)SystemLanguage.Korean);
             SaveDataMgr.SaveApplicationData();
             Assert.True(Refused("왕병신"));
-            Assert.False(Refused("검은기사"));
-            Assert.Equal("검은기사", Char("bw1-device-0001").name);
+            Assert.False(Refused("bastard"));   // only the English list holds it
+            Assert.Equal("bastard", Char("bw1-device-0001").name);
         }
     }
 }

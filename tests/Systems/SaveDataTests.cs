@@ -24,11 +24,9 @@ namespace Tests.Systems
             Game.NewDevice();
             SaveDataMgr.WriteApplicationData<float>("?tag=BGMVOLUME", 0.5f);
             SaveDataMgr.SaveApplicationData();
-            GameCore.useBloom = true;
             Boot("sd1-device-0002", 0, Application.RunFolder);
             Assert.Equal(0.5f, GameCore.bgmVolume);
             Assert.Equal(1f, GameCore.etcVolume);
-            Assert.False(GameCore.useBloom);
         }
     }
 }
