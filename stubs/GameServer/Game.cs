@@ -220,7 +220,7 @@ namespace GameServer
             Character c = My();
             Res_BloodPactMatchList res = new Res_BloodPactMatchList();
             res.list.AddRange(c.matches);
-            res.list.Sort((a, b) => b.reg_date.CompareTo(a.reg_date));
+            res.list.Sort((a, b) => a.reg_date.CompareTo(b.reg_date));
             return res;
         }
 
