@@ -108,7 +108,7 @@ namespace Tests.CampPact
         {
             Records("v4-device-0001", "x4-device-0001");
             Do("press option_btn", "type use_everyplay true", "press Back", "press OK", "wait 2", "press guest_login", "press OK");   // the record button shows
-            Do("press bloodpact_btn", "press Retry", "wait 2");
+            Do("press bloodpact_btn", "press Retry 1", "wait 2");
             var c = Char("v4-device-0001");
             Assert.Equal(80, c.bone);
             Assert.Contains(c.matches, m => m.play_type == 12);
@@ -122,7 +122,7 @@ namespace Tests.CampPact
         public void V4_RevengeShortOfBone_ShowsAPopup()
         {
             Records("w4-device-0001", "y4-device-0001", 30);
-            string s = Do("press bloodpact_btn", "press Retry 1", "show");
+            string s = Do("press bloodpact_btn", "press Retry", "show");
             Assert.Contains("Not enough bones.", s);
             Assert.Equal(30, Char("w4-device-0001").bone);
         }
