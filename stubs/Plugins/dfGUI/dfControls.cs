@@ -153,6 +153,8 @@ public class dfCheckbox : dfControl
 
 	public event PropertyChangedEventHandler<bool> CheckChanged;
 
+	public string Text { get { return text; } set { text = value ?? ""; } }
+
 	public bool IsChecked
 	{
 		get { return isChecked; }
