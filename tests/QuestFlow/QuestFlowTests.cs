@@ -108,6 +108,7 @@ namespace Tests.QuestFlow
             Do("press GoldRevive");
             Assert.True(Gm.LocalPlayer.HP.IsAlive);
             Assert.Equal(0, Gm.Revive);
+            Assert.Contains("count: 2", Do("press Potion", "show"));   // died standing still, the controls act again
             Assert.Equal(1000, Char("qf-g21-device2").gold);
 
             Assert.Contains("GoldPrice: [sprite \"Icon_Gold\"] 500", Die());
