@@ -21,7 +21,7 @@ namespace Tests.Quest
             Assert.True(map.Player.HP.IsAlive);
             map.Walk(new Vector3(-20, 0, 0));
             Assert.False(map.Player.HP.IsAlive);
-            Assert.Equal(1, map.gm.Recorder.DeathCount);
+            Assert.True(map.StepUntil(() => map.gm.Recorder.DeathCount == 1, 3f));   // counted once the body has decayed
         }
     }
 }
