@@ -177,10 +177,10 @@ namespace GameServer
             {
                 // the new device's own account lets its sns id go to the code's account; another device's keeps it
                 User other = FindUser(null, req.sns_sn, req.sns_type);
-                if (other != null && other != u && !other.devices.Contains(req.device_uid ?? string.Empty))
-                    throw new Fail(SERVER_ERROR.ALREADY_SAME_SNS_ID_ACCOUNT);
                 if (other != null && other != u)
                 {
+                    if (!other.devices.Contains(req.device_uid ?? string.Empty))
+                        throw new Fail(SERVER_ERROR.ALREADY_SAME_SNS_ID_ACCOUNT);
                     other.sns_sn = string.Empty;
                     other.sns_type = 0;
                 }
