@@ -46,7 +46,7 @@ public class MecanimStateMachineBehaviour : MecanimBehaviour
 	{
 		while (true) {
 			updateFunction();
-			yield return null;
+			yield break;
 		}
 	}
 
