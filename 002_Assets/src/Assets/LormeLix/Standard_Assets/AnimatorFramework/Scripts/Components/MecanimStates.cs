@@ -43,6 +43,8 @@ public class MecanimStates : MonoBehaviour
 		for (int i = 0; i < animator.layerCount; i++)
 		{
 			layerMachines.Add(new Machine<MecanimState>(transform, StartCoroutine, ()=> animator));
+			layerNextCalls.Add(new Action[1000]);
+			layerNumberToCall.Add(0);
 			layerNumbers[animator.GetLayerName(i)] = i;
 		}
 	}
@@ -139,10 +141,11 @@ public class MecanimStates : MonoBehaviour
 			var machine = layerMachines[i];
 			StateDefinition.machine = machine;
 			if (machine.state != null) {
-				CallFunctions(nextTimeCall, numberToCall);
-				machine.nextFunctions.CopyTo(nextTimeCall);
-				numberToCall = machine.nextFunctions.Count;
-				if (numberToCall > 0) machine.nextFunctions.Clear();
+				var layerCalls = layerNextCalls[i];
+				CallFunctions(layerCalls, layerNumberToCall[i]);
+				machine.nextFunctions.CopyTo(layerCalls);
+				layerNumberToCall[i] = machine.nextFunctions.Count;
+				if (layerNumberToCall[i] > 0) machine.nextFunctions.Clear();
 				machine.state.DoTick ();
 			}
 		}
@@ -162,8 +165,8 @@ public class MecanimStates : MonoBehaviour
 		}
 	}
 
-	int numberToCall;
-	Action[] nextTimeCall = new Action[1000];
+	List<Action[]> layerNextCalls = new List<Action[]>();
+	List<int> layerNumberToCall = new List<int>();
 
 	internal void CallFunctions(Action[] actions, int count)
 	{
