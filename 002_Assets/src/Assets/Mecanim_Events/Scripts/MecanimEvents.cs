@@ -130,6 +130,7 @@ public class MecanimEvents : MonoBehaviour
             var mapper = LinqLite.FirstOrDefault(floatMappings, f => f.name == value)
                 ?? Add(floatMappings, new FuncMapper<float> { function = mapping });
             mapper.name = value;
+            mapper.function = mapping;
         }
     }
 
@@ -144,6 +145,7 @@ public class MecanimEvents : MonoBehaviour
             var mapper = LinqLite.FirstOrDefault(floatDampings, f => f.name == value)
                 ?? Add(floatDampings, new FuncMapper<FloatDamping> { function = mapping });
             mapper.name = value;
+            mapper.function = mapping;
         }
     }
 
@@ -158,6 +160,7 @@ public class MecanimEvents : MonoBehaviour
             var mapper = LinqLite.FirstOrDefault(boolMappings, f => f.name == value)
                 ?? Add(boolMappings, new FuncMapper<bool> { function = mapping });
             mapper.name = value;
+            mapper.function = mapping;
         }
     }
 
@@ -172,6 +175,7 @@ public class MecanimEvents : MonoBehaviour
             var mapper = LinqLite.FirstOrDefault(intMappings, f => f.name == value)
                 ?? Add(intMappings, new FuncMapper<int> { function = mapping });
             mapper.name = value;
+            mapper.function = mapping;
         }
     }
 
@@ -186,6 +190,7 @@ public class MecanimEvents : MonoBehaviour
             var mapper = LinqLite.FirstOrDefault(vectorMappings, f => f.name == value)
                 ?? Add(vectorMappings, new FuncMapper<Vector3> { function = mapping });
             mapper.name = value;
+            mapper.function = mapping;
         }
     }
 
@@ -259,7 +264,7 @@ public class MecanimEvents : MonoBehaviour
         PerformMappings();
         for (int layer = 0; layer < animator.layerCount; layer++)
         {
-            if (layerEnabled[layer])
+            if (layer >= layerEnabled.Count || layerEnabled[layer])
             {
                 eventData[layer].ProcessLayer(this, layer, animator, animator.IsInTransition(layer),
                     animator.GetAnimatorTransitionInfo(layer),

@@ -269,7 +269,7 @@ public class MecanimStates : MonoBehaviour
 
 	void HandleStateChange (MecanimEvents.AnimationPacket packet)
 	{
-		if (!events.layerEnabled [packet.layer]) return;
+		if (packet.layer < events.layerEnabled.Count && !events.layerEnabled [packet.layer]) return;
 
 		var state = definitions [packet.nextState];
 		var machine = layerMachines[packet.layer];
