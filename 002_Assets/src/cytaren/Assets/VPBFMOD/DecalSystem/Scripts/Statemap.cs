@@ -73,7 +73,7 @@ public class Machine : IDisposable
 
     public void IssueCommand(string commandName)
     {
-        var animator = GetAnimator();
+        var animator = GetAnimator != null ? GetAnimator() : this.transform.GetComponent<Animator>();
 
         exitFunctions += () => {
             animator.SetBool(commandName, false);
@@ -109,7 +109,7 @@ public class Machine : IDisposable
                 }
 
                 this._runners.Add(new EnumeratingRunner() { inner = RunUpdateFunctions(this._state) });
-                foreach (var runner in this._runners)
+                foreach (var runner in this._runners.ToArray())
                 {
                     StartCoroutine(this.RunEnumerator(runner));
                 }
