@@ -117,6 +117,8 @@ namespace Tests.Mecanim
             Assert.Equal(3f, t.DistanceFromTriangle(new Vector3(1.5f, 1.5f, 4f)), 4);
             Assert.True(t.ClosestPointOnTriangle(new Vector3(4f, 0f, 1f)) == new Vector3(3f, 1f, 1f));
             Assert.Equal(Mathf.Sqrt(2f), t.DistanceFromTriangle(new Vector3(4f, 0f, 1f)), 4);
+            // beyond one edge only: the nearest point of that edge
+            Assert.True(t.ClosestPointOnTriangle(new Vector3(3f, 3f, 1f)) == new Vector3(2f, 2f, 1f));
         }
     }
 }

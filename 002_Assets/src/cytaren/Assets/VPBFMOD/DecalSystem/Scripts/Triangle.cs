@@ -42,11 +42,28 @@ public class Triangle : Plane3D
     public Vector3 ClosestPointOnTriangle(Vector3 point)
     {
         Vector3 bary = Bary(point);
+        if (bary.x < 0 || bary.y < 0 || bary.z < 0)
+        {
+            Vector3 a = ClosestPointOnSegment(points[0], points[1], point);
+            Vector3 b = ClosestPointOnSegment(points[1], points[2], point);
+            Vector3 c = ClosestPointOnSegment(points[2], points[0], point);
+            Vector3 closest = a;
+            if ((b - point).sqrMagnitude < (closest - point).sqrMagnitude) closest = b;
+            if ((c - point).sqrMagnitude < (closest - point).sqrMagnitude) closest = c;
+            return closest;
+        }
         bary.x = Mathf.Clamp01(bary.x);
         bary.y = Mathf.Clamp01(bary.y);
         bary.z = Mathf.Clamp01(bary.z);
         Vector3 closestPoint = Point(bary, 0);
         return closestPoint;
+    }
+
+    private static Vector3 ClosestPointOnSegment(Vector3 a, Vector3 b, Vector3 point)
+    {
+        Vector3 ab = b - a;
+        float t = Vector3.Dot(point - a, ab) / Vector3.Dot(ab, ab);
+        return a + ab * Mathf.Clamp01(t);
     }
 
     public Vector3 VectorToClosestPointOnTriangle(Vector3 point)
