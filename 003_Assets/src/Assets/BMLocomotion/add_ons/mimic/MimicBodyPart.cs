@@ -62,17 +62,17 @@ public class MimicBodyPart : MonoBehaviour
             if(Application.isPlaying)
             {
 
+                if(m_target != null && m_target != value)
+                {
+                    var list = new System.Collections.Generic.List<CollisionBroadcaster>(m_target.GetComponents<CollisionBroadcaster>());
+                    var found = list.Find((CollisionBroadcaster item) => item.target == bodyPart.gameObject);
+                    
+                    if(found != null)
+                        DestroyImmediate(found);
+                }
+
                 if(value == null)
                 {
-                    if(m_target != null)
-                    {
-                        var list = new System.Collections.Generic.List<CollisionBroadcaster>(m_target.GetComponents<CollisionBroadcaster>());
-                        var found = list.Find((CollisionBroadcaster item) => item.target == bodyPart.gameObject);
-                        
-                        if(found != null)
-                            DestroyImmediate(found);
-                    }
-                    
                     if(bodyPart.generatedCollider != null)
                         bodyPart.generatedCollider.enabled = true;
                 }
