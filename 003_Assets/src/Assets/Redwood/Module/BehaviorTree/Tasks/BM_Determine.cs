@@ -242,7 +242,7 @@ public class BM_Determine
         {
             curStatus = STATUS.GUARD;
         }
-        else if (this.bt.IsGazing)
+        else if (moveController.GetComponent<global::BehaviorTree>() != null && moveController.GetComponent<global::BehaviorTree>().IsGazing)
         {
             curStatus = STATUS.GAZE;
         }
