@@ -132,10 +132,11 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         public override void OnEnd()
         {
+            bool rotated = motionTimer != null;
             motionTimer = null;
             dashReadyTimer = null;
             base.OnEnd();
-            if (customAngleTarget != 0)
+            if (customAngleTarget != 0 && rotated)
             {
                 monsterController.transform.Rotate(0, -customAngleTarget, 0);
             }
