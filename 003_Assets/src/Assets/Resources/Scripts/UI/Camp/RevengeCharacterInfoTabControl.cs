@@ -30,10 +30,7 @@ public class RevengeCharacterInfoTabControl : CharacterInfoTabControl
             WearItemData wear = post.User.wear_item[i];
             SecureSDataItem data = SystemDataMgr.Instance.ItemMgr.Find(wear.item_index);
 
-            if (data.Type == ItemType.Head ||
-                data.Type == ItemType.Upper ||
-                data.Type == ItemType.Gloves ||
-                data.Type == ItemType.Boots)
+            if (data.Category == ItemCategory.Weapon)
             {
                 element = wear;
                 break;
