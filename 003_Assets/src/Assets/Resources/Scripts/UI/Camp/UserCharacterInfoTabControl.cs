@@ -31,10 +31,7 @@ public class UserCharacterInfoTabControl : CharacterInfoTabControl
             WearItemData wear = pact.User.wear_item[i];
             SecureSDataItem data = SystemDataMgr.Instance.ItemMgr.Find(wear.item_index);
 
-            if (data.Type == ItemType.Head ||
-                data.Type == ItemType.Upper ||
-                data.Type == ItemType.Gloves ||
-                data.Type == ItemType.Boots)
+            if (data.Category == ItemCategory.Weapon)
             {
                 element = wear;
                 break;
