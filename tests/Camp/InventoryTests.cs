@@ -76,6 +76,15 @@ namespace Tests.Camp
         }
 
         [Fact]
+        public void I5_StonesTakenBackBelowTheNextGrade_UpgradeShowsNoReward()
+        {
+            Camp("i5-device-0003", (st, ch) => st.AddItem(ch, 91000, 10));
+            Do("press inventory_btn", "press Item", "press upgrade_button", "press Auto", "press Minus");
+            Assert.DoesNotContain("upgrade_reward", Do("press Upgrade", "show"));
+            Assert.Equal(30000, Item("i5-device-0003", 30000).item_index);
+        }
+
+        [Fact]
         public void I5_NotEnoughGold_AutoSelectStopsWithAToast()
         {
             Camp("i5-device-0002", (st, ch) => { ch.gold = 300; st.AddItem(ch, 91000, 10); });

@@ -658,6 +658,7 @@ using BMNet;
 
 			exp += own_exp;
 			max_upgrade = false;
+			next_level = false;
 			while(upgrade_item.UpgradeExp <= exp)
 			{
 				if(upgrade_item.UpgradeIndex == 0)
