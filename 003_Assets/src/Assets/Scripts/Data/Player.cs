@@ -315,6 +315,10 @@ public class Player
     public ItemType GetWeaponType()
     {
         InventoryData inven = inventoryMgr.GetEquippedItem(EquipSlot.Weapons);
+        if (inven == null)
+        {
+            return ItemType.None;
+        }
         SecureSDataItem item = SystemDataMgr.Instance.ItemMgr.Find(inven.item_index);
         return item.Type;
     }
