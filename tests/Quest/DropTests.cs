@@ -38,6 +38,10 @@ namespace Tests.Quest
             // the drop falls at the player's feet and is picked up
             Assert.Equal(90000, Assert.Single(map.gm.Recorder.DropItems).item_index);
             Assert.Contains(map.Toasts(), t => t.Contains("3"));
+            // the pause menu lists it once, however often Escape is pressed
+            map.Do("key Escape", "key Escape");
+            Assert.Single(map.hud.drop_items.Controls);
+            map.Press("Resume");
 
             map.gm.KeyMotherEnd();
             Assert.True(map.StepUntil(() => map.Stored().play == null, 15f));

@@ -593,7 +593,7 @@ public class PlayerHUD : MonoBehaviour
 
 	public void OpenMenu()
 	{
-		if(PopupMgr.curPopup == null) {
+		if(PopupMgr.curPopup == null && !this.menu.IsVisible) {
 			this.menu.IsVisible = true;
 
 			string title;
