@@ -457,9 +457,10 @@ public class Mother : MonoBehaviour
                 if (detectors.Count == 0)
                 {
                     OutDetect();
+                    return true;
                 }
 
-                return true;
+                return false;
             }
         }
 
