@@ -1151,7 +1151,7 @@ public class MoveController : MonoBehaviour
                 MoveController controller = each.transform.GetComponent<MoveController>();
                 if(controller != null && CheckIfBackAttack(controller) == true)
                 {
-                    float inFront = Vector3.Dot(cachedTransform.forward, each.transform.position - cachedTransform.position);
+                    float inFront = Vector3.Dot(cachedTransform.forward, (each.transform.position - cachedTransform.position).normalized);
                     if(inFront > backAttackCos)
                     {
                         float inBack = Vector3.Dot(cachedTransform.forward, each.transform.forward);
