@@ -262,7 +262,7 @@ public class CombineCharacter
 							bones.Add(ebc_trans);
 							boneToIndex.Add(ebc.name, currentBoneIndex++);
 
-							bindposes.Add(ebc.worldToLocalMatrix * pb_tr.worldToLocalMatrix);
+							bindposes.Add(ebc.worldToLocalMatrix * pb_tr.localToWorldMatrix);
 						}
 					}
 					else
@@ -343,11 +343,9 @@ public class CombineCharacter
 
 		finalMesh.boneWeights = boneWeights.ToArray();
 		boneWeights.Clear();
-		boneWeights = null;
 
 		finalMesh.bindposes = bindposes.ToArray();
 		bindposes.Clear();
-		bindposes = null;
 
 		finalMesh.tangents = tangents.ToArray();
 		tangents.Clear();
@@ -432,7 +430,6 @@ public class CombineCharacter
 		resultSMR.material = material;
 		resultSMR.bones = bones.ToArray();
 		bones.Clear();
-		bones = null;
 		resultSMR.rootBone = parts[0].rootBone;
 		resultSMR.receiveShadows = false;
 		resultSMR.useLightProbes = true;
