@@ -46,16 +46,6 @@ public class Coverflow : MonoBehaviour
 		return null;
 	}
 
-	private void Awake()
-	{
-		dfControl control = GetComponent<dfControl>();
-		control.MouseDown += OnMouseDown;
-		control.DragStart += OnDragStart;
-		control.MouseMove += OnMouseMove;
-		control.MouseUp += OnMouseUp;
-		control.MouseEnd += OnMouseUp;
-	}
-
 	public void Reset()
 	{
 		currentX = null;
@@ -71,6 +61,14 @@ public class Coverflow : MonoBehaviour
 		container.ControlAdded += container_ControlCollectionChanged;
 		container.ControlRemoved += container_ControlCollectionChanged;
 		controls = new dfList<dfControl>(container.Controls);
+		list_width = (float)(itemWidth + spacing) * (float)controls.Count;
+		limit = container.GetBounds().center.x + container.Width / 2f;
+		dfControl control = GetComponent<dfControl>();
+		control.MouseDown += OnMouseDown;
+		control.DragStart += OnDragStart;
+		control.MouseMove += OnMouseMove;
+		control.MouseUp += OnMouseUp;
+		control.MouseEnd += OnMouseUp;
 	}
 
 	public void OnDisable()
