@@ -75,7 +75,7 @@ public class BmWebClient
 
                 foreach (string key in headers.Keys)
                 {
-                    form.headers.Add(this.key, headers[key]);
+                    form.headers.Add(key, headers[key]);
                 }
 
                 message = PurePacket.Create<T>(req_object).Serialize();
@@ -135,9 +135,9 @@ public class BmWebClient
 
                 result = req.response.Text;
                 resRaw = PurePacket.Deserialize(result);
-                if (req.headers.Contains("SET-COOKIE"))
+                if (req.response.headers.Contains("SET-COOKIE"))
                 {
-                    SetCookie(req.headers.Get("SET-COOKIE"));
+                    SetCookie(req.response.headers.Get("SET-COOKIE"));
                 }
 
                 try
