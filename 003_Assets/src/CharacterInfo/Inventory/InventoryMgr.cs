@@ -231,6 +231,9 @@ public class InventoryMgr
     {
         SecureSDataItem item = GetEquippedWeapon();
 
+        if (item == null)
+            return null;
+
         return ResourcesMgr.LoadResource(Util.AppendString(item.Type, "/", item.Prefab)) as GameObject;
     }
 
@@ -279,6 +282,7 @@ public class InventoryMgr
     public void ClearItems()
     {
         ownItems.Clear();
+        System.Array.Clear(equippedItems, 0, equippedItems.Length);
     }
 
     public void SetItems(List<InventoryData> inven_items)
