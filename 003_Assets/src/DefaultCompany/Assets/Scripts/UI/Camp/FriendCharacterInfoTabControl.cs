@@ -31,10 +31,7 @@ public class FriendCharacterInfoTabControl : CharacterInfoTabControl
         {
             WearItemData value = friends.Friend.wear_item[j];
             SecureSDataItem item = SystemDataMgr.Instance.ItemMgr.Find(value.item_index);
-            if (item.Category == ItemCategory.Weapon ||
-                item.Type == ItemType.Head ||
-                item.Type == ItemType.Upper ||
-                item.Type == ItemType.Lower)
+            if (item.Category == ItemCategory.Weapon)
             {
                 weaponInfo = value;
                 break;
