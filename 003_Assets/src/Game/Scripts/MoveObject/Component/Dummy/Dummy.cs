@@ -21,8 +21,8 @@ public class Dummy : MonoBehaviour
 			collider.enabled = false;
 
 		// 자식 제거
-		foreach (Transform t in transform)
-			DestroyImmediate(t.gameObject);
+		for (int i = transform.childCount - 1; i >= 0; i--)
+			DestroyImmediate(transform.GetChild(i).gameObject);
 	}
 
 	public MoveController GetOwner()
