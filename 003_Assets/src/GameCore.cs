@@ -182,6 +182,8 @@ public class GameCore : MonoBehaviour
 	#region 
 	//! 변수
 	private bool is_connect = false;
+	private IEnumerator input_routine = null;
+	private IEnumerator network_routine = null;
 
 	//! 접속 체크
 	//// 입력
@@ -423,7 +425,7 @@ public class GameCore : MonoBehaviour
 			this.is_connect = false;
 
 			//! 코루틴 삭제
-			this.StopCoroutine(this.CheckNetworkTime());
+			this.StopCoroutine(this.network_routine);
 
 			if(SceneMgr.Instance.CurScene.scene == SCENE_ID.Scene_Camp || SceneMgr.Instance.CurScene.scene == SCENE_ID.Scene_Game)
 			{
@@ -465,7 +467,7 @@ public class GameCore : MonoBehaviour
 			this.is_connect = false;
 
 			//! 코루틴 삭제
-			this.StopCoroutine(this.CheckInputTime());
+			this.StopCoroutine(this.input_routine);
 
 			if(SceneMgr.Instance.CurScene.scene == SCENE_ID.Scene_Camp || SceneMgr.Instance.CurScene.scene == SCENE_ID.Scene_Game)
 			{
@@ -493,8 +495,26 @@ public class GameCore : MonoBehaviour
 			GameCore.last_network = DateTime.Now;
 		}
 
-		this.StartCoroutine(this.CheckInputTime());
-		this.StartCoroutine(this.CheckNetworkTime());
+		this.StopCheckRoutines();
+
+		this.input_routine = this.CheckInputTime();
+		this.network_routine = this.CheckNetworkTime();
+		this.StartCoroutine(this.input_routine);
+		this.StartCoroutine(this.network_routine);
+	}
+
+	private void StopCheckRoutines()
+	{
+		if(null != this.input_routine)
+		{
+			this.StopCoroutine(this.input_routine);
+			this.input_routine = null;
+		}
+		if(null != this.network_routine)
+		{
+			this.StopCoroutine(this.network_routine);
+			this.network_routine = null;
+		}
 	}
 
 	private void OnTimeOut(bool is_ok)
@@ -506,8 +526,7 @@ public class GameCore : MonoBehaviour
 	{
 		this.is_connect = false;
 
-		this.StopCoroutine(this.CheckInputTime());
-		this.StopCoroutine(this.CheckNetworkTime());
+		this.StopCheckRoutines();
 	}
 	#endregion
 
