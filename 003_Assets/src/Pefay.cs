@@ -355,7 +355,8 @@ public class MonsterController : MoveController
 		// 検索サークルに入っている全てのタグを対象に調べ、最も近くにいるキャラだけをターゲットとする
 		Collider nearestTarget_collider = System.Linq.Enumerable.FirstOrDefault(
 		                                              System.Linq.Enumerable.OrderBy(
-		                                              System.Linq.Enumerable.ToList( UnityEngine.Physics.OverlapSphere( this.cachedTransform.position, DetectDistance, hostileLayers ) )
+		                                              System.Linq.Enumerable.Where( UnityEngine.Physics.OverlapSphere( this.cachedTransform.position, DetectDistance, hostileLayers ),
+		                                              ( x => { var c = x.GetComponent( typeof( MoveController ) ) as MoveController; return c != null && c.HP.IsAlive; } ) )
 		                                              , 
 		                                              ( x => ( x.transform.position - this.cachedTransform.position ).sqrMagnitude )));
 		// 敵なら記憶する
@@ -494,9 +495,8 @@ public class MonsterController : MoveController
 		
 		if( naviAgent == null ) return;
 
-		if( naviAgent.pathStatus != NavMeshPathStatus.PathComplete ) return;
-
-		naviAgent.destination					= transform.position;
+		if( naviAgent.pathStatus == NavMeshPathStatus.PathComplete )
+			naviAgent.destination					= transform.position;
 
 		naviAgent.Stop();
 		naviAgent.updateRotation		= false;
