@@ -409,11 +409,12 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         public override void OnEnd()
         {
+            bool isRotated = motionTimer != null;
             motionTimer = null;
             dashReadyTimer = null;
             base.OnEnd();
 
-            if (customAngleTarget != 0) monsterController.transform.Rotate(0f, -customAngleTarget, 0f);
+            if (customAngleTarget != 0 && isRotated) monsterController.transform.Rotate(0f, -customAngleTarget, 0f);
         }
     }
 }
