@@ -176,6 +176,9 @@ public class Pools
 				return null;
 		}
 
+		if (null == spawned_instance)
+			return null;
+
 		return spawned_instance.gameObject;
 	}
 
