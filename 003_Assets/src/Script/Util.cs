@@ -119,16 +119,15 @@ public static class Util
 	public static bool CheckProbability(int probability)
 	{
 		// 확률은 백분율로 처리
-		// % 연산자를 사용 할수 있도록 값을 변경한다
+		// 0 ~ 9999 사이의 난수와 비교한다
 		if(probability <= 0)
 			return false;
 
 		if(probability >= 10000)
 			return true;
 
-		int ratio = 10000 / probability;
 		int curr_prob = Random.Range(0, 10000);
-		if ((curr_prob % ratio) == 0)
+		if (curr_prob < probability)
 			return true;
 
 		return false;
