@@ -270,12 +270,10 @@ public class ManufactureConfirm : MonoBehaviour {
 			Dictionary<int, int> clear_quests = null;
 			SaveDataMgr.LoadUserDictionaryData<int, int>("?tag=CLEARQUEST", out clear_quests);
 			int quest_level = 1;
-			if(clear_quests.TryGetValue(cur_recipe.QuestIndex, out quest_level)) {
-				if(quest_level < cur_recipe.QuestLevel) {
-					CampMgr.Instance.AddToast(string.Format(Util.LocalizedContentsString("NEEDQUEST"), 
-						string.Format(Util.LocalizedNameString(cur_recipe.QuestIndex.ToString()), cur_recipe.QuestLevel)));
-					return;
-				}
+			if(!clear_quests.TryGetValue(cur_recipe.QuestIndex, out quest_level) || quest_level < cur_recipe.QuestLevel) {
+				CampMgr.Instance.AddToast(string.Format(Util.LocalizedContentsString("NEEDQUEST"), 
+					string.Format(Util.LocalizedNameString(cur_recipe.QuestIndex.ToString()), cur_recipe.QuestLevel)));
+				return;
 			}
 		}
 		
