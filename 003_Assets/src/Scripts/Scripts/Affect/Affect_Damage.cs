@@ -58,6 +58,7 @@ public class Affect_Damage : Affect
 
         physicalDamage *= 1.0f + level_ratio;
         
+		isCritical = false;
 		if (Util.CheckProbability(creator.GetCriticalRate()))
 		{
             physicalDamage += physicalDamage * 0.3f;
