@@ -29,7 +29,7 @@ namespace BehaviorDesigner.Runtime.Tasks
 			base.OnStart();
 			if (animationCommand != Command.None) {
                 #region C#
-                monsterController.SetCommand(Vector3.zero, Command.Skill2);
+                monsterController.SetCommand(Vector3.zero, animationCommand);
                 #endregion
             }
             tm = new BehaviorTimer(waitMS);
