@@ -161,6 +161,15 @@ namespace Tests.QuestFlow
         }
 
         [Fact]
+        public void G22_SuccessWithALevelUp_ShowsTheLevelPageBeforeTheRank()
+        {
+            Quest("qf-g22-device2", "QuestG22b", (s, c) => c.exp = 50);
+            string shown = Do("call GameMgr KeyMotherEnd", "wait 6", "show");
+            Assert.DoesNotContain("clear_rank", shown);
+            Assert.Contains("clear_rank: SS", Do("tap 640 360", "show"));
+        }
+
+        [Fact]
         public void G23_ReviveRefused_SendsFailQuestShowsTheCountdownThenTheCamp()
         {
             Quest("qf-g23-device", "QuestG23");

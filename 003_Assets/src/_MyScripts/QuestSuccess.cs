@@ -280,6 +280,7 @@ public class QuestSuccess : Popup
         {
             page = LevelUp;
             level.IsVisible = true;
+            rank.IsVisible = false;
             AudioController.Play("UI_LEVELUP");
         }
         else
