@@ -253,19 +253,5 @@ public class BM_Determine
         return GlobalParser.Parse<int>(curStatus, 0);
 
     }
-
-
-    global::BehaviorTree _bt;
-    private global::BehaviorTree bt
-    {
-        get
-        {
-            if (_bt == null)
-            {
-                _bt = monsterController.transform.GetComponent<global::BehaviorTree>();
-            }
-            return _bt;
-        }
-    }
 }
 }
