@@ -10,6 +10,7 @@ using BehaviorDesigner.Runtime;
 public class MonsterController : MoveController
 {
 	public float DetectDistance;
+	float detectDistance;
 	public bool enableBackAttackLoop;
 
 	protected BehaviorTree behaviorTree;
@@ -68,6 +69,7 @@ public class MonsterController : MoveController
 		
 		// 判定距離を二乗距離に加工（計算負荷軽減）
 		DetectDistance *= DetectDistance;
+		detectDistance = DetectDistance;
 	}
 
 	// Use this for initialization
@@ -105,6 +107,8 @@ public class MonsterController : MoveController
 		behaviorTree.Reset();
 
 		base.Reset();
+
+		DetectDistance = detectDistance;
 
 		patrolPoints = null;
 

@@ -88,6 +88,15 @@ namespace Tests.Mecanim
             Engine.Step();
             Assert.False(animator.GetBool("Open"));
             Assert.Equal(new[] { "open start", "open exit", "closed start" }, log);
+
+            // another door's machine runs after this one: the command still goes to this door's animator
+            var other = new GameObject("other door");
+            var other_animator = other.AddComponent<Animator>();
+            other.AddComponent<Door>().state = SimpleStateDefinition.New;
+            Engine.Step();
+            door.IssueCommand("Open");
+            Assert.True(animator.GetBool("Open"));
+            Assert.False(other_animator.GetBool("Open"));
         }
 
         [Fact]

@@ -25,6 +25,15 @@ namespace Tests.Quest
             Assert.Same(monster, camera.FocusedMonster);
         }
 
+        // The group spawns its monster waiting (not in combat): the pool's monster keeps its detect distance.
+        [Fact]
+        public void G10_WaitingMonsterIsFocused()
+        {
+            QuestMap map = QuestMap.Open(build: g => g.GetComponent<Mother>().InAttackDistance[0].method = "OnWait");
+            MonsterController monster = map.Meet(new Vector3(0, 0, 16), Vector3.back);
+            Assert.True(map.StepUntil(() => map.Player.TargetController == monster, 3f));
+        }
+
         [Fact]
         public void G10_FarMonsterIsNotFocused()
         {

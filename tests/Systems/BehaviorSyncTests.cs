@@ -21,7 +21,7 @@ namespace Tests.Systems
 
         static BehaviorInfo Info(Vector3 p, int motion)
         {
-            return new BehaviorInfo { position = new[] { p.x, p.y, p.z }, forward = new[] { 0f, 0f, 1f }, motionHash = motion, speed = 1f };
+            return new BehaviorInfo { unit_sn = "peer", position = new[] { p.x, p.y, p.z }, forward = new[] { 0f, 0f, 1f }, motionHash = motion, speed = 1f };
         }
 
         [Fact]
@@ -33,6 +33,10 @@ namespace Tests.Systems
             Game.Add<BehaviorSyncMgr>("BehaviorSyncMgr").IsHost = false;
             Character("mine", new Vector3(3f, 0f, 4f), true);
             GameObject copy = Character("copy", Vector3.zero, false);
+            copy.GetComponent<BehaviorSync>().UnitHashString = "peer";
+            // another remote character: the peer's messages are not its own
+            GameObject stranger = Character("stranger", Vector3.zero, false);
+            stranger.GetComponent<BehaviorSync>().UnitHashString = "someone else";
 
             // the other device: a second client of the same class, the host
             BehaviorClient peer = new BehaviorClient();
@@ -52,6 +56,8 @@ namespace Tests.Systems
             });
             Assert.True(relayed);
             Assert.Equal(new[] { 3f, 0f, 4f }, got[0].position);
+            Assert.Equal(BehaviorSyncMgr.MyID, got[0].unit_sn);
+            Assert.Equal(Vector3.zero, stranger.transform.position);
             Assert.Equal(run, copy.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash);
             peer.Disconnect();
         }

@@ -45,7 +45,7 @@ public class BehaviorSync : MonoBehaviour {
 
     void onReceiveBehavior(BehaviorInfo bi)
     {
-        if (behaviorQueue.Count < 100)
+        if (behaviorQueue.Count < 100 && bi.unit_sn == UnitHashString)
             behaviorQueue.Enqueue(bi);
     }
 
@@ -96,6 +96,7 @@ public class BehaviorSync : MonoBehaviour {
         behaviorInfo.forward = new float[] { transform.forward.x, transform.forward.y, transform.forward.z };
         behaviorInfo.motionHash = animator.GetCurrentAnimatorStateInfo(0).nameHash;
         behaviorInfo.speed = animator.GetFloat("Speed");
+        behaviorInfo.unit_sn = UnitHashString;
 
         BehaviorClient.Instance.SendBehavior(behaviorInfo);
     }

@@ -6,6 +6,7 @@ using Com.Noodle;
 [System.Serializable]
 public class BehaviorInfo
 {
+    public string unit_sn;
     public float[] forward;
     public float[] position;
     public int motionHash;

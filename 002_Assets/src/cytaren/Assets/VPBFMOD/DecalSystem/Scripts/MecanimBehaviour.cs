@@ -27,7 +27,7 @@ public class MecanimBehaviour : MonoBehaviour
         this.states.Call<T>(functionName, parameter);
     }
 
-    public Machine machine
+    public virtual Machine machine
     {
         get
         {

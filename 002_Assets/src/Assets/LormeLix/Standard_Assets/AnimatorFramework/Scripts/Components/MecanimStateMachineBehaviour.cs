@@ -50,6 +50,11 @@ public class MecanimStateMachineBehaviour : MecanimBehaviour
 		}
 	}
 
+    public override Machine machine
+    {
+        get { return defaultMachine; }
+    }
+
     public StateDefinition state
     {
 		get {
